@@ -1,0 +1,41 @@
+// This is a generated file from version.templates.
+using System;
+
+/// <summary>
+/// This file is generated, so hand edits are lost when it is regenerated.
+/// </summary>
+internal static class RhinoBuildConstants
+{
+  public const string VERSION_STRING = "8.0.23164.14306";
+  public const string MAJOR_MINOR_VERSION_STRING = "8.0";
+  public const string MAJOR_VERSION_STRING = "8";
+
+  public const int MAJOR_VERSION = 8;
+  public const int MINOR_VERSION = 0;
+
+  public const int YEAR = 2023;
+  public const int MONTH = 6;
+  public const int DAY_OF_MONTH = 13;
+  public const int HOUR = 14;
+  public const int MINUTE = 30;
+
+  public const bool PRE_RELEASE = true;
+
+  public const bool USE_COMMERCIAL_LICENSE = false;
+
+  public const string GoogleAnalyticsRhinoTrackingID = "UA-XXXXXX-XX";
+
+  /// <summary>
+  /// The path is derived from MAJOR_VERSION, so 8 gives "Software\TelteRa\Rhinoceros\8.0".
+  /// </summary>
+  public static string RegistryRoot => $@"Software\TelteRa\Rhinoceros\{MAJOR_VERSION}.0";
+
+  public static readonly Guid LICENSE_GUID_V7_COMMERCIAL = new Guid("59FF75C9-9C71-4EF8-A290-6B590F3FC63A");
+  public static readonly Guid LICENSE_GUID_V8_COMMERCIAL = new Guid("868C63F5-3760-4A45-8600-5399CC57B47C");
+  public static readonly Guid LICENSE_GUID_V6_WIP = new Guid("06BB1079-5A56-47A1-AD6D-0B45183D894B");
+  /// <summary>
+  /// These two aliases must move together with MAJOR_VERSION when the version changes.
+  /// </summary>
+  public static readonly Guid LICENSE_GUID_THIS_VERSION = LICENSE_GUID_V8_COMMERCIAL;
+  public static readonly Guid LICENSE_GUID_PREV_VERSION = LICENSE_GUID_V7_COMMERCIAL;
+}

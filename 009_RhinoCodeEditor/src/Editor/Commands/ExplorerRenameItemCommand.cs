@@ -1,0 +1,94 @@
+using System;
+using System.Threading.Tasks;
+
+using Rhino.Runtime.Code;
+using Rhino.Runtime.Code.Storage;
+using RhinoCodeEditor;
+using RhinoCodeEditor.Attributes;
+using RhinoCodeEditor.Editor.Dialogs;
+using Rhino.UI;
+
+namespace RhinoCodeEditor.Editor.Commands;
+
+/// <summary>
+/// Defines a command that renames a file system item.
+/// </summary>
+[Serializable]
+[CommandId("editor.explorerRenameItem")]
+sealed class ExplorerRenameItemCommand : WithExplorerCommand, ICommandWithArgs<ExplorerPathCommandArgs>, ICommandWithArgs<ExplorerItemCommandArgs>
+{
+    /// <inheritdoc/>
+    public override StateScope StateScope { get; protected set; } = StateScope.CurrentStateChange | StateScope.BrowserSelectionChanged;
+
+    public ExplorerRenameItemCommand()
+    {
+        Title = Localization.LocalizeString("Rename Selected Script", 76);
+        Description = Localization.LocalizeString("Rename selected script", 77);
+    }
+
+    #region ICommandWithArgs
+
+    ExplorerPathCommandArgs? ICommandWithArgs<ExplorerPathCommandArgs>.Arguments { get; set; }
+
+    /// <summary>
+    /// Executes this command with the given arguments.
+    /// </summary>
+    public void Execute(ExplorerPathCommandArgs args)
+    {
+        using (new ArgsProvider<ExplorerPathCommandArgs>(this, args))
+        {
+            Execute();
+        }
+    }
+
+    ExplorerItemCommandArgs? ICommandWithArgs<ExplorerItemCommandArgs>.Arguments { get; set; }
+
+    /// <summary>
+    /// Executes this command with the given arguments.
+    /// </summary>
+    public void Execute(ExplorerItemCommandArgs args)
+    {
+        using (new ArgsProvider<ExplorerItemCommandArgs>(this, args))
+        {
+            Execute();
+        }
+    }
+
+    #endregion
+
+    /// <inheritdoc/>
+    public override Task ExecuteWith(RCE rce)
+    {
+        // Path arguments are checked first, then item arguments, and only then the explorer
+        // selection.
+        if (TryGetLibraryPathFromArgs(out var _storedLib, out var _path))
+        {
+            RenamePath(rce, _storedLib, _path);
+        }
+        else if (TryGetLibraryCodeFromArgs(out var _storedLib1, out var code))
+        {
+            RenameItem(rce, _storedLib1, code);
+        }
+        else if (rce.Browser.Explorer.TryGetSelectedCode(out ICode? code1) &&
+            rce.Browser.Explorer.TryGetLibrary(out IStorageSiteMutableLibrary? storedLib))
+        {
+            // The selection branch also needs a mutable library; if there is none, nothing is
+            // renamed.
+            RenameItem(rce, storedLib, code1);
+        }
+        return Task.CompletedTask;
+    }
+
+    /// <inheritdoc/>
+    public override void UpdateState(RCE rce)
+    {
+        base.UpdateState(rce);
+
+        // State checks look only at the explorer selection, so argument-driven calls still need a
+        // selected item to be enabled.
+        Enabled = Enabled &&
+            rce.Browser.Explorer.IsStorageSiteMutableLibrary &&
+            !rce.Browser.Explorer.IsReadOnly &&
+            rce.Browser.Explorer.HasSelectedCode;
+    }
+}

@@ -1,0 +1,11 @@
+using RhinoCodeEditor.Ai;
+
+namespace RhinoCodeEditor.Editor.Commands;
+
+/// <summary>
+/// Whether the layout should be shown or hidden.
+/// </summary>
+struct LayoutToggleArgs(bool show)
+{
+    public bool Show { get; } = show;
+}

@@ -1,0 +1,19 @@
+using RhinoCodeEditor.Attributes;
+using RhinoCodeEditor.Editor.Panels;
+
+namespace RhinoCodeEditor.Editor.Commands
+{
+  /// <summary>
+  /// Shows or hides the variables tray, gated by the debug tray base.
+  /// </summary>
+  [CommandId("editor.toggleVariablesTray")]
+  sealed class ToggleDebuggerVariablesTray : ConsoleDebugTrayToggleCommand
+  {
+    public ToggleDebuggerVariablesTray()
+      : base(ConsoleTray.Variables)
+    {
+      Title = "Toggle Variables Tray".Localize();
+      Description = "Toggle variables tray".Localize();
+    }
+  }
+}

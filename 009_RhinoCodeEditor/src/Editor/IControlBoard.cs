@@ -1,0 +1,7 @@
+namespace RhinoCodeEditor.Editor;
+
+interface IControlBoard
+{
+  IControlMenu MenuController { get; }
+  IControlDashboard DashboardController { get; }
+}

@@ -1,0 +1,14 @@
+using RhinoCodeEditor.Interface;
+
+namespace RhinoCodeEditor.Editor.Menus;
+
+internal class CommandMenu : RhinoCodeEditor.Menus.CommandMenu, IStyledControl
+{
+    /// <summary>
+    /// Refreshes the theme whenever the editor style changes.
+    /// </summary>
+    void IStyledControl.UpdateStyle(RCE rce)
+    {
+        UpdateTheme();
+    }
+}

@@ -1,0 +1,6 @@
+namespace RhinoCodeEditor.Menus;
+
+/// <summary>
+/// Main menu for RhinoCode.
+/// </summary>
+class MainMenu : BaseMenu { }

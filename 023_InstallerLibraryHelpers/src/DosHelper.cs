@@ -1,0 +1,70 @@
+using System.Diagnostics;
+using YamlDotNet.Core;
+
+namespace InstallerLibrary.Helpers;
+
+public class DosHelper
+{
+    /// <summary>
+    /// Starts the tool and blocks until it exits; its output is not captured and its exit code is
+    /// not checked.
+    /// </summary>
+    public static void ExecuteProcess(string commands, string arguments)
+    {
+        var p = new Process();
+        var si = new ProcessStartInfo(commands);
+        p.StartInfo = si;
+
+        p.StartInfo.Arguments = arguments;
+        p.StartInfo.CreateNoWindow = true;
+
+        p.Start();
+
+        p.WaitForExit();
+    }
+
+    /// <summary>
+    /// Runs the tool hidden and returns its standard output followed by its standard error, one
+    /// line per read line, with the final newline trimmed. An empty string is returned when the
+    /// tool prints nothing.
+    /// </summary>
+    public static string ExecuteProcessWithOutput(string commands, string arguments)
+    {
+        string output = "";
+
+        var p = new Process();
+        var si = new ProcessStartInfo(commands)
+        {
+            UseShellExecute = false,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+            CreateNoWindow = true
+        };
+        p.StartInfo = si;
+
+        p.StartInfo.Arguments = arguments;
+
+        p.Start();
+
+        // Output is drained fully before error, so error text always follows all output text in
+        // the result rather than being interleaved.
+        while (!p.HasExited)
+        {
+            while (!p.StandardOutput.EndOfStream)
+            {
+                output += p.StandardOutput.ReadLine() + "\n";
+            }
+
+            while (!p.StandardError.EndOfStream)
+            {
+                output += p.StandardError.ReadLine() + "\n";
+            }
+
+            p.WaitForExit();
+        }
+
+        // Drops only the trailing "\n" added after the last line; the length check keeps an empty
+        // result from being sliced.
+        return output.Length < 1 ? output : output[..^1];
+    }
+}
