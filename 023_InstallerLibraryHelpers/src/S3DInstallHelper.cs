@@ -184,7 +184,7 @@ namespace InstallerLibrary.Helpers
 
                 while (reader.Read())
                 {
-                    if (reader.Name == "feature")
+                    if (reader.NodeType == XmlNodeType.Element && reader.Name == "feature")
                     {
                         name = reader.Name;
                         id = reader.GetAttribute("id");
@@ -214,7 +214,7 @@ namespace InstallerLibrary.Helpers
                             }
                         }
                     }
-                    else if (beta && reader.Name == "beta")
+                    else if (beta && reader.NodeType == XmlNodeType.Element && reader.Name == "beta")
                     {
                         name = reader.Name;
                         id = reader.GetAttribute("id");

@@ -1,0 +1,127 @@
+// Stands in for an Eto platform package: a headless platform whose handlers keep property values and draw nothing.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Eto.Drawing;
+
+namespace EtoHeadless
+{
+	public class HeadlessPlatform : Eto.Platform
+	{
+		static readonly object s_lock = new object();
+		static HeadlessPlatform s_instance;
+
+		public static void Initialize()
+		{
+			lock (s_lock)
+			{
+				if (s_instance != null)
+					return;
+				s_instance = new HeadlessPlatform();
+				Eto.Platform.Initialize(s_instance);
+				// the CAD host always runs an Eto application; windows register with it when shown
+				new Eto.Forms.Application(s_instance) { UIThreadCheckMode = Eto.Forms.UIThreadCheckMode.None };
+			}
+		}
+
+		public HeadlessPlatform()
+		{
+			var create = typeof(DispatchProxy).GetMethod(nameof(DispatchProxy.Create));
+			foreach (var type in typeof(Eto.Platform).Assembly.GetTypes())
+			{
+				if (!type.IsInterface || !type.IsNested || !type.Name.EndsWith("Handler", StringComparison.Ordinal))
+					continue;
+				var make = create.MakeGenericMethod(type, typeof(HeadlessHandler));
+				Add(type, () => make.Invoke(null, null));
+			}
+		}
+
+		public override string ID => "Headless";
+		public override bool IsDesktop => true;
+	}
+
+	// The handler behind every Eto handler interface: keeps set values, returns defaults.
+	public class HeadlessHandler : DispatchProxy
+	{
+		readonly Dictionary<string, object> m_values = new Dictionary<string, object> { ["Visible"] = true, ["Enabled"] = true };
+		IntPtr m_pixels;
+
+		protected override object Invoke(MethodInfo method, object[] args)
+		{
+			var name = method.Name;
+			if ((name == "Invoke" || name == "AsyncInvoke") && args.Length == 1 && args[0] is Action action)
+			{
+				action();
+				return null;
+			}
+			if (this is ILockableImage)
+			{
+				var ints = args.OfType<int>().ToArray();
+				if (name == "Create" && ints.Length == 2)
+					m_values["Size"] = new Size(ints[0], ints[1]);
+				if (name == "Lock")
+				{
+					var size = m_values.TryGetValue("Size", out var s) ? (Size)s : Size.Empty;
+					if (m_pixels == IntPtr.Zero)
+						m_pixels = Marshal.AllocHGlobal(Math.Max(1, size.Width * size.Height * 4));
+					return new HeadlessBitmapData(m_values.TryGetValue("Widget", out var image) ? (Image)image : null, m_pixels, size.Width * 4);
+				}
+				if (name == "Dispose" && m_pixels != IntPtr.Zero)
+				{
+					Marshal.FreeHGlobal(m_pixels);
+					m_pixels = IntPtr.Zero;
+				}
+			}
+			if (name.StartsWith("set_", StringComparison.Ordinal) && args.Length == 1)
+			{
+				m_values[name.Substring(4)] = args[0];
+				return null;
+			}
+			if (name.StartsWith("get_", StringComparison.Ordinal) && args.Length == 0)
+			{
+				if (m_values.TryGetValue(name.Substring(4), out var value))
+					return value;
+				value = DefaultOf(method.ReturnType);
+				if (value != null && !method.ReturnType.IsValueType)
+					m_values[name.Substring(4)] = value;
+				return value;
+			}
+			return DefaultOf(method.ReturnType);
+		}
+
+		static object DefaultOf(Type type)
+		{
+			if (type == typeof(void))
+				return null;
+			if (type.IsValueType)
+				return Activator.CreateInstance(type);
+			if (type == typeof(string))
+				return string.Empty;
+			if (type.IsArray)
+				return Array.CreateInstance(type.GetElementType(), 0);
+			if (type.IsInterface && type.IsGenericType && type.GetGenericArguments().Length == 1)
+			{
+				var list = typeof(List<>).MakeGenericType(type.GetGenericArguments());
+				if (type.IsAssignableFrom(list))
+					return Activator.CreateInstance(list);
+			}
+			return null;
+		}
+	}
+
+	// Pixels of a headless bitmap: 32-bit ARGB, four bytes a pixel.
+	public class HeadlessBitmapData : BitmapData
+	{
+		public HeadlessBitmapData(Image image, IntPtr data, int scanWidth)
+			: base(image, data, scanWidth, 32, null, false)
+		{
+		}
+
+		public override int TranslateArgbToData(int argb) => argb;
+		public override int TranslateDataToArgb(int bitmapData) => bitmapData;
+		public override Color GetPixel(int x, int y) => Color.FromArgb(Marshal.ReadInt32(Data, y * ScanWidth + x * 4));
+		public override void SetPixel(int x, int y, Color color) => Marshal.WriteInt32(Data, y * ScanWidth + x * 4, color.ToArgb());
+	}
+}

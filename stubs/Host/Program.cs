@@ -1,0 +1,99 @@
+// Stands in for the CAD host application: loads the plug-in parts and runs the commands typed on its command line.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Rhino;
+using Rhino.Commands;
+using Rhino.PlugIns;
+
+namespace Host
+{
+  public static class Program
+  {
+    /// <summary>The plug-in assemblies loaded from beside Host.exe (each a ProjectReference of Host.csproj).</summary>
+    public static readonly string[] PlugInAssemblies =
+    {
+      "LakeHousePlugin.dll",
+    };
+
+    static readonly Dictionary<string, Command> s_commands = new Dictionary<string, Command>(StringComparer.OrdinalIgnoreCase);
+
+    public static void Main()
+    {
+      Start();
+      while (true)
+      {
+        Console.Write("Command: ");
+        var line = Console.ReadLine();
+        if (line == null)
+        {
+          Console.WriteLine();
+          return;
+        }
+        if (Console.IsInputRedirected)
+          Console.WriteLine(line);
+        if (line.Trim().Length > 0)
+          RunCommand(line);
+      }
+    }
+
+    /// <summary>Sets up the headless Eto platform and loads every plug-in part.</summary>
+    public static void Start()
+    {
+      EtoHeadless.HeadlessPlatform.Initialize();
+      var folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
+      foreach (var name in PlugInAssemblies)
+        Load(Assembly.LoadFrom(Path.Combine(folder, name)));
+    }
+
+    // Creates each plug-in and calls its load hook, then makes one instance of each command.
+    static void Load(Assembly assembly)
+    {
+      var onLoad = typeof(PlugIn).GetMethod("OnLoad", BindingFlags.Instance | BindingFlags.NonPublic);
+      foreach (var type in assembly.GetTypes())
+      {
+        if (type.IsAbstract || !type.IsSubclassOf(typeof(PlugIn)))
+          continue;
+        var args = new object[] { null };
+        var code = (LoadReturnCode)onLoad.Invoke(Activator.CreateInstance(type), args);
+        if (code != LoadReturnCode.Success)
+          RhinoApp.WriteLine($"Unable to load {type.FullName}: {args[0]}");
+      }
+      foreach (var type in assembly.GetTypes())
+      {
+        if (type.IsAbstract || !type.IsSubclassOf(typeof(Command)))
+          continue;
+        var command = (Command)Activator.CreateInstance(type);
+        s_commands[command.EnglishName] = command;
+      }
+    }
+
+    /// <summary>Runs a command line: a command name, or '-' and a name to run it scripted.</summary>
+    public static Result RunCommand(string line)
+    {
+      var name = line.Trim();
+      var mode = RunMode.Interactive;
+      if (name.StartsWith("-"))
+      {
+        mode = RunMode.Scripted;
+        name = name.Substring(1);
+      }
+      if (!s_commands.TryGetValue(name, out var command))
+      {
+        RhinoApp.WriteLine($"Unknown command: {name}");
+        return Result.Failure;
+      }
+      var runCommand = typeof(Command).GetMethod("RunCommand", BindingFlags.Instance | BindingFlags.NonPublic);
+      try
+      {
+        return (Result)runCommand.Invoke(command, new object[] { RhinoDoc.ActiveDoc, mode });
+      }
+      catch (TargetInvocationException e)
+      {
+        RhinoApp.WriteLine($"{command.EnglishName} failed: {e.InnerException}");
+        return Result.Failure;
+      }
+    }
+  }
+}

@@ -1,0 +1,18 @@
+// Stands in for the host SDK's dialogs: with no screen, a message box is written to the command line and answered OK.
+namespace Rhino.UI
+{
+  public enum ShowMessageButton { OK }
+
+  public enum ShowMessageIcon { Error }
+
+  public enum ShowMessageResult { OK }
+
+  public static class Dialogs
+  {
+    public static ShowMessageResult ShowMessage(string message, string title, ShowMessageButton buttons, ShowMessageIcon icon)
+    {
+      RhinoApp.WriteLine(title + ": " + message);
+      return ShowMessageResult.OK;
+    }
+  }
+}
