@@ -292,7 +292,7 @@ namespace ShrinkWrap
     /// <param name="meshToVolumeFlags"><see cref="Volume.MeshToVolumeFlags"/></param>
     /// <returns>Output Volume if succesful, otherwise null.</returns>
     /// <exception cref="ArgumentNullException"></exception>
-    public static Volume CreateFromMesh(Mesh mesh, double voxelSize, double exteriorBandWidth, double interiorBandWidth, MeshToVolumeFlags meshToVolumeFlags)
+    public static Volume CreateFromMesh(Mesh mesh, double voxelSize, double exteriorBandWidth, double interiorBandWidth, MeshToVolumeFlags meshToVolumeFlags = MeshToVolumeFlags.None)
     {
       if (mesh == null)
         throw new ArgumentNullException("mesh");

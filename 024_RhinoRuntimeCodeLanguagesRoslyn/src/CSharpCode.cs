@@ -399,7 +399,7 @@ namespace Rhino.Runtime.Code.Languages.Roslyn
       var tree = CSharpSyntaxTree.ParseText(text, @params);
       // Trace calls are inserted into the parsed tree; directives are not rewritten here, so
       // callers rewrite them first.
-      return CSharpSyntaxTraceSprinkler.Sprinkle(tree, code);
+      return CSharpSyntaxTraceSprinkler.Sprinkle(tree, code, typeof(RoslynTracer).FullName);
     }
 
     /// <summary>
@@ -472,7 +472,7 @@ namespace Rhino.Runtime.Code.Languages.Roslyn
     }
 
     /// <inheritdoc />
-    public override bool IsValid(Runtime.Code.Code code, BuildContext context)
+    public override bool IsValid(global::Rhino.Runtime.Code.Code code, BuildContext context)
     {
       if (!base.IsValid(code, context))
         return false;
@@ -612,7 +612,7 @@ namespace Rhino.Runtime.Code.Languages.Roslyn
   /// <summary>
   /// CSharp library (persisted on disk).
   /// </summary>
-  internal sealed class CSharpLibrary : Runtime.Code.Languages.CSharpLibrary
+  internal sealed class CSharpLibrary : global::Rhino.Runtime.Code.Languages.CSharpLibrary
   {
     #region Properties
     /// <summary>

@@ -15,6 +15,8 @@ namespace Host
     public static readonly string[] PlugInAssemblies =
     {
       "LakeHousePlugin.dll",
+      "ShrinkWrap.dll",
+      "RhinoRoslyn.dll",
     };
 
     static readonly Dictionary<string, Command> s_commands = new Dictionary<string, Command>(StringComparer.OrdinalIgnoreCase);
@@ -45,6 +47,8 @@ namespace Host
       var folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
       foreach (var name in PlugInAssemblies)
         Load(Assembly.LoadFrom(Path.Combine(folder, name)));
+      // The host's own commands (Import).
+      Load(typeof(Program).Assembly);
     }
 
     // Creates each plug-in and calls its load hook, then makes one instance of each command.

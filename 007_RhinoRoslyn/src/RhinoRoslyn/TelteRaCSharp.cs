@@ -11,7 +11,7 @@ namespace RhinoRoslyn
   /// </summary>
   public sealed class TelteRaCSharp : CSharp<TelteRaCSharpCode>
   {
-    public TelteRaCSharp() : base("C#", "teltera.roslyn.csharp", false)
+    public TelteRaCSharp() : base("C#", "teltera.roslyn.csharp")
     {
       // System reference assemblies are added first, then RhinoCommon and Rhino.UI. Scripts
       // compile against all of these without a reference directive.
@@ -58,10 +58,10 @@ Console.WriteLine(""Testing CS"");
 ";
 
     /// <summary>
-    /// createProject is false, so no project is created for the code.
+    /// readOnly is false, so the text can be edited.
     /// </summary>
     public TelteRaCSharpCode(TelteRaCSharp lang, IEnviron env)
-      : base(lang, env, lang.CSharpVersion, _default, createProject: false)
+      : base(lang, env, lang.CSharpVersion, _default, false)
     {
 
     }

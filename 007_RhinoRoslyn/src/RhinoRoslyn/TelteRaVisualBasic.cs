@@ -12,7 +12,7 @@ namespace RhinoRoslyn
   public sealed class TelteRaVisualBasic : VisualBasic<TelteRaVisualBasicCode>
   {
     public TelteRaVisualBasic() :
-      base("VisualBasic", "teltera.roslyn.visualbasic", false)
+      base("VisualBasic", "teltera.roslyn.visualbasic")
     {
       Runtime.References.Add(new RuntimeAssembly(typeof(Rhino.RhinoApp).Assembly));
       Runtime.References.Add(new RuntimeAssembly(typeof(Rhino.UI.Dialogs).Assembly));
@@ -42,7 +42,7 @@ End Class
 ";
 
     public TelteRaVisualBasicCode(TelteRaVisualBasic lang, IEnviron env) :
-      base(lang, env, lang.VisualBasicVersion, _default, createProject: false)
+      base(lang, env, lang.VisualBasicVersion, _default, false)
     {
     }
   }

@@ -127,7 +127,7 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Core
         /// <returns></returns>
         public SyntaxTree Sprinkle()
         {
-            CompilationUnitSyntax processed_tree_root = CSharpSyntaxPreProcessor.ProcessTree(_tree);
+            CompilationUnitSyntax processed_tree_root = (CompilationUnitSyntax)CSharpSyntaxPreProcessor.ProcessTree(_tree);
             var transformed_tree_root = Visit(processed_tree_root) as CompilationUnitSyntax;
 
             // Reparse processed/visited syntax tree so that all positions are correct

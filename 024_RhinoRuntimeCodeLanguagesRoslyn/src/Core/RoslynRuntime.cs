@@ -2,12 +2,12 @@ using Rhino.Runtime.Code.Environments;
 
 namespace Rhino.Runtime.Code.Languages.Roslyn.Core {
   /// <summary>Entry point for the Roslyn compile runtime.</summary>
-  internal class RoslynRuntime : Runtime {
+  public class RoslynRuntime : Runtime {
     /// <summary>Add a package to the Roslyn compile runtime.</summary>
     /// <param name="pkgSpec">Specifications of the package to add.</param>
     public override void AddPackage(PackageSpec pkgSpec) {
       // Packages go to the user NuGet environment, so they persist beyond this runtime instance.
-      NugetEnvirons.User.AddPackage(pkgSpec);
+      NuGetEnvirons.User.AddPackage(pkgSpec);
     }
 
     /// <summary>

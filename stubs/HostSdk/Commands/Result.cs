@@ -4,6 +4,8 @@ namespace Rhino.Commands
   public enum Result
   {
     Success,
+    Cancel,
+    Nothing,
     Failure
   }
 }

@@ -13,5 +13,69 @@ namespace Rhino.Geometry
     public double X;
     public double Y;
     public double Z;
+
+    /// <summary>The point that marks "no point": every coordinate is the unset value.</summary>
+    public static Point3d Unset { get { return new Point3d(UnsetValue, UnsetValue, UnsetValue); } }
+
+    const double UnsetValue = -1.23432101234321e+308;
+
+    /// <summary>True when no coordinate is unset or not a finite number.</summary>
+    public bool IsValid
+    {
+      get
+      {
+        foreach (double v in new[] { X, Y, Z })
+          if (v == UnsetValue || double.IsNaN(v) || double.IsInfinity(v))
+            return false;
+        return true;
+      }
+    }
+
+    public static Vector3d operator -(Point3d a, Point3d b)
+    {
+      return new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+    }
+
+    public static Point3d operator +(Point3d a, Point3d b)
+    {
+      return new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
+    }
+
+    public static Point3d operator *(Point3d p, double t)
+    {
+      return new Point3d(p.X * t, p.Y * t, p.Z * t);
+    }
+
+    public static Point3d Origin { get { return new Point3d(0, 0, 0); } }
+
+    public static Vector3d Subtract(Point3d a, Point3d b)
+    {
+      return a - b;
+    }
+
+    public static bool operator ==(Point3d a, Point3d b)
+    {
+      return a.X == b.X && a.Y == b.Y && a.Z == b.Z;
+    }
+
+    public static bool operator !=(Point3d a, Point3d b)
+    {
+      return !(a == b);
+    }
+
+    public override bool Equals(object obj)
+    {
+      return obj is Point3d p && this == p;
+    }
+
+    public override int GetHashCode()
+    {
+      return X.GetHashCode() ^ (Y.GetHashCode() * 397) ^ (Z.GetHashCode() * 7919);
+    }
+
+    public static Point3d operator +(Point3d p, Vector3d v)
+    {
+      return new Point3d(p.X + v.X, p.Y + v.Y, p.Z + v.Z);
+    }
   }
 }

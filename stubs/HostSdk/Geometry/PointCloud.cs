@@ -1,7 +1,7 @@
 // Stands in for the host SDK's Rhino.Geometry.PointCloud (callers so far only name the type).
 namespace Rhino.Geometry
 {
-  public class PointCloud
+  public partial class PointCloud
   {
   }
 }

@@ -1,11 +1,11 @@
 // Stands in for the host SDK's dialogs: with no screen, a message box is written to the command line and answered OK.
 namespace Rhino.UI
 {
-  public enum ShowMessageButton { OK }
+  public enum ShowMessageButton { OK, YesNo }
 
-  public enum ShowMessageIcon { Error }
+  public enum ShowMessageIcon { Error, Information }
 
-  public enum ShowMessageResult { OK }
+  public enum ShowMessageResult { OK, Yes }
 
   public static class Dialogs
   {

@@ -89,7 +89,7 @@ namespace Rhino.UI.Controls.BreadCrumbUI
         RenderContent content = e.Content();
 
         // Of the ContentParam events, only removals trigger a rebuild; all others are ignored.
-        if (e.Type() == ContentParamEventInfo.EventTypes.Removed)
+        if (e.Type() == ContentParamEventInfo.Types.Removed)
         {
           DisplayData();
         }

@@ -1,0 +1,28 @@
+// Stands in for the host SDK's Rhino.Runtime.HostUtils: an exception caught where native code called in is reported on the command line.
+using System;
+using System.Linq;
+
+namespace Rhino.Runtime
+{
+  public static class HostUtils
+  {
+    public static bool RunningOnWindows { get { return Environment.OSVersion.Platform == PlatformID.Win32NT; } }
+
+    public static bool RunningOnOSX { get { return Environment.OSVersion.Platform == PlatformID.MacOSX; } }
+
+    public static void ExceptionReport(Exception ex)
+    {
+      RhinoApp.WriteLine(ex.ToString());
+    }
+
+    /// <summary>The core assemblies of the framework the host runs on, for scripts to compile against.</summary>
+    public static string[] GetSystemReferenceAssemblies()
+    {
+      var folder = System.IO.Path.GetDirectoryName(typeof(object).Assembly.Location);
+      return new[] { "mscorlib.dll", "System.dll", "System.Core.dll", "System.Drawing.dll", "System.Xml.dll", "System.Data.dll" }
+        .Select(name => System.IO.Path.Combine(folder, name))
+        .Where(System.IO.File.Exists)
+        .ToArray();
+    }
+  }
+}

@@ -1,0 +1,7 @@
+// Stands in for the host SDK's Rhino.UI.Controls.LabelSeparator: a line dividing groups of a dialog (an empty Eto label).
+namespace Rhino.UI.Controls
+{
+  public class LabelSeparator : Eto.Forms.Label
+  {
+  }
+}

@@ -1,0 +1,195 @@
+// Stands in for the scripting runtime's code object: its text, parameters and references, and the build/run flow languages hook into.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Rhino.Runtime.Code.Diagnostics;
+using Rhino.Runtime.Code.Environments;
+using Rhino.Runtime.Code.Execution;
+using Rhino.Runtime.Code.Languages;
+using Rhino.Runtime.Code.Text;
+
+namespace Rhino.Runtime.Code
+{
+  public interface ICode
+  {
+    Guid Id { get; }
+    Uri Uri { get; }
+    string Title { get; }
+    TextContainer Text { get; }
+    LanguageSpec LanguageSpec { get; }
+    IEnumerable<Param> Inputs { get; }
+    IEnumerable<Param> Outputs { get; }
+  }
+
+  /// <summary>The code as a running script sees it.</summary>
+  public interface IThisCode
+  {
+    Guid Id { get; }
+    Uri Uri { get; }
+    string Title { get; }
+  }
+
+  public abstract class Code : ICode, IThisCode
+  {
+    int? m_lastExitCode;
+
+    public Guid Id { get; } = Guid.NewGuid();
+    public Uri Uri { get; set; }
+    public string Title { get; set; }
+    public ILanguage Language { get; }
+    public LanguageSpec LanguageSpec => new LanguageSpec(Language.Id.Taxon, Language.Id.Version.ToString(2));
+    public TextContainer Text { get; }
+    public IEnviron Environ { get; protected set; }
+    public ParamSet Inputs { get; } = new ParamSet();
+    public ParamSet Outputs { get; } = new ParamSet();
+    public ICollection<CompileReference> References { get; } = new List<CompileReference>();
+    public CodeLibraries Libraries { get; } = new CodeLibraries();
+    public IDebugControls DebugControls { get; } = new DebugControls();
+    public bool HasDebugControls => DebugControls is not null;
+    protected IThisCode This => this;
+
+    IEnumerable<Param> ICode.Inputs => Inputs;
+    IEnumerable<Param> ICode.Outputs => Outputs;
+
+    protected Code(ILanguage language)
+    {
+      Language = language;
+      Uri = new Uri("memory:///" + Id);
+      Text = new TextContainer(string.Empty, () => GetReferencedSources());
+    }
+
+    public PackageSpecs QueryPackageSpecs() => new PackageSpecs();
+
+    public virtual ReadOnlyContextOptions GetContextOptionsDefaults() => new ReadOnlyContextOptions(new Dictionary<string, object>());
+
+    public bool TryGetLastExitCode(out int exitCode)
+    {
+      exitCode = m_lastExitCode ?? 0;
+      return m_lastExitCode.HasValue;
+    }
+
+    #region Build and run
+    public void Build(BuildContext context)
+    {
+      if (!IsCached(context))
+        Compile(context);
+    }
+
+    public void Run(RunContext context) => RunWith(context, null);
+
+    public void Debug(DebugContext context) => RunWith(context, DebugControls);
+
+    public Task RunAsync(RunContext context) => RunWithAsync(context, null);
+
+    void RunWith(RunContext context, IExecTracer tracer)
+    {
+      BeginRun(context, tracer);
+      try
+      {
+        // A code marked async ("#! async:true") runs to its end before Run returns.
+        if (Text.GetExecSpecs().GetAsyncOrDefault(false))
+          ExecuteAsync(context).GetAwaiter().GetResult();
+        else
+          Execute(context);
+      }
+      catch (Exception ex)
+      {
+        throw ParseException(context, ex);
+      }
+      finally
+      {
+        EndRun(context, tracer);
+      }
+    }
+
+    async Task RunWithAsync(RunContext context, IExecTracer tracer)
+    {
+      BeginRun(context, tracer);
+      try
+      {
+        await ExecuteAsync(context);
+      }
+      catch (Exception ex)
+      {
+        throw ParseException(context, ex);
+      }
+      finally
+      {
+        EndRun(context, tracer);
+      }
+    }
+
+    void BeginRun(RunContext context, IExecTracer tracer)
+    {
+      m_lastExitCode = null;
+      try
+      {
+        Build(context);
+      }
+      catch (Exception ex)
+      {
+        throw ParseException(context, ex);
+      }
+      BeginStreams(context);
+      if (tracer is not null)
+        BeginTrace(tracer);
+    }
+
+    void EndRun(RunContext context, IExecTracer tracer)
+    {
+      if (tracer is not null)
+        EndTrace();
+      EndStreams(context.ResetStreamsPolicy);
+    }
+
+    /// <summary>The code's text after the transformers of the build kind.</summary>
+    protected string TransformText(BuildContext context)
+    {
+      Text.Transformers.Transform(context, this, Text, out var text, Text.TransformOptions);
+      return text;
+    }
+
+    /// <summary>Exceptions the runtime knows: a script's exit (its exit code is kept) and execute exceptions.</summary>
+    protected bool TryParseKnownException(RunContext context, Exception exception, out ExecuteException known)
+    {
+      while (exception is TargetInvocationException { InnerException: { } inner })
+        exception = inner;
+      switch (exception)
+      {
+        case SystemExitException exit:
+          m_lastExitCode = exit.ExitCode;
+          known = new ExitException(exit.ExitCode, exit);
+          return true;
+        case ExecuteException execute:
+          known = execute;
+          return true;
+        default:
+          known = null;
+          return false;
+      }
+    }
+
+    protected virtual ExecuteException ParseException(RunContext context, Exception exception)
+    {
+      return TryParseKnownException(context, exception, out var known) ? known : new ExecuteException(exception.Message, exception.ToString(), TextPosition.None, exception);
+    }
+
+    protected internal virtual IEnumerable<SourceCode> GetReferencedSources() => Enumerable.Empty<SourceCode>();
+
+    public abstract bool IsCached();
+    public abstract bool IsCached(BuildContext context);
+    public abstract void ExpireCache();
+    protected abstract void Compile(BuildContext context);
+    protected abstract void Execute(RunContext context);
+    protected virtual Task ExecuteAsync(RunContext context) => Task.Run(() => Execute(context));
+    protected abstract void BeginStreams(RunContext context);
+    protected abstract void EndStreams(ResetStreamPolicy resetPolicy);
+    protected abstract void BeginTrace(IExecTracer tracer);
+    protected abstract void EndTrace();
+    #endregion
+
+    public override string ToString() => Title;
+  }
+}

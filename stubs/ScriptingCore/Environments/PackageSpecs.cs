@@ -1,0 +1,19 @@
+// Stands in for the scripting runtime's package specs of a code (package lines are not read here, so a code asks for none).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Runtime.Code.Diagnostics;
+using Rhino.Runtime.Code.Execution;
+
+namespace Rhino.Runtime.Code.Environments
+{
+  public sealed class PackageSpecs
+  {
+    public bool TryResolveReferences(Uri source, IEnviron environ, out IEnumerable<CompileReference> references, out IEnumerable<Diagnostic> diagnostics)
+    {
+      references = Enumerable.Empty<CompileReference>();
+      diagnostics = Enumerable.Empty<Diagnostic>();
+      return true;
+    }
+  }
+}

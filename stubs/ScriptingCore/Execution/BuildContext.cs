@@ -1,0 +1,158 @@
+// Stands in for the scripting runtime's build and run contexts: build kind, options, cache policy, inputs/outputs and output streams.
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace Rhino.Runtime.Code.Execution
+{
+  /// <summary>Kinds above Release are tracing builds.</summary>
+  public enum BuildKind
+  {
+    None = 0,
+    Release = 1,
+    Debug = 2,
+    Profile = 3,
+  }
+
+  public enum CachePolicy
+  {
+    Standard,
+    OnDemand,
+    Ephemeral,
+    Never,
+  }
+
+  public enum ResetStreamPolicy
+  {
+    Default,
+    None,
+    Reset,
+    Restore,
+    RoslynDefault,
+  }
+
+  /// <summary>A pre-processor symbol defined for a build.</summary>
+  public sealed class CompileGuard
+  {
+    public string Identifier { get; }
+
+    public CompileGuard(string identifier) { Identifier = identifier; }
+  }
+
+  public class BuildOptions
+  {
+    public BuildKind BuildKind { get; protected set; }
+    public IList<CompileGuard> CompileGuards { get; } = new List<CompileGuard>();
+
+    public BuildOptions(BuildKind kind) { BuildKind = kind; }
+  }
+
+  public sealed class LibraryBuildOptions : BuildOptions
+  {
+    public LibraryBuildOptions(BuildOptions options) : base(options.BuildKind)
+    {
+      foreach (var guard in options.CompileGuards)
+        CompileGuards.Add(guard);
+    }
+  }
+
+  public class BuildContext : BuildOptions
+  {
+    public ContextOptions Options { get; } = new ContextOptions();
+    public CachePolicy CachePolicy { get; set; } = CachePolicy.Standard;
+
+    public BuildContext(BuildKind kind) : base(kind) { }
+
+    /// <summary>An assembly version from a time stamp and a revision.</summary>
+    public static Version GetVersionFromTimeStamp(int timeStamp, int revision) => new Version(1, 0, timeStamp, revision);
+  }
+
+  public class RunContext : BuildContext
+  {
+    public string Name { get; }
+    public ContextParams Inputs { get; } = new ContextParams();
+    public ContextParams Outputs { get; } = new ContextParams();
+    public Stream OutputStream { get; set; }
+    public Stream ErrorStream { get; set; }
+    public bool HasOutputStream => OutputStream is not null;
+    public bool HasErrorStream => ErrorStream is not null;
+    public ResetStreamPolicy ResetStreamsPolicy { get; set; } = ResetStreamPolicy.Default;
+    public bool SaveCode { get; set; }
+    public bool RestorePackages { get; set; }
+    public bool AllowDocumentUndo { get; set; }
+
+    public RunContext() : this("Run") { }
+
+    public RunContext(string name) : this(name, BuildKind.Release) { }
+
+    protected RunContext(string name, BuildKind kind) : base(kind) { Name = name; }
+  }
+
+  public class DebugContext : RunContext
+  {
+    public DebugContext() : base("Debug", BuildKind.Debug) { }
+  }
+
+  public class ReadOnlyContextOptions
+  {
+    protected readonly Dictionary<string, object> m_values;
+
+    public ReadOnlyContextOptions(IDictionary<string, object> values)
+    {
+      m_values = new Dictionary<string, object>(values);
+    }
+
+    public IEnumerable<KeyValuePair<string, object>> Values => m_values;
+
+    public T Get<T>(string key, T defaultValue)
+    {
+      return m_values.TryGetValue(key, out var value) && value is T typed ? typed : defaultValue;
+    }
+  }
+
+  public sealed class ContextOptions : ReadOnlyContextOptions
+  {
+    public ContextOptions() : base(new Dictionary<string, object>()) { }
+
+    public object this[string key]
+    {
+      get => m_values.TryGetValue(key, out var value) ? value : null;
+      set => m_values[key] = value;
+    }
+
+    public void Merge(ReadOnlyContextOptions options)
+    {
+      foreach (var pair in options.Values)
+        m_values[pair.Key] = pair.Value;
+    }
+  }
+
+  /// <summary>Named values passed into a run or set by it.</summary>
+  public sealed class ContextParams
+  {
+    readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
+
+    public void Set(string name, object value, bool allowWrite = true, bool replace = true)
+    {
+      if (replace || !m_values.ContainsKey(name))
+        m_values[name] = value;
+    }
+
+    public bool Contains(string name) => m_values.ContainsKey(name);
+
+    public object Get(string name) => m_values.TryGetValue(name, out var value) ? value : null;
+
+    public T Get<T>(string name) => (T)Get(name);
+
+    public bool TryGet<T>(string name, out T value)
+    {
+      if (m_values.TryGetValue(name, out var stored) && stored is T typed)
+      {
+        value = typed;
+        return true;
+      }
+      value = default;
+      return false;
+    }
+  }
+}

@@ -1,0 +1,42 @@
+// Stands in for the scripting runtime's code parameters: the named inputs and outputs a script declares.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace Rhino.Runtime.Code.Execution
+{
+  public class Param
+  {
+    public string Name { get; }
+    public Type ValueType { get; }
+    /// <summary>Declared as a variable of the script.</summary>
+    public bool AutoDeclare { get; set; } = true;
+    /// <summary>Declared with its own type rather than object.</summary>
+    public bool IsStrict { get; set; } = true;
+
+    public Param(string name, Type valueType)
+    {
+      Name = name;
+      ValueType = valueType;
+    }
+
+    public override string ToString() => Name;
+  }
+
+  public sealed class ParamSet : IEnumerable<Param>
+  {
+    readonly List<Param> m_params = new List<Param>();
+
+    public void Add(Param param) => m_params.Add(param);
+
+    public void Set(IEnumerable<Param> parameters)
+    {
+      m_params.Clear();
+      m_params.AddRange(parameters);
+    }
+
+    public IEnumerator<Param> GetEnumerator() => m_params.GetEnumerator();
+
+    IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+  }
+}

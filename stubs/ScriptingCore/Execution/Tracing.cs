@@ -1,0 +1,72 @@
+// Stands in for the scripting runtime's execution tracing: trace events of a running code and the debug controls that record them.
+using System;
+using System.Collections.Generic;
+
+namespace Rhino.Runtime.Code.Execution
+{
+  public enum ExecEvent
+  {
+    Start,
+    Begin,
+    Step,
+    Evaluation,
+    End,
+  }
+
+  /// <summary>One trace event: where a traced code is and the variables it sees.</summary>
+  public sealed class ExecFrame
+  {
+    public static ExecFrame Empty { get; } = new ExecFrame(Guid.Empty, null, 0, ExecEvent.Start, Array.Empty<(string, object)>());
+
+    public Guid Id { get; }
+    public Uri Uri { get; }
+    public int LineNumber { get; }
+    public ExecEvent Event { get; }
+    public IReadOnlyList<(string Name, object Value)> Variables { get; }
+
+    public ExecFrame(Guid id, Uri uri, int lineNumber, ExecEvent execEvent, IReadOnlyList<(string, object)> variables)
+    {
+      Id = id;
+      Uri = uri;
+      LineNumber = lineNumber;
+      Event = execEvent;
+      Variables = variables;
+    }
+  }
+
+  public interface IExecTracer
+  {
+    void Trace(ExecFrame frame);
+    void TraceCatch(Guid id, Uri uri, Exception exception);
+  }
+
+  public interface IDebugControls : IExecTracer
+  {
+    void Reset();
+  }
+
+  /// <summary>Debug controls that keep every frame traced since the last reset.</summary>
+  public sealed class DebugControls : IDebugControls
+  {
+    readonly List<ExecFrame> m_frames = new List<ExecFrame>();
+
+    public IReadOnlyList<ExecFrame> Frames
+    {
+      get { lock (m_frames) return m_frames.ToArray(); }
+    }
+
+    public void Trace(ExecFrame frame)
+    {
+      lock (m_frames)
+        m_frames.Add(frame);
+    }
+
+    public void TraceCatch(Guid id, Uri uri, Exception exception) { }
+
+    public void Reset()
+    {
+      lock (m_frames)
+        m_frames.Clear();
+    }
+  }
+}

@@ -1,0 +1,76 @@
+// Stands in for the scripting runtime's language init status: the steps of its start, a pending yes/no query and the end result.
+using System;
+using Rhino.Runtime.Code.Diagnostics;
+
+namespace Rhino.Runtime.Code.Languages
+{
+  public sealed class LanguageStatus
+  {
+    public string Message { get; private set; } = string.Empty;
+    public float Progress { get; private set; }
+    public bool IsComplete { get; private set; }
+    public Diagnostic Error { get; private set; }
+    public QueryYesNo Query { get; private set; }
+
+    public bool IsReady => IsComplete && Error is null;
+
+    public void BeginStep(string message, float progress)
+    {
+      Message = message;
+      Progress = progress;
+    }
+
+    public void BeginQuery(QueryYesNo query)
+    {
+      Query = query;
+    }
+
+    public void EndInit()
+    {
+      Query = null;
+      Progress = 1f;
+      IsComplete = true;
+    }
+
+    public void EndInit(string message, Diagnostic error)
+    {
+      Message = message;
+      Error = error;
+      EndInit();
+    }
+  }
+
+  public sealed class QueryChoice
+  {
+    public bool IsYes { get; }
+
+    public QueryChoice(bool isYes) { IsYes = isYes; }
+  }
+
+  public sealed class QueryYesNo
+  {
+    readonly Action<QueryChoice> m_answered;
+
+    public string Message { get; }
+
+    public QueryYesNo(string message, Action<QueryChoice> answered)
+    {
+      Message = message;
+      m_answered = answered;
+    }
+
+    public void Answer(bool yes) => m_answered(new QueryChoice(yes));
+  }
+
+  public class RuntimeInitError : Diagnostic
+  {
+    public RuntimeInitError(string id, LanguageIdentity language, Exception exception)
+      : base(id, DiagnosticSeverity.Error, $"Error initializing {language.Name} | {exception.Message}") { }
+  }
+
+  public class RuntimeInitCancelledError : Diagnostic
+  {
+    public RuntimeInitCancelledError(string id, LanguageIdentity language)
+      : base(id, DiagnosticSeverity.Error, $"Initializing {language.Name} was cancelled") { }
+  }
+}

@@ -1,0 +1,115 @@
+// Stands in for the scripting runtime's code libraries: folders of source files a code can build with.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Runtime.Code.Execution;
+using Rhino.Runtime.Code.Text;
+
+namespace Rhino.Runtime.Code.Languages
+{
+  /// <summary>One source file of a library.</summary>
+  public sealed class LibrarySourceEntry : ICode
+  {
+    public Guid Id { get; } = Guid.NewGuid();
+    public Uri Uri { get; }
+    public string Title => System.IO.Path.GetFileName(Uri.LocalPath);
+    public TextContainer Text { get; }
+    public LanguageSpec LanguageSpec => LanguageSpec.Any;
+    public IEnumerable<Param> Inputs => Enumerable.Empty<Param>();
+    public IEnumerable<Param> Outputs => Enumerable.Empty<Param>();
+
+    public LibrarySourceEntry(Uri uri, string text)
+    {
+      Uri = uri;
+      Text = new TextContainer(text);
+    }
+  }
+
+  public interface ILanguageLibrary
+  {
+    LanguageSpec LanguageSpec { get; }
+    string Name { get; }
+    IEnumerable<ICode> GetCodes();
+    IEnumerable<CompileReference> GetReferences(LibraryBuildOptions options);
+    IEnumerable<CompileSource> GetSources(LibraryBuildOptions options);
+  }
+
+  /// <summary>A library stored in a folder.</summary>
+  public abstract class LanguageStoredLibrary : ILanguageLibrary
+  {
+    public LanguageSpec LanguageSpec { get; }
+    public Uri Uri { get; }
+    public string Name => System.IO.Path.GetFileName(Uri.LocalPath.TrimEnd('/', '\\'));
+
+    protected LanguageStoredLibrary(LanguageSpec languageSpec, Uri uri)
+    {
+      LanguageSpec = languageSpec;
+      Uri = uri;
+    }
+
+    public IEnumerable<ICode> GetCodes() =>
+      RhinoCode.StorageSites.OfUri(Uri).FirstOrDefault()?.Query(Uri, LanguageSpec)?.GetCodes() ?? Enumerable.Empty<ICode>();
+
+    public abstract LanguageSourceLibrary CreateSourceLibrary();
+
+    public virtual IEnumerable<CompileReference> GetReferences(LibraryBuildOptions options) => Enumerable.Empty<CompileReference>();
+
+    public virtual IEnumerable<CompileSource> GetSources(LibraryBuildOptions options) => GetCodes().Select(c => new CompileSource(c.Text, c.Uri));
+  }
+
+  /// <summary>The sources of a library, held in memory.</summary>
+  public abstract class LanguageSourceLibrary : ILanguageLibrary
+  {
+    readonly List<LibrarySourceEntry> m_entries = new List<LibrarySourceEntry>();
+
+    public LanguageSpec LanguageSpec { get; }
+    public string Name { get; }
+
+    protected LanguageSourceLibrary(LanguageSpec languageSpec, string name)
+    {
+      LanguageSpec = languageSpec;
+      Name = name;
+    }
+
+    protected LanguageSourceLibrary(LanguageSpec languageSpec, ILanguageLibrary library) : this(languageSpec, library.Name)
+    {
+      m_entries.AddRange(library.GetCodes().Select(c => new LibrarySourceEntry(c.Uri, c.Text)));
+    }
+
+    public IEnumerable<LibrarySourceEntry> GetCodes() => m_entries;
+
+    IEnumerable<ICode> ILanguageLibrary.GetCodes() => m_entries;
+
+    public virtual IEnumerable<CompileReference> GetReferences(LibraryBuildOptions options) => Enumerable.Empty<CompileReference>();
+
+    public virtual IEnumerable<CompileSource> GetSources(LibraryBuildOptions options) => m_entries.Select(e => new CompileSource(e.Text, e.Uri));
+  }
+
+  public abstract class CSharpLibrary : LanguageStoredLibrary
+  {
+    protected CSharpLibrary(LanguageSpec csharpSpec, Uri uri) : base(csharpSpec, uri) { }
+  }
+
+  public abstract class CSharpSourceLibrary : LanguageSourceLibrary
+  {
+    protected CSharpSourceLibrary(LanguageSpec csharpSpec, string name) : base(csharpSpec, name) { }
+
+    protected CSharpSourceLibrary(LanguageSpec csharpSpec, ILanguageLibrary library) : base(csharpSpec, library) { }
+  }
+
+  /// <summary>The libraries a code builds with.</summary>
+  public sealed class CodeLibraries : IEnumerable<ILanguageLibrary>
+  {
+    readonly List<ILanguageLibrary> m_libraries = new List<ILanguageLibrary>();
+
+    public string Signature => string.Join(";", m_libraries.Select(l => l.Name));
+
+    /// <summary>The references the libraries bring to a build.</summary>
+    public IEnumerable<CompileReference> Build(LibraryBuildOptions options) => m_libraries.SelectMany(l => l.GetReferences(options)).ToArray();
+
+    public IEnumerator<ILanguageLibrary> GetEnumerator() => m_libraries.GetEnumerator();
+
+    IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+  }
+}

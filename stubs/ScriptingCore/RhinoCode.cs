@@ -1,0 +1,82 @@
+// Stands in for the scripting runtime's entry point: its registries, logger and the machine it runs on.
+using System;
+using System.Net;
+using Rhino.Runtime.Code.Languages;
+using Rhino.Runtime.Code.Platform;
+using Rhino.Runtime.Code.Storage;
+
+namespace Rhino.Runtime.Code
+{
+  public enum TargetRuntime
+  {
+    None = 0,
+    NETCore = 1,
+    NetCore = NETCore,
+    NETFramework = 2,
+    NetFramework = NETFramework,
+    FullFramework = NETFramework,
+    Mono = 4,
+  }
+
+  public enum TargetOS
+  {
+    None = 0,
+    Windows = 1,
+    Mac = 2,
+    Linux = 4,
+  }
+
+  public static class RhinoCode
+  {
+    public static Logger Logger { get; } = new Logger();
+
+    public static LanguageRegistry Languages { get; } = new LanguageRegistry();
+
+    public static PlatformRegistry Platforms { get; } = new PlatformRegistry();
+
+    public static StorageSiteRegistry StorageSites { get; } = new StorageSiteRegistry();
+
+    /// <summary>The runtime the process runs on (Mono runs the .NET Framework API).</summary>
+    public static TargetRuntime TargetRuntime { get; } =
+      Type.GetType("System.Runtime.Loader.AssemblyLoadContext") is null ? TargetRuntime.NETFramework : TargetRuntime.NETCore;
+
+    public static TargetOS TargetOS { get; } =
+      Environment.OSVersion.Platform == PlatformID.Win32NT ? TargetOS.Windows
+      : System.IO.Directory.Exists("/System/Library") ? TargetOS.Mac : TargetOS.Linux;
+
+    public static string UserProfile => Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+
+    public static bool CanAccessInternet => true;
+
+    /// <summary>Asks the address for its headers; false when it does not answer within a few seconds.</summary>
+    public static bool IsWebConnected(string url)
+    {
+      try
+      {
+        var request = WebRequest.Create(url);
+        request.Method = "HEAD";
+        request.Timeout = 3000;
+        using (request.GetResponse())
+          return true;
+      }
+      catch (Exception)
+      {
+        return false;
+      }
+    }
+  }
+
+  public sealed class Logger
+  {
+    public void Info(string message) => Write("INFO", message);
+
+    public void Warn(string message) => Write("WARN", message);
+
+    public void Error(string message) => Write("ERROR", message);
+
+    static void Write(string level, string message)
+    {
+      System.Diagnostics.Trace.WriteLine($"{level} {message}");
+    }
+  }
+}

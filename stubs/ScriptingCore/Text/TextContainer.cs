@@ -1,0 +1,78 @@
+// Stands in for the scripting runtime's code text: the text, its transformer stack, its run specifiers and the sources it references.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Rhino.Runtime.Code.Execution;
+
+namespace Rhino.Runtime.Code.Text
+{
+  public sealed class TextContainer
+  {
+    readonly Func<IEnumerable<SourceCode>> m_references;
+    string m_text = string.Empty;
+
+    public bool IsReadOnly { get; set; }
+    public TransformerStack Transformers { get; } = new TransformerStack();
+    public CodeTransformOptions TransformOptions { get; } = new CodeTransformOptions();
+
+    /// <summary>The sources other codes add to this one (load lines).</summary>
+    public IEnumerable<SourceCode> References => m_references();
+
+    public TextContainer(string text) : this(text, Enumerable.Empty<SourceCode>) { }
+
+    internal TextContainer(string text, Func<IEnumerable<SourceCode>> references)
+    {
+      m_text = text ?? string.Empty;
+      m_references = references;
+    }
+
+    public void Set(string text)
+    {
+      m_text = text ?? string.Empty;
+    }
+
+    public ExecSpecs GetExecSpecs() => new ExecSpecs(m_text);
+
+    public static implicit operator string(TextContainer text) => text?.m_text;
+
+    public override string ToString() => m_text;
+  }
+
+  /// <summary>The run specifiers of a text: "key:value" pairs on lines that start with "// #!" or "#!".</summary>
+  public sealed class ExecSpecs
+  {
+    const string ASYNC = "async";
+    static readonly Regex s_specLine = new Regex(@"^\s*(//\s*)?#!\s*(?<specs>.+)$");
+
+    readonly Dictionary<string, string> m_specs = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+    public ExecSpecs(string text)
+    {
+      foreach (var line in text.ToLinesLazy(false))
+      {
+        var match = s_specLine.Match(line);
+        if (!match.Success)
+          continue;
+        foreach (var spec in match.Groups["specs"].Value.Split(','))
+        {
+          var pair = spec.Split(new[] { ':' }, 2);
+          if (pair.Length == 2)
+            m_specs[pair[0].Trim()] = pair[1].Trim();
+        }
+      }
+    }
+
+    public bool GetAsyncOrDefault(bool defaultValue) =>
+      m_specs.TryGetValue(ASYNC, out var value) && bool.TryParse(value, out var isAsync) ? isAsync : defaultValue;
+
+    /// <summary>The specifiers other than async, as context options.</summary>
+    public bool TryGetContextOptions(out ReadOnlyContextOptions options)
+    {
+      var values = m_specs.Where(p => !string.Equals(p.Key, ASYNC, StringComparison.OrdinalIgnoreCase))
+        .ToDictionary(p => p.Key, p => (object)(bool.TryParse(p.Value, out var b) ? b : p.Value));
+      options = values.Count > 0 ? new ReadOnlyContextOptions(values) : null;
+      return options is not null;
+    }
+  }
+}

@@ -1,0 +1,83 @@
+// Stands in for the scripting runtime's text transformers: the stack that turns a code's text into what is compiled, and maps positions back.
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Runtime.Code.Diagnostics;
+using Rhino.Runtime.Code.Execution;
+using Rhino.Runtime.Code.Languages;
+
+namespace Rhino.Runtime.Code.Text
+{
+  public enum SourceGroup
+  {
+    /// <summary>Applied to every build.</summary>
+    Primary,
+    /// <summary>Applied first, to tracing builds only.</summary>
+    Tracer,
+  }
+
+  public sealed class CodeTransformOptions { }
+
+  public abstract class CodeSourceTransformer
+  {
+    /// <summary>Maps positions in the last text this transformer made to the text it was given.</summary>
+    public TextPositionConverter PositionConverter { get; protected set; }
+
+    public abstract bool Transform(BuildContext context, ICode code, string text, out string transformedText, CodeTransformOptions options);
+  }
+
+  public sealed class TransformerStack
+  {
+    readonly List<CodeSourceTransformer> m_primary = new List<CodeSourceTransformer>();
+    readonly List<CodeSourceTransformer> m_tracer = new List<CodeSourceTransformer>();
+
+    /// <summary>The transformers of completion requests.</summary>
+    public Stack<ISupportCompleteTransformer> Support { get; } = new Stack<ISupportCompleteTransformer>();
+
+    public void Push(SourceGroup group, CodeSourceTransformer transformer)
+    {
+      (group == SourceGroup.Tracer ? m_tracer : m_primary).Add(transformer);
+    }
+
+    /// <summary>The transformers a build of this kind applies, last applied first.</summary>
+    public IEnumerable<CodeSourceTransformer> OfSource(BuildKind kind)
+    {
+      var applied = kind > BuildKind.Release ? m_tracer.Concat(m_primary) : m_primary;
+      return applied.Reverse().ToArray();
+    }
+
+    /// <summary>Applies the transformers of the build kind in turn.</summary>
+    public bool Transform(BuildContext context, ICode code, string text, out string transformedText, CodeTransformOptions options)
+    {
+      transformedText = text;
+      foreach (var transformer in OfSource(context.BuildKind).Reverse())
+      {
+        if (!transformer.Transform(context, code, transformedText, out var next, options))
+          return false;
+        transformedText = next;
+      }
+      return true;
+    }
+
+    /// <summary>Moves diagnostics from the compiled text back to the code's own text, through each transformer, last applied first.</summary>
+    public IEnumerable<Diagnostic> ConvertPositions(BuildKind kind, IEnumerable<Diagnostic> diagnostics)
+    {
+      var converters = OfSource(kind).Select(t => t.PositionConverter).Where(c => c is not null).ToArray();
+      foreach (var diagnostic in diagnostics ?? Enumerable.Empty<Diagnostic>())
+      {
+        if (!diagnostic.HasReference)
+        {
+          yield return diagnostic;
+          continue;
+        }
+        var position = diagnostic.Reference.Position;
+        foreach (var converter in converters)
+        {
+          if (position == TextPosition.None)
+            break;
+          position = converter.Convert(new[] { position }).TryGetValue(position, out var mapped) ? mapped : converter.Convert(position);
+        }
+        yield return diagnostic.WithReference(new CodeReference(diagnostic.Reference.Uri, position));
+      }
+    }
+  }
+}
