@@ -17,13 +17,20 @@ namespace Host
       "LakeHousePlugin.dll",
       "ShrinkWrap.dll",
       "RhinoRoslyn.dll",
+      "RhinoCPython.dll",
     };
 
     static readonly Dictionary<string, Command> s_commands = new Dictionary<string, Command>(StringComparer.OrdinalIgnoreCase);
 
     public static void Main()
     {
+      // With a display, the splash shows while the plug-ins load and fades away once loading is complete, as the host shows it.
+      bool splash = Environment.GetEnvironmentVariable("DISPLAY") != null;
+      if (splash)
+        RhinoSplash.SplashController.ShowView(Environment.GetCommandLineArgs());
       Start();
+      if (splash)
+        RhinoSplash.SplashController.RhinoLoadComplete();
       while (true)
       {
         Console.Write("Command: ");
@@ -35,7 +42,10 @@ namespace Host
         }
         if (Console.IsInputRedirected)
           Console.WriteLine(line);
-        if (line.Trim().Length > 0)
+        // An ESC character for a line is the escape key, pressed with no command running.
+        if (line == "\u001b")
+          typeof(RhinoApp).GetMethod("OnEscapeKeyPressed", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+        else if (line.Trim().Length > 0)
           RunCommand(line);
       }
     }

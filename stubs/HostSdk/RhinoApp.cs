@@ -3,7 +3,7 @@ using System;
 
 namespace Rhino
 {
-  public static class RhinoApp
+  public static partial class RhinoApp
   {
     // The prompt the command line shows, and the message shown in its place.
     static string s_command_prompt = string.Empty;

@@ -1,7 +1,7 @@
 // Stands in for the host SDK's document: the host keeps one document open, the active one.
 namespace Rhino
 {
-  public class RhinoDoc
+  public partial class RhinoDoc
   {
     RhinoDoc()
     {

@@ -57,7 +57,7 @@ namespace Rhino.Runtime.Code
     {
       Language = language;
       Uri = new Uri("memory:///" + Id);
-      Text = new TextContainer(string.Empty, () => GetReferencedSources());
+      Text = new TextContainer(string.Empty, () => GetReferencedSources()) { Owner = this };
     }
 
     public PackageSpecs QueryPackageSpecs() => new PackageSpecs();

@@ -46,6 +46,16 @@ namespace Rhino.Runtime.Code
 
     public static string UserProfile => Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
 
+    /// <summary>The runtime's own folder, where languages deploy their runtimes.</summary>
+    public static string DefaultDirectory => System.IO.Path.Combine(UserProfile, ".rhinocode");
+
+    public static string Directory { get; set; } = DefaultDirectory;
+
+    /// <summary>The base of the uris of the runtime's own items (editor libraries).</summary>
+    public static Uri Base { get; } = new Uri("rhinocode:///");
+
+    public static Stage Stage { get; } = new Stage();
+
     public static bool CanAccessInternet => true;
 
     /// <summary>Asks the address for its headers; false when it does not answer within a few seconds.</summary>

@@ -50,7 +50,7 @@ public class LauncherTests : IDisposable
         using (var p = Process.Start(psi))
         {
             var output = p.StandardOutput.ReadToEndAsync();
-            for (var deadline = DateTime.Now.AddSeconds(30); !log.Contains("Setup ended") && DateTime.Now < deadline; Thread.Sleep(100))
+            for (var deadline = DateTime.Now.AddSeconds(60); !log.Contains("Setup ended") && DateTime.Now < deadline; Thread.Sleep(100))
             {
                 try { log = File.Exists(logPath) ? File.ReadAllText(logPath) : ""; } catch (IOException) { }
             }

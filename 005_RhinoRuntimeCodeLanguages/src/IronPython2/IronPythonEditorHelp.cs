@@ -227,9 +227,10 @@ namespace Rhino.Runtime.Code.Languages.IronPython2
         {
           case PythonModule subModule:
           {
-            // Only submodules named under this module's prefix are listed; imported foreign or
-            // built-in modules are skipped, which also keeps the walk from cycling back out.
-            if (!TryGetName(subModule, out var subModName) || _builtins.Contains(subModName) || !subModName.StartsWith(moduleName))
+            // Only submodules named below this module (its name and a dot) are listed; the module
+            // itself, imported foreign or built-in modules are skipped, which also keeps the walk
+            // from cycling.
+            if (!TryGetName(subModule, out var subModName) || _builtins.Contains(subModName) || !subModName.StartsWith(moduleName + "."))
               break;
 
             // With an unfiltered request, submodules are added unexpanded and filled on a later

@@ -22,7 +22,7 @@ class MarkdownEditor: Rhino.Runtime.Code.Editing.Editor<MarkdownCode>
     // present; otherwise the result is null.
     if (typeof(TControl).IsAssignableFrom(typeof(Panel)) && code is not null)
     {
-      return (IEditContext<TControl>) new MarkdownEditorContext(Id, code, support, options, theme);
+      return (IEditContext<TControl>) (object) new MarkdownEditorContext(Id, code, support, options, theme);
     }
 
     return null;

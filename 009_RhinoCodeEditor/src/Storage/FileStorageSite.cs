@@ -85,7 +85,7 @@ sealed class FileStorageSite: StorageSite<FileStorage>
   {
     // A context is only built for a Form parent and a requested type that a Form can be assigned
     // to; otherwise the result is null.
-    return typeof(TControl).IsAssignableFrom(typeof(Form)) && parent is Form form ? (IStorageSiteContext<TControl>) new FileStorageSiteContext(this, form) : null;
+    return typeof(TControl).IsAssignableFrom(typeof(Form)) && parent is Form form ? (IStorageSiteContext<TControl>) (object) new FileStorageSiteContext(this, form) : null;
   }
 
   private static FileStorage CreateStorage(Uri uri)

@@ -223,7 +223,7 @@ print(Rhino.RhinoDoc.ActiveDoc)
     protected override Rhino.PlugIns.LoadReturnCode OnLoad( ref string errorMessage )
     {
       // Activates the host platform before the language is constructed and registered.
-      Rhino3DPlatform.Activate();
+      Rhino3DPlatform.Create();
 
       _cpyInstance = new TelteRaPython();
       _cpyInstance.Templates.Add( "Example 1.py",

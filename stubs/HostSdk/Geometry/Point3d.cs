@@ -14,6 +14,19 @@ namespace Rhino.Geometry
     public double Y;
     public double Z;
 
+    /// <summary>X, Y and Z by index 0, 1 and 2.</summary>
+    public double this[int index]
+    {
+      get { return index == 0 ? X : index == 1 ? Y : index == 2 ? Z : throw new System.IndexOutOfRangeException(); }
+      set
+      {
+        if (index == 0) X = value;
+        else if (index == 1) Y = value;
+        else if (index == 2) Z = value;
+        else throw new System.IndexOutOfRangeException();
+      }
+    }
+
     /// <summary>The point that marks "no point": every coordinate is the unset value.</summary>
     public static Point3d Unset { get { return new Point3d(UnsetValue, UnsetValue, UnsetValue); } }
 

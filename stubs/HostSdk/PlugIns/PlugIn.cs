@@ -20,5 +20,10 @@ namespace Rhino.PlugIns
     {
       return LoadReturnCode.Success;
     }
+
+    /// <summary>Called by the host when it closes.</summary>
+    protected virtual void OnShutdown()
+    {
+    }
   }
 }

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Rhino.Runtime
 {
-  public static class HostUtils
+  public static partial class HostUtils
   {
     public static bool RunningOnWindows { get { return Environment.OSVersion.Platform == PlatformID.Win32NT; } }
 

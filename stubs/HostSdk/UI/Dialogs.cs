@@ -7,7 +7,7 @@ namespace Rhino.UI
 
   public enum ShowMessageResult { OK, Yes }
 
-  public static class Dialogs
+  public static partial class Dialogs
   {
     public static ShowMessageResult ShowMessage(string message, string title, ShowMessageButton buttons, ShowMessageIcon icon)
     {

@@ -1,4 +1,4 @@
-// Stands in for the scripting runtime's package environments: the NuGet packages folder, package specs and packages carried inside an assembly.
+// Stands in for the scripting runtime's package environments: the NuGet packages folder and package specs.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -16,10 +16,12 @@ namespace Rhino.Runtime.Code.Environments
   public class EnvironException : Exception
   {
     public EnvironException(string message) : base(message) { }
+
+    public EnvironException(string message, Exception inner) : base(message, inner) { }
   }
 
   /// <summary>A package id with an optional version ("Id==1.2.3").</summary>
-  public sealed class PackageSpec
+  public class PackageSpec
   {
     public string Id { get; }
     public string Version { get; }
@@ -139,36 +141,5 @@ namespace Rhino.Runtime.Code.Environments
     public bool Failure => Value is null;
 
     public ExtractResult(PackageFile value) { Value = value; }
-  }
-
-  /// <summary>A package file carried as a resource of an assembly.</summary>
-  public sealed class RuntimePackage
-  {
-    readonly string m_id;
-    readonly Assembly m_assembly;
-    readonly string m_resource;
-
-    public RuntimePackage(string id, Assembly assembly, string resource)
-    {
-      m_id = id;
-      m_assembly = assembly;
-      m_resource = resource;
-    }
-
-    /// <summary>Writes the resource to a new temporary folder; fails when the assembly does not carry it.</summary>
-    public ExtractResult Extract()
-    {
-      using (var stream = m_assembly.GetManifestResourceStream(m_resource))
-      {
-        if (stream is null)
-          return new ExtractResult(null);
-        var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-        Directory.CreateDirectory(folder);
-        var path = Path.Combine(folder, m_resource);
-        using (var file = File.Create(path))
-          stream.CopyTo(file);
-        return new ExtractResult(new PackageFile(m_id, path));
-      }
-    }
   }
 }

@@ -23,16 +23,19 @@ namespace Rhino.Runtime.Code.Languages
     Code CreateCode();
   }
 
-  public abstract class Language<TCode> : ILanguage where TCode : Code
+  public abstract class Language<TCode> : ILanguage, ISpecifiedLanguage where TCode : Code
   {
     public abstract LanguageIdentity Id { get; }
     public abstract IRuntime Runtime { get; }
-    public abstract ISupport Support { get; }
+    public virtual ISupport Support { get; }
     public virtual LanguageCapabilities Capabilities { get; } = LanguageCapabilities.None;
-    public abstract IEnumerable<ILanguageSpecifier> Specifiers { get; }
+    public virtual IEnumerable<ILanguageSpecifier> Specifiers => LanguageSpecifiers;
+    public virtual ILanguageSpecifier[] LanguageSpecifiers { get; } = Array.Empty<ILanguageSpecifier>();
+    public virtual Editing.IEditorSupport<TCode> EditorSupport { get; }
+    public virtual Editing.IEditor<TCode> Editor { get; }
     public LanguageStatus Status { get; } = new LanguageStatus();
     public IDictionary<string, string> Templates { get; } = new Dictionary<string, string>();
-    public LanguageEnvirons Environs { get; } = new LanguageEnvirons();
+    public virtual IEnvirons Environs { get; } = new LanguageEnvirons();
 
     public abstract TCode CreateCode();
 
@@ -46,12 +49,33 @@ namespace Rhino.Runtime.Code.Languages
   }
 
   /// <summary>The environments a language's code can use.</summary>
-  public sealed class LanguageEnvirons
+  public sealed class LanguageEnvirons : IEnvirons
   {
     public IEnviron Shared => NuGetEnvirons.User;
   }
 
   public interface ILanguageSpecifier { }
+
+  /// <summary>A language whose specifiers tell which storages hold its code.</summary>
+  internal interface ISpecifiedLanguage
+  {
+    IEnumerable<ILanguageSpecifier> Specifiers { get; }
+  }
+
+  /// <summary>Storages whose uri ends in the extension (given without the dot) hold code of the spec.</summary>
+  public sealed class UriExtensionLanguageSpecifier : ILanguageSpecifier
+  {
+    public string Description { get; }
+    public string Extension { get; }
+    public LanguageSpec Spec { get; }
+
+    public UriExtensionLanguageSpecifier(string description, string extension, LanguageSpec spec)
+    {
+      Description = description;
+      Extension = extension.TrimStart('.');
+      Spec = spec;
+    }
+  }
 
   public sealed class TextLanguageSpecifier : ILanguageSpecifier
   {
@@ -67,6 +91,8 @@ namespace Rhino.Runtime.Code.Languages
   {
     public static IEnumerable<StorageExtensionLanguageSpecifier> CSharpSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".cs"), new StorageExtensionLanguageSpecifier(".csx") };
     public static IEnumerable<StorageExtensionLanguageSpecifier> VisualBasicSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".vb") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> Python2Specifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".py") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> Python3Specifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".py") };
 
     public string Extension { get; }
 

@@ -4,34 +4,158 @@ using System.Linq;
 
 namespace Rhino.Runtime.Code.Languages
 {
-  public sealed class LanguageSpec
+  /// <summary>
+  /// A language pattern: taxon parts (developer, implementation, family; '*' matches any) and version parts (-1 matches any).
+  /// A spec is "greater" than another when it names more parts, so sorting descending puts the most specific first.
+  /// </summary>
+  public sealed class LanguageSpec : IEquatable<LanguageSpec>, IComparable<LanguageSpec>, IComparable
   {
     public static LanguageSpec Any { get; } = new LanguageSpec("*.*.*");
     public static LanguageSpec CSharp { get; } = new LanguageSpec("*.*.csharp");
     public static LanguageSpec VisualBasic { get; } = new LanguageSpec("*.*.visualbasic");
+    public static LanguageSpec Python2 { get; } = new LanguageSpec("*.*.python", "2");
 
-    public string Taxon { get; }
-    public Version Version { get; }
+    public LanguageTaxon Taxon { get; }
+    public LanguageSpecVersion Version { get; }
 
     public LanguageSpec(string taxon, string version = null)
     {
-      Taxon = taxon;
-      Version = version is null ? null : Version.Parse(version.Contains('.') ? version : version + ".0");
+      Taxon = LanguageTaxon.Parse(taxon);
+      Version = LanguageSpecVersion.Parse(version);
+    }
+
+    /// <summary>
+    /// Reads "taxon[-version]" ("python-3", "mcneel.ironpython.python-2.7", "*.*.csharp"); a taxon of fewer than three
+    /// parts names the family, then the implementation, from the right.
+    /// </summary>
+    public static bool TryParse(string text, out LanguageSpec spec)
+    {
+      spec = null;
+      if (string.IsNullOrWhiteSpace(text))
+        return false;
+      var dash = text.IndexOf('-');
+      var taxon = dash < 0 ? text : text.Substring(0, dash);
+      var version = dash < 0 ? null : text.Substring(dash + 1);
+      var parts = taxon.Split('.');
+      if (parts.Length > 3 || parts.Any(p => p.Length == 0))
+        return false;
+      if (version is not null && !version.Split('.').All(v => int.TryParse(v, out var n) && n >= 0))
+        return false;
+      spec = new LanguageSpec(string.Join(".", Enumerable.Repeat("*", 3 - parts.Length).Concat(parts)), version);
+      return true;
     }
 
     /// <summary>True when each part of the taxonomy matches ('*' matches any part) and the version, when given, shares its major and minor.</summary>
     public bool Matches(LanguageIdentity id)
     {
-      var mine = Taxon.Split('.');
       var theirs = id.Taxon.Split('.');
-      if (mine.Length != theirs.Length)
+      if (theirs.Length != 3 || !Taxon.Matches(new LanguageTaxon(theirs[0], theirs[1], theirs[2])))
         return false;
-      if (mine.Where((p, i) => p != "*" && !string.Equals(p, theirs[i], StringComparison.OrdinalIgnoreCase)).Any())
-        return false;
-      return Version is null || (Version.Major == id.Version.Major && Version.Minor == id.Version.Minor);
+      return (Version.Major == -1 || Version.Major == id.Version.Major) && (Version.Minor == -1 || Version.Minor == id.Version.Minor);
     }
 
-    public override string ToString() => Version is null ? Taxon : $"{Taxon}@{Version}";
+    /// <summary>True when the two patterns can name the same language: each taxon and version part is equal or a wildcard on either side.</summary>
+    public bool Matches(LanguageSpec other) => other is not null && Taxon.Matches(other.Taxon) && Version.Matches(other.Version);
+
+    public int CompareTo(LanguageSpec other)
+    {
+      if (other is null)
+        return 1;
+      var c = Taxon.Specificity.CompareTo(other.Taxon.Specificity);
+      if (c == 0)
+        c = Version.Specificity.CompareTo(other.Version.Specificity);
+      return c != 0 ? c : Version.CompareTo(other.Version);
+    }
+
+    int IComparable.CompareTo(object obj) => CompareTo(obj as LanguageSpec);
+
+    public bool Equals(LanguageSpec other) => other is not null && Taxon.Equals(other.Taxon) && Version.Equals(other.Version);
+
+    public override bool Equals(object obj) => Equals(obj as LanguageSpec);
+
+    public override int GetHashCode() => Taxon.GetHashCode() * 397 ^ Version.GetHashCode();
+
+    public static bool operator ==(LanguageSpec a, LanguageSpec b) => a is null ? b is null : a.Equals(b);
+
+    public static bool operator !=(LanguageSpec a, LanguageSpec b) => !(a == b);
+
+    public override string ToString() => Version.Specificity == 0 ? Taxon.ToString() : $"{Taxon}@{Version}";
+  }
+
+  public sealed class LanguageTaxon : IEquatable<LanguageTaxon>
+  {
+    public string Developer { get; }
+    public string Implementation { get; }
+    public string Family { get; }
+
+    public LanguageTaxon(string developer, string implementation, string family)
+    {
+      Developer = developer;
+      Implementation = implementation;
+      Family = family;
+    }
+
+    /// <summary>"a.b.c"; fewer parts fill from the right (family last), the rest are '*'.</summary>
+    public static LanguageTaxon Parse(string taxon)
+    {
+      var parts = (taxon ?? "*.*.*").Split('.');
+      var all = Enumerable.Repeat("*", Math.Max(0, 3 - parts.Length)).Concat(parts).ToArray();
+      return new LanguageTaxon(all[0], all[1], string.Join(".", all.Skip(2)));
+    }
+
+    internal int Specificity => new[] { Developer, Implementation, Family }.Count(p => p != "*");
+
+    internal bool Matches(LanguageTaxon other) => Part(Developer, other.Developer) && Part(Implementation, other.Implementation) && Part(Family, other.Family);
+
+    static bool Part(string a, string b) => a == "*" || b == "*" || string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+
+    public bool Equals(LanguageTaxon other) =>
+      other is not null && string.Equals(ToString(), other.ToString(), StringComparison.OrdinalIgnoreCase);
+
+    public override bool Equals(object obj) => Equals(obj as LanguageTaxon);
+
+    public override int GetHashCode() => StringComparer.OrdinalIgnoreCase.GetHashCode(ToString());
+
+    public static implicit operator string(LanguageTaxon taxon) => taxon?.ToString();
+
+    public override string ToString() => $"{Developer}.{Implementation}.{Family}";
+  }
+
+  /// <summary>Major.minor.patch.build; a part not given is -1 and matches any.</summary>
+  public sealed class LanguageSpecVersion : IEquatable<LanguageSpecVersion>, IComparable<LanguageSpecVersion>
+  {
+    public int Major { get; }
+    public int Minor { get; }
+    public int Patch { get; }
+    public int Build { get; }
+
+    LanguageSpecVersion(int[] parts)
+    {
+      Major = parts.Length > 0 ? parts[0] : -1;
+      Minor = parts.Length > 1 ? parts[1] : -1;
+      Patch = parts.Length > 2 ? parts[2] : -1;
+      Build = parts.Length > 3 ? parts[3] : -1;
+    }
+
+    public static LanguageSpecVersion Parse(string version) =>
+      new LanguageSpecVersion(string.IsNullOrEmpty(version) ? Array.Empty<int>() : version.Split('.').Select(int.Parse).ToArray());
+
+    int[] Parts => new[] { Major, Minor, Patch, Build };
+
+    internal int Specificity => Parts.Count(p => p != -1);
+
+    internal bool Matches(LanguageSpecVersion other) => Parts.Zip(other.Parts, (a, b) => a == -1 || b == -1 || a == b).All(m => m);
+
+    public int CompareTo(LanguageSpecVersion other) =>
+      Parts.Zip(other.Parts, (a, b) => a.CompareTo(b)).FirstOrDefault(c => c != 0);
+
+    public bool Equals(LanguageSpecVersion other) => other is not null && Parts.SequenceEqual(other.Parts);
+
+    public override bool Equals(object obj) => Equals(obj as LanguageSpecVersion);
+
+    public override int GetHashCode() => ((Major * 397 ^ Minor) * 397 ^ Patch) * 397 ^ Build;
+
+    public override string ToString() => string.Join(".", Parts.Where(p => p != -1));
   }
 
   public sealed class LanguageIdentity

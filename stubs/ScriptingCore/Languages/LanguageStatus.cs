@@ -8,6 +8,8 @@ namespace Rhino.Runtime.Code.Languages
   {
     public string Message { get; private set; } = string.Empty;
     public float Progress { get; private set; }
+    /// <summary>The status as it stands now.</summary>
+    public LanguageStatus CurrentState => this;
     public bool IsComplete { get; private set; }
     public Diagnostic Error { get; private set; }
     public QueryYesNo Query { get; private set; }

@@ -15,6 +15,7 @@ namespace Rhino.Runtime.Code.Languages
     CultureInfo CurrentCulture { get; set; }
     IEnumerable<Assembly> GetGeneratedAssemblies();
     void AddPackage(PackageSpec pkgSpec);
+    void AddPackage(RuntimePackage package);
     void Reset();
   }
 
@@ -28,7 +29,47 @@ namespace Rhino.Runtime.Code.Languages
 
     public abstract void AddPackage(PackageSpec pkgSpec);
 
+    public virtual void AddPackage(RuntimePackage package) => throw new NotSupportedException();
+
     public abstract void Reset();
+  }
+
+  /// <summary>A package already at hand (a folder or archive) to add to a runtime, or a package file carried as a resource of an assembly.</summary>
+  public sealed class RuntimePackage
+  {
+    readonly Assembly m_assembly;
+    readonly string m_resource;
+
+    public Uri Location { get; }
+    public string Id { get; }
+    /// <summary>The version of the assembly that carries the package.</summary>
+    public Version Version { get; }
+
+    public RuntimePackage(Uri location) { Location = location; }
+
+    public RuntimePackage(string id, Assembly assembly, string resource)
+    {
+      Id = id;
+      Version = assembly.GetName().Version;
+      m_assembly = assembly;
+      m_resource = resource;
+    }
+
+    /// <summary>Writes the resource to a new temporary folder; fails when the assembly does not carry it.</summary>
+    public ExtractResult Extract()
+    {
+      using (var stream = m_assembly?.GetManifestResourceStream(m_resource))
+      {
+        if (stream is null)
+          return new ExtractResult(null);
+        var folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        System.IO.Directory.CreateDirectory(folder);
+        var path = System.IO.Path.Combine(folder, m_resource);
+        using (var file = System.IO.File.Create(path))
+          stream.CopyTo(file);
+        return new ExtractResult(new PackageFile(Id, path));
+      }
+    }
   }
 
   /// <summary>An assembly a language's runtime adds to every compile.</summary>

@@ -20,6 +20,16 @@ namespace Rhino.Runtime.Code.Platform
         m_platforms.Add(platform);
     }
 
+    /// <summary>The path of a library the platforms ship (a native library, for example), looked for beside the running program.</summary>
+    public bool TryGetAssemblyPath(string name, out string path)
+    {
+      path = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, name);
+      if (System.IO.File.Exists(path))
+        return true;
+      path = null;
+      return false;
+    }
+
     public IEnumerable<CompileReference> GetReferences()
     {
       lock (m_platforms)

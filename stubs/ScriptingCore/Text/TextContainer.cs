@@ -27,9 +27,15 @@ namespace Rhino.Runtime.Code.Text
       m_references = references;
     }
 
+    /// <summary>The code this text belongs to, handed to Changed.</summary>
+    internal Code Owner { get; set; }
+
+    public event Action<Code> Changed;
+
     public void Set(string text)
     {
       m_text = text ?? string.Empty;
+      Changed?.Invoke(Owner);
     }
 
     public ExecSpecs GetExecSpecs() => new ExecSpecs(m_text);

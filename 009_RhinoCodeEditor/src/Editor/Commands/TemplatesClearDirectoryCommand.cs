@@ -8,7 +8,7 @@ namespace RhinoCodeEditor.Editor.Commands;
 using Attributes;
 using Controls;
 
-[CommandId("editor.explorerClearDir")]
+[CommandId("editor.templatesClearDir")]
 internal sealed class TemplatesClearDirectoryCommand : WithEditorReadyNotEmbeddedCommand
 {
 	public override StateScope StateScope { get; protected set; } = StateScope.CurrentStateChange | StateScope.TemplatesDirectoryChanged;

@@ -4,10 +4,7 @@ using RhinoCodeEditor.Attributes;
 
 namespace RhinoCodeEditor.Editor.Commands;
 
-/// <summary>
-/// This command uses the same id string as the lowercase command while passing Title casing.
-/// </summary>
-[CommandId("editor.transformSelectedToLower", Keys.None, @native: true, ignoreKeys: true)]
+[CommandId("editor.transformSelectedToTitle", Keys.None, @native: true, ignoreKeys: true)]
 internal sealed class TransformSelectedToTitleCommand : WithCodeCommand
 {
     public override OptionsScope OptionsScope { get; protected set; }

@@ -3,5 +3,7 @@ namespace Rhino.UI.Controls
 {
   public class LabelSeparator : Eto.Forms.Label
   {
+    /// <summary>The line's colour.</summary>
+    public Eto.Drawing.Color Color { get; set; }
   }
 }

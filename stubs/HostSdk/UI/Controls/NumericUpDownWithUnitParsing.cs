@@ -26,6 +26,8 @@ namespace Rhino.UI.Controls
     public NumericUpDownWithUnitParsingUpdateMode ValueUpdateMode { get; set; }
     public bool ShowPlaceholderWhenEmpty { get; set; }
     public bool WantReturn { get; set; }
+    /// <summary>The colour the number is drawn in.</summary>
+    public Eto.Drawing.Color NumericTextColor { get; set; }
 
     public event EventHandler<EventArgs> ValueChanged;
 

@@ -1,0 +1,12 @@
+// The using lines the part's files leave to the project.
+global using System;
+global using System.Collections.Generic;
+global using System.IO;
+global using System.Linq;
+global using Rhino.Runtime.Code;
+global using Rhino.Runtime.Code.Languages;
+global using Rhino.Runtime.Code.Storage;
+global using Rhino.Runtime.Code.Environments;
+global using Rhino.Runtime.Code.Editing;
+global using Rhino.Runtime.Code.Text;
+global using Eto.Forms;

@@ -1,0 +1,178 @@
+// Stands in for the scripting runtime's editor libraries: help trees of paths and entries a language offers the editor, expanded on demand under a filter.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Rhino.Runtime.Code.Editing
+{
+  [Flags]
+  public enum EditorLibraryKind
+  {
+    None = 0,
+    Root = 1,
+    Type = 2,
+    Entry = 4,
+    Any = Root | Type | Entry,
+  }
+
+  [Flags]
+  public enum EditorLibraryAttribute
+  {
+    None = 0,
+    Static = 1,
+  }
+
+  /// <summary>The text an entry's name must contain (ignoring case); empty passes every name.</summary>
+  public sealed class EditorLibraryCriteria : IEquatable<EditorLibraryCriteria>
+  {
+    public static EditorLibraryCriteria Any { get; } = new EditorLibraryCriteria(string.Empty);
+
+    public string Text { get; }
+
+    public EditorLibraryCriteria(string text) { Text = text ?? string.Empty; }
+
+    public bool Passes(string name) => Text.Length == 0 || (name ?? string.Empty).IndexOf(Text, StringComparison.OrdinalIgnoreCase) >= 0;
+
+    public bool Equals(EditorLibraryCriteria other) => other is not null && string.Equals(Text, other.Text, StringComparison.OrdinalIgnoreCase);
+
+    public override bool Equals(object obj) => Equals(obj as EditorLibraryCriteria);
+
+    public override int GetHashCode() => StringComparer.OrdinalIgnoreCase.GetHashCode(Text);
+  }
+
+  /// <summary>What an expand lists: names passing the criteria, of the kinds given. Filters of equal criteria and kinds are equal.</summary>
+  public sealed class EditorLibraryFilter : IEquatable<EditorLibraryFilter>
+  {
+    public static EditorLibraryFilter Any { get; } = new EditorLibraryFilter(EditorLibraryCriteria.Any, EditorLibraryKind.Any);
+
+    public EditorLibraryCriteria Criteria { get; }
+    public EditorLibraryKind Kind { get; }
+
+    public EditorLibraryFilter(EditorLibraryCriteria criteria, EditorLibraryKind kind)
+    {
+      Criteria = criteria ?? EditorLibraryCriteria.Any;
+      Kind = kind;
+    }
+
+    public bool Equals(EditorLibraryFilter other) => other is not null && Kind == other.Kind && Criteria.Equals(other.Criteria);
+
+    public override bool Equals(object obj) => Equals(obj as EditorLibraryFilter);
+
+    public override int GetHashCode() => Criteria.GetHashCode() * 397 ^ (int)Kind;
+
+    public static bool operator ==(EditorLibraryFilter a, EditorLibraryFilter b) => a is null ? b is null : a.Equals(b);
+
+    public static bool operator !=(EditorLibraryFilter a, EditorLibraryFilter b) => !(a == b);
+  }
+
+  /// <summary>The help text of a path or entry.</summary>
+  public sealed class EditorLibraryCard
+  {
+    public string Title { get; }
+    public string Description { get; }
+    public string Reference { get; }
+
+    public EditorLibraryCard(string title, string description, string reference)
+    {
+      Title = title;
+      Description = description;
+      Reference = reference;
+    }
+  }
+
+  public class EditorLibraryEntry
+  {
+    public EditorLibraryKind Kind { get; }
+    public Uri Uri { get; }
+    public string Name { get; }
+    public EditorLibraryCard Card { get; }
+    public EditorLibraryAttribute Attributes { get; }
+
+    public EditorLibraryEntry(EditorLibraryKind kind, Uri uri, string name, EditorLibraryCard card, EditorLibraryAttribute attr)
+    {
+      Kind = kind;
+      Uri = uri;
+      Name = name;
+      Card = card;
+      Attributes = attr;
+    }
+
+    public override string ToString() => Name;
+  }
+
+  /// <summary>A folder of a help tree: its sub-paths and entries, filled by the library's expand.</summary>
+  public sealed class EditorLibraryPath : EditorLibrary.IEditorLibraryPath
+  {
+    readonly List<EditorLibraryPath> m_paths = new List<EditorLibraryPath>();
+    readonly List<EditorLibraryEntry> m_entries = new List<EditorLibraryEntry>();
+
+    public EditorLibraryKind Kind { get; }
+    public Uri Uri { get; }
+    public string Name { get; }
+    public EditorLibraryCard Card { get; }
+    public EditorLibraryAttribute Attributes { get; }
+    public bool IsRoot { get; internal set; }
+    public IEnumerable<EditorLibraryPath> Paths => m_paths;
+    public IEnumerable<EditorLibraryEntry> Entries => m_entries;
+
+    public EditorLibraryPath(EditorLibraryKind kind, Uri uri, string name, EditorLibraryCard card, EditorLibraryAttribute attr)
+    {
+      Kind = kind;
+      Uri = uri;
+      Name = name;
+      Card = card;
+      Attributes = attr;
+    }
+
+    void EditorLibrary.IEditorLibraryPath.Reset()
+    {
+      m_paths.Clear();
+      m_entries.Clear();
+    }
+
+    void EditorLibrary.IEditorLibraryPath.Add(EditorLibraryPath path) => m_paths.Add(path);
+
+    void EditorLibrary.IEditorLibraryPath.Add(EditorLibraryEntry entry) => m_entries.Add(entry);
+
+    void EditorLibrary.IEditorLibraryPath.Remove(EditorLibraryPath path) => m_paths.Remove(path);
+
+    public override string ToString() => Name;
+  }
+
+  /// <summary>A help tree under one root path.</summary>
+  public abstract class EditorLibrary
+  {
+    /// <summary>The changes a library makes to its paths.</summary>
+    public interface IEditorLibraryPath
+    {
+      void Reset();
+      void Add(EditorLibraryPath path);
+      void Add(EditorLibraryEntry entry);
+      void Remove(EditorLibraryPath path);
+    }
+
+    protected readonly EditorLibraryPath m_root;
+
+    public Uri Base { get; }
+    public string Name { get; protected set; }
+    public Version Version { get; protected set; }
+    public IEnumerable<EditorLibraryPath> Paths => new[] { m_root };
+
+    public event EventHandler LibraryChanged;
+
+    protected EditorLibrary(Uri baseUri)
+    {
+      Base = baseUri;
+      // Paths below the root are uris relative to the base; the root's is empty.
+      m_root = new EditorLibraryPath(EditorLibraryKind.None, new Uri(string.Empty, UriKind.Relative), string.Empty, null, EditorLibraryAttribute.None) { IsRoot = true };
+    }
+
+    public abstract void Expand(EditorLibraryPath path);
+    public abstract void Expand(EditorLibraryPath path, EditorLibraryFilter filter);
+    public abstract void Reduce(EditorLibraryPath path);
+
+    protected void OnLibraryChanged() => LibraryChanged?.Invoke(this, EventArgs.Empty);
+
+    public override string ToString() => Name;
+  }
+}

@@ -1,0 +1,98 @@
+// Stands in for the scripting runtime's storage-site base: the uri schemes a site handles, its storages and the dialogs it opens them with.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Runtime.Code.Languages;
+
+namespace Rhino.Runtime.Code.Storage
+{
+  public abstract class StorageSite<TStorage> : IStorageSite where TStorage : IStorage
+  {
+    readonly string[] m_schemes;
+
+    protected StorageSite(string[] schemes) { m_schemes = schemes; }
+
+    public abstract StorageSiteIdentity Id { get; }
+    public abstract bool IsReadOnly { get; }
+
+    /// <summary>True when the uri is absolute and of one of the site's schemes.</summary>
+    public bool Handles(Uri uri) => uri is not null && uri.IsAbsoluteUri && m_schemes.Any(s => string.Equals(s, uri.Scheme, StringComparison.OrdinalIgnoreCase));
+
+    public abstract ILibrary Query(Uri uri, LanguageSpec languageSpec);
+    public abstract bool Exists(Uri uri);
+    public abstract TStorage Load(Uri uri);
+    public abstract TStorage Store(Uri uri);
+    public abstract bool Move(Uri uri, Uri newUri);
+    public abstract bool Delete(Uri uri);
+    public abstract Type[] GetContextTypes();
+    public abstract IStorageSiteContext<TControl> CreateContext<TControl>(TControl parent, StorageSiteContextTheme theme);
+
+    bool IStorageSite.CanOpen(Uri uri) => Handles(uri);
+
+    IStorageSiteLibrary IStorageSite.Query(Uri uri, LanguageSpec languageSpec) => Query(uri, languageSpec);
+
+    bool IStorageSite.Exists(Uri uri) => Exists(uri);
+
+    public override string ToString() => Id.ToString();
+  }
+
+  public sealed class StorageSiteContextTheme
+  {
+    public static StorageSiteContextTheme Empty { get; } = new StorageSiteContextTheme();
+  }
+
+  /// <summary>The dialogs of a site, shown over a parent control.</summary>
+  public interface IStorageSiteContext<TControl> : IDisposable
+  {
+    TControl Parent { get; }
+    IStorage Load(string prompt);
+    IStorage Load(IStorageFilter filter, string prompt);
+    IStorage Load(IEnumerable<IStorageFilter> filters, string prompt);
+    IStorage Store(string prompt, string title);
+    IStorage Store(IStorageFilter filter, string prompt, string title);
+    IStorage Store(IEnumerable<IStorageFilter> filters, string prompt, string title);
+    Uri GetPath(string prompt);
+  }
+
+  public abstract class StorageSiteContext<TControl> : IStorageSiteContext<TControl>
+  {
+    public abstract TControl Parent { get; }
+    public abstract IStorage Load(string prompt);
+    public abstract IStorage Load(IStorageFilter filter, string prompt);
+    public abstract IStorage Load(IEnumerable<IStorageFilter> filters, string prompt);
+    public abstract IStorage Store(string prompt, string title);
+    public abstract IStorage Store(IStorageFilter filter, string prompt, string title);
+    public abstract IStorage Store(IEnumerable<IStorageFilter> filters, string prompt, string title);
+    public abstract Uri GetPath(string prompt);
+
+    public virtual void Dispose() { }
+  }
+
+  public interface IStorageFilter
+  {
+    string Description { get; }
+    bool IsReadOnly { get; }
+  }
+
+  /// <summary>Storages whose uri ends in one of the extensions (given without the dot).</summary>
+  public sealed class StorageUriExtensionFilter : IStorageFilter, IEquatable<StorageUriExtensionFilter>
+  {
+    public string Description { get; }
+    public string[] Extensions { get; }
+    public bool IsReadOnly { get; }
+
+    public StorageUriExtensionFilter(string description, string[] extensions, bool isReadOnly = false)
+    {
+      Description = description;
+      Extensions = extensions.Select(e => e.TrimStart('.')).ToArray();
+      IsReadOnly = isReadOnly;
+    }
+
+    public bool Equals(StorageUriExtensionFilter other) =>
+      other is not null && Description == other.Description && Extensions.SequenceEqual(other.Extensions, StringComparer.OrdinalIgnoreCase);
+
+    public override bool Equals(object obj) => Equals(obj as StorageUriExtensionFilter);
+
+    public override int GetHashCode() => (Description ?? string.Empty).GetHashCode() ^ Extensions.Length;
+  }
+}

@@ -1,0 +1,113 @@
+// Stands in for the scripting runtime's storages: a place a code's bytes are loaded from and stored to (a file here).
+using System;
+using System.IO;
+using System.Text;
+
+namespace Rhino.Runtime.Code.Storage
+{
+  public sealed class StorageSiteIdentity
+  {
+    public string Name { get; }
+    public string Id { get; }
+
+    public StorageSiteIdentity(string name, string id)
+    {
+      Name = name;
+      Id = id;
+    }
+
+    public override string ToString() => $"{Name} ({Id})";
+  }
+
+  public class StorageData
+  {
+    public static StorageData Empty { get; } = new StorageData(Array.Empty<byte>());
+
+    public byte[] Bytes { get; }
+
+    public StorageData(byte[] bytes) { Bytes = bytes ?? Array.Empty<byte>(); }
+  }
+
+  /// <summary>Storage bytes read as text (UTF-8 unless told otherwise).</summary>
+  public sealed class StorageCharData : StorageData
+  {
+    public StorageCharData(string text, Encoding encoding) : base((encoding ?? new UTF8Encoding(false)).GetBytes(text ?? string.Empty)) { }
+
+    public static string GetCharacters(StorageData data, Encoding encoding) => (encoding ?? Encoding.UTF8).GetString(data.Bytes);
+  }
+
+  /// <summary>What a storage held when it was last loaded.</summary>
+  public sealed class StorageState
+  {
+    public Uri Uri { get; }
+    public StorageData Data { get; }
+
+    public StorageState(Uri uri, StorageData data)
+    {
+      Uri = uri;
+      Data = data;
+    }
+  }
+
+  public interface IStorage
+  {
+    Uri Uri { get; }
+    string Title { get; }
+    bool IsReadOnly { get; }
+    StorageState Load();
+    void Store(StorageData data);
+  }
+
+  public abstract class Storage : IStorage
+  {
+    public abstract Uri Uri { get; protected set; }
+    public string Title { get; protected set; }
+    public bool IsReadOnly { get; protected set; }
+
+    public StorageState Load() => new StorageState(Uri, LoadData());
+
+    public void Store(StorageData data)
+    {
+      if (IsReadOnly)
+        throw new ReadOnlyStorageException();
+      StoreData(data);
+    }
+
+    protected abstract StorageData LoadData();
+
+    protected abstract void StoreData(StorageData data);
+  }
+
+  /// <summary>A file on this machine.</summary>
+  public sealed class FileStorage : Storage
+  {
+    public override Uri Uri { get; protected set; }
+
+    public FileStorage(string path) : this(new Uri(Path.GetFullPath(path))) { }
+
+    public FileStorage(Uri uri)
+    {
+      if (!uri.IsFile)
+        throw new ArgumentException($"Uri is not a file path: {uri}", nameof(uri));
+      Uri = uri;
+      Title = Path.GetFileName(uri.LocalPath);
+      IsReadOnly = File.Exists(uri.LocalPath) && new FileInfo(uri.LocalPath).IsReadOnly;
+    }
+
+    protected override StorageData LoadData() => new StorageData(File.ReadAllBytes(Uri.LocalPath));
+
+    protected override void StoreData(StorageData data) => File.WriteAllBytes(Uri.LocalPath, data.Bytes);
+  }
+
+  public sealed class ReadOnlyStorageException : Exception
+  {
+    public ReadOnlyStorageException() : base("Storage is read-only") { }
+  }
+
+  public sealed class StorageSiteException : Exception
+  {
+    public Uri Uri { get; }
+
+    public StorageSiteException(string message, Uri uri, Exception inner) : base(message, inner) { Uri = uri; }
+  }
+}
