@@ -1,2 +1,4 @@
 // The namespace Markdown/MarkdownCode.cs and MarkdownEditor.cs import while its only file (ParamsPreview.cs) is pending; they use none of its members.
 namespace RhinoCodeEditor.Editor.Panels.Codes.Previews { }
+// Imported by Editor/Commands/LayoutToggleArgs.cs and declared nowhere; the file uses none of its members.
+namespace RhinoCodeEditor.Ai { }

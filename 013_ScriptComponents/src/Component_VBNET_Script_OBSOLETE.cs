@@ -108,7 +108,7 @@ namespace ScriptComponents
       // Each token in the template is swapped for generated text; the tokens must match the
       // resource exactly or they are left in the source and compilation fails.
       return Resources.VB_Script_Template
-      .Replace("{F1E9C364-7C5C}", CodeBlock_Imports(script))
+      .Replace("{D3221BB2-BFB4}", CodeBlock_Imports(script))
       .Replace("{D02A6304-4F0B}", DateTime.Now.Year.ToString())
       .Replace("{C5D44693-359B}", CodeBlock_Parameters())
       .Replace("{661C96CD-DE31}", script.ScriptCode)

@@ -20,6 +20,12 @@ namespace Host
       "RhinoCPython.dll",
     };
 
+    /// <summary>The node-editor libraries loaded from beside Host.exe (each a ProjectReference of Host.csproj).</summary>
+    public static readonly string[] NodeEditorAssemblies =
+    {
+      "ScriptComponents.dll",
+    };
+
     static readonly Dictionary<string, Command> s_commands = new Dictionary<string, Command>(StringComparer.OrdinalIgnoreCase);
 
     public static void Main()
@@ -57,7 +63,9 @@ namespace Host
       var folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
       foreach (var name in PlugInAssemblies)
         Load(Assembly.LoadFrom(Path.Combine(folder, name)));
-      // The host's own commands (Import).
+      foreach (var name in NodeEditorAssemblies)
+        NodeEditor.Load(Assembly.LoadFrom(Path.Combine(folder, name)));
+      // The host's own commands (Import, NodeSolve, NodeUpgrade).
       Load(typeof(Program).Assembly);
     }
 

@@ -44,7 +44,7 @@ namespace RhinoRoslyn
     {
       // The platform is activated first, so the language built and registered below runs against
       // an active Rhino3D platform.
-      Rhino3D.Activate();
+      Rhino3D.Create();
       try
       {
         var lang = new TelteRaCSharp();

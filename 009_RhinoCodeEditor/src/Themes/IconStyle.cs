@@ -1,18 +1,20 @@
 namespace RhinoCodeEditor.Themes;
 
 /// <summary>
-/// The state an icon is drawn in; it picks the resource suffix.
+/// The states an icon is drawn in; they combine (highlighted and hovered), and each picks a
+/// resource suffix.
 /// </summary>
+[Flags]
 public enum IconStyle
 {
   Default = 0,
   None = Default,
-  Highlighted,
-  HighlightedHover,
-  Collapsed,
-  Hover,
+  Highlighted = 1,
+  Hover = 2,
   Hovered = Hover,
-  Hot,
-  Disabled,
-  Program,
+  HighlightedHover = Highlighted | Hover,
+  Disabled = 4,
+  Collapsed = 8,
+  Hot = 16,
+  Program = 32,
 }

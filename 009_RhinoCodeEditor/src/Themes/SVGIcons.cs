@@ -7,7 +7,7 @@ using Rhino.Runtime.Code;
 
 namespace RhinoCodeEditor.Themes;
 
-sealed class SVGIcons
+public sealed partial class SVGIcons
 {
     /// <summary>
     /// Stays null when the library path is not found, so rendering is skipped the same way as when

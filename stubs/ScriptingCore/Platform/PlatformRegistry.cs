@@ -35,5 +35,10 @@ namespace Rhino.Runtime.Code.Platform
       lock (m_platforms)
         return m_platforms.SelectMany(p => p.References).Distinct().ToArray();
     }
+
+    /// <summary>Writes to the console of the host the platforms run in (its standard output and error).</summary>
+    public void Write(string text) => System.Console.Out.Write(text);
+
+    public void WriteError(string text) => System.Console.Error.Write(text);
   }
 }

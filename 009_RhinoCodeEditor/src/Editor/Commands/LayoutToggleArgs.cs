@@ -5,7 +5,7 @@ namespace RhinoCodeEditor.Editor.Commands;
 /// <summary>
 /// Whether the layout should be shown or hidden.
 /// </summary>
-struct LayoutToggleArgs(bool show)
+struct EditorLayoutToggleArgs(bool show)
 {
     public bool Show { get; } = show;
 }

@@ -5,7 +5,7 @@ namespace RhinoCodeEditor.Editor.Commands;
 /// <summary>
 /// Tells the open command whether to insert the dropped code right after the active tab.
 /// </summary>
-readonly struct OpenDroppedArgs(bool addAfterActive)
+readonly struct CodeOpenDroppedArgs(bool addAfterActive)
 {
     public bool AddAfterActive { get; } = addAfterActive;
 }

@@ -1,0 +1,153 @@
+// Stands in for the CAD host's node editor window: loads node-editor libraries, puts a component on a document, sets its inputs, solves it and prints its outputs.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using GH_IO.Serialization;
+using Grasshopper;
+using Grasshopper.Kernel;
+using Rhino;
+using Rhino.Commands;
+
+namespace Host
+{
+  public static class NodeEditor
+  {
+    static readonly Dictionary<string, Type> s_components = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
+    static readonly Dictionary<Guid, IGH_UpgradeObject> s_upgraders = new Dictionary<Guid, IGH_UpgradeObject>();
+
+    /// <summary>The document components are put on.</summary>
+    public static GH_Document Document { get; private set; }
+
+    /// <summary>Makes the library's assembly-info objects and registers its components (by name) and upgraders (by the object they replace).</summary>
+    public static void Load(Assembly assembly)
+    {
+      if (Document == null)
+        Instances.DocumentServer.AddDocument(Document = new GH_Document());
+      foreach (var type in assembly.GetTypes().Where(t => !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
+      {
+        if (typeof(GH_AssemblyInfo).IsAssignableFrom(type))
+          Activator.CreateInstance(type);
+        else if (typeof(GH_Component).IsAssignableFrom(type))
+          s_components[((GH_Component)Activator.CreateInstance(type)).Name] = type;
+        else if (typeof(IGH_UpgradeObject).IsAssignableFrom(type))
+        {
+          var upgrader = (IGH_UpgradeObject)Activator.CreateInstance(type);
+          s_upgraders[upgrader.UpgradeFrom] = upgrader;
+        }
+      }
+    }
+
+    public static string ReadLine(string prompt)
+    {
+      Console.Write(prompt + ": ");
+      var line = Console.ReadLine();
+      if (Console.IsInputRedirected)
+        Console.WriteLine(line);
+      return line?.Trim();
+    }
+
+    /// <summary>A new component of the name on the document, its state read from an archive file when one is named; null when there is no such component.</summary>
+    public static GH_Component Place(string name, string archiveFile)
+    {
+      if (!s_components.TryGetValue(name ?? string.Empty, out var type))
+      {
+        RhinoApp.WriteLine($"Unknown component: {name}");
+        return null;
+      }
+      var component = (GH_Component)Activator.CreateInstance(type);
+      if (!string.IsNullOrEmpty(archiveFile))
+      {
+        var archive = new GH_Archive { Path = Path.GetFullPath(archiveFile) };
+        archive.Deserialize_Xml(File.ReadAllText(archiveFile));
+        component.Read(archive.GetRootNode);
+      }
+      Document.AddObject(component, false);
+      return component;
+    }
+
+    /// <summary>Replaces the component by its successor through the upgrader registered for it; the component itself when there is none.</summary>
+    public static IGH_DocumentObject Upgrade(GH_Component component)
+    {
+      if (!s_upgraders.TryGetValue(component.ComponentGuid, out var upgrader))
+        return component;
+      return upgrader.Upgrade(component, Document) ?? component;
+    }
+
+    /// <summary>Sets an input from text: comma-separated items, each an integer, a number, True/False or text.</summary>
+    public static bool SetInput(GH_Component component, string nickname, string text)
+    {
+      var param = component.Params.Input.FirstOrDefault(p => p.NickName == nickname);
+      if (param == null)
+        return false;
+      var values = text.Split(',').Select(s => s.Trim()).Select(s =>
+        int.TryParse(s, NumberStyles.Integer, CultureInfo.InvariantCulture, out var i) ? i :
+        double.TryParse(s, NumberStyles.Float, CultureInfo.InvariantCulture, out var d) ? d :
+        bool.TryParse(s, out var b) ? (object)b : s).ToArray();
+      param.GetType().GetMethod("SetPersistentData").Invoke(param, new object[] { values });
+      return true;
+    }
+
+    /// <summary>Solves the document and prints the component's runtime messages and each output's items by branch.</summary>
+    public static void SolveAndPrint(GH_Component component)
+    {
+      Document.NewSolution(false);
+      foreach (var level in new[] { GH_RuntimeMessageLevel.Error, GH_RuntimeMessageLevel.Warning })
+        foreach (var message in component.RuntimeMessages(level))
+          RhinoApp.WriteLine($"{level}: {message}");
+      foreach (var output in component.Params.Output)
+        foreach (var path in output.VolatileData.Paths)
+          RhinoApp.WriteLine($"{output.NickName} {path}: {string.Join(", ", output.VolatileData.get_Branch(path).Cast<object>().Select(o => o?.ToString() ?? "null"))}");
+    }
+
+    /// <summary>Reads "name=value" input lines until an empty line.</summary>
+    public static void ReadInputs(GH_Component component)
+    {
+      for (var line = ReadLine("Input (name=value, Enter to solve)"); !string.IsNullOrEmpty(line); line = ReadLine("Input (name=value, Enter to solve)"))
+      {
+        int eq = line.IndexOf('=');
+        if (eq <= 0 || !SetInput(component, line.Substring(0, eq).Trim(), line.Substring(eq + 1)))
+          RhinoApp.WriteLine($"No such input: {line}");
+      }
+    }
+  }
+
+  /// <summary>Puts a component on the node-editor document (its state read from an archive file when one is named), sets its inputs, solves and prints its outputs.</summary>
+  public class NodeSolveCommand : Command
+  {
+    public override string EnglishName => "NodeSolve";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode) => Run(false);
+
+    /// <summary>Places the component, upgrades it first when asked, then reads its inputs, solves and prints.</summary>
+    internal static Result Run(bool upgrade)
+    {
+      var component = NodeEditor.Place(NodeEditor.ReadLine("Component"), NodeEditor.ReadLine("Archive file (Enter for none)"));
+      if (component == null)
+        return Result.Failure;
+      if (upgrade)
+      {
+        if (!(NodeEditor.Upgrade(component) is GH_Component upgraded) || upgraded == component)
+        {
+          RhinoApp.WriteLine($"{component.Name} has no upgrade");
+          return Result.Failure;
+        }
+        RhinoApp.WriteLine($"Upgraded {component.Name} to {upgraded.Name}");
+        component = upgraded;
+      }
+      NodeEditor.ReadInputs(component);
+      NodeEditor.SolveAndPrint(component);
+      return Result.Success;
+    }
+  }
+
+  /// <summary>Like NodeSolve, but first replaces the component by its successor through its upgrader.</summary>
+  public class NodeUpgradeCommand : Command
+  {
+    public override string EnglishName => "NodeUpgrade";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode) => NodeSolveCommand.Run(true);
+  }
+}

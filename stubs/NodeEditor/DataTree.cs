@@ -1,0 +1,37 @@
+// Stands in for the node editor's Grasshopper.DataTree<T>: a tree of plain values under branch paths, as scripts receive and return them.
+using System.Collections.Generic;
+using System.Linq;
+using Grasshopper.Kernel.Data;
+
+namespace Grasshopper
+{
+  public class DataTree<T>
+  {
+    readonly SortedDictionary<GH_Path, List<T>> m_data = new SortedDictionary<GH_Path, List<T>>();
+
+    public IList<GH_Path> Paths => m_data.Keys.ToList();
+
+    public int BranchCount => m_data.Count;
+
+    public int DataCount => m_data.Values.Sum(b => b.Count);
+
+    public List<T> Branch(GH_Path path) => m_data.TryGetValue(path, out var branch) ? branch : null;
+
+    public List<T> Branch(params int[] path) => Branch(new GH_Path(path));
+
+    public List<T> EnsurePath(GH_Path path)
+    {
+      if (!m_data.TryGetValue(path, out var branch))
+        m_data.Add(path, branch = new List<T>());
+      return branch;
+    }
+
+    public void Add(T data, GH_Path path) => EnsurePath(path).Add(data);
+
+    public void AddRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
+
+    public IEnumerable<T> AllData() => m_data.Values.SelectMany(b => b);
+
+    public override string ToString() => $"Tree (Branches: {BranchCount}, Items: {DataCount})";
+  }
+}

@@ -1,0 +1,33 @@
+// Stands in for the node editor's GH_IO.Serialization.GH_IWriter and GH_IReader: named, indexed items and child chunks.
+using System.Drawing;
+
+namespace GH_IO.Serialization
+{
+  public interface GH_IWriter
+  {
+    void SetString(string itemName, string itemValue);
+    void SetString(string itemName, int itemIndex, string itemValue);
+    void SetInt32(string itemName, int itemValue);
+    void SetBoolean(string itemName, bool itemValue);
+    void SetDrawingPoint(string itemName, Point itemValue);
+    GH_IWriter CreateChunk(string chunkName);
+    GH_IWriter CreateChunk(string chunkName, int chunkIndex);
+  }
+
+  public interface GH_IReader
+  {
+    GH_Archive Archive { get; }
+    bool ItemExists(string itemName);
+    bool ItemExists(string itemName, int itemIndex);
+    string GetString(string itemName);
+    string GetString(string itemName, int itemIndex);
+    int GetInt32(string itemName);
+    bool GetBoolean(string itemName);
+    Point GetDrawingPoint(string itemName);
+    bool TryGetString(string itemName, ref string value);
+    bool TryGetBoolean(string itemName, ref bool value);
+    bool ChunkExists(string chunkName);
+    GH_IReader FindChunk(string chunkName);
+    GH_IReader FindChunk(string chunkName, int chunkIndex);
+  }
+}

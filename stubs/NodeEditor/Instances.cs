@@ -1,0 +1,27 @@
+// Stands in for the node editor's Grasshopper.Instances: the running editor's shared services (documents, settings, canvas, windows).
+using Grasshopper.GUI;
+using Grasshopper.GUI.Canvas;
+using Grasshopper.Kernel;
+
+namespace Grasshopper
+{
+  public static class Instances
+  {
+    /// <summary>The host's active document.</summary>
+    public static Rhino.RhinoDoc ActiveRhinoDoc => Rhino.RhinoDoc.ActiveDoc;
+
+    /// <summary>The canvas; none when the editor runs without a window.</summary>
+    public static GH_Canvas ActiveCanvas { get; set; }
+
+    public static GH_CursorServer CursorServer { get; } = new GH_CursorServer();
+
+    /// <summary>The editor's main window; none when the editor runs without a window.</summary>
+    public static System.Windows.Forms.Form DocumentEditor { get; set; }
+
+    public static Eto.Forms.Window EtoDocumentEditor { get; set; }
+
+    public static GH_DocumentServer DocumentServer { get; } = new GH_DocumentServer();
+
+    public static GH_SettingsServer Settings { get; } = new GH_SettingsServer("grasshopper_kernel");
+  }
+}

@@ -1,0 +1,50 @@
+// Stands in for the node editor's Grasshopper.Kernel.Data.GH_Structure<T> and IGH_Structure: a tree of goo branches kept in path order.
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using Grasshopper.Kernel.Types;
+
+namespace Grasshopper.Kernel.Data
+{
+  public interface IGH_Structure
+  {
+    IList<GH_Path> Paths { get; }
+    int PathCount { get; }
+    int DataCount { get; }
+    IList get_Branch(GH_Path path);
+  }
+
+  public class GH_Structure<T> : IGH_Structure where T : IGH_Goo
+  {
+    readonly SortedDictionary<GH_Path, List<T>> m_data = new SortedDictionary<GH_Path, List<T>>();
+
+    public IList<GH_Path> Paths => m_data.Keys.ToList();
+
+    public int PathCount => m_data.Count;
+
+    public int DataCount => m_data.Values.Sum(b => b.Count);
+
+    public IList<List<T>> Branches => m_data.Values.ToList();
+
+    public GH_Path get_Path(int index) => m_data.Keys.ElementAt(index);
+
+    IList IGH_Structure.get_Branch(GH_Path path) => get_Branch(path);
+
+    public List<T> get_Branch(GH_Path path) => m_data.TryGetValue(path, out var branch) ? branch : null;
+
+    public List<T> EnsurePath(GH_Path path)
+    {
+      if (!m_data.TryGetValue(path, out var branch))
+        m_data.Add(path, branch = new List<T>());
+      return branch;
+    }
+
+    public void Append(T data, GH_Path path) => EnsurePath(path).Add(data);
+
+    public void AppendRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
+
+    public IEnumerable<T> AllData(bool skipNulls) => m_data.Values.SelectMany(b => b).Where(d => !skipNulls || d != null);
+
+    public void Clear() => m_data.Clear();
+  }
+}

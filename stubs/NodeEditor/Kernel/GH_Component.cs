@@ -1,0 +1,87 @@
+// Stands in for the node editor's Grasshopper.Kernel.GH_Component: a component with registered inputs and outputs that solves through data access.
+using System.Windows.Forms;
+using GH_IO.Serialization;
+using Rhino.Geometry;
+
+namespace Grasshopper.Kernel
+{
+  public abstract class GH_Component : GH_ActiveObject, IGH_Component
+  {
+    protected GH_Component(string name, string nickname, string description, string category, string subCategory)
+      : base(name, nickname, description, category, subCategory)
+    {
+      Params = new GH_ComponentParamServer(this);
+      RegisterInputParams(new GH_InputParamManager(this));
+      RegisterOutputParams(new GH_OutputParamManager(this));
+    }
+
+    public GH_ComponentParamServer Params { get; }
+
+    protected abstract void RegisterInputParams(GH_InputParamManager pManager);
+    protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
+    protected abstract void SolveInstance(IGH_DataAccess DA);
+
+    protected virtual void BeforeSolveInstance() { }
+    protected virtual void AfterSolveInstance() { }
+
+    public override void CreateAttributes() => m_attributes = new Attributes.GH_ComponentAttributes(this);
+
+    protected virtual void AppendAdditionalComponentMenuItems(ToolStripDropDown menu) { }
+
+    public virtual BoundingBox ClippingBox => BoundingBox.Empty;
+
+    public virtual void DrawViewportMeshes(IGH_PreviewArgs args) { }
+
+    public virtual void DrawViewportWires(IGH_PreviewArgs args) { }
+
+    public override void ClearData()
+    {
+      base.ClearData();
+      foreach (var param in Params.Input)
+        param.ClearData();
+      foreach (var param in Params.Output)
+        param.ClearData();
+    }
+
+    /// <summary>Collects the inputs' data and runs SolveInstance once per iteration.</summary>
+    public void ComputeData()
+    {
+      ClearData();
+      foreach (var param in Params.Input)
+        param.CollectData();
+      BeforeSolveInstance();
+      var access = new GH_IterationDataAccess(this);
+      while (access.NextIteration())
+        SolveInstance(access);
+      AfterSolveInstance();
+    }
+
+    public override bool Write(GH_IWriter writer)
+    {
+      base.Write(writer);
+      for (int i = 0; i < Params.Input.Count; i++)
+        Params.Input[i].Write(writer.CreateChunk("param_input", i));
+      for (int i = 0; i < Params.Output.Count; i++)
+        Params.Output[i].Write(writer.CreateChunk("param_output", i));
+      return true;
+    }
+
+    public override bool Read(GH_IReader reader)
+    {
+      base.Read(reader);
+      for (int i = 0; i < Params.Input.Count; i++)
+      {
+        var chunk = reader.FindChunk("param_input", i);
+        if (chunk != null)
+          Params.Input[i].Read(chunk);
+      }
+      for (int i = 0; i < Params.Output.Count; i++)
+      {
+        var chunk = reader.FindChunk("param_output", i);
+        if (chunk != null)
+          Params.Output[i].Read(chunk);
+      }
+      return true;
+    }
+  }
+}

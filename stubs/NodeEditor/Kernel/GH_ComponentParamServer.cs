@@ -1,0 +1,83 @@
+// Stands in for the node editor's Grasshopper.Kernel.GH_ComponentParamServer: the inputs and outputs of a component and their change events.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace Grasshopper.Kernel
+{
+  public class GH_ComponentParamServer
+  {
+    readonly IGH_Component m_owner;
+
+    public GH_ComponentParamServer(IGH_Component owner)
+    {
+      m_owner = owner;
+    }
+
+    public List<IGH_Param> Input { get; } = new List<IGH_Param>();
+    public List<IGH_Param> Output { get; } = new List<IGH_Param>();
+
+    public event EventHandler<GH_ParamServerEventArgs> ParameterChanged;
+
+    public bool RegisterInputParam(IGH_Param param) => RegisterInputParam(param, Input.Count);
+
+    public bool RegisterInputParam(IGH_Param param, int index) => Register(Input, param, index, GH_ParameterSide.Input);
+
+    public bool RegisterOutputParam(IGH_Param param) => RegisterOutputParam(param, Output.Count);
+
+    public bool RegisterOutputParam(IGH_Param param, int index) => Register(Output, param, index, GH_ParameterSide.Output);
+
+    bool Register(List<IGH_Param> list, IGH_Param param, int index, GH_ParameterSide side)
+    {
+      if (param == null || list.Contains(param))
+        return false;
+      list.Insert(Math.Max(0, Math.Min(index, list.Count)), param);
+      param.ObjectChanged += (sender, e) => ParameterChanged?.Invoke(this, new GH_ParamServerEventArgs(param, side, e));
+      return true;
+    }
+
+    /// <summary>Removes an output; isolate drops the data it held.</summary>
+    public bool UnregisterOutputParameter(IGH_Param param, bool isolate)
+    {
+      if (!Output.Remove(param))
+        return false;
+      if (isolate)
+        param.ClearData();
+      return true;
+    }
+
+    public void OnParametersChanged() => (m_owner as GH_Component)?.OnObjectChanged(GH_ObjectEventType.Layout);
+
+    /// <summary>The first name of the pool not in use (a, b, ... then a1, b1, ...).</summary>
+    public static string InventUniqueNickname(string pool, IList<IGH_Param> existing)
+    {
+      var used = new HashSet<string>(existing.Select(p => p.NickName), StringComparer.OrdinalIgnoreCase);
+      for (int round = 0; ; round++)
+      {
+        foreach (char c in pool)
+        {
+          var name = round == 0 ? c.ToString() : c.ToString() + round;
+          if (!used.Contains(name))
+            return name;
+        }
+      }
+    }
+
+    public static void WriteParamHashData(BinaryWriter writer, IGH_Param param, GH_ParamHashFields fields)
+    {
+      if (fields.HasFlag(GH_ParamHashFields.Name))
+        writer.Write(param.Name ?? string.Empty);
+      if (fields.HasFlag(GH_ParamHashFields.NickName))
+        writer.Write(param.NickName ?? string.Empty);
+      if (fields.HasFlag(GH_ParamHashFields.Description))
+        writer.Write(param.Description ?? string.Empty);
+      if (fields.HasFlag(GH_ParamHashFields.TypeName))
+        writer.Write(param.TypeName ?? string.Empty);
+      if (fields.HasFlag(GH_ParamHashFields.Access))
+        writer.Write((int)param.Access);
+      if (fields.HasFlag(GH_ParamHashFields.Optional))
+        writer.Write(param.Optional);
+    }
+  }
+}

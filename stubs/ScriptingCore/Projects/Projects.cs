@@ -1,0 +1,35 @@
+// Stands in for the scripting runtime's projects: a project is a library of paths, each path known by its id.
+using System;
+using Rhino.Runtime.Code.Languages;
+
+namespace Rhino.Runtime.Code
+{
+  /// <summary>A place in a library, with the uri it points at and its language.</summary>
+  public interface ILibraryPath
+  {
+    Uri Uri { get; }
+    LanguageSpec LanguageSpec { get; }
+  }
+}
+
+namespace Rhino.Runtime.Code.Projects
+{
+  public interface IProject : ILibrary
+  {
+  }
+
+  /// <summary>A path of a project, known by its id.</summary>
+  public class ProjectPath : ILibraryPath
+  {
+    public Guid Id { get; }
+    public Uri Uri { get; }
+    public LanguageSpec LanguageSpec { get; }
+
+    public ProjectPath(Guid id, Uri uri, LanguageSpec languageSpec)
+    {
+      Id = id;
+      Uri = uri;
+      LanguageSpec = languageSpec ?? LanguageSpec.Any;
+    }
+  }
+}
