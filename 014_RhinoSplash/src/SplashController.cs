@@ -21,6 +21,7 @@ namespace RhinoSplash
     const string LOGO_URL = "https://www.vendorsite.example/splash/logo.png";
     const int WEB_TIMEOUT_MS = 5000;
 
+    // For an update or the getting-started guide offered by the web; offline, nothing raises them.
     public event Action UpdateIsAvailable;
     public event Action GettingStartedIsAvailable;
 
@@ -82,10 +83,6 @@ namespace RhinoSplash
       request.Timeout = WEB_TIMEOUT_MS;
       return request;
     }
-
-    public void RaiseUpdateIsAvailable() => UpdateIsAvailable?.Invoke();
-
-    public void RaiseGettingStartedIsAvailable() => GettingStartedIsAvailable?.Invoke();
   }
 
   /// <summary>

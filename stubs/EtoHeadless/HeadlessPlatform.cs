@@ -56,6 +56,9 @@ namespace EtoHeadless
 				action();
 				return null;
 			}
+			// the machine's font families, which editors pick their font from
+			if (this is Fonts.IHandler && name == "get_AvailableFontFamilies")
+				return System.Drawing.FontFamily.Families.Select(f => new FontFamily(f.Name)).ToList();
 			if (this is ILockableImage)
 			{
 				var ints = args.OfType<int>().ToArray();

@@ -17,8 +17,6 @@ namespace Grasshopper
 
     public List<T> Branch(GH_Path path) => m_data.TryGetValue(path, out var branch) ? branch : null;
 
-    public List<T> Branch(params int[] path) => Branch(new GH_Path(path));
-
     public List<T> EnsurePath(GH_Path path)
     {
       if (!m_data.TryGetValue(path, out var branch))
@@ -26,11 +24,7 @@ namespace Grasshopper
       return branch;
     }
 
-    public void Add(T data, GH_Path path) => EnsurePath(path).Add(data);
-
     public void AddRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
-
-    public IEnumerable<T> AllData() => m_data.Values.SelectMany(b => b);
 
     public override string ToString() => $"Tree (Branches: {BranchCount}, Items: {DataCount})";
   }

@@ -1,5 +1,6 @@
+using System;
 using System.Linq;
-using Grasshopper.GUI.Script;
+using System.Threading.Tasks;
 using Grasshopper.Kernel;
 using Xunit;
 
@@ -9,25 +10,27 @@ namespace ScriptComponents.Tests
   {
     static EditorTests()
     {
-      Headless.Initialize();
+      EtoHeadless.HeadlessPlatform.Initialize();
     }
 
-    [Fact]
-    public async System.Threading.Tasks.Task OkWritesTheEditedScriptBackToTheComponent()
+    [Theory]
+    [InlineData(typeof(Component_VBNET_Script), "A = 42")]
+    [InlineData(typeof(Component_CSNET_Script), "A = 42;")]
+    public async Task OkWritesTheEditedScriptBackToTheComponent(Type type, string script)
     {
       var document = new GH_Document();
-      var component = new Component_VBNET_Script();
+      var component = (Component_AbstractScript_Roslyn)Activator.CreateInstance(type);
       document.AddObject(component, false);
 
       component.ShowScriptEditor();
       var window = Eto.Forms.Application.Instance.Windows.OfType<GH_EdScriptEditor>().Last();
       var blocks = await window.GetSourceCodeAsync();
-      blocks.GetMutableCodeBlock(1).Lines[0] = "A = 42";
+      blocks.GetMutableCodeBlock(1).Lines[0] = script;
       window.SetSourceCode(blocks);
       window.OKButton.PerformClick();
 
-      Assert.Equal("A = 42", component.ScriptSource.ScriptCode);
-      Assert.Equal("42", component.Params.Output[1].VolatileData.get_Branch(new Grasshopper.Kernel.Data.GH_Path(0))[0].ToString());
+      Assert.Equal(script, component.ScriptSource.ScriptCode);
+      Assert.Equal(new[] { "42" }, Nodes.Output(component, 1));
     }
   }
 }

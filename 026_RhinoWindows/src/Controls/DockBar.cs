@@ -99,7 +99,7 @@ namespace RhinoWindows.Controls
 
     public DockBarSizes Sizes { get; } = new DockBarSizes();
 
-    public DockBarInfo BarInfo { get; private set; }
+    DockBarInfo m_bar_info;
 
     public bool IsVisible { get; private set; }
 
@@ -117,7 +117,7 @@ namespace RhinoWindows.Controls
 
     public void SetBarInfo(DockBarInfo info)
     {
-      BarInfo = info;
+      m_bar_info = info;
     }
 
     public static DockBar FromDictionary(Guid id) => g_bars.TryGetValue(id, out var bar) ? bar : null;

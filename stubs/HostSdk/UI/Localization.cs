@@ -8,6 +8,11 @@ namespace Rhino.UI
       return english;
     }
 
+    public static string LocalizeString(string english, string comment)
+    {
+      return english;
+    }
+
     public static string LocalizeCommandOptionName(string english, int contextId)
     {
       return english;
@@ -22,6 +27,11 @@ namespace Rhino.UI
   public static class LOC
   {
     public static string COMMANDNAME(string english)
+    {
+      return english;
+    }
+
+    public static string STR(string english)
     {
       return english;
     }

@@ -8,29 +8,23 @@ namespace Grasshopper.Kernel
 
   public class GH_ObjectChangedEventArgs : EventArgs
   {
-    public GH_ObjectChangedEventArgs(IGH_DocumentObject sender, GH_ObjectEventType type, string customType = null)
+    public GH_ObjectChangedEventArgs(GH_ObjectEventType type, string customType = null)
     {
-      Sender = sender;
       Type = type;
       CustomType = customType;
     }
 
-    public IGH_DocumentObject Sender { get; }
     public GH_ObjectEventType Type { get; }
     public string CustomType { get; }
   }
 
   public class GH_ParamServerEventArgs : EventArgs
   {
-    public GH_ParamServerEventArgs(IGH_Param parameter, GH_ParameterSide side, GH_ObjectChangedEventArgs originalArguments)
+    public GH_ParamServerEventArgs(GH_ObjectChangedEventArgs originalArguments)
     {
-      Parameter = parameter;
-      ParameterSide = side;
       OriginalArguments = originalArguments;
     }
 
-    public IGH_Param Parameter { get; }
-    public GH_ParameterSide ParameterSide { get; }
     public GH_ObjectChangedEventArgs OriginalArguments { get; }
   }
 
@@ -48,13 +42,11 @@ namespace Grasshopper.Kernel
 
   public class GH_DocObjectEventArgs : EventArgs
   {
-    public GH_DocObjectEventArgs(GH_Document document, IEnumerable<IGH_DocumentObject> objects)
+    public GH_DocObjectEventArgs(IEnumerable<IGH_DocumentObject> objects)
     {
-      Document = document;
       Objects = new List<IGH_DocumentObject>(objects);
     }
 
-    public GH_Document Document { get; }
     public IList<IGH_DocumentObject> Objects { get; }
   }
 }

@@ -20,20 +20,18 @@ namespace Grasshopper.Kernel
 
     public event EventHandler<GH_ParamServerEventArgs> ParameterChanged;
 
-    public bool RegisterInputParam(IGH_Param param) => RegisterInputParam(param, Input.Count);
-
-    public bool RegisterInputParam(IGH_Param param, int index) => Register(Input, param, index, GH_ParameterSide.Input);
+    public bool RegisterInputParam(IGH_Param param) => Register(Input, param, Input.Count);
 
     public bool RegisterOutputParam(IGH_Param param) => RegisterOutputParam(param, Output.Count);
 
-    public bool RegisterOutputParam(IGH_Param param, int index) => Register(Output, param, index, GH_ParameterSide.Output);
+    public bool RegisterOutputParam(IGH_Param param, int index) => Register(Output, param, index);
 
-    bool Register(List<IGH_Param> list, IGH_Param param, int index, GH_ParameterSide side)
+    bool Register(List<IGH_Param> list, IGH_Param param, int index)
     {
       if (param == null || list.Contains(param))
         return false;
       list.Insert(Math.Max(0, Math.Min(index, list.Count)), param);
-      param.ObjectChanged += (sender, e) => ParameterChanged?.Invoke(this, new GH_ParamServerEventArgs(param, side, e));
+      param.ObjectChanged += (sender, e) => ParameterChanged?.Invoke(this, new GH_ParamServerEventArgs(e));
       return true;
     }
 

@@ -34,7 +34,7 @@ namespace Grasshopper.Kernel
         docObject.SetDocument(this);
         docObject.AddedToDocument(this);
       }
-      ObjectsAdded?.Invoke(this, new GH_DocObjectEventArgs(this, new[] { obj }));
+      ObjectsAdded?.Invoke(this, new GH_DocObjectEventArgs(new[] { obj }));
       return true;
     }
 
@@ -47,7 +47,7 @@ namespace Grasshopper.Kernel
         docObject.RemovedFromDocument(this);
         docObject.SetDocument(null);
       }
-      ObjectsDeleted?.Invoke(this, new GH_DocObjectEventArgs(this, new[] { obj }));
+      ObjectsDeleted?.Invoke(this, new GH_DocObjectEventArgs(new[] { obj }));
       return true;
     }
 

@@ -49,9 +49,9 @@ namespace Grasshopper.Kernel
 
     public event ObjectChangedEventHandler ObjectChanged;
 
-    public void OnObjectChanged(GH_ObjectEventType type) => ObjectChanged?.Invoke(this, new GH_ObjectChangedEventArgs(this, type));
+    public void OnObjectChanged(GH_ObjectEventType type) => ObjectChanged?.Invoke(this, new GH_ObjectChangedEventArgs(type));
 
-    public void OnObjectChanged(string customType) => ObjectChanged?.Invoke(this, new GH_ObjectChangedEventArgs(this, GH_ObjectEventType.Custom, customType));
+    public void OnObjectChanged(string customType) => ObjectChanged?.Invoke(this, new GH_ObjectChangedEventArgs(GH_ObjectEventType.Custom, customType));
 
     /// <summary>The document this object belongs to, or null.</summary>
     public virtual GH_Document OnPingDocument() => m_document;

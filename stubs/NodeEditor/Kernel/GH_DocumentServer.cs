@@ -22,11 +22,5 @@ namespace Grasshopper.Kernel
       m_documents.Add(document);
       DocumentAdded?.Invoke(this, document);
     }
-
-    public void RemoveDocument(GH_Document document)
-    {
-      if (m_documents.Remove(document))
-        DocumentRemoved?.Invoke(this, document);
-    }
   }
 }

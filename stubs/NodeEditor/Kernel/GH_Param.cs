@@ -22,7 +22,6 @@ namespace Grasshopper.Kernel
     public GH_Structure<T> PersistentData { get; } = new GH_Structure<T>();
     public GH_Structure<T> VolatileData { get; } = new GH_Structure<T>();
     IGH_Structure IGH_Param.VolatileData => VolatileData;
-    public int VolatileDataCount => VolatileData.DataCount;
 
     public override void CreateAttributes() => m_attributes = new Attributes.GH_Attributes<IGH_Param>(this);
 

@@ -41,7 +41,6 @@ namespace Grasshopper.Kernel
     bool Optional { get; set; }
     string TypeName { get; }
     IGH_Structure VolatileData { get; }
-    int VolatileDataCount { get; }
     void ClearData();
     void AddVolatileData(GH_Path path, int index, object data);
     void CollectData();
@@ -86,6 +85,5 @@ namespace Grasshopper.Kernel
   /// <summary>What a viewport preview hands to a component.</summary>
   public interface IGH_PreviewArgs
   {
-    Rhino.Display.DisplayPipeline Display { get; }
   }
 }

@@ -35,9 +35,6 @@ namespace Grasshopper.GUI.Script
     public event SourceCodeChangedEventHandler CompileCodeRequest;
     public event EventHandler Closed;
 
-    /// <summary>Asks the owner to compile the current text without closing the editor.</summary>
-    public void OnCompileCodeRequest() => CompileCodeRequest?.Invoke(this);
-
     public Point CurrentPosition => EditorImplementation.CurrentPosition;
     public void SetCurrentPosition(Point position) => EditorImplementation.SetCurrentPosition(position);
     public void RegisterAssemblies(List<GH_CustomReference> assemblies) => EditorImplementation.RegisterAssemblies(assemblies);

@@ -13,8 +13,6 @@ namespace Grasshopper.Kernel.Data
       m_indices = (int[])indices.Clone();
     }
 
-    public int[] Indices => (int[])m_indices.Clone();
-
     public int Length => m_indices.Length;
 
     public override string ToString() => "{" + string.Join(";", m_indices) + "}";

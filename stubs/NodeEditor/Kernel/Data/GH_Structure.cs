@@ -39,11 +39,7 @@ namespace Grasshopper.Kernel.Data
       return branch;
     }
 
-    public void Append(T data, GH_Path path) => EnsurePath(path).Add(data);
-
     public void AppendRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
-
-    public IEnumerable<T> AllData(bool skipNulls) => m_data.Values.SelectMany(b => b).Where(d => !skipNulls || d != null);
 
     public void Clear() => m_data.Clear();
   }

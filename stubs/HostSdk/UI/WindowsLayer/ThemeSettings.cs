@@ -8,14 +8,11 @@ namespace Rhino.UI
   {
     public static event EventHandler ThemeChanged;
 
-    public static ContentColors Content { get; private set; } = new ContentColors();
+    /// <summary>The content colours; the theme does not change here, so ThemeChanged is not raised.</summary>
+    public static ContentColors Content { get; } = new ContentColors();
 
-    /// <summary>Puts new colours in force and tells every listener.</summary>
-    public static void SetContent(ContentColors content)
-    {
-      Content = content;
-      ThemeChanged?.Invoke(null, EventArgs.Empty);
-    }
+    /// <summary>The frame colours around panels and tabs.</summary>
+    public static StateColors Frame { get; } = new StateColors { Background = Color.FromArgb(225, 225, 225) };
   }
 
   public class StateColors

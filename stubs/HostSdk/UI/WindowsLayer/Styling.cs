@@ -18,11 +18,6 @@ namespace Rhino.UI.Controls
 
     static readonly object g_key = new object();
 
-    public static void SetDisablePanelColorStyling(this Eto.Forms.Control control, DisablePanelColorStylingProperty value)
-    {
-      control.Properties.Set(g_key, value);
-    }
-
     /// <summary>True when styling was switched off on the control, with what was switched off.</summary>
     public static bool TryGetDisablePanelColorStyling(this Eto.Forms.Control control, out DisablePanelColorStylingProperty value)
     {

@@ -12,5 +12,10 @@ namespace Rhino.UI
     {
       return System.Drawing.Color.FromArgb(color.ToArgb());
     }
+
+    public static Eto.Drawing.Color ToEto(this System.Drawing.Color color)
+    {
+      return Eto.Drawing.Color.FromArgb(color.R, color.G, color.B, color.A);
+    }
   }
 }

@@ -42,11 +42,9 @@ namespace Rhino.UI.Controls
     {
       public IntPtr Parent { get; set; }
       public IntPtr CppPointer { get; set; }
-      public Rectangle Bounds { get; private set; }
 
       public void Move(Rectangle rect, bool bRepaint, bool bRepaintNC)
       {
-        Bounds = rect;
       }
     }
   }
