@@ -3,6 +3,7 @@ global using System;
 global using System.Collections.Generic;
 global using System.IO;
 global using System.Linq;
+global using System.Threading;
 global using System.Threading.Tasks;
 global using Rhino.Runtime.Code;
 global using Rhino.Runtime.Code.Languages;
@@ -15,3 +16,15 @@ global using Eto.Forms;
 global using Eto.Drawing;
 // Eto.Forms has a Theme type too; the part's files mean the editor's theme.
 global using Theme = RhinoCodeEditor.Themes.Theme;
+// The workspace records are read as WorkspaceState and WorkspaceStyle; their only copies are declared State and Style (Editor/Properties/State.cs).
+global using WorkspaceState = RhinoCodeEditor.Editor.Properties.State;
+global using WorkspaceStyle = RhinoCodeEditor.Editor.Properties.Style;
+// The editor's workspace records (Editor/Properties) are named without importing their namespace.
+global using Workspace = RhinoCodeEditor.Editor.Properties.Workspace;
+global using WorkspaceEditor = RhinoCodeEditor.Editor.Properties.WorkspaceEditor;
+global using WorkspaceEditorWindow = RhinoCodeEditor.Editor.Properties.WorkspaceEditorWindow;
+global using RecentCode = RhinoCodeEditor.Editor.Properties.RecentCode;
+global using Snapshot = RhinoCodeEditor.Editor.Properties.Snapshot;
+global using Notification = RhinoCodeEditor.Editor.Properties.Notification;
+global using ErrorNotification = RhinoCodeEditor.Editor.Properties.ErrorNotification;
+global using RunErrorNotification = RhinoCodeEditor.Editor.Properties.RunErrorNotification;

@@ -2,3 +2,5 @@
 namespace RhinoCodeEditor.Editor.Panels.Codes.Previews { }
 // Imported by Editor/Commands/LayoutToggleArgs.cs and declared nowhere; the file uses none of its members.
 namespace RhinoCodeEditor.Ai { }
+// Imported by BrowserFilterAction.cs and declared nowhere; the file uses none of its members.
+namespace Rhino.Runtime.Code.Memory { }

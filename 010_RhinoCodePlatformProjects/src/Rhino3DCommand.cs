@@ -189,7 +189,7 @@ namespace RhinoCodePlatform.Projects
             base.Write(writer);
             // Default values are not written. Read leaves the defaults in place when these keys
             // are absent, so the round trip holds.
-            if (Kind != Rhino3DCommandKind.None)
+            if (Kind != Rhino3DCommandKind.Normal)
                 writer.WriteEnum("kind", Kind);
             if (HelpURL != UriSet.Empty)
                 writer.Write("helpUri", HelpURL);

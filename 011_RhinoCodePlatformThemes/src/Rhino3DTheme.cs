@@ -27,7 +27,7 @@ namespace RhinoCodePlatform.Themes;
 /// <summary>
 /// The default theme for the platform in Rhinoceros 3D.
 /// </summary>
-public sealed class Rhino3DTheme : Theme
+public sealed class Rhino3DTheme : RhinoCodeEditor.Themes.Theme
 {
     #region Constructors
 

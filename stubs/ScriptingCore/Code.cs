@@ -19,6 +19,7 @@ namespace Rhino.Runtime.Code
     string Title { get; }
     TextContainer Text { get; }
     LanguageSpec LanguageSpec { get; }
+    Guid EnvironId { get; }
     IEnumerable<Param> Inputs { get; }
     IEnumerable<Param> Outputs { get; }
   }
@@ -31,7 +32,7 @@ namespace Rhino.Runtime.Code
     string Title { get; }
   }
 
-  public abstract class Code : ICode, IThisCode
+  public abstract partial class Code : ICode, IThisCode
   {
     int? m_lastExitCode;
 

@@ -24,6 +24,7 @@ namespace Rhino.Runtime.Code
     Windows = 1,
     Mac = 2,
     Linux = 4,
+    Any = Windows | Mac | Linux,
   }
 
   public static class RhinoCode
@@ -35,6 +36,8 @@ namespace Rhino.Runtime.Code
     public static PlatformRegistry Platforms { get; } = new PlatformRegistry();
 
     public static StorageSiteRegistry StorageSites { get; } = new StorageSiteRegistry();
+
+    public static Projects.ProjectServerRegistry ProjectServers { get; } = new Projects.ProjectServerRegistry();
 
     /// <summary>The runtime the process runs on (Mono runs the .NET Framework API).</summary>
     public static TargetRuntime TargetRuntime { get; } =

@@ -167,7 +167,7 @@ namespace RhinoCodeEditor.Editor
     /// <summary>
     /// The location comes from the first compile diagnostic when the inner error is a compile
     /// error, otherwise from the code Uri and the exception position. Platform errors show as
-    /// Fatal, others as Error.
+    /// PlatformError, others as Error.
     /// </summary>
     public void NotifyExecuteError(Code code, ContextIdentity contextId, ExecuteException execEx, bool isPlatformError = false)
     {
@@ -193,7 +193,7 @@ namespace RhinoCodeEditor.Editor
       }
 
       var kind = isPlatformError ?
-        ControlBoardMessageKind.Fatal :
+        ControlBoardMessageKind.PlatformError :
         ControlBoardMessageKind.Error;
 
       ActiveState.ActiveNotification = new RunErrorNotification(message, contextId, refs, kind, execEx);

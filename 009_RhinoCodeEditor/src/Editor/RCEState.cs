@@ -691,10 +691,10 @@ namespace RhinoCodeEditor.Editor
 
 		public Uri TestsDirectory
 		{
-			get => m_workspace.State.TestsFolder;
+			get => m_workspace.State.ExamplesFolder;
 			set
 			{
-				m_workspace.State.TestsFolder = value;
+				m_workspace.State.ExamplesFolder = value;
 				_change.TestsDirectoryChanged = true;
 				Trigger();
 			}

@@ -271,8 +271,8 @@ internal abstract class BaseBuilder
         // The exotic scenario of mono where the targeted platform is Windows
         case TargetOS.Windows:
           break;
-        case TargetOS.Unix:
-        case TargetOS.MacOS:
+        case TargetOS.Linux:
+        case TargetOS.Mac:
           // if host process is mono, use the bundled net48 reference assemblies
           return Path.Combine(pluginAssemblyLocation, "ref", "net48", Path.GetFileName(assemblyPath));
       }

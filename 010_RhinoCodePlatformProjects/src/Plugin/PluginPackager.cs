@@ -162,7 +162,7 @@ namespace RhinoCodePlatform.Projects.Plugin
                     case Rhino.Runtime.Code.TargetOS.Mac:
                         yakName.Append("-mac");
                         break;
-                    case Rhino.Runtime.Code.TargetOS.Win:
+                    case Rhino.Runtime.Code.TargetOS.Windows:
                         yakName.Append("-win");
                         break;
                 }

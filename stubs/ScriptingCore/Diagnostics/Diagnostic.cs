@@ -11,12 +11,15 @@ namespace Rhino.Runtime.Code.Diagnostics
   {
     None,
     Information,
+    Info = Information,
     Warning,
     Error,
   }
 
   public sealed class CodeReference
   {
+    public static CodeReference Empty { get; } = new CodeReference(null, default(TextPosition));
+
     public Uri Uri { get; }
     public TextPosition Position { get; }
 
@@ -69,6 +72,8 @@ namespace Rhino.Runtime.Code.Diagnostics
     {
       m_diagnostics = diagnostics.ToList();
     }
+
+    public Diagnosis(params Diagnostic[] diagnostics) : this((IEnumerable<Diagnostic>)diagnostics) { }
 
     public IEnumerator<Diagnostic> GetEnumerator() => m_diagnostics.GetEnumerator();
 

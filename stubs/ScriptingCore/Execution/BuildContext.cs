@@ -138,6 +138,12 @@ namespace Rhino.Runtime.Code.Execution
         m_values[name] = value;
     }
 
+    public object this[string name]
+    {
+      get => Get(name);
+      set => Set(name, value);
+    }
+
     public bool Contains(string name) => m_values.ContainsKey(name);
 
     public object Get(string name) => m_values.TryGetValue(name, out var value) ? value : null;

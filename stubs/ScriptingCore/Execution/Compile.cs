@@ -19,6 +19,8 @@ namespace Rhino.Runtime.Code.Execution
 
     public static implicit operator CompileReference(string path) => new CompileReference(path);
 
+    public static implicit operator CompileReference(Assembly assembly) => FromAssembly(assembly);
+
     /// <summary>Loads the assembly into the process so the compiled code can use it.</summary>
     public bool TryLoad()
     {
@@ -60,10 +62,10 @@ namespace Rhino.Runtime.Code.Execution
   }
 
   /// <summary>The text of a code other than the one being built, taken when it is referenced.</summary>
-  public sealed class SourceCode : IEquatable<SourceCode>
+  public partial class SourceCode : IEquatable<SourceCode>
   {
-    public string Text { get; }
-    public Uri Uri { get; }
+    public string Text { get; set; }
+    public Uri Uri { get; set; }
 
     public SourceCode(ICode code)
     {

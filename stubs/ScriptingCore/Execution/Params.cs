@@ -5,10 +5,10 @@ using System.Collections.Generic;
 
 namespace Rhino.Runtime.Code.Execution
 {
-  public class Param
+  public partial class Param
   {
-    public string Name { get; }
-    public Type ValueType { get; }
+    public string Name { get; protected set; }
+    public Type ValueType { get; protected set; }
     /// <summary>Declared as a variable of the script.</summary>
     public bool AutoDeclare { get; set; } = true;
     /// <summary>Declared with its own type rather than object.</summary>

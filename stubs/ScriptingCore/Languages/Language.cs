@@ -21,12 +21,14 @@ namespace Rhino.Runtime.Code.Languages
     LanguageStatus Status { get; }
     IDictionary<string, string> Templates { get; }
     Code CreateCode();
+    LanguageStoredLibrary CreateLibrary(Uri uri);
+    LanguageSourceLibrary CreateLibrary(string name);
   }
 
   public abstract class Language<TCode> : ILanguage, ISpecifiedLanguage where TCode : Code
   {
     public abstract LanguageIdentity Id { get; }
-    public abstract IRuntime Runtime { get; }
+    public virtual IRuntime Runtime { get; }
     public virtual ISupport Support { get; }
     public virtual LanguageCapabilities Capabilities { get; } = LanguageCapabilities.None;
     public virtual IEnumerable<ILanguageSpecifier> Specifiers => LanguageSpecifiers;

@@ -8,12 +8,14 @@ namespace Rhino.Runtime.Code.Languages
   /// A language pattern: taxon parts (developer, implementation, family; '*' matches any) and version parts (-1 matches any).
   /// A spec is "greater" than another when it names more parts, so sorting descending puts the most specific first.
   /// </summary>
+  [System.Text.Json.Serialization.JsonConverter(typeof(LanguageSpecJsonConverter))]
   public sealed class LanguageSpec : IEquatable<LanguageSpec>, IComparable<LanguageSpec>, IComparable
   {
     public static LanguageSpec Any { get; } = new LanguageSpec("*.*.*");
     public static LanguageSpec CSharp { get; } = new LanguageSpec("*.*.csharp");
     public static LanguageSpec VisualBasic { get; } = new LanguageSpec("*.*.visualbasic");
     public static LanguageSpec Python2 { get; } = new LanguageSpec("*.*.python", "2");
+    public static LanguageSpec Python3 { get; } = new LanguageSpec("*.*.python", "3");
 
     public LanguageTaxon Taxon { get; }
     public LanguageSpecVersion Version { get; }
@@ -78,6 +80,8 @@ namespace Rhino.Runtime.Code.Languages
     public static bool operator ==(LanguageSpec a, LanguageSpec b) => a is null ? b is null : a.Equals(b);
 
     public static bool operator !=(LanguageSpec a, LanguageSpec b) => !(a == b);
+
+    public static implicit operator LanguageSpec(LanguageIdentity id) => new LanguageSpec(id.Taxon, id.Version.ToString());
 
     public override string ToString() => Version.Specificity == 0 ? Taxon.ToString() : $"{Taxon}@{Version}";
   }

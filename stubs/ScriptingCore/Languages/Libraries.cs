@@ -16,6 +16,7 @@ namespace Rhino.Runtime.Code.Languages
     public string Title => System.IO.Path.GetFileName(Uri.LocalPath);
     public TextContainer Text { get; }
     public LanguageSpec LanguageSpec => LanguageSpec.Any;
+    public Guid EnvironId => Guid.Empty;
     public IEnumerable<Param> Inputs => Enumerable.Empty<Param>();
     public IEnumerable<Param> Outputs => Enumerable.Empty<Param>();
 
@@ -30,7 +31,10 @@ namespace Rhino.Runtime.Code.Languages
   {
     LanguageSpec LanguageSpec { get; }
     string Name { get; }
+    /// <summary>Where the library lives; in-memory libraries live at the runtime's base.</summary>
+    Uri Base { get; }
     IEnumerable<ICode> GetCodes();
+    LibraryEventFilter EventsFilter { get; set; }
     IEnumerable<CompileReference> GetReferences(LibraryBuildOptions options);
     IEnumerable<CompileSource> GetSources(LibraryBuildOptions options);
   }
@@ -41,6 +45,8 @@ namespace Rhino.Runtime.Code.Languages
     public LanguageSpec LanguageSpec { get; }
     public Uri Uri { get; }
     public string Name => System.IO.Path.GetFileName(Uri.LocalPath.TrimEnd('/', '\\'));
+    public Uri Base => Uri;
+    public LibraryEventFilter EventsFilter { get; set; }
 
     protected LanguageStoredLibrary(LanguageSpec languageSpec, Uri uri)
     {
@@ -65,6 +71,8 @@ namespace Rhino.Runtime.Code.Languages
 
     public LanguageSpec LanguageSpec { get; }
     public string Name { get; }
+    public Uri Base => RhinoCode.Base;
+    public LibraryEventFilter EventsFilter { get; set; }
 
     protected LanguageSourceLibrary(LanguageSpec languageSpec, string name)
     {
@@ -78,6 +86,8 @@ namespace Rhino.Runtime.Code.Languages
     }
 
     public IEnumerable<LibrarySourceEntry> GetCodes() => m_entries;
+
+    public void Add(ICode code) => m_entries.Add(new LibrarySourceEntry(code.Uri, code.Text));
 
     IEnumerable<ICode> ILanguageLibrary.GetCodes() => m_entries;
 

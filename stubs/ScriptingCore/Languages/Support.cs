@@ -35,7 +35,9 @@ namespace Rhino.Runtime.Code.Languages
 
   public sealed class CompleteOptions
   {
+    public bool? WordBased { get; set; }
     public bool? Snippets { get; set; }
+    public bool? Nested { get; set; }
   }
 
   public sealed class HoverOptions { }

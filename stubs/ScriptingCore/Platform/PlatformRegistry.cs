@@ -5,7 +5,7 @@ using Rhino.Runtime.Code.Execution;
 
 namespace Rhino.Runtime.Code.Platform
 {
-  public abstract class Platform
+  public abstract class Platform : IPlatform
   {
     public abstract IEnumerable<CompileReference> References { get; }
   }

@@ -25,11 +25,26 @@ namespace Rhino.Runtime.Code.Projects
     public Uri Uri { get; }
     public LanguageSpec LanguageSpec { get; }
 
-    public ProjectPath(Guid id, Uri uri, LanguageSpec languageSpec)
+    public bool ReadOnly { get; }
+    public bool ReadOnlyCollection { get; }
+
+    public ProjectPath(Guid id, Uri uri, bool readOnly = false, bool readOnlyCollection = false)
+      : this(id, uri, null, readOnly, readOnlyCollection) { }
+
+    public ProjectPath(Guid id, Uri uri, LanguageSpec languageSpec, bool readOnly = false, bool readOnlyCollection = false)
     {
       Id = id;
       Uri = uri;
       LanguageSpec = languageSpec ?? LanguageSpec.Any;
+      ReadOnly = readOnly;
+      ReadOnlyCollection = readOnlyCollection;
+    }
+
+    /// <summary>A path with nothing to report gives no diagnosis.</summary>
+    public virtual bool TryDiagnose(out Diagnostics.Diagnosis diagnosis)
+    {
+      diagnosis = null;
+      return false;
     }
   }
 }

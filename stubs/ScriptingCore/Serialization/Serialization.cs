@@ -18,7 +18,16 @@ namespace Rhino.Runtime.Code.Serialization
   {
     bool TryReadString(string key, out string value);
     bool TryReadDateTime(string key, out DateTime value);
-    bool TryReadArray<T>(out T[] values) where T : ISerializable, new();
+    bool TryReadArray<T>(out T[] values) where T : ISerializable;
+    bool TryReadArray<T>(string key, out T[] values);
+    bool TryRead<T>(string key, out T value);
+    bool TryReadInt32(string key, out int value);
+    bool TryReadGuid(string key, out Guid value);
+    bool TryReadBoolean(string key, out bool value);
+    bool TryReadEnum<T>(string key, out T value) where T : struct, Enum;
+    Guid ReadGuid(string key);
+    T Read<T>(string key);
+    DateTime ReadDateTime(string key);
   }
 
   public interface IWriter
@@ -26,5 +35,11 @@ namespace Rhino.Runtime.Code.Serialization
     void WriteString(string key, string value);
     void WriteDateTime(string key, DateTime value);
     void WriteArray<T>(IEnumerable<T> values) where T : ISerializable;
+    void WriteArray<T>(string key, IEnumerable<T> values);
+    void Write<T>(string key, T value);
+    void WriteInt32(string key, int value);
+    void WriteGuid(string key, Guid value);
+    void WriteBoolean(string key, bool value);
+    void WriteEnum<T>(string key, T value) where T : struct, Enum;
   }
 }

@@ -11,5 +11,11 @@ namespace Rhino.Runtime.Code.Storage
       Directory.CreateDirectory(path);
       return path;
     }
+
+    /// <summary>The local path of a file uri, otherwise the uri as text.</summary>
+    public static string ToPath(this System.Uri uri) => uri.IsAbsoluteUri && uri.IsFile ? uri.LocalPath : uri.OriginalString;
+
+    /// <summary>Uri equality that holds for two nulls.</summary>
+    public static bool TryEquals(this System.Uri uri, System.Uri other) => uri is null ? other is null : uri.Equals(other);
   }
 }

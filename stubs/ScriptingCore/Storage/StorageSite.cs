@@ -12,6 +12,9 @@ namespace Rhino.Runtime.Code.Storage
 
     protected StorageSite(string[] schemes) { m_schemes = schemes; }
 
+    /// <summary>A site of the schemes; the roots are the uris it starts browsing from (none are browsed here).</summary>
+    protected StorageSite(string[] schemes, Uri[] roots) : this(schemes) { }
+
     public abstract StorageSiteIdentity Id { get; }
     public abstract bool IsReadOnly { get; }
 

@@ -33,6 +33,8 @@ namespace Rhino.Runtime.Code.Storage
   {
     public StorageCharData(string text, Encoding encoding) : base((encoding ?? new UTF8Encoding(false)).GetBytes(text ?? string.Empty)) { }
 
+    public StorageCharData(string text) : this(text, null) { }
+
     public static string GetCharacters(StorageData data, Encoding encoding) => (encoding ?? Encoding.UTF8).GetString(data.Bytes);
   }
 
@@ -79,7 +81,7 @@ namespace Rhino.Runtime.Code.Storage
   }
 
   /// <summary>A file on this machine.</summary>
-  public sealed class FileStorage : Storage
+  public sealed partial class FileStorage : Storage
   {
     public override Uri Uri { get; protected set; }
 
@@ -109,5 +111,7 @@ namespace Rhino.Runtime.Code.Storage
     public Uri Uri { get; }
 
     public StorageSiteException(string message, Uri uri, Exception inner) : base(message, inner) { Uri = uri; }
+
+    public StorageSiteException(string message, Uri uri) : this(message, uri, null) { }
   }
 }

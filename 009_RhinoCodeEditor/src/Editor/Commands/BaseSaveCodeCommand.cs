@@ -25,7 +25,7 @@ abstract class BaseSaveCodeCommand : WithCodeWriteCommand
         var status = code.StoredStatus;
         if (saveAs)
         {
-            var site = rce.Options.StorageSite;
+            var site = rce.LaunchOptions.StorageSite;
             if (site is not null)
             {
                 try
@@ -51,7 +51,7 @@ abstract class BaseSaveCodeCommand : WithCodeWriteCommand
         }
         else if (status == StorageStatus.Unknown)
         {
-            var site = rce.Options.StorageSite;
+            var site = rce.LaunchOptions.StorageSite;
             if (site is not null)
             {
                 try

@@ -15,7 +15,7 @@ internal abstract class BrowserTrayShowCommand : WithInitCommand
         Tray = tray;
     }
 
-    public override void ExecuteWith(RCE rce)
+    public override async Task ExecuteWith(RCE rce)
     {
         // The browser is switched before it is made visible, so showing it displays this tray and
         // not the previous one.
@@ -60,7 +60,7 @@ internal class ShowExplorerTrayCommand : BrowserTrayShowCommand
     {
         base.UpdateState(rce);
         // The explorer is never offered when the editor is embedded.
-        Enabled &= !rce.Options.Embedded;
+        Enabled &= !rce.LaunchOptions.Embedded;
     }
 }
 
@@ -73,7 +73,7 @@ internal class ShowHelpTrayCommand : BrowserTrayShowCommand
         Description = rl.LocalizeString("Show help panel", 127);
     }
 
-    public override void ExecuteWith(RCE rce)
+    public override async Task ExecuteWith(RCE rce)
     {
         // Set base
         base.ExecuteWith(rce);
@@ -142,7 +142,7 @@ internal class ShowSearchTrayCommand : BrowserTrayShowCommand
         Description = rl.LocalizeString("Show search panel", 131);
     }
 
-    public override void ExecuteWith(RCE rce)
+    public override async Task ExecuteWith(RCE rce)
     {
         // Set base
         base.ExecuteWith(rce);

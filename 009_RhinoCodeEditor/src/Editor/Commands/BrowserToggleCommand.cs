@@ -20,7 +20,7 @@ sealed class BrowserToggleCommand : BaseCommand
     }
 
     /// <inheritdoc/>
-    public override void ExecuteWith(RCE rce)
+    public override async Task ExecuteWith(RCE rce)
     {
         rce.ActiveOptions.ShowBrowser = !rce.ActiveOptions.ShowBrowser;
     }

@@ -64,7 +64,7 @@ namespace RhinoCodeEditor.Editor.Commands
         public override CommandPromptItem CreatePromptItem()
             => new TargetCodeCommandPromptItem(this);
 
-        public override void ExecuteWith(RCE rce)
+        public override async Task ExecuteWith(RCE rce)
         {
             // Does nothing when there are no arguments or no template.
             if (Arguments is not null)

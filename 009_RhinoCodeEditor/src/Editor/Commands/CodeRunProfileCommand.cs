@@ -36,7 +36,7 @@ sealed class CodeRunProfileCommand : WithCodeExecutableCommand
         Description = _description;
     }
 
-    public override async void ExecuteWith(RCE rce)
+    public override async Task ExecuteWith(RCE rce)
     {
         var state = rce.ActiveState.ActiveCode;
 

@@ -18,7 +18,7 @@ internal class CodeOpenDebuggerCommand : BaseCommand
         Description = rl.LocalizeString("Open debugger window", 263);
     }
 
-    public override void ExecuteWith(RCE rce)
+    public override async Task ExecuteWith(RCE rce)
     {
         // With no active code, nothing opens.
         var code = rce.ActiveState.ActiveCode?.Code;
@@ -57,7 +57,7 @@ internal class CodeOpenProfilerCommand : BaseCommand
         Description = rl.LocalizeString("Open profiler window", 265);
     }
 
-    public override void ExecuteWith(RCE rce)
+    public override async Task ExecuteWith(RCE rce)
     {
         var code = rce.ActiveState.ActiveCode?.Code;
         if (code is not null)

@@ -19,7 +19,7 @@ namespace RhinoCodeEditor.Editor.Commands
             Description = Localization.LocalizeString("Search for text", 167);
         }
 
-        public override void ExecuteWith(RCE rce)
+        public override async Task ExecuteWith(RCE rce)
         {
             // No search is performed. The notice just repeats the command title.
             rce.NotifyWIP($"{Title}:");

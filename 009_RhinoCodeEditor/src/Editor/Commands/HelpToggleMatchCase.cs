@@ -17,7 +17,7 @@ namespace RhinoCodeEditor.Editor.Commands
       Description = "Toggle matching case in help panel".Localize();
     }
 
-    public override void ExecuteWith(RCE rce)
+    public override async Task ExecuteWith(RCE rce)
     {
       rce.Browser.Help.MatchCase = !rce.Browser.Help.MatchCase;
       // Highlight is set after the toggle so the button shows the value now in force.

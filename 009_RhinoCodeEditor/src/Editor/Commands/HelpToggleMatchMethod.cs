@@ -16,7 +16,7 @@ namespace RhinoCodeEditor.Editor.Commands
       Description = "Toggle including methods in search".Localize();
     }
 
-    public override void ExecuteWith(RCE rce)
+    public override async Task ExecuteWith(RCE rce)
     {
       // Toggle first, then highlight, so the button reflects the stored flag.
       rce.Browser.Help.MatchMethod = !rce.Browser.Help.MatchMethod;

@@ -17,7 +17,7 @@ namespace RhinoCodeEditor.Editor.Commands
       Description = "Toggle including properties in search".Localize();
     }
 
-    public override void ExecuteWith(RCE rce)
+    public override async Task ExecuteWith(RCE rce)
     {
       // Order matters: the highlight reads the flag after it has been flipped.
       rce.Browser.Help.MatchProperty = !rce.Browser.Help.MatchProperty;

@@ -19,7 +19,7 @@ namespace RhinoCodeEditor.Editor.Commands
             Description = "Open language status panel".Localize();
         }
 
-        public override void ExecuteWith(RCE rce)
+        public override async Task ExecuteWith(RCE rce)
         {
             LanguageStatusReporter.PromptStatus(rce, LanguageSpec.Any);
         }

@@ -15,7 +15,7 @@ namespace RhinoCodeEditor.Editor.Commands
       Description = "Open online scripting guides in browser".Localize();
     }
 
-    public override void ExecuteWith(RCE rce)
+    public override async Task ExecuteWith(RCE rce)
     {
       RCE.OpenUrl("https://developer.docs-portal.example/guides/scripting/");
     }

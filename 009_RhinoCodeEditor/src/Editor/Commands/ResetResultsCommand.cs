@@ -4,7 +4,7 @@ using RhinoCodeEditor.Attributes;
 using RhinoCodeEditor.Debugger;
 using RhinoCodeEditor.Debugger.Commands;
 
-using RCE = RhinoCodeEditor.RhinoCodeEditor;
+using RCE = RhinoCodeEditor.Editor.RCE;
 using RCDResetResultsCommand = RhinoCodeEditor.Debugger.Commands.ResetResultsCommand;
 
 namespace RhinoCodeEditor.Editor.Commands
@@ -15,7 +15,7 @@ namespace RhinoCodeEditor.Editor.Commands
 	[CommandId("rhinocode.editor.resetDebuggerResults", null, Keys.None, true, true)]
 	class ResetResultsCommand : WithRCDResultsCommand<RCDResetResultsCommand>
 	{
-		public override void ExecuteWith(RCE rce)
+		public override async Task ExecuteWith(RCE rce)
 		{
 			var code = rce.ActiveState.ActiveCode?.Code;
 			// Code without debug controls is skipped, so running this then does nothing.

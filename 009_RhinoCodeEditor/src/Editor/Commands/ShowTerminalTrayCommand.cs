@@ -6,7 +6,7 @@ using Rhino.UI;
 using RhinoCodeEditor.Attributes;
 using RhinoCodeEditor.Editor.Panels;
 
-using RCE = RhinoCodeEditor.RhinoCodeEditor;
+using RCE = RhinoCodeEditor.Editor.RCE;
 
 namespace RhinoCodeEditor.Editor.Commands
 {

@@ -17,7 +17,7 @@ namespace RhinoCodeEditor.Editor.Commands
             Description = Localization.LocalizeString("Enable/disable code folding", 187);
         }
 
-        public override void ExecuteWith(RCE rce)
+        public override async Task ExecuteWith(RCE rce)
         {
             // Flips folding between true and false. An unset (null) value stays null, so this
             // command never turns it on.

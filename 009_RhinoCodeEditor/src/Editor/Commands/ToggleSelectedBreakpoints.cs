@@ -25,7 +25,7 @@ namespace RhinoCodeEditor.Editor.Commands
       Description = "Toggle selected breakpoints".Localize();
     }
 
-    public override void ExecuteWith(RCE rce)
+    public override async Task ExecuteWith(RCE rce)
     {
       // Does nothing unless a breakpoint is selected and the active code exposes debug controls.
       if (rce.Console.Breakpoints.SelectedBreakpoint is { } breakpoint

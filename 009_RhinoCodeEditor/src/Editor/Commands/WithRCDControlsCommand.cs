@@ -1,6 +1,6 @@
 using RhinoCodeEditor.Debugger.Commands;
 
-using RCE = RhinoCodeEditor.RhinoCodeEditor;
+using RCE = RhinoCodeEditor.Editor.RCE;
 
 namespace RhinoCodeEditor.Editor.Commands
 {

@@ -2,7 +2,7 @@ using Rhino.Runtime.Code.Execution;
 
 using RhinoCodeEditor.Debugger.Commands;
 
-using RCE = RhinoCodeEditor.RhinoCodeEditor;
+using RCE = RhinoCodeEditor.Editor.RCE;
 
 namespace RhinoCodeEditor.Editor.Commands
 {

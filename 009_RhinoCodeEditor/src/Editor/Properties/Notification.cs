@@ -7,21 +7,23 @@ namespace RhinoCodeEditor.Editor.Properties;
 /// <summary>
 /// Represents a notification that is shown to the user in the control tray.
 /// </summary>
-internal sealed class Notification
+internal class Notification
 {
+  public static Notification Empty { get; } = new(string.Empty);
+
   /// <summary>
   /// Each notification gets its own id, so two with the same text stay distinct.
   /// </summary>
   public Guid Id { get; } = Guid.NewGuid();
   public string Message { get; }
-  public ControlTrayMessageKind NotificationKind { get; }
+  public ControlBoardMessageKind NotificationKind { get; }
   public bool AutoDismiss { get; }
   public CodeReference Reference { get; } = CodeReference.Empty;
   public Exception? Exception { get; }
 
   public Notification(
     string message,
-    ControlTrayMessageKind kind = ControlTrayMessageKind.Ok,
+    ControlBoardMessageKind kind = ControlBoardMessageKind.Ok,
     bool autoDismiss = true)
   {
     Message = message;
@@ -43,8 +45,8 @@ internal sealed class Notification
     Reference = reference;
     Exception = exception;
     NotificationKind = isPlatformError ?
-      ControlTrayMessageKind.PlatformError :
-      ControlTrayMessageKind.ScriptError;
+      ControlBoardMessageKind.PlatformError :
+      ControlBoardMessageKind.Error;
     AutoDismiss = false;
   }
 }

@@ -490,7 +490,7 @@ class EditorWindow : ISerializable
 
 class Style : IEquatable<Style>, ISerializable
 {
-    public EditorWindow Window { get; set; } = EditorWindow.Empty;
+    public WorkspaceEditorWindow Window { get; set; } = WorkspaceEditorWindow.Empty;
 
     public Style() { }
 
@@ -559,7 +559,7 @@ class Style : IEquatable<Style>, ISerializable
     /// <inheritdoc />
     public void Read(IReader reader)
     {
-        if (reader.TryRead<EditorWindow>("window", out var state))
+        if (reader.TryRead<WorkspaceEditorWindow>("window", out var state))
         {
             Window = state;
         }
@@ -570,7 +570,7 @@ class Style : IEquatable<Style>, ISerializable
     {
         // Compared by value through EditorWindow equality, so a window with all-zero values is not
         // written either.
-        if (Window != EditorWindow.Empty)
+        if (Window != WorkspaceEditorWindow.Empty)
         {
             writer.Write("window", Window);
         }

@@ -329,7 +329,7 @@ internal abstract class BaseExplorerTray : BaseBrowserLibraryTray<ILibrary, ILib
         var isOk = false;
 
         // Get site
-        var site = rce.Options.StorageSite;
+        var site = rce.LaunchOptions.StorageSite;
         // Verify that directory exists
         if (site is not null && site.Exists(directory))
         {

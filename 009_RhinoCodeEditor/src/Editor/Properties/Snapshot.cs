@@ -1,0 +1,60 @@
+using Rhino.Runtime.Code;
+using Rhino.Runtime.Code.Languages;
+using Rhino.Runtime.Code.Serialization;
+
+namespace RhinoCodeEditor.Editor.Properties;
+
+/// <summary>
+/// An open code as a workspace keeps it: its uri, title, language and text.
+/// </summary>
+internal sealed class Snapshot : IEquatable<Snapshot>, ISerializable
+{
+  public Uri? Uri { get; private set; }
+  public string Title { get; private set; } = string.Empty;
+  public LanguageSpec LanguageSpec { get; private set; } = LanguageSpec.Any;
+  public string Text { get; private set; } = string.Empty;
+
+  [DataConstructor]
+  public Snapshot()
+  {
+  }
+
+  public Snapshot(Code code)
+  {
+    Uri = code.Uri;
+    Title = code.Title;
+    LanguageSpec = code.LanguageSpec;
+    Text = code.Text.ToString();
+  }
+
+  public bool Equals(Snapshot? other) =>
+    other is not null && Uri == other.Uri && Title == other.Title &&
+    LanguageSpec.Equals(other.LanguageSpec) && Text == other.Text;
+
+  public override bool Equals(object? obj) => Equals(obj as Snapshot);
+
+  public override int GetHashCode() => (Uri, Title, LanguageSpec, Text).GetHashCode();
+
+  public override string ToString() => Title;
+
+  public void Read(IReader reader)
+  {
+    if (reader.TryReadString("uri", out var uri))
+      Uri = uri.ToUri();
+    if (reader.TryReadString("title", out var title))
+      Title = title;
+    if (reader.TryRead<LanguageSpec>("languageSpec", out var spec))
+      LanguageSpec = spec;
+    if (reader.TryReadString("text", out var text))
+      Text = text;
+  }
+
+  public void Write(IWriter writer)
+  {
+    if (Uri is not null)
+      writer.WriteString("uri", Uri.AbsoluteUri);
+    writer.WriteString("title", Title);
+    writer.Write("languageSpec", LanguageSpec);
+    writer.WriteString("text", Text);
+  }
+}

@@ -1,0 +1,41 @@
+// Stands in for the scripting runtime code's storage and build check: the storage a code is loaded from, and a build that reports its diagnosis.
+using System;
+using Rhino.Runtime.Code.Diagnostics;
+using Rhino.Runtime.Code.Execution;
+using Rhino.Runtime.Code.Storage;
+
+namespace Rhino.Runtime.Code
+{
+  public abstract partial class Code
+  {
+    public const string DefaultTitle = "Untitled";
+
+    public IStorage Storage { get; private set; }
+    public bool HasStorage => Storage is not null;
+    public Guid EnvironId { get; set; }
+
+    /// <summary>Takes the storage's uri, title and text.</summary>
+    public void Load(IStorage storage)
+    {
+      Storage = storage;
+      Uri = storage.Uri;
+      Title = storage.Title;
+      Text.Set(StorageCharData.GetCharacters(storage.Load().Data, null));
+    }
+
+    public bool TryBuild(RunContext context, out Diagnosis diagnosis)
+    {
+      try
+      {
+        Build(context);
+        diagnosis = Diagnosis.Empty;
+        return true;
+      }
+      catch (CompileException ex)
+      {
+        diagnosis = ex.Diagnosis;
+        return false;
+      }
+    }
+  }
+}

@@ -1,0 +1,57 @@
+// Stands in for the scripting runtime's source library: the codes a storage site holds under a base uri, for one language spec.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Runtime.Code.Storage;
+
+namespace Rhino.Runtime.Code.Languages
+{
+  [Flags]
+  public enum LibraryEventFilter
+  {
+    None = 0,
+    CodeAdded = 1,
+  }
+
+  public abstract class SourceLibrary
+  {
+    public Uri Base { get; set; }
+    public LanguageSpec LanguageSpec { get; set; }
+
+    protected SourceLibrary(Uri basePath, LanguageSpec languageSpec)
+    {
+      Base = basePath;
+      LanguageSpec = languageSpec;
+    }
+
+    public IEnumerable<ICode> GetCodes() =>
+      RhinoCode.StorageSites.TryQuerySites(Base, LanguageSpec, out var library) ? library.GetCodes() : Enumerable.Empty<ICode>();
+  }
+
+  public static class LanguageQueries
+  {
+    /// <summary>The language's own spec (its taxon and version).</summary>
+    public static bool TryQuerySpecs(this ILanguage language, Execution.SourceCode code, out LanguageSpec spec)
+    {
+      spec = language.Id;
+      return true;
+    }
+
+    public static ILanguage OfIdentity(this LanguageRegistry registry, LanguageIdentity identity) =>
+      registry.FirstOrDefault(l => l.Id.Taxon == identity.Taxon && l.Id.Version == identity.Version);
+
+    /// <summary>
+    /// The spec of a source: by its uri's extension when asked to and it has one, else by a "#! spec" first line; Any when
+    /// neither names a language.
+    /// </summary>
+    public static LanguageSpec QuerySpec(this LanguageRegistry registry, Execution.SourceCode code, bool byUri = false)
+    {
+      if (byUri && code.Uri is not null && registry.SpecOfExtension(code.Uri.GetEndpointExt()) is { } byExtension)
+        return byExtension;
+      var first = (code.Text ?? string.Empty).Split('\n')[0].Trim();
+      if (first.StartsWith("#!") && LanguageSpec.TryParse(first.Substring(2).Trim(), out var spec))
+        return spec;
+      return LanguageSpec.Any;
+    }
+  }
+}

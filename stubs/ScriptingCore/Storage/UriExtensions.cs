@@ -1,0 +1,23 @@
+// Stands in for the scripting runtime's uri helpers: relative uris and the extension of a uri's last segment.
+using System;
+using System.IO;
+
+namespace Rhino.Runtime.Code.Storage
+{
+  public static class UriExtensions
+  {
+    /// <summary>The uri relative to this one, unescaped ("shared/a b.txt"); a uri on another root stays as it is.</summary>
+    public static Uri GetRelativeUri(this Uri baseUri, Uri uri)
+    {
+      Uri relative = baseUri.MakeRelativeUri(uri);
+      return relative.IsAbsoluteUri ? relative : new Uri(Uri.UnescapeDataString(relative.OriginalString), UriKind.Relative);
+    }
+
+    /// <summary>The extension of the uri's last segment with its dot (".py"), or empty.</summary>
+    public static string GetEndpointExt(this Uri uri)
+    {
+      string path = uri.IsAbsoluteUri ? Uri.UnescapeDataString(uri.AbsolutePath) : uri.OriginalString;
+      return Path.GetExtension(path.TrimEnd('/'));
+    }
+  }
+}
