@@ -1,4 +1,4 @@
-// Stands in for the scripting runtime code's storage and build check: the storage a code is loaded from, and a build that reports its diagnosis.
+// Stands in for the scripting runtime's code storage and build check: the storage a code is loaded from, and a build that reports its diagnosis.
 using System;
 using Rhino.Runtime.Code.Diagnostics;
 using Rhino.Runtime.Code.Execution;

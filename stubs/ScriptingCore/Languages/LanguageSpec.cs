@@ -9,7 +9,7 @@ namespace Rhino.Runtime.Code.Languages
   /// A spec is "greater" than another when it names more parts, so sorting descending puts the most specific first.
   /// </summary>
   [System.Text.Json.Serialization.JsonConverter(typeof(LanguageSpecJsonConverter))]
-  public sealed class LanguageSpec : IEquatable<LanguageSpec>, IComparable<LanguageSpec>, IComparable
+  public class LanguageSpec : IEquatable<LanguageSpec>, IComparable<LanguageSpec>, IComparable
   {
     public static LanguageSpec Any { get; } = new LanguageSpec("*.*.*");
     public static LanguageSpec CSharp { get; } = new LanguageSpec("*.*.csharp");
@@ -80,8 +80,6 @@ namespace Rhino.Runtime.Code.Languages
     public static bool operator ==(LanguageSpec a, LanguageSpec b) => a is null ? b is null : a.Equals(b);
 
     public static bool operator !=(LanguageSpec a, LanguageSpec b) => !(a == b);
-
-    public static implicit operator LanguageSpec(LanguageIdentity id) => new LanguageSpec(id.Taxon, id.Version.ToString());
 
     public override string ToString() => Version.Specificity == 0 ? Taxon.ToString() : $"{Taxon}@{Version}";
   }
@@ -162,13 +160,14 @@ namespace Rhino.Runtime.Code.Languages
     public override string ToString() => string.Join(".", Parts.Where(p => p != -1));
   }
 
-  public sealed class LanguageIdentity
+  /// <summary>A registered language's exact identity; callers use it as the spec that names only that language.</summary>
+  public sealed class LanguageIdentity : LanguageSpec
   {
     public string Name { get; }
-    public string Taxon { get; }
-    public Version Version { get; }
+    public new string Taxon { get; }
+    public new Version Version { get; }
 
-    public LanguageIdentity(string name, string taxon, Version version)
+    public LanguageIdentity(string name, string taxon, Version version) : base(taxon, version?.ToString())
     {
       Name = name;
       Taxon = taxon;
