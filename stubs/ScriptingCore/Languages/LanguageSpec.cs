@@ -27,7 +27,7 @@ namespace Rhino.Runtime.Code.Languages
     }
 
     /// <summary>
-    /// Reads "taxon[-version]" ("python-3", "mcneel.ironpython.python-2.7", "*.*.csharp"); a taxon of fewer than three
+    /// Reads "taxon[-version]" ("python-3", "vendor.ironpython.python-2.7", "*.*.csharp"); a taxon of fewer than three
     /// parts names the family, then the implementation, from the right.
     /// </summary>
     public static bool TryParse(string text, out LanguageSpec spec)
