@@ -28,3 +28,5 @@ global using Snapshot = RhinoCodeEditor.Editor.Properties.Snapshot;
 global using Notification = RhinoCodeEditor.Editor.Properties.Notification;
 global using ErrorNotification = RhinoCodeEditor.Editor.Properties.ErrorNotification;
 global using RunErrorNotification = RhinoCodeEditor.Editor.Properties.RunErrorNotification;
+// The storage change notices (StorageChangedEventArgs, StorageChangeKind) the editor state reads.
+global using Rhino.Runtime.Code.Storage.Local;

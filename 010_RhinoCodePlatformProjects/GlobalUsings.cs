@@ -5,3 +5,5 @@ global using System;
 global using System.Collections.Generic;
 global using System.IO;
 global using System.Linq;
+// Rhino3DProject.cs and the builder read paths and texts as uris (ToUri) and folders (ToDirectoryPath) without importing the runtime's text helpers.
+global using Rhino.Runtime.Code.Text;

@@ -13,7 +13,7 @@ namespace RhinoCodeEditor
         public CodeEditorOptions.Host EditorHost { get; }
         public LanguageSpec LanguageSpec { get; }
         public IStorageSite StorageSite { get; }
-        public Guid DebugControlsPlatform { get; }
+        public Rhino.Runtime.Code.Platform.PlatformIdentity DebugControlsPlatform { get; }
         public bool Embedded { get; }
         public bool MinimizeOnExecute { get; }
         public bool RecordUndoOnExecute { get; } = true;

@@ -30,7 +30,7 @@ namespace RhinoCodeEditor
         public Host EditorHost { get; set; }
         public LanguageSpec LanguageSpec { get; set; } = LanguageSpec.Any;
         public IStorageSite StorageSite { get; set; }
-        public Guid DebugControlsPlatform { get; set; }
+        public Rhino.Runtime.Code.Platform.PlatformIdentity DebugControlsPlatform { get; set; }
         public bool Embedded { get; set; }
         public bool PlatformWriteOutputs { get; set; } = true;
         public bool PlatformWriteErrors { get; set; } = true;

@@ -613,6 +613,8 @@ namespace RhinoCodePlatform.GH
     private ILanguageLibrary? _library;
 
     protected abstract Script CreateScript(Uri uri);
+    public abstract bool WriteLibrary(GH_IO.Serialization.GH_IWriter writer);
+    public abstract bool ReadLibrary(GH_IO.Serialization.GH_IReader reader);
 
     public string Name { get => Uri.GetEndpointTitleNoSeparator(); }
     public Uri Uri { get => Base; protected set => Base = value; }

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using Rhino.Runtime.Code.Diagnostics;
 using Rhino.Runtime.Code.Environments;
 using Rhino.Runtime.Code.Execution;
+using Rhino.Runtime.Code.Execution.Debugging;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Text;
 
@@ -36,7 +37,7 @@ namespace Rhino.Runtime.Code
   {
     int? m_lastExitCode;
 
-    public Guid Id { get; } = Guid.NewGuid();
+    public Guid Id { get; internal set; } = Guid.NewGuid();
     public Uri Uri { get; set; }
     public string Title { get; set; }
     public ILanguage Language { get; }
@@ -47,7 +48,17 @@ namespace Rhino.Runtime.Code
     public ParamSet Outputs { get; } = new ParamSet();
     public ICollection<CompileReference> References { get; } = new List<CompileReference>();
     public CodeLibraries Libraries { get; } = new CodeLibraries();
-    public IDebugControls DebugControls { get; } = new DebugControls();
+    IDebugControls m_debugControls = new DebugControls();
+    public IDebugControls DebugControls
+    {
+      get => m_debugControls;
+      set
+      {
+        var previous = m_debugControls;
+        m_debugControls = value;
+        OnDebugControlsSet(previous);
+      }
+    }
     public bool HasDebugControls => DebugControls is not null;
     protected IThisCode This => this;
 
@@ -59,6 +70,8 @@ namespace Rhino.Runtime.Code
       Language = language;
       Uri = new Uri("memory:///" + Id);
       Text = new TextContainer(string.Empty, () => GetReferencedSources()) { Owner = this };
+      Inputs.Owner = this;
+      Outputs.Owner = this;
     }
 
     public PackageSpecs QueryPackageSpecs() => new PackageSpecs();

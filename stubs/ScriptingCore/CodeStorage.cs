@@ -17,10 +17,14 @@ namespace Rhino.Runtime.Code
     /// <summary>Takes the storage's uri, title and text.</summary>
     public void Load(IStorage storage)
     {
+      var previous = Storage;
       Storage = storage;
       Uri = storage.Uri;
       Title = storage.Title;
       Text.Set(StorageCharData.GetCharacters(storage.Load().Data, null));
+      m_storedText = Text;
+      if (!ReferenceEquals(previous, storage))
+        OnStorageSet(new CodeStorageSetEventArgs(previous));
     }
 
     public bool TryBuild(RunContext context, out Diagnosis diagnosis)
@@ -29,11 +33,13 @@ namespace Rhino.Runtime.Code
       {
         Build(context);
         diagnosis = Diagnosis.Empty;
+        DiagnosticsOfCode.Clear();
         return true;
       }
       catch (CompileException ex)
       {
         diagnosis = ex.Diagnosis;
+        DiagnosticsOfCode.Set(diagnosis);
         return false;
       }
     }

@@ -87,6 +87,10 @@ namespace Rhino.Runtime.Code
 
     public void Error(string message) => Write("ERROR", message);
 
+    public void Debug(string message) => Write("DEBUG", message);
+
+    public void Trace(string message) => Write("TRACE", message);
+
     static void Write(string level, string message)
     {
       System.Diagnostics.Trace.WriteLine($"{level} {message}");

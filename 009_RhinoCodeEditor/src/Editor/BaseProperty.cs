@@ -37,6 +37,15 @@ abstract class BaseProperty<TScope, TChange> : IProperty<TScope, TChange>
     return new Transaction(() => _silents--);
   }
 
+  /// <summary>
+  /// Makes the change and raises it once.
+  /// </summary>
+  protected void TriggerWith(Action change)
+  {
+    change();
+    Trigger();
+  }
+
   public void Trigger()
   {
     if (_silents > 0)

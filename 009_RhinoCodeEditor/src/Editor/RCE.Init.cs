@@ -1,5 +1,6 @@
 using RhinoCodeEditor.Themes;
 using Rhino.Runtime.Code.Platform;
+using System.Text.Json;
 
 namespace RhinoCodeEditor.Editor
 {

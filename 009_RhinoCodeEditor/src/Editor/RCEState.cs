@@ -584,7 +584,7 @@ namespace RhinoCodeEditor.Editor
 
 		private void SetEditOrIdleState()
 		{
-			CurrentState = _codeStates.Count > 0 ? EditorState.EditingCode : EditorState.Idle;
+			CurrentState = _codeStates.Count > 0 ? EditorState.EditingCode : EditorState.Idling;
 		}
 		#endregion
 
@@ -648,7 +648,7 @@ namespace RhinoCodeEditor.Editor
 
 		public ConsoleTray ActiveConsole
 		{
-			get => m_workspace.State.ConsoleTray;
+			get => m_workspace.State.ConsoleTray.GetValueOrDefault();
 			set
 			{
 				_change.ActiveConsoleChanged = true;
@@ -962,7 +962,7 @@ namespace RhinoCodeEditor.Editor
 		#endregion
 
 		#region Workspace
-		public bool HasRecentCodes => m_workspace.RecentCodes.Count > 0;
+		public bool HasRecentCodes => m_workspace.RecentCodes.Count() > 0;
 
 		public IEnumerable<RecentCode> GetRecentCodes() => m_workspace.RecentCodes.ToArray();
 

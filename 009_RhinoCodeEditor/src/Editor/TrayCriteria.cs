@@ -137,6 +137,17 @@ sealed class SearchTrayCriteria : TextSearchCriteria, IEquatable<SearchTrayCrite
     return candidate.SearchTerm.Length == 0 || candidate.TryGetRegex(out _);
   }
 
+  /// <summary>
+  /// The same search, whatever the replace term.
+  /// </summary>
+  public bool IsSameSearchAs(SearchTrayCriteria? other) =>
+    other is not null &&
+    SearchTerm == other.SearchTerm &&
+    IsCaseSensitive == other.IsCaseSensitive &&
+    IsRegex == other.IsRegex &&
+    IsWholeWord == other.IsWholeWord &&
+    IsActiveScriptOnly == other.IsActiveScriptOnly;
+
   public bool Equals(SearchTrayCriteria? other) =>
     other is not null &&
     SearchTerm == other.SearchTerm &&

@@ -170,7 +170,7 @@ sealed class MarkdownEditorContext: EditContext<Panel>, IEditContextPreview
     }
   }
 
-  private void OnCodeTextChanged(Rhino.Runtime.Code.Code _)
+  private void OnCodeTextChanged(Rhino.Runtime.Code.Code _, Rhino.Runtime.Code.Code.TextChangedArgs __)
   {
     SetText(Code.Text);
   }

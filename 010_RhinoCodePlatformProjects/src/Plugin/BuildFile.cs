@@ -1,7 +1,6 @@
 using System;
 
 using Rhino.Runtime.Code;
-using Rhino.Runtime.Code.Collections;
 using Rhino.Runtime.Code.Storage;
 
 namespace RhinoCodePlatform.Projects.Plugin;

@@ -328,7 +328,7 @@ namespace RhinoCodePlatform.Projects.Plugin
             }
             else
             {
-                if (Rhino3DProject.TryGetLanguageIcon(m_buildInfo.Target.Host.Version, script.LanguageSpec, out var bmpIcDefault))
+                if (Rhino3DProject.TryGetLanguageIcon(m_buildInfo.Target.Host.Version, script.LanguageSpec, out Bitmap bmpIcDefault))
                 {
                     content = content.Replace("[[COMPONENT-ICON]]", Rhino3DProject.EncryptData(bmpIcDefault.Bytes));
                 }

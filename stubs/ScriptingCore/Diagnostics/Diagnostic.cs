@@ -31,6 +31,12 @@ namespace Rhino.Runtime.Code.Diagnostics
 
     public CodeReference(Uri uri, int line, int column) : this(uri, new TextPosition(line, column)) { }
 
+    /// <summary>True when the reference points into the code at the uri.</summary>
+    public bool References(Uri uri) => Uri is not null && Uri == uri;
+
+    /// <summary>Opens the code at the reference's uri.</summary>
+    public bool TryCreateCode(out Code code) => CodeExtensions.TryCreateCode(Uri, out code);
+
     public override string ToString() => $"{Uri} {Position}";
   }
 

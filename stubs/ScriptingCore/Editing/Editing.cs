@@ -72,8 +72,12 @@ namespace Rhino.Runtime.Code.Editing
   public sealed class EditorContextOpenCodeArgs : EventArgs
   {
     public Uri Uri { get; }
+    /// <summary>The source a link in the editor asks to open as a new code, when it names one.</summary>
+    public Execution.SourceCode Template { get; }
 
     public EditorContextOpenCodeArgs(Uri uri) { Uri = uri; }
+
+    public EditorContextOpenCodeArgs(Execution.SourceCode template) : this(template.Uri) { Template = template; }
   }
 
   public interface IEditor<TCode> where TCode : Code

@@ -77,9 +77,10 @@ namespace Rhino.Runtime.Code.Environments
     }
 
     /// <summary>Installed packages are kept; there is no feed to install others from.</summary>
-    public string AddPackage(PackageSpec spec)
+    public NuGetInstalledPackage AddPackage(PackageSpec spec)
     {
-      return GetPackagePath(spec.Id, spec.Version) ?? throw new EnvironException($"Package {spec} is not installed and no package source can be reached");
+      var path = GetPackagePath(spec.Id, spec.Version) ?? throw new EnvironException($"Package {spec} is not installed and no package source can be reached");
+      return new NuGetInstalledPackage(spec.Id, path);
     }
 
     /// <summary>Unpacks a package file into the folder unless a package of its id and version is there.</summary>

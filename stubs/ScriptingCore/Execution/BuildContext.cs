@@ -49,6 +49,11 @@ namespace Rhino.Runtime.Code.Execution
 
   public sealed class LibraryBuildOptions : BuildOptions
   {
+    /// <summary>The folder built libraries are written to.</summary>
+    public string BuildPath { get; set; } = System.IO.Path.GetTempPath();
+
+    public LibraryBuildOptions(BuildKind kind) : base(kind) { }
+
     public LibraryBuildOptions(BuildOptions options) : base(options.BuildKind)
     {
       foreach (var guard in options.CompileGuards)
@@ -81,7 +86,17 @@ namespace Rhino.Runtime.Code.Execution
     public bool RestorePackages { get; set; }
     public bool AllowDocumentUndo { get; set; }
 
+    /// <summary>Whether a debug run breaks at its start and at an error.</summary>
+    public bool AutoBreak { get; }
+    public bool AutoErrorBreak { get; }
+
     public RunContext() : this("Run") { }
+
+    public RunContext(bool autoBreak, bool autoErrorBreak) : this()
+    {
+      AutoBreak = autoBreak;
+      AutoErrorBreak = autoErrorBreak;
+    }
 
     public RunContext(string name) : this(name, BuildKind.Release) { }
 

@@ -27,12 +27,28 @@ namespace Rhino.Runtime.Code.Execution
   {
     readonly List<Param> m_params = new List<Param>();
 
-    public void Add(Param param) => m_params.Add(param);
+    /// <summary>The code the parameters belong to, handed to Changed.</summary>
+    internal Code Owner { get; set; }
+
+    public event Action<Code> Changed;
+
+    public void Add(Param param)
+    {
+      m_params.Add(param);
+      Changed?.Invoke(Owner);
+    }
+
+    public void Add(IEnumerable<Param> parameters)
+    {
+      m_params.AddRange(parameters);
+      Changed?.Invoke(Owner);
+    }
 
     public void Set(IEnumerable<Param> parameters)
     {
       m_params.Clear();
       m_params.AddRange(parameters);
+      Changed?.Invoke(Owner);
     }
 
     public IEnumerator<Param> GetEnumerator() => m_params.GetEnumerator();

@@ -1,4 +1,4 @@
-// Stands in for the scripting runtime's execution tracing: trace events of a running code and the debug controls that record them.
+// Stands in for the scripting runtime's execution tracing: trace events of a running code and the tracers that record them.
 using System;
 using System.Collections.Generic;
 
@@ -23,6 +23,7 @@ namespace Rhino.Runtime.Code.Execution
     public int LineNumber { get; }
     public ExecEvent Event { get; }
     public IReadOnlyList<(string Name, object Value)> Variables { get; }
+    public Diagnostics.CodeReference Reference => new Diagnostics.CodeReference(Uri, LineNumber, 0);
 
     public ExecFrame(Guid id, Uri uri, int lineNumber, ExecEvent execEvent, IReadOnlyList<(string, object)> variables)
     {
@@ -38,35 +39,5 @@ namespace Rhino.Runtime.Code.Execution
   {
     void Trace(ExecFrame frame);
     void TraceCatch(Guid id, Uri uri, Exception exception);
-  }
-
-  public interface IDebugControls : IExecTracer
-  {
-    void Reset();
-  }
-
-  /// <summary>Debug controls that keep every frame traced since the last reset.</summary>
-  public sealed class DebugControls : IDebugControls
-  {
-    readonly List<ExecFrame> m_frames = new List<ExecFrame>();
-
-    public IReadOnlyList<ExecFrame> Frames
-    {
-      get { lock (m_frames) return m_frames.ToArray(); }
-    }
-
-    public void Trace(ExecFrame frame)
-    {
-      lock (m_frames)
-        m_frames.Add(frame);
-    }
-
-    public void TraceCatch(Guid id, Uri uri, Exception exception) { }
-
-    public void Reset()
-    {
-      lock (m_frames)
-        m_frames.Clear();
-    }
   }
 }

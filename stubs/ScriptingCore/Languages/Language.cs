@@ -5,11 +5,20 @@ using Rhino.Runtime.Code.Environments;
 
 namespace Rhino.Runtime.Code.Languages
 {
-  [Flags]
-  public enum LanguageCapabilities
+  /// <summary>Whether a language's codes run, and how the editor treats them.</summary>
+  public sealed class LanguageCapabilities
   {
-    None = 0,
-    ExecutableText = 1,
+    public static LanguageCapabilities None { get; } = new LanguageCapabilities(false, Editing.EditorKind.Inaccessible);
+    public static LanguageCapabilities ExecutableText { get; } = new LanguageCapabilities(true, Editing.EditorKind.RequireEditing);
+
+    public bool CanExecute { get; }
+    public Editing.EditorKind EditorKind { get; }
+
+    LanguageCapabilities(bool canExecute, Editing.EditorKind editorKind)
+    {
+      CanExecute = canExecute;
+      EditorKind = editorKind;
+    }
   }
 
   public interface ILanguage
@@ -25,7 +34,7 @@ namespace Rhino.Runtime.Code.Languages
     LanguageSourceLibrary CreateLibrary(string name);
   }
 
-  public abstract class Language<TCode> : ILanguage, ISpecifiedLanguage where TCode : Code
+  public abstract class Language<TCode> : ILanguage, ISpecifiedLanguage, IEditingLanguage where TCode : Code
   {
     public abstract LanguageIdentity Id { get; }
     public virtual IRuntime Runtime { get; }
@@ -35,9 +44,11 @@ namespace Rhino.Runtime.Code.Languages
     public virtual ILanguageSpecifier[] LanguageSpecifiers { get; } = Array.Empty<ILanguageSpecifier>();
     public virtual Editing.IEditorSupport<TCode> EditorSupport { get; }
     public virtual Editing.IEditor<TCode> Editor { get; }
-    public LanguageStatus Status { get; } = new LanguageStatus();
+    public LanguageStatus Status { get; }
     public IDictionary<string, string> Templates { get; } = new Dictionary<string, string>();
     public virtual IEnvirons Environs { get; } = new LanguageEnvirons();
+
+    protected Language() { Status = new LanguageStatus(this); }
 
     public abstract TCode CreateCode();
 
@@ -47,7 +58,16 @@ namespace Rhino.Runtime.Code.Languages
 
     public virtual LanguageSourceLibrary CreateLibrary(string name) => throw new NotSupportedException();
 
+    Editing.IEditContext<TControl> IEditingLanguage.Edit<TControl>(Code code, Editing.EditorTheme theme) =>
+      (Editor ?? throw new NotSupportedException($"{Id.Name} has no editor of its own")).CreateContext<TControl>((TCode)code, EditorSupport, Editing.EditContextOptions.Default, theme);
+
     public override string ToString() => Id.ToString();
+  }
+
+  /// <summary>A language whose codes can open in the language's own editor.</summary>
+  internal interface IEditingLanguage
+  {
+    Editing.IEditContext<TControl> Edit<TControl>(Code code, Editing.EditorTheme theme);
   }
 
   /// <summary>The environments a language's code can use.</summary>

@@ -45,6 +45,50 @@ namespace Rhino.Runtime.Code.Languages
         return m_languages.Where(l => spec.Matches(l.Id)).OrderByDescending(l => l.Id.Version).FirstOrDefault();
     }
 
+    public LanguageRegistryEntryQuery QueryRegistered() => new LanguageRegistryEntryQuery(this);
+
+    public LanguageRegistryEntryQuery WherePasses(LanguageSpec spec) => QueryRegistered().WherePasses(l => spec.Matches(l.Id));
+
+    public LanguageRegistryEntryQuery WherePasses(System.Func<ILanguage, bool> filter) => QueryRegistered().WherePasses(filter);
+
+    /// <summary>A language is loaded once registered; the responder hears that each spec's loading is complete.</summary>
+    public void WaitLoadComplete(LanguageSpec spec, LanguageQueryResponder responder = null) =>
+      responder?.LoadProgressChanged(new LanguageLoadProgressReport(spec, LanguageLoadPhase.Complete, 1f, string.Empty));
+
+    public void WaitLoadComplete(IEnumerable<LanguageSpec> specs, LanguageQueryResponder responder = null)
+    {
+      foreach (var spec in specs)
+        WaitLoadComplete(spec, responder);
+    }
+
+    /// <summary>Completes when every language matching the spec has ended its start; the responder hears each status change.</summary>
+    public System.Threading.Tasks.Task WaitStatusCompleteAsync(LanguageSpec spec, LanguageQueryResponder responder = null)
+    {
+      var waits = new List<System.Threading.Tasks.Task>();
+      foreach (var language in WherePasses(spec))
+      {
+        var done = new System.Threading.Tasks.TaskCompletionSource<bool>();
+        System.Action<ILanguage, ProgressChangedEventArgs> changed = null;
+        changed = (l, args) =>
+        {
+          responder?.StatusChanged(l, args);
+          if (language.Status.IsComplete)
+          {
+            language.Status.StatusChanged -= changed;
+            done.TrySetResult(true);
+          }
+        };
+        language.Status.StatusChanged += changed;
+        if (language.Status.IsComplete)
+        {
+          language.Status.StatusChanged -= changed;
+          done.TrySetResult(true);
+        }
+        waits.Add(done.Task);
+      }
+      return System.Threading.Tasks.Task.WhenAll(waits);
+    }
+
     public IEnumerator<ILanguage> GetEnumerator()
     {
       lock (m_languages)

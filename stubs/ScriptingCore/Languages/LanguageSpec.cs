@@ -9,7 +9,7 @@ namespace Rhino.Runtime.Code.Languages
   /// A spec is "greater" than another when it names more parts, so sorting descending puts the most specific first.
   /// </summary>
   [System.Text.Json.Serialization.JsonConverter(typeof(LanguageSpecJsonConverter))]
-  public class LanguageSpec : IEquatable<LanguageSpec>, IComparable<LanguageSpec>, IComparable
+  public partial class LanguageSpec : IEquatable<LanguageSpec>, IComparable<LanguageSpec>, IComparable
   {
     public static LanguageSpec Any { get; } = new LanguageSpec("*.*.*");
     public static LanguageSpec CSharp { get; } = new LanguageSpec("*.*.csharp");
@@ -57,7 +57,7 @@ namespace Rhino.Runtime.Code.Languages
     }
 
     /// <summary>True when the two patterns can name the same language: each taxon and version part is equal or a wildcard on either side.</summary>
-    public bool Matches(LanguageSpec other) => other is not null && Taxon.Matches(other.Taxon) && Version.Matches(other.Version);
+    public virtual bool Matches(LanguageSpec other) => other is not null && Taxon.Matches(other.Taxon) && Version.Matches(other.Version);
 
     public int CompareTo(LanguageSpec other)
     {
@@ -82,6 +82,9 @@ namespace Rhino.Runtime.Code.Languages
     public static bool operator !=(LanguageSpec a, LanguageSpec b) => !(a == b);
 
     public override string ToString() => Version.Specificity == 0 ? Taxon.ToString() : $"{Taxon}@{Version}";
+
+    /// <summary>A title to show: the name of the latest registered language the spec matches, else its family.</summary>
+    public virtual string GetTitle() => RhinoCode.Languages.QueryLatest(this)?.Id.Name ?? Taxon.Family;
   }
 
   public sealed class LanguageTaxon : IEquatable<LanguageTaxon>
@@ -173,6 +176,8 @@ namespace Rhino.Runtime.Code.Languages
       Taxon = taxon;
       Version = version;
     }
+
+    public override string GetTitle() => Name;
 
     public override string ToString() => $"{Taxon}@{Version}";
   }

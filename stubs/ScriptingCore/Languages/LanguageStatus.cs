@@ -6,12 +6,22 @@ namespace Rhino.Runtime.Code.Languages
 {
   public sealed class LanguageStatus
   {
+    readonly ILanguage m_language;
+
+    public LanguageStatus() { }
+
+    public LanguageStatus(ILanguage language) { m_language = language; }
+
+    /// <summary>Raised with the language at each step and at the end of its start.</summary>
+    public event Action<ILanguage, ProgressChangedEventArgs> StatusChanged;
+
     public string Message { get; private set; } = string.Empty;
     public float Progress { get; private set; }
     /// <summary>The status as it stands now.</summary>
     public LanguageStatus CurrentState => this;
     public bool IsComplete { get; private set; }
     public Diagnostic Error { get; private set; }
+    public bool IsErrored => Error is not null;
     public QueryYesNo Query { get; private set; }
 
     public bool IsReady => IsComplete && Error is null;
@@ -20,6 +30,7 @@ namespace Rhino.Runtime.Code.Languages
     {
       Message = message;
       Progress = progress;
+      StatusChanged?.Invoke(m_language, new ProgressChangedEventArgs());
     }
 
     public void BeginQuery(QueryYesNo query)
@@ -32,6 +43,7 @@ namespace Rhino.Runtime.Code.Languages
       Query = null;
       Progress = 1f;
       IsComplete = true;
+      StatusChanged?.Invoke(m_language, new ProgressChangedEventArgs());
     }
 
     public void EndInit(string message, Diagnostic error)

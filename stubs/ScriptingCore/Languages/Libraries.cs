@@ -118,6 +118,12 @@ namespace Rhino.Runtime.Code.Languages
     /// <summary>The references the libraries bring to a build.</summary>
     public IEnumerable<CompileReference> Build(LibraryBuildOptions options) => m_libraries.SelectMany(l => l.GetReferences(options)).ToArray();
 
+    public void Set(IEnumerable<ILanguageLibrary> libraries)
+    {
+      m_libraries.Clear();
+      m_libraries.AddRange(libraries);
+    }
+
     public IEnumerator<ILanguageLibrary> GetEnumerator() => m_libraries.GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

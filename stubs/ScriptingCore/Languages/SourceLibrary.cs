@@ -6,13 +6,6 @@ using Rhino.Runtime.Code.Storage;
 
 namespace Rhino.Runtime.Code.Languages
 {
-  [Flags]
-  public enum LibraryEventFilter
-  {
-    None = 0,
-    CodeAdded = 1,
-  }
-
   public abstract class SourceLibrary
   {
     public Uri Base { get; set; }

@@ -33,7 +33,7 @@ namespace Rhino.Runtime.Code.Languages
     public SupportRequest(SynchronizationContext context) { Context = context; }
   }
 
-  public sealed class CompleteOptions
+  public sealed record CompleteOptions
   {
     public bool? WordBased { get; set; }
     public bool? Snippets { get; set; }

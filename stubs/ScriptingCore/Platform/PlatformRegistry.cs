@@ -8,17 +8,61 @@ namespace Rhino.Runtime.Code.Platform
   public abstract class Platform : IPlatform
   {
     public abstract IEnumerable<CompileReference> References { get; }
+
+    public abstract PlatformIdentity Id { get; }
+    public PlatformStatus Status { get; } = new PlatformStatus();
+
+    public event System.Action<IPlatform, PlatfromErrorArgs> Errored;
+    public event System.Action<IPlatform> Unloaded;
+
+    public abstract Execution.Debugging.IDebugControls CreateDebugControls();
+    public abstract void Pause(PauseContext context);
+    public abstract void Resume();
+
+    protected void OnErrored(PlatfromErrorArgs args) => Errored?.Invoke(this, args);
+
+    protected void OnUnloaded() => Unloaded?.Invoke(this);
   }
 
-  public sealed class PlatformRegistry
+  public sealed class PlatformRegistry : IEnumerable<IPlatform>
   {
     readonly List<Platform> m_platforms = new List<Platform>();
+
+    public event System.Action<IPlatform> Registered;
 
     public void Register(Platform platform)
     {
       lock (m_platforms)
         m_platforms.Add(platform);
+      Registered?.Invoke(platform);
     }
+
+    public IEnumerable<IPlatform> WherePasses(System.Func<IPlatform, bool> filter) => this.Where(filter).ToArray();
+
+    /// <summary>The registered platform of the identity's taxon with the highest version, or null.</summary>
+    public IPlatform QueryLatest(PlatformIdentity id) =>
+      this.Where(p => string.Equals(p.Id.Taxon, id?.Taxon, System.StringComparison.OrdinalIgnoreCase)).OrderByDescending(p => p.Id.Version).FirstOrDefault();
+
+    /// <summary>Asks every platform to hold until resumed (the editor restoring packages, for example).</summary>
+    public void Pause(PauseContext context)
+    {
+      foreach (var platform in this)
+        platform.Pause(context);
+    }
+
+    public void Resume()
+    {
+      foreach (var platform in this)
+        platform.Resume();
+    }
+
+    public IEnumerator<IPlatform> GetEnumerator()
+    {
+      lock (m_platforms)
+        return m_platforms.ToList<IPlatform>().GetEnumerator();
+    }
+
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
     /// <summary>The path of a library the platforms ship (a native library, for example), looked for beside the running program.</summary>
     public bool TryGetAssemblyPath(string name, out string path)

@@ -17,6 +17,24 @@ namespace Rhino.Runtime.Code.Projects
       m_libraries = new HashSet<ILanguageLibrary>(libraries);
     }
 
+    public event System.Action<ProjectLibraries, ProjectLibrariesChangedEventArgs> Changed;
+
+    /// <summary>While on, the libraries raise Changed.</summary>
+    public bool Events { get; set; }
+    public LibraryEventFilter EventsFilter { get; set; }
+
+    public void Add(ILanguageLibrary library)
+    {
+      m_libraries.Add(library);
+      OnChanged();
+    }
+
+    protected void OnChanged()
+    {
+      if (Events)
+        Changed?.Invoke(this, new ProjectLibrariesChangedEventArgs());
+    }
+
     public IEnumerator<ILanguageLibrary> GetEnumerator() => m_libraries.GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

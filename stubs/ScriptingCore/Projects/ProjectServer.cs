@@ -10,19 +10,19 @@ namespace Rhino.Runtime.Code.Projects
 {
   public sealed class ProjectServerIdentity
   {
-    public string Title { get; }
+    public string Name { get; }
     public string Id { get; }
 
-    public ProjectServerIdentity(string title, string id)
+    public ProjectServerIdentity(string name, string id)
     {
-      Title = title;
+      Name = name;
       Id = id;
     }
 
     public override string ToString() => Id;
   }
 
-  public abstract class ProjectServer
+  public abstract class ProjectServer : IProjectServer
   {
     public abstract ProjectServerIdentity Id { get; }
     public abstract IPlatform Platform { get; }
@@ -42,7 +42,7 @@ namespace Rhino.Runtime.Code.Projects
     public abstract bool TryInvoke(string endpoint, InvokeContext context);
   }
 
-  public sealed class ProjectServerRegistry
+  public sealed class ProjectServerRegistry : IEnumerable<IProjectServer>
   {
     readonly List<ProjectServer> m_servers = new List<ProjectServer>();
 
@@ -55,5 +55,12 @@ namespace Rhino.Runtime.Code.Projects
     }
 
     public IEnumerable<ProjectServer> Query() => m_servers.ToArray();
+
+    /// <summary>The arguments every server gives codes of the spec.</summary>
+    public IEnumerable<Param> GetArguments(LanguageSpec languageSpec) => Query().SelectMany(s => s.GetArguments(languageSpec)).ToArray();
+
+    public IEnumerator<IProjectServer> GetEnumerator() => Query().GetEnumerator();
+
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
   }
 }

@@ -85,7 +85,7 @@ namespace Rhino.Runtime.Code.Projects
   }
 
   /// <summary>What a project builds for and where it publishes; the build path is where build outputs go.</summary>
-  public class ProjectSettings
+  public partial class ProjectSettings
   {
     public ProjectBuildTarget BuildTarget { get; set; }
     public ProjectPublishTarget PublishTarget { get; set; }
@@ -110,10 +110,14 @@ namespace Rhino.Runtime.Code.Projects
   public class ProjectException : Exception
   {
     public ProjectException(string message) : base(message) { }
+
+    public ProjectException(string message, Exception inner) : base(message, inner) { }
   }
 
   public class ProjectBuildException : ProjectException
   {
     public ProjectBuildException(string message) : base(message) { }
+
+    public ProjectBuildException(string message, Exception inner) : base(message, inner) { }
   }
 }

@@ -16,6 +16,22 @@ namespace Rhino.Runtime.Code.Projects
 {
   public interface IProject : ILibrary
   {
+    Guid Id { get; }
+    ProjectIdentity Identity { get; }
+    IProjectServer Server { get; }
+    Storage.StorageStatus StoredStatus { get; }
+    ProjectLibraries Libraries { get; }
+    ProjectResources Resources { get; }
+    bool HasStorage { get; }
+    Storage.IStorage Storage { get; }
+
+    event Action<ILibrary> Changed;
+    event Action<IProject, ProjectLibrariesSetEventArgs> LibrariesSet;
+    event Action<IProject, ProjectResourcesSetEventArgs> ResourcesSet;
+    event Action<IProject, ProjectStorageSetEventArgs> StorageSet;
+
+    System.Collections.Generic.IEnumerable<LanguageSpec> QueryLanguageSpecs();
+    bool ContainsCode(ICode code);
   }
 
   /// <summary>A path of a project, known by its id.</summary>

@@ -26,6 +26,10 @@ namespace Rhino.Runtime.Code.Serialization
     bool TryReadBoolean(string key, out bool value);
     bool TryReadEnum<T>(string key, out T value) where T : struct, Enum;
     Guid ReadGuid(string key);
+    int ReadInt32(string key);
+    /// <summary>The one unnamed string of an object written by <see cref="IWriter.WriteString(string)"/>.</summary>
+    string ReadString();
+    T[] ReadArray<T>(string key);
     T Read<T>(string key);
     DateTime ReadDateTime(string key);
   }
@@ -33,8 +37,10 @@ namespace Rhino.Runtime.Code.Serialization
   public interface IWriter
   {
     void WriteString(string key, string value);
+    /// <summary>An object's one unnamed string.</summary>
+    void WriteString(string value);
     void WriteDateTime(string key, DateTime value);
-    void WriteArray<T>(IEnumerable<T> values) where T : ISerializable;
+    void WriteArray<T>(IEnumerable<T> values);
     void WriteArray<T>(string key, IEnumerable<T> values);
     void Write<T>(string key, T value);
     void WriteInt32(string key, int value);

@@ -9,9 +9,7 @@ namespace Rhino.Runtime.Code.Storage
   {
     FileSystemWatcher m_watcher;
 
-    public event EventHandler<StorageChangedEventArgs> Changed;
-
-    public bool Events
+    public override bool Events
     {
       get => m_watcher is not null;
       set
@@ -21,7 +19,7 @@ namespace Rhino.Runtime.Code.Storage
         if (value)
         {
           m_watcher = new FileSystemWatcher(Path.GetDirectoryName(Uri.LocalPath), Path.GetFileName(Uri.LocalPath));
-          m_watcher.Changed += (_, _) => Changed?.Invoke(this, new StorageChangedEventArgs(Uri));
+          m_watcher.Changed += (_, _) => OnChanged(new StorageChangedEventArgs(Uri, StorageChangeKind.Textual));
           m_watcher.EnableRaisingEvents = true;
         }
         else

@@ -32,6 +32,11 @@ namespace Rhino.Runtime.Code.Storage
 
     bool IStorageSite.CanOpen(Uri uri) => Handles(uri);
 
+    IStorage IStorageSite.CreateStorage(Uri uri) => Load(uri);
+
+    /// <summary>The site's dialogs over the parent (the theme is left to the dialogs).</summary>
+    public IStorageSiteContext<TControl> Open<TControl>(TControl parent, StorageSiteTheme theme) => CreateContext(parent, StorageSiteContextTheme.Empty);
+
     IStorageSiteLibrary IStorageSite.Query(Uri uri, LanguageSpec languageSpec) => Query(uri, languageSpec);
 
     bool IStorageSite.Exists(Uri uri) => Exists(uri);

@@ -14,14 +14,29 @@ namespace Rhino.Runtime.Code.Storage
 
   public interface IStorageSite
   {
+    StorageSiteIdentity Id { get; }
     bool CanOpen(Uri uri);
     IStorageSiteLibrary Query(Uri uri, LanguageSpec languageSpec);
     bool Exists(Uri uri);
+    /// <summary>The storage object of the uri (nothing is read yet), or null.</summary>
+    IStorage CreateStorage(Uri uri);
+    /// <summary>The control types the site's dialogs open over.</summary>
+    Type[] GetContextTypes();
+    IStorageSiteContext<TControl> Open<TControl>(TControl parent, StorageSiteTheme theme);
   }
 
   /// <summary>Files and folders on this machine; a folder's codes are its files.</summary>
   public sealed class LocalStorageSite : IStorageSite
   {
+    public StorageSiteIdentity Id { get; } = new StorageSiteIdentity("Local Files", "local");
+
+    public IStorage CreateStorage(Uri uri) => CanOpen(uri) ? new FileStorage(uri) : null;
+
+    /// <summary>The site has no dialogs of its own.</summary>
+    public Type[] GetContextTypes() => Type.EmptyTypes;
+
+    public IStorageSiteContext<TControl> Open<TControl>(TControl parent, StorageSiteTheme theme) => throw new NotSupportedException();
+
     public bool CanOpen(Uri uri) => uri.IsAbsoluteUri && uri.IsFile;
 
     public bool Exists(Uri uri) => CanOpen(uri) && (File.Exists(uri.LocalPath) || Directory.Exists(uri.LocalPath));
@@ -46,11 +61,20 @@ namespace Rhino.Runtime.Code.Storage
     }
   }
 
-  public sealed class StorageSiteRegistry
+  public sealed class StorageSiteRegistry : IEnumerable<IStorageSite>
   {
     readonly List<IStorageSite> m_sites = new List<IStorageSite> { new LocalStorageSite() };
 
     public IEnumerable<IStorageSite> OfUri(Uri uri) => m_sites.Where(s => s.CanOpen(uri)).ToArray();
+
+    /// <summary>The sites whose dialogs open over a TParent.</summary>
+    public IEnumerable<IStorageSite> WhereCanOpen<TParent>() => m_sites.Where(s => s.GetContextTypes().Contains(typeof(TParent))).ToArray();
+
+    public IStorage CreateStorage(Uri uri) => OfUri(uri).Select(s => s.CreateStorage(uri)).FirstOrDefault(s => s is not null);
+
+    public IEnumerator<IStorageSite> GetEnumerator() => m_sites.ToList().GetEnumerator();
+
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
     public void Register(IStorageSite site) => m_sites.Add(site);
 

@@ -19,7 +19,7 @@ namespace Rhino.Runtime.Code.Storage
     public override string ToString() => $"{Name} ({Id})";
   }
 
-  public class StorageData
+  public partial class StorageData
   {
     public static StorageData Empty { get; } = new StorageData(Array.Empty<byte>());
 
@@ -29,7 +29,7 @@ namespace Rhino.Runtime.Code.Storage
   }
 
   /// <summary>Storage bytes read as text (UTF-8 unless told otherwise).</summary>
-  public sealed class StorageCharData : StorageData
+  public sealed partial class StorageCharData : StorageData
   {
     public StorageCharData(string text, Encoding encoding) : base((encoding ?? new UTF8Encoding(false)).GetBytes(text ?? string.Empty)) { }
 
@@ -58,6 +58,9 @@ namespace Rhino.Runtime.Code.Storage
     bool IsReadOnly { get; }
     StorageState Load();
     void Store(StorageData data);
+    /// <summary>Raised while Events is on.</summary>
+    event Local.StorageChangedEventHandler Changed;
+    bool Events { get; set; }
   }
 
   public abstract class Storage : IStorage
@@ -67,6 +70,13 @@ namespace Rhino.Runtime.Code.Storage
     public bool IsReadOnly { get; protected set; }
 
     public StorageState Load() => new StorageState(Uri, LoadData());
+
+    public event Local.StorageChangedEventHandler Changed;
+
+    /// <summary>A storage that does not watch its source raises no changes.</summary>
+    public virtual bool Events { get; set; }
+
+    protected void OnChanged(Local.StorageChangedEventArgs args) => Changed?.Invoke(this, args);
 
     public void Store(StorageData data)
     {

@@ -9,33 +9,42 @@ namespace Rhino.Runtime.Code.Text
 {
   public sealed class TextContainer
   {
-    readonly Func<IEnumerable<SourceCode>> m_references;
     string m_text = string.Empty;
+    bool m_readOnly;
 
-    public bool IsReadOnly { get; set; }
+    public bool IsReadOnly
+    {
+      get => m_readOnly;
+      set
+      {
+        m_readOnly = value;
+        ReadOnlySet?.Invoke(Owner, new Code.TextReadOnlySetEventArgs());
+      }
+    }
     public TransformerStack Transformers { get; } = new TransformerStack();
     public CodeTransformOptions TransformOptions { get; } = new CodeTransformOptions();
 
     /// <summary>The sources other codes add to this one (load lines).</summary>
-    public IEnumerable<SourceCode> References => m_references();
+    public SourceCodeReferences References { get; }
 
     public TextContainer(string text) : this(text, Enumerable.Empty<SourceCode>) { }
 
     internal TextContainer(string text, Func<IEnumerable<SourceCode>> references)
     {
       m_text = text ?? string.Empty;
-      m_references = references;
+      References = new SourceCodeReferences(references);
     }
 
     /// <summary>The code this text belongs to, handed to Changed.</summary>
     internal Code Owner { get; set; }
 
-    public event Action<Code> Changed;
+    public event Action<Code, Code.TextChangedArgs> Changed;
+    public event Action<Code, Code.TextReadOnlySetEventArgs> ReadOnlySet;
 
     public void Set(string text)
     {
       m_text = text ?? string.Empty;
-      Changed?.Invoke(Owner);
+      Changed?.Invoke(Owner, new Code.TextChangedArgs());
     }
 
     public ExecSpecs GetExecSpecs() => new ExecSpecs(m_text);

@@ -81,5 +81,7 @@ namespace Rhino.Runtime.Code.Text
     {
       return Uri.TryCreate(path, UriKind.RelativeOrAbsolute, out var uri) ? uri : null;
     }
+
+    public static Uri ToUri(this string path, UriKind kind) => Uri.TryCreate(path, kind, out var uri) ? uri : null;
   }
 }

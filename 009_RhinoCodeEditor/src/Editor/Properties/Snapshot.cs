@@ -27,6 +27,25 @@ internal sealed class Snapshot : IEquatable<Snapshot>, ISerializable
     Text = code.Text.ToString();
   }
 
+  /// <summary>
+  /// A code of the latest registered language the spec matches, back on its storage when that
+  /// still exists, with the text the snapshot kept and the editor's debug controls.
+  /// </summary>
+  public Code CreateCode(Rhino.Runtime.Code.Execution.Debugging.IDebugControls debugControls)
+  {
+    var language = RhinoCode.Languages.QueryLatest(LanguageSpec)
+      ?? throw new Rhino.Runtime.Code.Registry.LanguageMissingException(LanguageSpec);
+    var code = language.CreateCode();
+    if (Uri is not null && RhinoCode.StorageSites.Exists(Uri) && RhinoCode.StorageSites.CreateStorage(Uri) is { } storage)
+      code.Load(storage);
+    else if (Uri is not null)
+      code.Uri = Uri;
+    code.Title = Title;
+    code.Text.Set(Text);
+    code.DebugControls = debugControls;
+    return code;
+  }
+
   public bool Equals(Snapshot? other) =>
     other is not null && Uri == other.Uri && Title == other.Title &&
     LanguageSpec.Equals(other.LanguageSpec) && Text == other.Text;

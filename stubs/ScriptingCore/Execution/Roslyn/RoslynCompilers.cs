@@ -67,7 +67,7 @@ namespace Rhino.Runtime.Code.Execution.Roslyn
     }
   }
 
-  public sealed class CSharpCompileRequest : CompileRequest
+  public sealed partial class CSharpCompileRequest : CompileRequest
   {
     public CS.LanguageVersion LanguageVersion { get; }
     public bool AllowUnsafe { get; }
@@ -101,7 +101,7 @@ namespace Rhino.Runtime.Code.Execution.Roslyn
     public CompileSource GetCompileSource() => new CompileSource(m_text, "AssemblyInfo.cs");
   }
 
-  public static class CSharpCompiler
+  public static partial class CSharpCompiler
   {
     public static CodeAssemblyInfo CreateCodeAssemblyInfo(Guid id, string assemblyFileName, Version version, Guid sourceId)
     {

@@ -1,0 +1,19 @@
+using System;
+using Grasshopper.Kernel;
+
+namespace RhinoCodePlatform.Rhino3D.Projects.Plugin.GH
+{
+  public sealed class ProjectComponent_/*[[COMPONENT-CLASS]]*/ : ProjectComponent_Base
+  {
+    public ProjectComponent_/*[[COMPONENT-CLASS]]*/()
+      : base("[[COMPONENT-DATA]]", "[[COMPONENT-ICON]]", "[[COMPONENT-NAME]]", "[[COMPONENT-NICKNAME]]", "[[COMPONENT-DESCRIPTION]]", "[[COMPONENT-CATEGORY]]", "[[COMPONENT-SUBCATEGORY]]")
+    {
+    }
+
+    public override Guid ComponentGuid => new Guid("[[COMPONENT-ID]]");
+
+    public override GH_Exposure Exposure => GH_Exposure./*[[COMPONENT-EXPOSURE]]*/;
+
+    public override bool Obsolete => /*[[COMPONENT-OBSOLETE]]*/;
+  }
+}

@@ -1,0 +1,11 @@
+// Stands in for the scripting runtime's editor kinds: how a language's codes are edited.
+namespace Rhino.Runtime.Code.Editing
+{
+  public enum EditorKind
+  {
+    Inaccessible,
+    RequireEditing,
+    SelfEditing,
+    CodeEditor,
+  }
+}

@@ -1,0 +1,13 @@
+// Stands in for the scripting runtime's library event filter: which changes of a library raise its events.
+using System;
+
+namespace Rhino.Runtime.Code
+{
+  [Flags]
+  public enum LibraryEventFilter
+  {
+    None = 0,
+    CodeAdded = 1,
+    Add = 2,
+  }
+}

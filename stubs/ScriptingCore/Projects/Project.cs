@@ -1,0 +1,138 @@
+// Stands in for the scripting runtime's project: codes, identity, settings, libraries and resources, stored in a file through the project's own read and write.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Rhino.Runtime.Code.Languages;
+using Rhino.Runtime.Code.Serialization;
+using Rhino.Runtime.Code.Storage;
+
+namespace Rhino.Runtime.Code.Projects
+{
+  /// <summary>What a project's write is told besides the state it writes over.</summary>
+  public sealed class StorableSerializerContext { }
+
+  public class ProjectReadOnlyStorageException : Exception
+  {
+    public IStorageFilter Filter { get; }
+
+    public ProjectReadOnlyStorageException(IStorageFilter filter, string message) : base(message) { Filter = filter; }
+  }
+
+  public abstract class Project<TCode, TPath, TIdentity, TSettings, TLibraries, TResources> : IProject, ISerializable
+    where TCode : ProjectCode
+    where TPath : ProjectPath
+    where TIdentity : ProjectIdentity, new()
+    where TSettings : ProjectSettings, new()
+    where TLibraries : ProjectLibraries, new()
+    where TResources : IEnumerable<ProjectResource>, ISerializable, new()
+  {
+    protected HashSet<TCode> m_codes = new HashSet<TCode>();
+
+    public Guid Id { get; protected set; } = Guid.NewGuid();
+    public virtual TIdentity Identity { get; protected set; } = new TIdentity();
+    public virtual TSettings Settings { get; protected set; } = new TSettings();
+    public TLibraries Libraries { get; protected set; } = new TLibraries();
+    public TResources Resources { get; protected set; } = new TResources();
+
+    public IProjectServer Server { get; set; }
+    public IStorage Storage { get; private set; }
+    public bool HasStorage => Storage is not null;
+    public StorageStatus StoredStatus { get; private set; } = StorageStatus.None;
+
+    /// <summary>The folder of the project file; relative resources sit under it.</summary>
+    public Uri Base => Storage?.Uri.GetParentUri() ?? RhinoCode.Base;
+    public LanguageSpec LanguageSpec => LanguageSpec.Any;
+
+    ProjectIdentity IProject.Identity => Identity;
+    ProjectLibraries IProject.Libraries => Libraries;
+    ProjectResources IProject.Resources => Resources as ProjectResources;
+
+    public event Action<ILibrary> Changed;
+    public event Action<IProject, ProjectLibrariesSetEventArgs> LibrariesSet;
+    public event Action<IProject, ProjectResourcesSetEventArgs> ResourcesSet;
+    public event Action<IProject, ProjectStorageSetEventArgs> StorageSet;
+
+    protected Project() { }
+
+    protected Project(Guid id) { Id = id; }
+
+    protected Project(Guid id, IEnumerable<TCode> codes) : this(id) { m_codes = new HashSet<TCode>(codes); }
+
+    protected abstract TCode CreateCode(ICode code);
+    protected abstract TPath CreatePath(Uri uri);
+
+    public IEnumerable<TCode> GetCodes() => m_codes.ToArray();
+
+    IEnumerable<ICode> IStorageSiteLibrary.GetCodes() => GetCodes().Select(c => (ICode)c.CreateCode());
+
+    public void Add(TCode code)
+    {
+      m_codes.Add(code);
+      Changed?.Invoke(this);
+    }
+
+    /// <summary>Adds a code of the project's own kind made from a runtime code.</summary>
+    public TCode Add(ICode code)
+    {
+      var projectCode = CreateCode(code);
+      Add(projectCode);
+      return projectCode;
+    }
+
+    public IEnumerable<LanguageSpec> QueryLanguageSpecs() => m_codes.Select(c => c.LanguageSpec).Distinct();
+
+    public virtual bool ContainsCode(ICode code) => m_codes.Any(c => c.EqualsUri(code));
+
+    public abstract void Build(Host host, ProjectBuildTarget target, IProgress<ProgressReport> progress);
+    public abstract void Publish(Host host, ProjectPublishTarget target, IProgress<ProgressReport> progress);
+
+    /// <summary>Reads the project from the storage, which it then stores to.</summary>
+    public void Load(IStorage storage)
+    {
+      var previous = Storage;
+      Read(storage.Load());
+      Storage = storage;
+      StoredStatus = StorageStatus.Stored;
+      StorageSet?.Invoke(this, new ProjectStorageSetEventArgs(previous));
+    }
+
+    public void Store() => Store(Storage ?? throw new InvalidOperationException("Project has no storage"));
+
+    /// <summary>Writes the project to the storage; a read-only storage filter of the project's server refuses it.</summary>
+    public void Store(IStorage storage)
+    {
+      if ((Server as ProjectServer)?.StorageFilters.OfType<StorageExtensionFilter>().FirstOrDefault(f => f.IsReadOnly && f.Matches(storage.Uri)) is { } filter)
+        throw CreateReadOnlyFilterException(filter);
+
+      storage.Store(Write(new StorageState(storage.Uri, StorageData.Empty), new StorableSerializerContext()));
+      Storage = storage;
+      StoredStatus = StorageStatus.Stored;
+    }
+
+    protected abstract StorageData Write(StorageState currentState, StorableSerializerContext context);
+    protected abstract void Read(StorageState currentState);
+
+    protected virtual ProjectReadOnlyStorageException CreateReadOnlyFilterException(IStorageFilter filter) =>
+      new ProjectReadOnlyStorageException(filter, $"Can not write {filter.Description}");
+
+    public virtual void Read(IReader reader)
+    {
+      if (reader.TryReadGuid("id", out var id)) Id = id;
+      if (reader.TryRead<TIdentity>("identity", out var identity)) Identity = identity;
+      if (reader.TryRead<TSettings>("settings", out var settings)) Settings = settings;
+      if (reader.TryRead<TLibraries>("libraries", out var libraries)) Libraries = libraries;
+      if (reader.TryRead<TResources>("resources", out var resources)) Resources = resources;
+      if (reader.TryReadArray<TCode>("codes", out var codes)) m_codes = new HashSet<TCode>(codes);
+    }
+
+    public virtual void Write(IWriter writer)
+    {
+      writer.WriteGuid("id", Id);
+      writer.Write("identity", Identity);
+      writer.Write("settings", Settings);
+      writer.Write("libraries", Libraries);
+      writer.Write("resources", Resources);
+      writer.WriteArray("codes", m_codes);
+    }
+  }
+}
