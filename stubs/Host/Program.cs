@@ -65,12 +65,12 @@ namespace Host
         Load(Assembly.LoadFrom(Path.Combine(folder, name)));
       foreach (var name in NodeEditorAssemblies)
         NodeEditor.Load(Assembly.LoadFrom(Path.Combine(folder, name)));
-      // The host's own commands (Import, NodeSolve, NodeUpgrade).
+      // The host's own commands (Import, LoadPlugIn, NodeSolve, NodeUpgrade).
       Load(typeof(Program).Assembly);
     }
 
     // Creates each plug-in and calls its load hook, then makes one instance of each command.
-    static void Load(Assembly assembly)
+    internal static void Load(Assembly assembly)
     {
       var onLoad = typeof(PlugIn).GetMethod("OnLoad", BindingFlags.Instance | BindingFlags.NonPublic);
       foreach (var type in assembly.GetTypes())

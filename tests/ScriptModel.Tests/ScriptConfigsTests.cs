@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using Rhino.Runtime.Code;
 using RhinoCodePlatform.GH;
@@ -8,32 +9,60 @@ using Xunit;
 
 namespace ScriptModel.Tests
 {
+  static class TestDirectory
+  {
+    // Runs before any test: ScriptConfigs fixes its file from the runtime's directory when first used, by whichever test.
+    [ModuleInitializer]
+    internal static void Set()
+    {
+      RhinoCode.Directory = Path.Combine(Path.GetTempPath(), "scriptmodel-" + Guid.NewGuid().ToString("N"));
+      Directory.CreateDirectory(RhinoCode.Directory);
+    }
+  }
+
   public class ScriptConfigsTests
   {
     const string Schema = "https://files.teltera.com/schemas/rhinocode/component.schema.v1.json";
 
     static bool WaitFor(Func<bool> condition)
     {
+      // The condition runs once a try (a write must not run twice).
       var watch = Stopwatch.StartNew();
-      while (!condition() && watch.Elapsed < TimeSpan.FromSeconds(10))
+      do
+      {
+        if (condition())
+          return true;
         Thread.Sleep(50);
-      return condition();
+      }
+      while (watch.Elapsed < TimeSpan.FromSeconds(10));
+      return false;
     }
 
     static void Write(string file, string text)
     {
-      File.WriteAllText(file, text);
+      // The configs may be reading the file for the previous change: the write waits its turn.
+      Assert.True(WaitFor(() => TryWrite(file, text)));
       // Give the change notice time to arrive (and be read) before the next write.
       Thread.Sleep(1500);
+    }
+
+    static bool TryWrite(string file, string text)
+    {
+      try
+      {
+        File.WriteAllText(file, text);
+        return true;
+      }
+      catch (IOException)
+      {
+        return false;
+      }
     }
 
     [Fact]
     public void ConfigsAreReadOnlyFromTheExactSchema()
     {
-      var dir = Path.Combine(Path.GetTempPath(), "scriptconfigs-" + Guid.NewGuid().ToString("N"));
-      Directory.CreateDirectory(dir);
-      RhinoCode.Directory = dir;
-      var file = Path.Combine(dir, "component.json");
+      var file = Path.Combine(RhinoCode.Directory, "component.json");
 
       // The first use creates an empty component.json in the runtime's directory; Save writes the schema and configs there.
       Assert.True(ScriptConfigs.Current.OpenConsoleOnEdit);
@@ -50,7 +79,7 @@ namespace ScriptModel.Tests
       Assert.True(ScriptConfigs.Current.OpenConsoleOnEdit);
 
       // The exact schema replaces them.
-      File.WriteAllText(file, "{ \"$schema\": \"" + Schema + "\", \"configs\": { \"openConsoleOnEdit\": false, \"defaultLanguage\": \"*.*.python@3\" } }");
+      Assert.True(WaitFor(() => TryWrite(file, "{ \"$schema\": \"" + Schema + "\", \"configs\": { \"openConsoleOnEdit\": false, \"defaultLanguage\": \"*.*.python@3\" } }")));
       Assert.True(WaitFor(() => !ScriptConfigs.Current.OpenConsoleOnEdit));
       Assert.False(ScriptConfigs.Current.CloseEditorOnSave);
       Assert.Equal("*.*.python@3", ScriptConfigs.Current.DefaultLanguage.ToString());

@@ -7,5 +7,6 @@ namespace RhinoCodeEditor.Editor;
 enum CommandsScope : ulong
 {
   None = 0,
-  Any = 0x00000000000000FF
+  Any = 0x00000000000000FF,
+  Editor = Any
 }

@@ -13,5 +13,9 @@ enum OptionsScope : ulong
   Any = 0x00000000000000FF,
   EditingOptions = 0x0000000000000001,
   EditorOptions = 0x0000000000000002,
-  LayoutOptions = 0x0000000000000004
+  LayoutOptions = 0x0000000000000004,
+  /// <summary>
+  /// The editor window follows the layout options (its splitters show the browser and console).
+  /// </summary>
+  Editor = LayoutOptions
 }

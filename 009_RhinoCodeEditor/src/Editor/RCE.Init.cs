@@ -42,7 +42,10 @@ namespace RhinoCodeEditor.Editor
       InitLayout();
       InitLayoutEvents();
 
-      foreach (var control in Children.OfType<BindableWidget>())
+      // The form itself and every panel and tray, shown or not: the content is set only once the
+      // first state update picks the editor or the language panel.
+      InitBindings(this);
+      foreach (var control in GetLayoutControls())
         InitBindings(control);
       UpdateBindings();
 
@@ -64,6 +67,16 @@ namespace RhinoCodeEditor.Editor
       EnableBindings = true;
       _isInitd.SetResult(true);
       ActiveState.Refresh();
+    }
+
+    private IEnumerable<BindableWidget> GetLayoutControls()
+    {
+      var panels = new Container[] { Dashboard, Codes, Console, Browser, Status, UpsideDown, _codesDrop };
+      var trays = Console.Trays.Concat(Browser.Trays).OfType<Container>();
+
+      return panels.Concat(trays)
+        .SelectMany(c => c.Children.Prepend(c))
+        .Distinct();
     }
   }
 }

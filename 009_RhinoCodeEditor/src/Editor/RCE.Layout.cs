@@ -726,8 +726,8 @@ namespace RhinoCodeEditor.Editor
           using (var ctx = site.Open<Form>(this, ThemeRegistry.StorageSiteTheme))
           {
             var storage = ctx.Store(filter,
-              title: LOC.STR("Save Screen Capture"),
-              suggestedFileName: filename);
+              prompt: LOC.STR("Save Screen Capture"),
+              title: filename);
 
             if (storage != null)
             {

@@ -332,22 +332,22 @@ namespace RhinoCodeEditor.Editor
     {
       if (control is ICommandsControl)
         control.Bind(
-          Binding.Delegate<ICommandsControl, ICommands>(setValue: UpdateCommands),
+          Binding.Delegate<ICommandsControl, ICommands>(getValue: null, setValue: UpdateCommands),
           Binding.Property<RCE, ICommands>(this, rce => rce.ActiveCommands));
 
       if (control is IOptionsControl)
         control.Bind(
-          Binding.Delegate<IOptionsControl, IOptions>(setValue: UpdateOptions),
+          Binding.Delegate<IOptionsControl, IOptions>(getValue: null, setValue: UpdateOptions),
           Binding.Property<RCE, IOptions>(this, rce => rce.ActiveOptions));
 
       if (control is IStatedControl)
         control.Bind(
-          Binding.Delegate<IStatedControl, IState>(setValue: UpdateState),
+          Binding.Delegate<IStatedControl, IState>(getValue: null, setValue: UpdateState),
           Binding.Property<RCE, IState>(this, rce => rce.ActiveState));
 
       if (control is IStyledControl)
         control.Bind(
-          Binding.Delegate<IStyledControl, IStyle>(setValue: UpdateStyle),
+          Binding.Delegate<IStyledControl, IStyle>(getValue: null, setValue: UpdateStyle),
           Binding.Property<RCE, IStyle>(this, rce => rce.ActiveStyle));
     }
 
@@ -375,17 +375,17 @@ namespace RhinoCodeEditor.Editor
     private void UpdateBindings()
     {
       _optionsBinding = this.Bind(
-        Binding.Delegate<RCE, object>(setValue: UpdateOptions),
+        Binding.Delegate<RCE, object>(getValue: null, setValue: UpdateOptions),
         Binding.Property<RCE, object>(this, rce => rce.ActiveOptions.TriggerProperty),
         DualBindingMode.OneWay);
 
       _stateBinding = this.Bind(
-        Binding.Delegate<RCE, object>(setValue: UpdateState),
+        Binding.Delegate<RCE, object>(getValue: null, setValue: UpdateState),
         Binding.Property<RCE, object>(this, rce => rce.ActiveState.TriggerProperty),
         DualBindingMode.OneWay);
 
       _styleBinding = this.Bind(
-        Binding.Delegate<RCE, object>(setValue: UpdateStyle),
+        Binding.Delegate<RCE, object>(getValue: null, setValue: UpdateStyle),
         Binding.Property<RCE, object>(this, rce => rce.ActiveStyle.TriggerProperty),
         DualBindingMode.OneWay);
     }
@@ -411,7 +411,7 @@ namespace RhinoCodeEditor.Editor
       ActiveCommands = new RCECommands(this);
 
       _commandsBinding = this.Bind(
-        Binding.Delegate<RCE, object>(setValue: UpdateCommands),
+        Binding.Delegate<RCE, object>(getValue: null, setValue: UpdateCommands),
         Binding.Property<RCE, object>(this, rce => rce.ActiveCommands.TriggerProperty),
         DualBindingMode.OneWay);
 

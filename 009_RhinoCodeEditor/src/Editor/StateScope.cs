@@ -11,6 +11,10 @@ enum StateScope : ulong
   None = 0,
   Any = 0xFFFFFFFFFFFFFFFF,
   /// <summary>
+  /// The editor window ends a pending restore and updates its actions on every change.
+  /// </summary>
+  Editor = Any,
+  /// <summary>
   /// AnyCode plus ActiveCodeChange: 0x0000FFFF00000000 | 0x4 = 0x0000FFFF00000004, so switching
   /// codes also counts as a code change.
   /// </summary>

@@ -11,4 +11,8 @@ enum StyleScope : ulong
   Theme = 0x0000000000000001,
   Window = 0x0000000000000002,
   ControlBoard = 0x0000000000000004,
+  /// <summary>
+  /// The editor window restyles its prompt and splitters on a theme change and moves on a window change.
+  /// </summary>
+  Editor = Theme | Window,
 }

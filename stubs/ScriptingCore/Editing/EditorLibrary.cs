@@ -72,6 +72,9 @@ namespace Rhino.Runtime.Code.Editing
     public string Description { get; }
     public string Reference { get; }
 
+    /// <summary>The help page of the card: its reference when that is an absolute link, else null.</summary>
+    public Display.UriSet HelpURL => Uri.TryCreate(Reference, UriKind.Absolute, out var uri) ? new Display.UriSet(uri) : null;
+
     public EditorLibraryCard(string title, string description, string reference)
     {
       Title = title;

@@ -18,6 +18,10 @@ namespace Rhino.Runtime.Code.Languages
     public ILanguage QueryLatest(ICode code) =>
       m_languages.Where(l => code.LanguageSpec.Matches(l.Id)).OrderByDescending(l => l.Id.Version).FirstOrDefault();
 
+    /// <summary>The languages that load the code: those its spec matches, and only the ready ones when asked.</summary>
+    public LanguageRegistryEntryQuery WhereLoads(ICode code, bool ready) =>
+      new LanguageRegistryEntryQuery(m_languages.Where(l => code.LanguageSpec.Matches(l.Id) && (!ready || l.Status.IsReady)));
+
     /// <summary>The languages matching the spec whose start has not completed yet.</summary>
     public IEnumerable<ILanguage> QueryAwaiting(LanguageSpec spec) => m_languages.Where(l => spec.Matches(l.Id) && !l.Status.IsComplete);
 

@@ -96,6 +96,32 @@ namespace Rhino.Runtime.Code.Projects
       StorageSet?.Invoke(this, new ProjectStorageSetEventArgs(previous));
     }
 
+    /// <summary>Loads from the storage; false when its content does not read as a project.</summary>
+    public bool TryLoad(IStorage storage)
+    {
+      try
+      {
+        Load(storage);
+        return true;
+      }
+      catch (Exception)
+      {
+        return false;
+      }
+    }
+
+    /// <summary>Detaches the project from its storage (the file is gone); false when it had none.</summary>
+    public bool TryUnstore()
+    {
+      if (Storage is not { } previous)
+        return false;
+
+      Storage = null;
+      StoredStatus = StorageStatus.None;
+      StorageSet?.Invoke(this, new ProjectStorageSetEventArgs(previous));
+      return true;
+    }
+
     public void Store() => Store(Storage ?? throw new InvalidOperationException("Project has no storage"));
 
     /// <summary>Writes the project to the storage; a read-only storage filter of the project's server refuses it.</summary>

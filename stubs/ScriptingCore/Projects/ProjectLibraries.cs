@@ -1,6 +1,7 @@
 // Stands in for the scripting runtime's project libraries: the set of language libraries a project holds.
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Serialization;
 
@@ -33,6 +34,13 @@ namespace Rhino.Runtime.Code.Projects
     {
       if (Events)
         Changed?.Invoke(this, new ProjectLibrariesChangedEventArgs());
+    }
+
+    /// <summary>The library that holds a code of the same uri, if any.</summary>
+    public bool TryFindLibrary(ICode code, out ILanguageLibrary library)
+    {
+      library = m_libraries.FirstOrDefault(l => l.GetCodes().Any(c => c.Uri is not null && c.Uri.Equals(code.Uri)));
+      return library is not null;
     }
 
     public IEnumerator<ILanguageLibrary> GetEnumerator() => m_libraries.GetEnumerator();

@@ -56,6 +56,25 @@ namespace Rhino.Runtime.Code.Projects
 
     public IEnumerable<ProjectServer> Query() => m_servers.ToArray();
 
+    /// <summary>Whether a server's storage filters take the uri.</summary>
+    public bool HasServerFor(System.Uri uri) => FindServer(uri) is not null;
+
+    /// <summary>A new project of the server the storage belongs to, loaded from it; null when no server takes it or it does not load.</summary>
+    public IProject CreateProject(IStorage storage)
+    {
+      var project = FindServer(storage.Uri)?.CreateProject();
+      return project is not null && project.TryLoad(storage) ? project : null;
+    }
+
+    public bool TryCreateProject(System.Uri uri, out IProject project)
+    {
+      project = RhinoCode.StorageSites.CreateStorage(uri) is { } storage ? CreateProject(storage) : null;
+      return project is not null;
+    }
+
+    ProjectServer FindServer(System.Uri uri) =>
+      Query().FirstOrDefault(s => s.StorageFilters.OfType<StorageExtensionFilter>().Any(f => f.Matches(uri)));
+
     /// <summary>The arguments every server gives codes of the spec.</summary>
     public IEnumerable<Param> GetArguments(LanguageSpec languageSpec) => Query().SelectMany(s => s.GetArguments(languageSpec)).ToArray();
 

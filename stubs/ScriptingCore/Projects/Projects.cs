@@ -32,6 +32,8 @@ namespace Rhino.Runtime.Code.Projects
 
     System.Collections.Generic.IEnumerable<LanguageSpec> QueryLanguageSpecs();
     bool ContainsCode(ICode code);
+    bool TryLoad(Storage.IStorage storage);
+    bool TryUnstore();
   }
 
   /// <summary>A path of a project, known by its id.</summary>

@@ -11,9 +11,9 @@ using RCE = RhinoCodeEditor.Editor.RCE;
 namespace RhinoCodeEditor.Editor.Commands
 {
 	[CommandId("rhinocode.editor.showTerminalTray", null, (Keys)51, true, false)]
-	class ShowTerminalTrayCommand : ConsoleTrayToggleCommand
+	class ToggleTerminalTrayCommand : ConsoleTrayToggleCommand
 	{
-		public ShowTerminalTrayCommand() : base(ConsoleTray.Terminal)
+		public ToggleTerminalTrayCommand() : base(ConsoleTray.Terminal)
 		{
 			Title = Localization.LocalizeString("Show Terminal", 152);
 			Description = Localization.LocalizeString("Show terminal tray", 153);
