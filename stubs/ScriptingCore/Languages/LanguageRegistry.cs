@@ -61,6 +61,9 @@ namespace Rhino.Runtime.Code.Languages
         WaitLoadComplete(spec, responder);
     }
 
+    public System.Threading.Tasks.Task WaitStatusCompleteAsync(IEnumerable<LanguageSpec> specs, LanguageQueryResponder responder = null) =>
+      System.Threading.Tasks.Task.WhenAll(specs.Select(spec => WaitStatusCompleteAsync(spec, responder)));
+
     /// <summary>Completes when every language matching the spec has ended its start; the responder hears each status change.</summary>
     public System.Threading.Tasks.Task WaitStatusCompleteAsync(LanguageSpec spec, LanguageQueryResponder responder = null)
     {

@@ -50,8 +50,7 @@ namespace Rhino.Runtime.Code.Languages
     /// <summary>True when each part of the taxonomy matches ('*' matches any part) and the version, when given, shares its major and minor.</summary>
     public bool Matches(LanguageIdentity id)
     {
-      var theirs = id.Taxon.Split('.');
-      if (theirs.Length != 3 || !Taxon.Matches(new LanguageTaxon(theirs[0], theirs[1], theirs[2])))
+      if (!Taxon.Matches(id.Taxon))
         return false;
       return (Version.Major == -1 || Version.Major == id.Version.Major) && (Version.Minor == -1 || Version.Minor == id.Version.Minor);
     }
@@ -167,13 +166,11 @@ namespace Rhino.Runtime.Code.Languages
   public sealed class LanguageIdentity : LanguageSpec
   {
     public string Name { get; }
-    public new string Taxon { get; }
     public new Version Version { get; }
 
     public LanguageIdentity(string name, string taxon, Version version) : base(taxon, version?.ToString())
     {
       Name = name;
-      Taxon = taxon;
       Version = version;
     }
 

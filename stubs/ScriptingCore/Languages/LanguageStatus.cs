@@ -7,6 +7,7 @@ namespace Rhino.Runtime.Code.Languages
   public sealed class LanguageStatus
   {
     readonly ILanguage m_language;
+    float m_progress;
 
     public LanguageStatus() { }
 
@@ -16,9 +17,10 @@ namespace Rhino.Runtime.Code.Languages
     public event Action<ILanguage, ProgressChangedEventArgs> StatusChanged;
 
     public string Message { get; private set; } = string.Empty;
-    public float Progress { get; private set; }
+    /// <summary>The step's progress (0 to 1) and message.</summary>
+    public IProgressState Progress => new ProgressState(m_progress, Message);
     /// <summary>The status as it stands now.</summary>
-    public LanguageStatus CurrentState => this;
+    public LanguageStatusState CurrentState => new LanguageStatusState(m_progress);
     public bool IsComplete { get; private set; }
     public Diagnostic Error { get; private set; }
     public bool IsErrored => Error is not null;
@@ -29,7 +31,7 @@ namespace Rhino.Runtime.Code.Languages
     public void BeginStep(string message, float progress)
     {
       Message = message;
-      Progress = progress;
+      m_progress = progress;
       StatusChanged?.Invoke(m_language, new ProgressChangedEventArgs());
     }
 
@@ -41,7 +43,7 @@ namespace Rhino.Runtime.Code.Languages
     public void EndInit()
     {
       Query = null;
-      Progress = 1f;
+      m_progress = 1f;
       IsComplete = true;
       StatusChanged?.Invoke(m_language, new ProgressChangedEventArgs());
     }
@@ -52,6 +54,28 @@ namespace Rhino.Runtime.Code.Languages
       Error = error;
       EndInit();
     }
+  }
+
+  public interface IProgressState
+  {
+    float Value { get; }
+    string Message { get; }
+  }
+
+  sealed class ProgressState : IProgressState
+  {
+    public float Value { get; }
+    public string Message { get; }
+
+    public ProgressState(float value, string message) { Value = value; Message = message; }
+  }
+
+  /// <summary>A status read at one moment.</summary>
+  public sealed class LanguageStatusState
+  {
+    public float Progress { get; }
+
+    public LanguageStatusState(float progress) { Progress = progress; }
   }
 
   public sealed class QueryChoice

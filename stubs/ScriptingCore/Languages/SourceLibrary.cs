@@ -31,7 +31,7 @@ namespace Rhino.Runtime.Code.Languages
     }
 
     public static ILanguage OfIdentity(this LanguageRegistry registry, LanguageIdentity identity) =>
-      registry.FirstOrDefault(l => l.Id.Taxon == identity.Taxon && l.Id.Version == identity.Version);
+      registry.FirstOrDefault(l => l.Id.Taxon.Equals(identity.Taxon) && l.Id.Version == identity.Version);
 
     /// <summary>
     /// The spec of a source: by its uri's extension when asked to and it has one, else by a "#! spec" first line; Any when

@@ -14,7 +14,7 @@ namespace Rhino.Runtime.Code
 
 namespace Rhino.Runtime.Code.Projects
 {
-  public interface IProject : ILibrary
+  public interface IProject : ILibrary, Storage.IStorable
   {
     Guid Id { get; }
     ProjectIdentity Identity { get; }
@@ -23,7 +23,6 @@ namespace Rhino.Runtime.Code.Projects
     ProjectLibraries Libraries { get; }
     ProjectResources Resources { get; }
     bool HasStorage { get; }
-    Storage.IStorage Storage { get; }
 
     event Action<ILibrary> Changed;
     event Action<IProject, ProjectLibrariesSetEventArgs> LibrariesSet;

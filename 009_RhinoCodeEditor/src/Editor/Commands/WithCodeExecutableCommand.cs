@@ -20,7 +20,7 @@ namespace RhinoCodeEditor.Editor.Commands
     /// Base for commands that run the active code; enabled only while editing runnable code with no
     /// preview open and no group execution running.
     /// </summary>
-    abstract class WithCodeExecutableCommand : WithEditorReadyCommand
+    abstract partial class WithCodeExecutableCommand : WithEditorReadyCommand
     {
         /// <summary>
         /// Re-evaluated when the editor state, active code, active project or preview changes,
