@@ -4,3 +4,5 @@ namespace RhinoCodeEditor.Editor.Panels.Codes.Previews { }
 namespace RhinoCodeEditor.Ai { }
 // Imported by BrowserFilterAction.cs and declared nowhere; the file uses none of its members.
 namespace Rhino.Runtime.Code.Memory { }
+// Imported by Editor/Panels/StatusBoard.cs and StatusPanel.cs and declared nowhere; they use none of its members.
+namespace Rhino.Runtime.Code.Languages.Syntax { }

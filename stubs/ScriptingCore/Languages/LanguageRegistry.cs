@@ -92,6 +92,11 @@ namespace Rhino.Runtime.Code.Languages
       return System.Threading.Tasks.Task.WhenAll(waits);
     }
 
+    public int Count
+    {
+      get { lock (m_languages) return m_languages.Count; }
+    }
+
     public IEnumerator<ILanguage> GetEnumerator()
     {
       lock (m_languages)

@@ -56,6 +56,11 @@ namespace Rhino.Runtime.Code.Platform
         platform.Resume();
     }
 
+    public int Count
+    {
+      get { lock (m_platforms) return m_platforms.Count; }
+    }
+
     public IEnumerator<IPlatform> GetEnumerator()
     {
       lock (m_platforms)

@@ -8,11 +8,13 @@ namespace Rhino.Runtime.Code
   {
     public int Major { get; }
     public int Minor { get; }
+    public int Patch { get; }
 
     public HostVersion(Version version)
     {
       Major = version.Major;
       Minor = version.Minor;
+      Patch = Math.Max(0, version.Build);
     }
 
     public HostVersion(int major, int minor)
@@ -33,6 +35,11 @@ namespace Rhino.Runtime.Code
 
     public string Name { get; private set; }
     public HostVersion Version { get; private set; }
+
+    /// <summary>The processor architecture the running process is built for.</summary>
+    public TargetArchitecture Architecture { get; } =
+      System.Runtime.InteropServices.RuntimeInformation.ProcessArchitecture == System.Runtime.InteropServices.Architecture.Arm64
+        ? TargetArchitecture.Arm64 : TargetArchitecture.X64;
 
     [DataConstructor]
     Host() { }
