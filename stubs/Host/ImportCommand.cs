@@ -22,17 +22,9 @@ namespace Host
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      Console.Write("Name of the file to import: ");
-      var path = Console.ReadLine()?.Trim();
-      if (Console.IsInputRedirected)
-        Console.WriteLine(path);
-      if (string.IsNullOrEmpty(path))
-        return Result.Cancel;
-      if (!File.Exists(path))
-      {
-        RhinoApp.WriteLine($"File not found: {path}");
-        return Result.Failure;
-      }
+      var read = Program.ReadFileName("Name of the file to import", out var path);
+      if (read != Result.Success)
+        return read;
 
       var vertices = new List<Point3d>();
       var mesh = new Mesh();

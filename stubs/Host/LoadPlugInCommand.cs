@@ -1,6 +1,4 @@
 // Stands in for the CAD host's plug-in loading: loads a plug-in file (.rhp) by its path, as the host's plug-in manager does.
-using System;
-using System.IO;
 using System.Reflection;
 using Rhino;
 using Rhino.Commands;
@@ -13,17 +11,9 @@ namespace Host
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      Console.Write("Plug-in file to load: ");
-      var path = Console.ReadLine()?.Trim();
-      if (Console.IsInputRedirected)
-        Console.WriteLine(path);
-      if (string.IsNullOrEmpty(path))
-        return Result.Cancel;
-      if (!File.Exists(path))
-      {
-        RhinoApp.WriteLine($"File not found: {path}");
-        return Result.Failure;
-      }
+      var read = Program.ReadFileName("Plug-in file to load", out var path);
+      if (read != Result.Success)
+        return read;
       Program.Load(Assembly.LoadFrom(path));
       return Result.Success;
     }

@@ -91,6 +91,23 @@ namespace Host
       }
     }
 
+    /// <summary>Prompts for a file name on the next line: Cancel when none is typed, Failure when the file is not there.</summary>
+    internal static Result ReadFileName(string prompt, out string path)
+    {
+      Console.Write(prompt + ": ");
+      path = Console.ReadLine()?.Trim();
+      if (Console.IsInputRedirected)
+        Console.WriteLine(path);
+      if (string.IsNullOrEmpty(path))
+        return Result.Cancel;
+      if (!File.Exists(path))
+      {
+        RhinoApp.WriteLine($"File not found: {path}");
+        return Result.Failure;
+      }
+      return Result.Success;
+    }
+
     /// <summary>Runs a command line: a command name, or '-' and a name to run it scripted.</summary>
     public static Result RunCommand(string line)
     {
