@@ -30,3 +30,15 @@ global using ErrorNotification = RhinoCodeEditor.Editor.Properties.ErrorNotifica
 global using RunErrorNotification = RhinoCodeEditor.Editor.Properties.RunErrorNotification;
 // The storage change notices (StorageChangedEventArgs, StorageChangeKind) the editor state reads.
 global using Rhino.Runtime.Code.Storage.Local;
+// The project model (IProject, ProjectCode) Editor/Dialogs/ProjectEditCommandDialog.cs uses; it imports only Rhino.Runtime.Code.Platform.
+global using Rhino.Runtime.Code.Projects;
+// The host's localization shorthand and application Editor/Commands/Help.cs uses without importing Rhino.UI or Rhino.
+global using LOC = Rhino.UI.LOC;
+global using RhinoApp = Rhino.RhinoApp;
+// The browser trays' search boxes are the editor's own (Editor/Controls/SearchBox.cs), not Eto's.
+global using SearchBox = RhinoCodeEditor.Editor.Controls.SearchBox;
+// The script parameter (Rhino.Runtime.Code.Execution) Editor/Panels/Codes/Previews/ParamsPreview.cs names without importing its namespace.
+global using Param = Rhino.Runtime.Code.Execution.Param;
+// Editor/Commands/Options.cs starts a shell process without importing System.Diagnostics.
+global using Process = System.Diagnostics.Process;
+global using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;

@@ -55,8 +55,21 @@ namespace RhinoCodeEditor
         /// </summary>
         public static class Configs
         {
+            public static IEnumerable<RuntimeConfigs.SearchPath> GetSearchPaths(LanguageSpec spec) =>
+                RuntimeConfigs.GetSearchPaths(spec);
+
             public static IEnumerable<RuntimeConfigs.SearchPath> GetSearchPaths(LanguageSpec spec, string rootPath) =>
                 RuntimeConfigs.GetSearchPaths(spec, rootPath);
+
+            public static void SetSearchPaths(LanguageSpec spec, IEnumerable<string> paths) =>
+                RuntimeConfigs.SetSearchPaths(spec, paths);
+
+            /// <summary>
+            /// Whether languages run in the host's culture; unset, they run in the platform's default.
+            /// </summary>
+            public static bool? UseHostCulture { get; set; }
+
+            public static bool GetUseHostCultureOrDefault() => UseHostCulture ?? false;
         }
 
         internal CodeEditorLaunchOptions LaunchOptions => m_rce.LaunchOptions;
@@ -179,6 +192,26 @@ namespace RhinoCodeEditor
         }
 
         public void ClearTerminal() => m_rce.Console.ResetTerminal();
+
+        /// <summary>
+        /// The host's menu and dashboard controls shown in this editor.
+        /// </summary>
+        public CodeEditorDashboard Dashboard
+        {
+            get => m_rce.ActiveStyle.ControlBoard as CodeEditorDashboard;
+            set => m_rce.ActiveStyle.ControlBoard = value;
+        }
+
+        public Stream CreateOutputStream(BuildKind buildKind) => CodeEditorStream.CreateStandardOutput(buildKind, m_rce);
+
+        public Stream CreateErrorStream(BuildKind buildKind) => CodeEditorStream.CreateStandardError(buildKind, m_rce);
+
+        /// <summary>
+        /// Shows the status queries of the languages under the spec; with autoRespond, only when
+        /// there is something to show.
+        /// </summary>
+        public static void PromptLanguageStatusWaits(Window parent, LanguageSpec spec, bool autoRespond) =>
+            Dialogs.LanguageStatusReporter.PromptQueries(parent, spec, autoRespond: autoRespond);
 
         public void OpenDebugger() => Debugger.RCD.Open(m_rce);
 

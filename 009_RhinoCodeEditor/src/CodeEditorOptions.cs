@@ -23,6 +23,12 @@ namespace RhinoCodeEditor
                 HostName = hostName;
                 Version = version;
             }
+
+            /// <summary>
+            /// The application projects are built and published for: the editor's process.
+            /// </summary>
+            public static implicit operator Rhino.Runtime.Code.Host(Host host) =>
+                new Rhino.Runtime.Code.Host(host.ProcessName, host.Version);
         }
 
         public Guid Id { get; set; }

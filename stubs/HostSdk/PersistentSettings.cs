@@ -19,5 +19,25 @@ namespace Rhino
     public void SetBool(string key, bool value) { m_values[key] = value; }
     public void SetInteger(string key, int value) { m_values[key] = value; }
     public void SetDouble(string key, double value) { m_values[key] = value; }
+    public void SetString(string key, string value) { m_values[key] = value; }
+
+    public string GetString(string key, string defaultValue) { return Get(key, defaultValue); }
+
+    /// <summary>False when the key is unset or was set to null.</summary>
+    public bool TryGetString(string key, out string value)
+    {
+      value = Get<string>(key, null);
+      return value is not null;
+    }
+
+    static readonly Dictionary<System.Guid, PersistentSettings> s_plugInSettings = new Dictionary<System.Guid, PersistentSettings>();
+
+    /// <summary>The settings the host keeps for the plug-in of the id, for the session.</summary>
+    public static PersistentSettings FromPlugInId(System.Guid plugInId)
+    {
+      if (!s_plugInSettings.TryGetValue(plugInId, out PersistentSettings settings))
+        s_plugInSettings[plugInId] = settings = new PersistentSettings();
+      return settings;
+    }
   }
 }

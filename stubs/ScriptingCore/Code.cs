@@ -93,8 +93,6 @@ namespace Rhino.Runtime.Code
 
     public void Run(RunContext context) => RunWith(context, null);
 
-    public void Debug(DebugContext context) => RunWith(context, DebugControls);
-
     public Task RunAsync(RunContext context) => RunWithAsync(context, null);
 
     void RunWith(RunContext context, IExecTracer tracer)
@@ -149,10 +147,12 @@ namespace Rhino.Runtime.Code
       BeginStreams(context);
       if (tracer is not null)
         BeginTrace(tracer);
+      OnRunBegin(context);
     }
 
     void EndRun(RunContext context, IExecTracer tracer)
     {
+      OnRunEnd(context);
       if (tracer is not null)
         EndTrace();
       EndStreams(context.ResetStreamsPolicy);

@@ -27,6 +27,18 @@ namespace Rhino.Runtime.Code
         OnStorageSet(new CodeStorageSetEventArgs(previous));
     }
 
+    /// <summary>Detaches the code from its storage: it keeps its text and is stored nowhere.</summary>
+    public void Unstore()
+    {
+      var previous = Storage;
+      if (previous is null)
+        return;
+
+      Storage = null;
+      m_storedText = null;
+      OnStorageSet(new CodeStorageSetEventArgs(previous));
+    }
+
     public bool TryBuild(RunContext context, out Diagnosis diagnosis)
     {
       try

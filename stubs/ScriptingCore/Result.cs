@@ -12,6 +12,7 @@ namespace Rhino.Runtime.Code
     public static Result Fail(string message, Exception exception) => new Result(false, message, exception);
 
     public bool Success { get; }
+    public bool Failure => !Success;
     public string Message { get; }
     public Exception Exception { get; }
 

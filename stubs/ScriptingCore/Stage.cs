@@ -18,12 +18,12 @@ namespace Rhino.Runtime.Code
 
   public sealed class ProgressReport
   {
-    public float Progress { get; }
+    public float Value { get; }
     public string Message { get; }
 
     public ProgressReport(float progress, string message)
     {
-      Progress = progress;
+      Value = progress;
       Message = message;
     }
   }

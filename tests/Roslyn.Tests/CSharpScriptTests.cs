@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using Rhino.Runtime.Code.Diagnostics;
 using Rhino.Runtime.Code.Execution;
+using Rhino.Runtime.Code.Execution.Debugging;
 using RhinoRoslyn;
 using Xunit;
 

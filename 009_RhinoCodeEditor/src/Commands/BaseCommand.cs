@@ -46,6 +46,18 @@ abstract class BaseCommand : Command, ICommand, INotifyPropertyChanged
     }
   }
 
+  /// <summary>
+  /// A command with its id, toolbar and menu texts, description and image (the larger one when given).
+  /// </summary>
+  public BaseCommand(string id, string title, string menuText, string description, Image largeImage, Image smallImage) : this()
+  {
+    ID = id;
+    ToolBarText = title;
+    Title = menuText;
+    Description = description;
+    Image = largeImage ?? smallImage;
+  }
+
   public new string ID
   {
     get => base.ID;

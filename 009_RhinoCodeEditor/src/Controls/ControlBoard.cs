@@ -100,6 +100,8 @@ internal class ControlBoard : Drawable
 
     public void SetRightTray(ushort index) => _right.Content = RightTray = index < _rightTrays.Count ? _rightTrays[index] : null;
 
+    public void SetRightTray(int index) => SetRightTray((ushort)index);
+
     public void RemoveLeftTray(ushort index)
     {
         if (index >= _leftTrays.Count)

@@ -835,7 +835,7 @@ internal sealed class RCD : BaseForm
 
     private void InitMenus()
     {
-        var mainMenu = new MainMenu { IncludeSystemItems = MenuBarSystemItems.Preferences };
+        var mainMenu = new MainMenu { IncludeSystemItems = (MenuBarSystemItems)4 };
 
         // Debug
         var debugMenu = new CommandMenu

@@ -4,7 +4,8 @@ namespace RhinoCodeEditor.Dialogs;
 
 /// <summary>
 /// Base of the editor's dialogs: owned by the window that opens them and painted in the active
-/// theme.
+/// theme. A dialog counts as canceled unless it closes through <see cref="Submit" />; Escape
+/// cancels it.
 /// </summary>
 class BaseDialog : Dialog
 {
@@ -13,8 +14,32 @@ class BaseDialog : Dialog
     Owner = owner;
   }
 
+  public bool Canceled { get; private set; } = true;
+
   public virtual void UpdateTheme()
   {
     BackgroundColor = ThemeRegistry.ActiveTheme?.FieldColor ?? BackgroundColor;
+  }
+
+  protected virtual void Submit()
+  {
+    Canceled = false;
+    Close();
+  }
+
+  protected void Cancel()
+  {
+    Canceled = true;
+    Close();
+  }
+
+  protected override void OnKeyDown(KeyEventArgs e)
+  {
+    base.OnKeyDown(e);
+    if (e.Key == Keys.Escape)
+    {
+      e.Handled = true;
+      Cancel();
+    }
   }
 }

@@ -103,21 +103,6 @@ namespace RhinoCodeEditor.Dialogs
 
     #region EventHandlers
 
-    /// <inheritdoc/>
-    protected override void OnShown(EventArgs e)
-    {
-      // Runs the base handling for the shown event.
-      base.OnShown(e);
-
-    }
-
-    /// <inheritdoc/>
-    protected override void Dispose(bool disposing)
-    {
-      // Disposal is left entirely to the base dialog.
-      base.Dispose(disposing);
-    }
-
     #endregion
   }
 }

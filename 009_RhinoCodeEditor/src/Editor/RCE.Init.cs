@@ -76,7 +76,8 @@ namespace RhinoCodeEditor.Editor
 
       return panels.Concat(trays)
         .SelectMany(c => c.Children.Prepend(c))
-        .Distinct();
+        .Distinct()
+        .Append<BindableWidget>(Menu);
     }
   }
 }

@@ -21,7 +21,6 @@ using Rhino.Runtime.Code.Storage;
 using App = Eto.Forms.Application;
 using Label = Eto.Forms.Label;
 using Localization = Rhino.UI.Localization;
-using LOC = Rhino.UI.LOC;
 
 namespace RhinoCodeEditor.Editor
 {
@@ -102,6 +101,14 @@ namespace RhinoCodeEditor.Editor
     public void NotifyInfo(string message)
     {
       ActiveState.ActiveNotification = new(message, ControlBoardMessageKind.Information);
+    }
+
+    /// <summary>
+    /// Tells that a command's work is not done yet.
+    /// </summary>
+    public void NotifyWIP(string message)
+    {
+      ActiveState.ActiveNotification = new($"{message} not available yet", ControlBoardMessageKind.Information);
     }
 
     public void NotifyWarning(string message)

@@ -19,6 +19,11 @@ abstract class BaseForm : Form
     Owner = owner;
   }
 
+  /// <summary>
+  /// Whether the title bar is drawn compact; a hint the platform may ignore.
+  /// </summary>
+  public bool CompactTitleBar { get; set; }
+
   public virtual void UpdateTheme()
   {
     BackgroundColor = ThemeRegistry.ActiveTheme?.FieldColor ?? BackgroundColor;
@@ -27,6 +32,12 @@ abstract class BaseForm : Form
   protected void SetClientSize(Size size)
   {
     ClientSize = size;
+  }
+
+  protected void SetSize(Size size, Size minimumSize)
+  {
+    MinimumSize = minimumSize;
+    Size = new Size(Math.Max(size.Width, minimumSize.Width), Math.Max(size.Height, minimumSize.Height));
   }
 
   protected void SetClientSize(Size size, Size minimumSize)

@@ -9,6 +9,8 @@ using Rhino.Runtime.Code.Execution.Profiling;
 using Rhino.Runtime.Code.Execution.Profiling.Measures;
 
 using RhinoCodeEditor.Extensions;
+// Rhino.Runtime.Code.Display has a Font too; the graphs draw with Eto's.
+using Font = Eto.Drawing.Font;
 
 namespace RhinoCodeEditor.Profiler
 {

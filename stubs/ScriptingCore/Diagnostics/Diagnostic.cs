@@ -81,6 +81,9 @@ namespace Rhino.Runtime.Code.Diagnostics
 
     public Diagnosis(params Diagnostic[] diagnostics) : this((IEnumerable<Diagnostic>)diagnostics) { }
 
+    /// <summary>How many diagnostics it holds.</summary>
+    public int Length => m_diagnostics.Count;
+
     public IEnumerator<Diagnostic> GetEnumerator() => m_diagnostics.GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

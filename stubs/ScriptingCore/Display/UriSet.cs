@@ -14,6 +14,8 @@ namespace Rhino.Runtime.Code.Display
     public Uri Dark { get; private set; } = s_none;
     public bool HasUri => Light.OriginalString.Length > 0;
 
+    public Uri GetUri(Appearance appearance) => appearance == Appearance.Dark ? Dark : Light;
+
     [DataConstructor]
     UriSet() { }
 

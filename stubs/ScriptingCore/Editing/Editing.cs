@@ -94,7 +94,7 @@ namespace Rhino.Runtime.Code.Editing
     public abstract IEditContext<TControl> CreateContext<TControl>(TCode code, IEditorSupport support, EditContextOptions options, EditorTheme theme);
   }
 
-  public interface IEditContext<TControl> : IDisposable
+  public interface IEditContext<out TControl> : IDisposable
   {
     EditorIdentity Id { get; }
     Code Code { get; }

@@ -41,8 +41,13 @@ namespace Rhino.Runtime.Code.Editing
   }
 
   /// <summary>What an expand lists: names passing the criteria, of the kinds given. Filters of equal criteria and kinds are equal.</summary>
-  public sealed class EditorLibraryFilter : IEquatable<EditorLibraryFilter>
+  public sealed class EditorLibraryFilter : IEquatable<EditorLibraryFilter>, ILibraryFilter
   {
+    /// <summary>As a library filter: paths and codes whose name passes the criteria.</summary>
+    public bool Passes(ILibraryPath path) => Criteria.Passes(path is EditorLibraryPath p ? p.Name : Storage.UriEndpoints.GetEndpointTitle(path.Uri));
+
+    public bool Passes(ICode code) => Criteria.Passes(code.Title);
+
     public static EditorLibraryFilter Any { get; } = new EditorLibraryFilter(EditorLibraryCriteria.Any, EditorLibraryKind.Any);
 
     public EditorLibraryCriteria Criteria { get; }
@@ -83,8 +88,17 @@ namespace Rhino.Runtime.Code.Editing
     }
   }
 
-  public class EditorLibraryEntry
+  /// <summary>A help entry; as a code it has its name for a title and no text.</summary>
+  public class EditorLibraryEntry : ICode
   {
+    public Guid Id { get; } = Guid.NewGuid();
+    public string Title => Name;
+    public Text.TextContainer Text => new Text.TextContainer(string.Empty);
+    public Languages.LanguageSpec LanguageSpec => Languages.LanguageSpec.Any;
+    public Guid EnvironId => Guid.Empty;
+    public IEnumerable<Execution.Param> Inputs => Enumerable.Empty<Execution.Param>();
+    public IEnumerable<Execution.Param> Outputs => Enumerable.Empty<Execution.Param>();
+
     public EditorLibraryKind Kind { get; }
     public Uri Uri { get; }
     public string Name { get; }
@@ -100,12 +114,19 @@ namespace Rhino.Runtime.Code.Editing
       Attributes = attr;
     }
 
+    /// <summary>The entry standing for the library itself, under the name given or the library's.</summary>
+    public EditorLibraryEntry(EditorLibrary library, string name)
+      : this(EditorLibraryKind.Root, library.Base, name ?? library.Name, null, EditorLibraryAttribute.None) { }
+
     public override string ToString() => Name;
   }
 
   /// <summary>A folder of a help tree: its sub-paths and entries, filled by the library's expand.</summary>
-  public sealed class EditorLibraryPath : EditorLibrary.IEditorLibraryPath
+  public sealed class EditorLibraryPath : EditorLibrary.IEditorLibraryPath, ILibraryPath
   {
+    public Languages.LanguageSpec LanguageSpec => Languages.LanguageSpec.Any;
+    public string Title => Name;
+
     readonly List<EditorLibraryPath> m_paths = new List<EditorLibraryPath>();
     readonly List<EditorLibraryEntry> m_entries = new List<EditorLibraryEntry>();
 
@@ -173,6 +194,12 @@ namespace Rhino.Runtime.Code.Editing
     public abstract void Expand(EditorLibraryPath path);
     public abstract void Expand(EditorLibraryPath path, EditorLibraryFilter filter);
     public abstract void Reduce(EditorLibraryPath path);
+
+    /// <summary>Kept for older scripts; such libraries are shown only when asked for.</summary>
+    public virtual bool IsLegacy => false;
+
+    /// <summary>A path holds what an expand found until it is reduced.</summary>
+    public virtual bool IsExpanded(EditorLibraryPath path) => path.Paths.Any() || path.Entries.Any();
 
     protected void OnLibraryChanged() => LibraryChanged?.Invoke(this, EventArgs.Empty);
 

@@ -1,12 +1,15 @@
 // Stands in for the scripting runtime's package environments of a language: the set of environments, an environment's packages and their events.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Rhino.Runtime.Code.Environments
 {
   public interface IEnvirons
   {
     IEnviron Shared { get; }
+    IEnumerable<IEnviron> QueryEnvirons();
+    IEnviron OfIdentity(string environId);
   }
 
   /// <summary>The environments of a language, one of them shared by every code.</summary>
@@ -23,6 +26,8 @@ namespace Rhino.Runtime.Code.Environments
     public abstract IEnumerable<PackageSpec> QueryPackageSpecs(string text);
 
     IEnviron IEnvirons.Shared => Shared;
+    IEnumerable<IEnviron> IEnvirons.QueryEnvirons() => QueryEnvirons().Cast<IEnviron>();
+    IEnviron IEnvirons.OfIdentity(string environId) => OfIdentity(environId);
   }
 
   public interface IPackage

@@ -10,7 +10,10 @@ namespace Rhino.Runtime.Code.Environments
 {
   public interface IEnviron
   {
+    string Id { get; }
     string Path { get; }
+    string Location { get; }
+    IEnumerable<IPackage> QueryPackages();
   }
 
   public class EnvironException : Exception
@@ -59,6 +62,17 @@ namespace Rhino.Runtime.Code.Environments
     public string Path { get; }
 
     public NuGetEnviron(string path) { Path = path; }
+
+    public string Id => "nuget";
+
+    public string Location => Path;
+
+    /// <summary>The installed packages: one folder per id holding one folder per version.</summary>
+    public IEnumerable<IPackage> QueryPackages() =>
+      Directory.Exists(Path)
+        ? Directory.GetDirectories(Path).SelectMany(d => Directory.GetDirectories(d)
+            .Select(v => (IPackage)new NuGetPackage(System.IO.Path.GetFileName(d), System.IO.Path.GetFileName(v))))
+        : Enumerable.Empty<IPackage>();
 
     /// <summary>The folder of an installed package (the highest version when none is named), or null.</summary>
     public string GetPackagePath(string id, string version = null)

@@ -10,6 +10,10 @@ namespace Rhino.Runtime.Code.Execution
   {
     None = 0,
     Release = 1,
+    /// <summary>The kind a plain run builds.</summary>
+    Default = Release,
+    /// <summary>A run: its code is built as a release.</summary>
+    Play = Release,
     Debug = 2,
     Profile = 3,
   }
@@ -84,7 +88,7 @@ namespace Rhino.Runtime.Code.Execution
     public ResetStreamPolicy ResetStreamsPolicy { get; set; } = ResetStreamPolicy.Default;
     public bool SaveCode { get; set; }
     public bool RestorePackages { get; set; }
-    public bool AllowDocumentUndo { get; set; }
+    public bool RecordDocumentUndo { get; set; }
 
     /// <summary>Whether a debug run breaks at its start and at an error.</summary>
     public bool AutoBreak { get; }
@@ -100,12 +104,26 @@ namespace Rhino.Runtime.Code.Execution
 
     public RunContext(string name) : this(name, BuildKind.Release) { }
 
+    public RunContext(ContextIdentity identity) : this(identity.Name) { Identity = identity; }
+
+    /// <summary>The context a traced run is known by (its name when none was given).</summary>
+    public ContextIdentity Identity { get; protected set; }
+
     protected RunContext(string name, BuildKind kind) : base(kind) { Name = name; }
   }
 
   public class DebugContext : RunContext
   {
     public DebugContext() : base("Debug", BuildKind.Debug) { }
+
+    public DebugContext(ContextIdentity identity) : this() { Identity = identity; }
+  }
+
+  public class ProfileContext : RunContext
+  {
+    public ProfileContext() : base("Profile", BuildKind.Profile) { }
+
+    public ProfileContext(ContextIdentity identity) : this() { Identity = identity; }
   }
 
   public class ReadOnlyContextOptions

@@ -8,7 +8,7 @@ namespace Rhino.Runtime.Code.Execution
   public partial class Param
   {
     public string Name { get; protected set; }
-    public Type ValueType { get; protected set; }
+    public ParamType ValueType { get; protected set; }
     /// <summary>Declared as a variable of the script.</summary>
     public bool AutoDeclare { get; set; } = true;
     /// <summary>Declared with its own type rather than object.</summary>
@@ -17,7 +17,7 @@ namespace Rhino.Runtime.Code.Execution
     public Param(string name, Type valueType)
     {
       Name = name;
-      ValueType = valueType;
+      ValueType = new ParamType(valueType);
     }
 
     public override string ToString() => Name;

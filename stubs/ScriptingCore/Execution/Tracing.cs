@@ -24,6 +24,8 @@ namespace Rhino.Runtime.Code.Execution
     public ExecEvent Event { get; }
     public IReadOnlyList<(string Name, object Value)> Variables { get; }
     public Diagnostics.CodeReference Reference => new Diagnostics.CodeReference(Uri, LineNumber, 0);
+    /// <summary>The context of the run that traced the frame (set by the debug controls).</summary>
+    public ContextIdentity ContextId { get; internal set; } = ContextIdentity.Unknown;
 
     public ExecFrame(Guid id, Uri uri, int lineNumber, ExecEvent execEvent, IReadOnlyList<(string, object)> variables)
     {

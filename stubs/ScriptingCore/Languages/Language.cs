@@ -10,9 +10,21 @@ namespace Rhino.Runtime.Code.Languages
   {
     public static LanguageCapabilities None { get; } = new LanguageCapabilities(false, Editing.EditorKind.Inaccessible);
     public static LanguageCapabilities ExecutableText { get; } = new LanguageCapabilities(true, Editing.EditorKind.RequireEditing);
+    /// <summary>Executable text whose runs can be traced (debugged and profiled).</summary>
+    public static LanguageCapabilities ExecutableTracableText { get; } = new LanguageCapabilities(true, Editing.EditorKind.RequireEditing) { CanTrace = true };
 
     public bool CanExecute { get; }
     public Editing.EditorKind EditorKind { get; }
+    /// <summary>What the language's support server offers (completion, diagnostics); nothing unless set.</summary>
+    public SupportCapabilities Support { get; private set; } = new SupportCapabilities();
+    /// <summary>Whether the language has environments (module search paths, packages).</summary>
+    public bool HasEnviron { get; private set; }
+    /// <summary>Whether runs of the language's codes can be traced (debugged and profiled).</summary>
+    public bool CanTrace { get; private set; }
+
+    public LanguageCapabilities WithSupport(SupportCapabilities support) => new LanguageCapabilities(CanExecute, EditorKind) { Support = support, HasEnviron = HasEnviron, CanTrace = CanTrace };
+
+    public LanguageCapabilities WithEnviron() => new LanguageCapabilities(CanExecute, EditorKind) { Support = Support, HasEnviron = true, CanTrace = CanTrace };
 
     LanguageCapabilities(bool canExecute, Editing.EditorKind editorKind)
     {
@@ -28,6 +40,7 @@ namespace Rhino.Runtime.Code.Languages
     ISupport Support { get; }
     LanguageCapabilities Capabilities { get; }
     LanguageStatus Status { get; }
+    IEnvirons Environs { get; }
     IDictionary<string, string> Templates { get; }
     Code CreateCode();
     LanguageStoredLibrary CreateLibrary(Uri uri);
@@ -74,6 +87,8 @@ namespace Rhino.Runtime.Code.Languages
   public sealed class LanguageEnvirons : IEnvirons
   {
     public IEnviron Shared => NuGetEnvirons.User;
+    public IEnumerable<IEnviron> QueryEnvirons() => new[] { Shared };
+    public IEnviron OfIdentity(string environId) => environId == Shared.Id ? Shared : null;
   }
 
   public interface ILanguageSpecifier { }

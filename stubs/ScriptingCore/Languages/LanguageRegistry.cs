@@ -9,10 +9,17 @@ namespace Rhino.Runtime.Code.Languages
   {
     readonly List<ILanguage> m_languages = new List<ILanguage>();
 
+    public event Registry.ItemRegisterd<ILanguage> Registered;
+
+    /// <summary>Raised when a language awaited while loading is loaded; languages here load as they register.</summary>
+    public event System.Action<ILanguage> AwaitingLoaded;
+
     public void Register(ILanguage language)
     {
       lock (m_languages)
         m_languages.Add(language);
+      Registered?.Invoke(language);
+      AwaitingLoaded?.Invoke(language);
     }
 
     public bool Contains<T>() where T : ILanguage

@@ -14,6 +14,12 @@ namespace Rhino.Runtime.Code.Languages
 
     public LanguageRegistryEntryQuery WherePasses(Func<ILanguage, bool> filter) => new LanguageRegistryEntryQuery(m_languages.Where(filter));
 
+    public LanguageRegistryEntryQuery WherePasses(LanguageSpec spec) => WherePasses(l => spec.Matches(l.Id));
+
+    /// <summary>The language of the highest version that matches the spec, or null.</summary>
+    public ILanguage QueryLatest(LanguageSpec spec) =>
+      m_languages.Where(l => spec.Matches(l.Id)).OrderByDescending(l => l.Id.Version).FirstOrDefault();
+
     /// <summary>The language of the highest version that matches the code's spec, or null.</summary>
     public ILanguage QueryLatest(ICode code) =>
       m_languages.Where(l => code.LanguageSpec.Matches(l.Id)).OrderByDescending(l => l.Id.Version).FirstOrDefault();

@@ -16,6 +16,8 @@ namespace Rhino.Runtime.Code.Languages
     public static LanguageSpec VisualBasic { get; } = new LanguageSpec("*.*.visualbasic");
     public static LanguageSpec Python2 { get; } = new LanguageSpec("*.*.python", "2");
     public static LanguageSpec Python3 { get; } = new LanguageSpec("*.*.python", "3");
+    /// <summary>IronPython, the Python 2 of the .NET runtime.</summary>
+    public static LanguageSpec IronPython2 { get; } = new LanguageSpec("*.ironpython.python", "2");
 
     public LanguageTaxon Taxon { get; }
     public LanguageSpecVersion Version { get; }
@@ -83,6 +85,8 @@ namespace Rhino.Runtime.Code.Languages
     public override string ToString() => Version.Specificity == 0 ? Taxon.ToString() : $"{Taxon}@{Version}";
 
     /// <summary>A title to show: the name of the latest registered language the spec matches, else its family.</summary>
+    public virtual string GetDetailedTitle() => GetTitle();
+
     public virtual string GetTitle() => RhinoCode.Languages.QueryLatest(this)?.Id.Name ?? Taxon.Family;
   }
 
@@ -123,6 +127,9 @@ namespace Rhino.Runtime.Code.Languages
     public static implicit operator string(LanguageTaxon taxon) => taxon?.ToString();
 
     public override string ToString() => $"{Developer}.{Implementation}.{Family}";
+
+    /// <summary>The taxon as one id ("developer.implementation.family").</summary>
+    public string Id => ToString();
   }
 
   /// <summary>Major.minor.patch.build; a part not given is -1 and matches any.</summary>
@@ -175,6 +182,12 @@ namespace Rhino.Runtime.Code.Languages
     }
 
     public override string GetTitle() => Name;
+
+    /// <summary>The title with the version ("Python 3.9"), unless the name already ends in it.</summary>
+    public override string GetDetailedTitle() => Version is null || Name.EndsWith(Version.ToString(2)) ? Name : $"{Name} {Version.ToString(2)}";
+
+    /// <summary>The spec of the language's family at its major version ("*.*.python" 3).</summary>
+    public LanguageSpec LanguageFamilyMajorSpec => new LanguageSpec($"*.*.{Taxon.Family}", Version?.Major.ToString());
 
     public override string ToString() => $"{Taxon}@{Version}";
   }

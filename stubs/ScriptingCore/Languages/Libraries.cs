@@ -27,14 +27,10 @@ namespace Rhino.Runtime.Code.Languages
     }
   }
 
-  public interface ILanguageLibrary
+  /// <summary>A library of a language; its base is where it lives (in-memory libraries live at the runtime's base).</summary>
+  public interface ILanguageLibrary : ILibrary
   {
-    LanguageSpec LanguageSpec { get; }
     string Name { get; }
-    /// <summary>Where the library lives; in-memory libraries live at the runtime's base.</summary>
-    Uri Base { get; }
-    IEnumerable<ICode> GetCodes();
-    LibraryEventFilter EventsFilter { get; set; }
     IEnumerable<CompileReference> GetReferences(LibraryBuildOptions options);
     IEnumerable<CompileSource> GetSources(LibraryBuildOptions options);
   }
@@ -47,6 +43,13 @@ namespace Rhino.Runtime.Code.Languages
     public string Name => System.IO.Path.GetFileName(Uri.LocalPath.TrimEnd('/', '\\'));
     public Uri Base => Uri;
     public LibraryEventFilter EventsFilter { get; set; }
+
+    /// <summary>As a library to browse: one path, its base, holding its codes; it raises no changes.</summary>
+    public bool Events { get; set; }
+    public event Action<ILibrary> Changed { add { } remove { } }
+    public IEnumerable<ILibraryPath> GetPaths() => this.GetRootPaths();
+    public ILibraryShelf Traverse(ILibraryPath path) => this.TraverseCodes(path);
+    public ILibraryShelf Traverse(ILibraryPath path, ILibraryFilter filter) => this.TraverseCodes(path).Filter(filter);
 
     protected LanguageStoredLibrary(LanguageSpec languageSpec, Uri uri)
     {
@@ -74,6 +77,13 @@ namespace Rhino.Runtime.Code.Languages
     public Uri Base => RhinoCode.Base;
     public LibraryEventFilter EventsFilter { get; set; }
 
+    /// <summary>As a library to browse: one path, its base, holding its codes; it raises no changes.</summary>
+    public bool Events { get; set; }
+    public event Action<ILibrary> Changed { add { } remove { } }
+    public IEnumerable<ILibraryPath> GetPaths() => this.GetRootPaths();
+    public ILibraryShelf Traverse(ILibraryPath path) => this.TraverseCodes(path);
+    public ILibraryShelf Traverse(ILibraryPath path, ILibraryFilter filter) => this.TraverseCodes(path).Filter(filter);
+
     protected LanguageSourceLibrary(LanguageSpec languageSpec, string name)
     {
       LanguageSpec = languageSpec;
@@ -89,7 +99,7 @@ namespace Rhino.Runtime.Code.Languages
 
     public void Add(ICode code) => m_entries.Add(new LibrarySourceEntry(code.Uri, code.Text));
 
-    IEnumerable<ICode> ILanguageLibrary.GetCodes() => m_entries;
+    IEnumerable<ICode> Storage.IStorageSiteLibrary.GetCodes() => m_entries;
 
     public virtual IEnumerable<CompileReference> GetReferences(LibraryBuildOptions options) => Enumerable.Empty<CompileReference>();
 

@@ -9,5 +9,7 @@ namespace Rhino.Runtime.Code
     None = 0,
     CodeAdded = 1,
     Add = 2,
+    /// <summary>A change of any item of the library.</summary>
+    AnyItem = 4,
   }
 }

@@ -24,6 +24,13 @@ namespace Rhino.Runtime.Code.Languages
     public LanguageSpec LanguageSpec => m_spec;
     public Uri Base => m_base;
     public LibraryEventFilter EventsFilter { get; set; }
+
+    /// <summary>As a library to browse: one path, its base, holding its codes; it raises no changes.</summary>
+    public bool Events { get; set; }
+    public event Action<ILibrary> Changed { add { } remove { } }
+    public IEnumerable<ILibraryPath> GetPaths() => this.GetRootPaths();
+    public ILibraryShelf Traverse(ILibraryPath path) => this.TraverseCodes(path);
+    public ILibraryShelf Traverse(ILibraryPath path, ILibraryFilter filter) => this.TraverseCodes(path).Filter(filter);
     public string Name => System.IO.Path.GetFileName(m_base.OriginalString.TrimEnd('/', '\\'));
 
     public LanguageStoredLibraryProxy() { }
@@ -76,6 +83,13 @@ namespace Rhino.Runtime.Code.Languages
     public string Name => m_name;
     public Uri Base => RhinoCode.Base;
     public LibraryEventFilter EventsFilter { get; set; }
+
+    /// <summary>As a library to browse: one path, its base, holding its codes; it raises no changes.</summary>
+    public bool Events { get; set; }
+    public event Action<ILibrary> Changed { add { } remove { } }
+    public IEnumerable<ILibraryPath> GetPaths() => this.GetRootPaths();
+    public ILibraryShelf Traverse(ILibraryPath path) => this.TraverseCodes(path);
+    public ILibraryShelf Traverse(ILibraryPath path, ILibraryFilter filter) => this.TraverseCodes(path).Filter(filter);
 
     public LanguageSourceLibraryProxy() { }
 

@@ -17,6 +17,8 @@ namespace Rhino.Runtime.Code.Languages
     void AddPackage(PackageSpec pkgSpec);
     void AddPackage(RuntimePackage package);
     void Reset();
+    /// <summary>Loads the runtime's modules again (those its codes imported).</summary>
+    void Reload();
   }
 
   public abstract class Runtime : IRuntime
@@ -32,6 +34,9 @@ namespace Rhino.Runtime.Code.Languages
     public virtual void AddPackage(RuntimePackage package) => throw new NotSupportedException();
 
     public abstract void Reset();
+
+    /// <summary>A runtime that keeps no modules between runs has nothing to reload.</summary>
+    public virtual void Reload() { }
   }
 
   /// <summary>A package already at hand (a folder or archive) to add to a runtime, or a package file carried as a resource of an assembly.</summary>

@@ -15,6 +15,12 @@ namespace Rhino.Runtime.Code.Platform
     public event System.Action<IPlatform, PlatfromErrorArgs> Errored;
     public event System.Action<IPlatform> Unloaded;
 
+    public virtual IEnumerable<Projects.ProjectPublishTarget> PublishTargets => Enumerable.Empty<Projects.ProjectPublishTarget>();
+
+    public virtual Telemetry Telemetry => null;
+
+    public virtual IEnumerable<Editing.EditorLibrary> EditorLibraries => Enumerable.Empty<Editing.EditorLibrary>();
+
     public abstract Execution.Debugging.IDebugControls CreateDebugControls();
     public abstract void Pause(PauseContext context);
     public abstract void Resume();
@@ -28,7 +34,7 @@ namespace Rhino.Runtime.Code.Platform
   {
     readonly List<Platform> m_platforms = new List<Platform>();
 
-    public event System.Action<IPlatform> Registered;
+    public event Registry.ItemRegisterd<IPlatform> Registered;
 
     public void Register(Platform platform)
     {
@@ -60,6 +66,9 @@ namespace Rhino.Runtime.Code.Platform
     {
       get { lock (m_platforms) return m_platforms.Count; }
     }
+
+    /// <summary>The registered platforms the spec passes.</summary>
+    public IEnumerable<IPlatform> WherePasses(PlatformSpec spec) => this.Where(spec.Passes).ToArray();
 
     public IEnumerator<IPlatform> GetEnumerator()
     {

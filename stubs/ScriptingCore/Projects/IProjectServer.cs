@@ -5,5 +5,9 @@ namespace Rhino.Runtime.Code.Projects
   {
     ProjectServerIdentity Id { get; }
     System.Collections.Generic.IEnumerable<Execution.Param> GetArguments(Languages.LanguageSpec languageSpec);
+    System.Collections.Generic.IEnumerable<Storage.IStorageFilter> StorageFilters { get; }
+    IProject CreateProject(Storage.IStorage storage);
+    bool TryPrepareContext(Languages.LanguageSpec languageSpec, Execution.RunContext context);
+    bool TryPrepareContext(IProject project, Code code, Execution.RunContext context);
   }
 }

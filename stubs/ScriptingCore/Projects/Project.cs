@@ -44,10 +44,22 @@ namespace Rhino.Runtime.Code.Projects
     public LanguageSpec LanguageSpec => LanguageSpec.Any;
 
     ProjectIdentity IProject.Identity => Identity;
+    ProjectSettings IProject.Settings => Settings;
     ProjectLibraries IProject.Libraries => Libraries;
     ProjectResources IProject.Resources => Resources as ProjectResources;
 
     public event Action<ILibrary> Changed;
+    public bool Events { get; set; }
+    public LibraryEventFilter EventsFilter { get; set; }
+
+    /// <summary>One path, the project's base.</summary>
+    public IEnumerable<ILibraryPath> GetPaths() => new ILibraryPath[] { new ProjectPath(Guid.Empty, Base) { IsRoot = true } };
+
+    /// <summary>The project keeps its codes in one list: the root shelf holds them all, other paths none.</summary>
+    public ILibraryShelf Traverse(ILibraryPath path) =>
+      new LibraryShelf<ProjectPath, TCode>(Enumerable.Empty<ProjectPath>(), path.IsRoot ? GetCodes() : Enumerable.Empty<TCode>());
+
+    public ILibraryShelf Traverse(ILibraryPath path, ILibraryFilter filter) => ((LibraryShelf<ProjectPath, TCode>)Traverse(path)).Filter(filter);
     public event Action<IProject, ProjectLibrariesSetEventArgs> LibrariesSet;
     public event Action<IProject, ProjectResourcesSetEventArgs> ResourcesSet;
     public event Action<IProject, ProjectStorageSetEventArgs> StorageSet;
@@ -71,6 +83,20 @@ namespace Rhino.Runtime.Code.Projects
       Changed?.Invoke(this);
     }
 
+    /// <summary>The project's code of the id, or null.</summary>
+    public ProjectCode Find(Guid id) => m_codes.FirstOrDefault(c => c.Id == id);
+
+    public ICode FindCode(Guid id) => Find(id);
+
+    /// <summary>Removes the project's code of the same id or uri.</summary>
+    public bool Remove(ICode code)
+    {
+      var removed = m_codes.RemoveWhere(c => c.Id == code.Id || c.EqualsUri(code)) > 0;
+      if (removed)
+        Changed?.Invoke(this);
+      return removed;
+    }
+
     /// <summary>Adds a code of the project's own kind made from a runtime code.</summary>
     public TCode Add(ICode code)
     {
@@ -79,9 +105,15 @@ namespace Rhino.Runtime.Code.Projects
       return projectCode;
     }
 
+    ProjectCode IProject.Add(ICode code) => Add(code);
+
     public IEnumerable<LanguageSpec> QueryLanguageSpecs() => m_codes.Select(c => c.LanguageSpec).Distinct();
 
     public virtual bool ContainsCode(ICode code) => m_codes.Any(c => c.EqualsUri(code));
+
+    /// <summary>The targets the project can be built for: the one its settings name, if any.</summary>
+    public virtual IEnumerable<ProjectBuildTarget> BuildTargets => Settings.BuildTarget is { } target ? new[] { target } : Enumerable.Empty<ProjectBuildTarget>();
+    public virtual IEnumerable<ProjectPublishTarget> PublishTargets => Settings.PublishTarget is { } target ? new[] { target } : Enumerable.Empty<ProjectPublishTarget>();
 
     public abstract void Build(Host host, ProjectBuildTarget target, IProgress<ProgressReport> progress);
     public abstract void Publish(Host host, ProjectPublishTarget target, IProgress<ProgressReport> progress);

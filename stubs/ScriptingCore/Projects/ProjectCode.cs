@@ -16,10 +16,18 @@ namespace Rhino.Runtime.Code.Projects
     Viewable,
     Utility,
     Unsupported,
+    /// <summary>Shown as an older script kept for compatibility.</summary>
+    Legacy,
+    Regular = Viewable,
   }
 
-  public abstract class ProjectCode : ISerializable
+  public abstract class ProjectCode : ISerializable, ICode
   {
+    /// <summary>As a code: the embedded text, and no parameters of its own.</summary>
+    Text.TextContainer ICode.Text => new Text.TextContainer(HasText() ? System.Text.Encoding.UTF8.GetString(Convert.FromBase64String(Text)) : string.Empty);
+    System.Collections.Generic.IEnumerable<Execution.Param> ICode.Inputs => Enumerable.Empty<Execution.Param>();
+    System.Collections.Generic.IEnumerable<Execution.Param> ICode.Outputs => Enumerable.Empty<Execution.Param>();
+
     public Guid Id { get; set; } = Guid.NewGuid();
     public Uri Uri { get; set; }
     public string Title { get; set; }
@@ -61,6 +69,9 @@ namespace Rhino.Runtime.Code.Projects
     }
 
     public bool HasUri() => Uri is not null;
+
+    /// <summary>A code whose file is marked read-only.</summary>
+    public bool IsReadOnly => HasUri() && Uri.IsAbsoluteUri && Uri.IsFile && System.IO.File.Exists(Uri.LocalPath) && new System.IO.FileInfo(Uri.LocalPath).IsReadOnly;
     public bool HasText() => !string.IsNullOrEmpty(Text);
     public bool HasTitle() => !string.IsNullOrEmpty(Title);
 

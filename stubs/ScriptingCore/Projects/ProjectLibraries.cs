@@ -30,6 +30,14 @@ namespace Rhino.Runtime.Code.Projects
       OnChanged();
     }
 
+    public bool Remove(ILanguageLibrary library)
+    {
+      var removed = m_libraries.Remove(library);
+      if (removed)
+        OnChanged();
+      return removed;
+    }
+
     protected void OnChanged()
     {
       if (Events)

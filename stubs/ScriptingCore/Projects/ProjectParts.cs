@@ -135,7 +135,7 @@ namespace Rhino.Runtime.Code.Projects
         writer.WriteString("buildTargetSlug", target.Slug);
       }
       if (PublishTarget is { } publish)
-        writer.WriteString("publishTarget", publish.Text);
+        writer.WriteString("publishTarget", publish.Title);
       if (BuildPath is { } buildPath)
         writer.WriteString("buildPath", buildPath.OriginalString);
     }

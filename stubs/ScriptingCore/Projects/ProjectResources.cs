@@ -54,6 +54,14 @@ namespace Rhino.Runtime.Code.Projects
       Changed?.Invoke(this, new ProjectResourcesChangedEventArgs(resource));
     }
 
+    public bool Remove(ProjectResource resource)
+    {
+      var removed = m_resources.Remove(resource);
+      if (removed)
+        Changed?.Invoke(this, new ProjectResourcesChangedEventArgs(resource));
+      return removed;
+    }
+
     public IEnumerator<ProjectResource> GetEnumerator() => m_resources.ToList().GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

@@ -30,6 +30,16 @@ namespace Rhino.Runtime.Code.Projects
 
     public abstract IProject CreateProject();
 
+    /// <summary>A new project of this server loaded from the storage; throws when it does not load.</summary>
+    public IProject CreateProject(IStorage storage)
+    {
+      var project = CreateProject();
+      return project.TryLoad(storage) ? project : throw new StorageException($"Can not load a project from {storage.Uri}");
+    }
+
+    /// <summary>Whether the server's storage filters take the storage.</summary>
+    public bool Reads(IStorage storage) => StorageFilters.OfType<StorageExtensionFilter>().Any(f => f.Matches(storage.Uri));
+
     public virtual IEnumerable<Param> GetArguments(LanguageSpec languageSpec) => Enumerable.Empty<Param>();
 
     public virtual IEnumerable<Param> GetArguments(IProject project, Code code) => Enumerable.Empty<Param>();
@@ -55,6 +65,12 @@ namespace Rhino.Runtime.Code.Projects
     }
 
     public IEnumerable<ProjectServer> Query() => m_servers.ToArray();
+
+    /// <summary>The servers whose storage filters take the storage.</summary>
+    public IEnumerable<IProjectServer> WhereReads(IStorage storage) => Query().Where(s => s.Reads(storage)).ToArray();
+
+    /// <summary>Lets the servers prepare a run of a code of the spec; true when one did.</summary>
+    public bool TryPrepareContext(LanguageSpec languageSpec, RunContext context) => Query().Any(s => s.TryPrepareContext(languageSpec, context));
 
     /// <summary>Whether a server's storage filters take the uri.</summary>
     public bool HasServerFor(System.Uri uri) => FindServer(uri) is not null;

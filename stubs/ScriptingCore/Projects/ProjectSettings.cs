@@ -77,11 +77,11 @@ namespace Rhino.Runtime.Code.Projects
 
   public sealed class ProjectPublishTarget
   {
-    public string Text { get; }
+    public string Title { get; }
 
-    public ProjectPublishTarget(string text) { Text = text; }
+    public ProjectPublishTarget(string text) { Title = text; }
 
-    public override string ToString() => Text;
+    public override string ToString() => Title;
   }
 
   /// <summary>What a project builds for and where it publishes; the build path is where build outputs go.</summary>

@@ -9,6 +9,8 @@ namespace Rhino.Runtime.Code
   {
     Uri Uri { get; }
     LanguageSpec LanguageSpec { get; }
+    /// <summary>True for the path a library starts from.</summary>
+    bool IsRoot { get; }
   }
 }
 
@@ -24,15 +26,26 @@ namespace Rhino.Runtime.Code.Projects
     ProjectResources Resources { get; }
     bool HasStorage { get; }
 
-    event Action<ILibrary> Changed;
     event Action<IProject, ProjectLibrariesSetEventArgs> LibrariesSet;
     event Action<IProject, ProjectResourcesSetEventArgs> ResourcesSet;
     event Action<IProject, ProjectStorageSetEventArgs> StorageSet;
 
     System.Collections.Generic.IEnumerable<LanguageSpec> QueryLanguageSpecs();
     bool ContainsCode(ICode code);
+    ProjectCode Find(Guid id);
+    /// <summary>Adds a code of the project's own kind made from a runtime code.</summary>
+    ProjectCode Add(ICode code);
+    ICode FindCode(Guid id);
+    bool Remove(ICode code);
+    void Store(Storage.IStorage storage);
     bool TryLoad(Storage.IStorage storage);
     bool TryUnstore();
+    ProjectSettings Settings { get; }
+    System.Collections.Generic.IEnumerable<ProjectBuildTarget> BuildTargets { get; }
+    System.Collections.Generic.IEnumerable<ProjectPublishTarget> PublishTargets { get; }
+    void Store();
+    void Build(Host host, ProjectBuildTarget target, IProgress<ProgressReport> progress);
+    void Publish(Host host, ProjectPublishTarget target, IProgress<ProgressReport> progress);
   }
 
   /// <summary>A path of a project, known by its id.</summary>
@@ -44,6 +57,9 @@ namespace Rhino.Runtime.Code.Projects
 
     public bool ReadOnly { get; }
     public bool ReadOnlyCollection { get; }
+    public bool IsReadOnlyCollection => ReadOnlyCollection;
+    public bool IsReadOnly => ReadOnly;
+    public bool IsRoot { get; internal set; }
 
     public ProjectPath(Guid id, Uri uri, bool readOnly = false, bool readOnlyCollection = false)
       : this(id, uri, null, readOnly, readOnlyCollection) { }

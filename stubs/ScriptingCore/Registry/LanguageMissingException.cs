@@ -4,10 +4,9 @@ using Rhino.Runtime.Code.Languages;
 
 namespace Rhino.Runtime.Code.Registry
 {
-  public sealed class LanguageMissingException : Exception
+  /// <summary>The registry's form of the missing-language error, caught as either.</summary>
+  public sealed class LanguageMissingException : CodeLanguageNotFoundException
   {
-    public LanguageSpec LanguageSpec { get; }
-
-    public LanguageMissingException(LanguageSpec languageSpec) : base($"Language {languageSpec} is not registered") { LanguageSpec = languageSpec; }
+    public LanguageMissingException(LanguageSpec languageSpec) : base(languageSpec) { }
   }
 }

@@ -12,21 +12,42 @@ namespace Rhino.Runtime.Code
   {
     Uri Base { get; }
     LanguageSpec LanguageSpec { get; }
+    /// <summary>The library's paths, its root first.</summary>
+    IEnumerable<ILibraryPath> GetPaths();
+    ILibraryShelf Traverse(ILibraryPath path);
+    ILibraryShelf Traverse(ILibraryPath path, ILibraryFilter filter);
+    /// <summary>Raised on a change while Events is on.</summary>
+    event Action<ILibrary> Changed;
+    bool Events { get; set; }
+    LibraryEventFilter EventsFilter { get; set; }
   }
 }
 
 namespace Rhino.Runtime.Code.Storage
 {
-  /// <summary>A stored item known by its uri; two entries of the same uri are equal, and so is a code of that uri.</summary>
-  public class StorageEntry : ISerializable
+  /// <summary>
+  /// A stored item known by its uri, and the template of the code it holds; two entries of the same uri are equal,
+  /// and so is a code of that uri.
+  /// </summary>
+  public class StorageEntry : Template, ISerializable, ICode
   {
-    public string Title { get; set; }
-    public Uri Uri { get; set; }
-    public LanguageSpec LanguageSpec { get; private set; } = LanguageSpec.Any;
+    /// <summary>As a code: an entry without text of its own reads it from the storage the sites make for its uri.</summary>
+    Text.TextContainer ICode.Text => new Text.TextContainer(ReadText() ?? string.Empty);
 
-    public StorageEntry() { }
+    public StorageEntry() { Id = Guid.NewGuid(); }
 
-    public StorageEntry(Uri uri)
+    /// <summary>An entry holding the code's text, title and language, at the code's uri or the one given.</summary>
+    public StorageEntry(ICode code) : this(code, code.Uri) { }
+
+    public StorageEntry(ICode code, Uri uri) : this()
+    {
+      Text = code.Text;
+      Uri = uri;
+      Title = code.Title;
+      LanguageSpec = code.LanguageSpec;
+    }
+
+    public StorageEntry(Uri uri) : this()
     {
       Uri = uri;
       Title = uri is null ? null : Path.GetFileName(uri.LocalPath);
@@ -47,17 +68,35 @@ namespace Rhino.Runtime.Code.Storage
       LanguageSpec = Uri is null ? LanguageSpec.Any : RhinoCode.Languages.SpecOfExtension(Path.GetExtension(Uri.AbsolutePath)) ?? LanguageSpec.Any;
     }
 
-    public virtual void Read(IReader reader)
+    public override void Read(IReader reader)
     {
       this.ReadTitle(reader, "title");
       this.ReadUri(reader, "uri");
       SetLanguageSpec();
     }
 
-    public virtual void Write(IWriter writer)
+    public override void Write(IWriter writer)
     {
       this.WriteTitle(writer, "title");
       this.WriteUri(writer, "uri");
+    }
+
+    string ReadText() =>
+      Text ?? (Uri is not null && RhinoCode.StorageSites.CreateStorage(Uri) is { } storage ? StorageCharData.GetCharacters(storage.Load().Data, null) : null);
+
+    /// <summary>The language its uri names, asked again when forced or still unknown.</summary>
+    public LanguageSpec QuerySpec(bool force)
+    {
+      if (force || LanguageSpec == LanguageSpec.Any)
+        SetLanguageSpec();
+      return LanguageSpec;
+    }
+
+    /// <summary>The code of the entry's language, with the entry's text (read from its uri when it holds none).</summary>
+    public override Code CreateCode()
+    {
+      Text = ReadText();
+      return base.CreateCode();
     }
 
     public override bool Equals(object obj) =>
@@ -100,6 +139,30 @@ namespace Rhino.Runtime.Code.Storage
     }
 
     public virtual IEnumerable<TEntry> GetEntries() => Enumerable.Empty<TEntry>();
+
+    public bool Events { get; set; }
+    public LibraryEventFilter EventsFilter { get; set; }
+
+    public event Action<ILibrary> Changed;
+
+    protected void OnChanged()
+    {
+      if (Events)
+        Changed?.Invoke(this);
+    }
+
+    /// <summary>One path, the base.</summary>
+    public IEnumerable<ILibraryPath> GetPaths() => new ILibraryPath[] { new LibraryPath(Base, LanguageSpec, true) };
+
+    /// <summary>The entries whose uri sits directly in the path's folder.</summary>
+    public virtual ILibraryShelf Traverse(ILibraryPath path)
+    {
+      var folder = path.ToAbsolute(this).ToDirectoryUri();
+      return new LibraryShelf<ILibraryPath, TEntry>(Enumerable.Empty<ILibraryPath>(), GetEntries().Where(e => e.Uri is not null && e.Uri.GetParentUri() == folder));
+    }
+
+    public ILibraryShelf Traverse(ILibraryPath path, ILibraryFilter filter) =>
+      new LibraryShelf<ILibraryPath, ICode>(Traverse(path).GetPaths(), Traverse(path).GetCodes()).Filter(filter);
 
     public IEnumerable<ICode> GetCodes() =>
       GetEntries().Where(e => e.Uri.IsFile && File.Exists(e.Uri.LocalPath)).Select(e => (ICode)new LibrarySourceEntry(e.Uri, File.ReadAllText(e.Uri.LocalPath)));

@@ -22,6 +22,9 @@ namespace Rhino.Runtime.Code.Storage
     public bool Handles(Uri uri) => uri is not null && uri.IsAbsoluteUri && m_schemes.Any(s => string.Equals(s, uri.Scheme, StringComparison.OrdinalIgnoreCase));
 
     public abstract ILibrary Query(Uri uri, LanguageSpec languageSpec);
+
+    /// <summary>A library of the folder that loads its sub-folders when they are expanded, writable unless the site is read-only.</summary>
+    public virtual IFastLibrary QueryFast(Uri uri, LanguageSpec languageSpec) => new StorageSiteMutableFastLibrary<StorageEntry>(this, uri, languageSpec, IsReadOnly);
     public abstract bool Exists(Uri uri);
     public abstract TStorage Load(Uri uri);
     public abstract TStorage Store(Uri uri);

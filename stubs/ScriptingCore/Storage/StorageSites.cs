@@ -17,6 +17,10 @@ namespace Rhino.Runtime.Code.Storage
     StorageSiteIdentity Id { get; }
     bool CanOpen(Uri uri);
     IStorageSiteLibrary Query(Uri uri, LanguageSpec languageSpec);
+    /// <summary>A library of the folder that loads its sub-folders when they are expanded.</summary>
+    IFastLibrary QueryFast(Uri uri, LanguageSpec languageSpec);
+    bool Move(Uri uri, Uri newUri);
+    bool Delete(Uri uri);
     bool Exists(Uri uri);
     /// <summary>The storage object of the uri (nothing is read yet), or null.</summary>
     IStorage CreateStorage(Uri uri);
@@ -40,6 +44,26 @@ namespace Rhino.Runtime.Code.Storage
     public bool CanOpen(Uri uri) => uri.IsAbsoluteUri && uri.IsFile;
 
     public bool Exists(Uri uri) => CanOpen(uri) && (File.Exists(uri.LocalPath) || Directory.Exists(uri.LocalPath));
+
+    public IFastLibrary QueryFast(Uri uri, LanguageSpec languageSpec) => new StorageSiteMutableFastLibrary<StorageEntry>(this, uri, languageSpec);
+
+    public bool Move(Uri uri, Uri newUri)
+    {
+      if (Directory.Exists(uri.LocalPath))
+        Directory.Move(uri.LocalPath, newUri.LocalPath);
+      else
+        File.Move(uri.LocalPath, newUri.LocalPath);
+      return true;
+    }
+
+    public bool Delete(Uri uri)
+    {
+      if (Directory.Exists(uri.LocalPath))
+        Directory.Delete(uri.LocalPath, true);
+      else
+        File.Delete(uri.LocalPath);
+      return true;
+    }
 
     public IStorageSiteLibrary Query(Uri uri, LanguageSpec languageSpec)
     {
@@ -71,6 +95,15 @@ namespace Rhino.Runtime.Code.Storage
     public IEnumerable<IStorageSite> WhereCanOpen<TParent>() => m_sites.Where(s => s.GetContextTypes().Contains(typeof(TParent))).ToArray();
 
     public IStorage CreateStorage(Uri uri) => OfUri(uri).Select(s => s.CreateStorage(uri)).FirstOrDefault(s => s is not null);
+
+    public bool TryCreateStorage(Uri uri, out IStorage storage)
+    {
+      storage = uri is null ? null : CreateStorage(uri);
+      return storage is not null;
+    }
+
+    /// <summary>The site of local files whose dialogs open over a TParent.</summary>
+    public IStorageSite LocalSite<TParent>() => WhereCanOpen<TParent>().FirstOrDefault(s => s.CanOpen(new Uri(System.IO.Path.GetTempPath())));
 
     public IEnumerator<IStorageSite> GetEnumerator() => m_sites.ToList().GetEnumerator();
 

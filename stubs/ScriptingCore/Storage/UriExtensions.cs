@@ -14,6 +14,10 @@ namespace Rhino.Runtime.Code.Storage
     }
 
     /// <summary>The extension of the uri's last segment with its dot (".py"), or empty.</summary>
+    /// <summary>A uri naming a folder: ending in a slash, or a local path that is a folder.</summary>
+    public static bool IsDirectoryUri(this Uri uri) =>
+      uri.OriginalString.EndsWith("/", StringComparison.Ordinal) || (uri.IsAbsoluteUri && uri.IsFile && System.IO.Directory.Exists(uri.LocalPath));
+
     public static string GetEndpointExt(this Uri uri)
     {
       string path = uri.IsAbsoluteUri ? Uri.UnescapeDataString(uri.AbsolutePath) : uri.OriginalString;

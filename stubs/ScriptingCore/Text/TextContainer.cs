@@ -78,8 +78,12 @@ namespace Rhino.Runtime.Code.Text
       }
     }
 
-    public bool GetAsyncOrDefault(bool defaultValue) =>
-      m_specs.TryGetValue(ASYNC, out var value) && bool.TryParse(value, out var isAsync) ? isAsync : defaultValue;
+    /// <summary>The platform the code asks for ("#! platform: taxon"), else the default.</summary>
+    public Platform.PlatformSpec GetPlatformSpecOrDefault(Platform.PlatformSpec def) =>
+      m_specs.TryGetValue("platform", out var value) && !string.IsNullOrWhiteSpace(value) ? new Platform.PlatformSpec(value) : def;
+
+    public bool GetAsyncOrDefault(bool def) =>
+      m_specs.TryGetValue(ASYNC, out var value) && bool.TryParse(value, out var isAsync) ? isAsync : def;
 
     /// <summary>The specifiers other than async, as context options.</summary>
     public bool TryGetContextOptions(out ReadOnlyContextOptions options)

@@ -8,7 +8,9 @@ namespace Rhino.Runtime.Code.Text
 {
   public static class TextExtensions
   {
-    public static string[] ToLines(this string text) => text.ToLinesLazy(false).ToArray();
+    public static string[] ToLines(this string text) => text.ToLines(false);
+
+    public static string[] ToLines(this string text, bool keepEmpty) => text.ToLinesLazy(keepEmpty).ToArray();
 
     public static IEnumerable<string> ToLinesLazy(this string text, bool keepEmpty)
     {

@@ -30,6 +30,20 @@ namespace Rhino.Runtime.Code.Text
     public static bool operator !=(TextPosition a, TextPosition b) => !a.Equals(b);
 
     public override string ToString() => $"{LineNumber}:{ColumnNumber}";
+
+    /// <summary>Reads "line" or "line:column" (both from 1).</summary>
+    public static bool TryParse(string value, out TextPosition position)
+    {
+      position = None;
+      var parts = (value ?? string.Empty).Split(':');
+      if (parts.Length > 2 || !int.TryParse(parts[0].Trim(), out var line) || line < 1)
+        return false;
+      var column = 1;
+      if (parts.Length == 2 && (!int.TryParse(parts[1].Trim(), out column) || column < 1))
+        return false;
+      position = new TextPosition(line, column);
+      return true;
+    }
   }
 
   /// <summary>Maps positions in a transformed text back to the text it was made from.</summary>

@@ -1,4 +1,6 @@
+using Rhino.Runtime.Code.Projects;
 using Rhino.UI;
+using RhinoCodeEditor.Themes;
 
 namespace RhinoCodeEditor.Editor.Commands;
 
@@ -56,6 +58,86 @@ abstract class BaseCommand : RhinoCodeEditor.Commands.BaseCommand
     {
       RhinoCode.Logger.Error($"Error executing command \"{ID}\" | {ex}");
       rce.NotifyError(ex.Message);
+    }
+  }
+
+  /// <summary>
+  /// Opens an item as a code of the editor: an item already open is activated, any other is made
+  /// into a code (see GetCode) and opened. Errors are thrown to the caller.
+  /// </summary>
+  public static void OpenItem(RCE rce, ICode item, AddOptions options = null)
+  {
+    if (rce.ActiveState.FindCode(item) is { } open)
+    {
+      rce.ActiveState.ActivateCode(open.Code.Id);
+      return;
+    }
+
+    OpenCode(rce, CreateCode(item), options);
+  }
+
+  /// <summary>
+  /// Adds the code to the editor; a code of a self-editing language opens in its language's own
+  /// editor instead.
+  /// </summary>
+  public static void OpenCode(RCE rce, Code code, AddOptions options = null)
+  {
+    if (code.Language.Capabilities.EditorKind == EditorKind.SelfEditing)
+      code.Edit<Control>(rce.ActiveOptions.GetEditorOptions(), rce.ActiveOptions.GetEditorTheme());
+    else
+      rce.ActiveState.AddCode(code, options ?? AddOptions.Default);
+  }
+
+  public static void OpenProject(RCE rce, IProject project) => rce.ActiveState.OpenProject(project);
+
+  /// <summary>
+  /// The code of an item once its language is ready, or null (the error is logged and shown).
+  /// </summary>
+  public static async Task<Code> GetCode(RCE rce, ICode item)
+  {
+    await rce.WaitLanguageReadyAsync(item);
+    try
+    {
+      return CreateCode(item);
+    }
+    catch (Exception ex)
+    {
+      RhinoCode.Logger.Error($"Error creating code | {ex}");
+      rce.NotifyError(L("Error opening script"));
+      return null;
+    }
+  }
+
+  /// <summary>
+  /// Asks the site for a storage to open; false when the user cancels.
+  /// </summary>
+  public static bool TryLoadCode(RCE rce, IStorageSite site, out ICode code)
+  {
+    using (var context = site.Open(rce, ThemeRegistry.StorageSiteTheme))
+      code = context.Load(L("Open Script")) is { } storage ? new StorageEntry(storage.Uri) : null;
+    return code is not null;
+  }
+
+  /// <summary>
+  /// A code is itself, a template makes its code, any other item is loaded from its uri in the
+  /// language its uri names.
+  /// </summary>
+  static Code CreateCode(ICode item)
+  {
+    switch (item)
+    {
+      case Code code:
+        return code;
+      case Template template:
+        return template.CreateCode();
+      case ProjectCode projectCode:
+        return projectCode.CreateCode();
+      default:
+        var language = RhinoCode.Languages.QueryLatest(item.LanguageSpec) ?? throw new CodeLanguageNotFoundException(item.LanguageSpec);
+        var storage = RhinoCode.StorageSites.CreateStorage(item.Uri) ?? throw new StorageException($"Can not open {item.Uri}");
+        var created = language.CreateCode();
+        created.Load(storage);
+        return created;
     }
   }
 

@@ -89,26 +89,26 @@ internal class ShowHelpTrayCommand : BrowserTrayShowCommand
     {
         switch (rce.ActiveState.CurrentState)
         {
-            case RCEState.State.Initializing:
+            case EditorState.Initializing:
             {
                 Enabled = false;
                 break;
             }
-            case RCEState.State.Idling:
+            case EditorState.Idling:
             {
                 Enabled = false;
                 break;
             }
-            case RCEState.State.EditingCode:
+            case EditorState.EditingCode:
             {
                 Enabled = rce.ActiveState.ActiveCode != null;
                 break;
             }
-            case RCEState.State.RestoringCode:
-            case RCEState.State.PlayingCode:
-            case RCEState.State.PlayingForeverCode:
-            case RCEState.State.DebuggingCode:
-            case RCEState.State.ProfilingCode:
+            case EditorState.RestoringCode:
+            case EditorState.PlayingCode:
+            case EditorState.PlayingForeverCode:
+            case EditorState.DebuggingCode:
+            case EditorState.ProfilingCode:
             {
                 Enabled = false;
                 break;
@@ -153,26 +153,26 @@ internal class ShowSearchTrayCommand : BrowserTrayShowCommand
     {
         switch (rce.ActiveState.CurrentState)
         {
-            case RCEState.State.Initializing:
+            case EditorState.Initializing:
             {
                 Enabled = false;
                 break;
             }
-            case RCEState.State.Idling:
+            case EditorState.Idling:
             {
                 Enabled = false;
                 break;
             }
-            case RCEState.State.EditingCode:
+            case EditorState.EditingCode:
             {
                 Enabled = rce.ActiveState.ActiveCode != null;
                 break;
             }
-            case RCEState.State.RestoringCode:
-            case RCEState.State.PlayingCode:
-            case RCEState.State.PlayingForeverCode:
-            case RCEState.State.DebuggingCode:
-            case RCEState.State.ProfilingCode:
+            case EditorState.RestoringCode:
+            case EditorState.PlayingCode:
+            case EditorState.PlayingForeverCode:
+            case EditorState.DebuggingCode:
+            case EditorState.ProfilingCode:
             {
                 Enabled = false;
                 break;

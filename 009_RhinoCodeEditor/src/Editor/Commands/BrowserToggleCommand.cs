@@ -36,7 +36,7 @@ sealed class BrowserToggleCommand : BaseCommand
     public override void UpdateState(RCE rce)
     {
         // Disabled only in the Default editor state; every other state enables it.
-        if (rce.ActiveState.CurrentState == RCE.State.Default)
+        if (rce.ActiveState.CurrentState == default(EditorState))
             Enabled = false;
         else Enabled = true;
     }

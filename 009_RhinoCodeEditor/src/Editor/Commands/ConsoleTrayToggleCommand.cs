@@ -72,9 +72,8 @@ internal abstract class ConsoleTrayToggleCommand
         
         switch (state.CurrentState)
         {
-            // Disabled while code is being created or fetched.
-            case EditorState.CreatingNewCode:
-            case EditorState.FetchingCode:
+            // Disabled while code is being created or fetched (the editor is busy).
+            case EditorState.Busy:
                 Enabled = false;
                 break;
 

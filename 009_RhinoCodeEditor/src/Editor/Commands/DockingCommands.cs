@@ -37,8 +37,8 @@ internal class CodeOpenDebuggerCommand : BaseCommand
     public override void UpdateState(RCE rce)
     {
         var stateState = rce.ActiveState.CurrentState;
-        if (stateState == RCEState.State.EditingCode ||
-            stateState == RCEState.State.DebuggingCode)
+        if (stateState == EditorState.EditingCode ||
+            stateState == EditorState.DebuggingCode)
         {
             Enabled = rce.ActiveState.ActiveCode != null;
             return;
@@ -73,8 +73,8 @@ internal class CodeOpenProfilerCommand : BaseCommand
     public override void UpdateState(RCE rce)
     {
         var stateState = rce.ActiveState.CurrentState;
-        if (stateState == RCEState.State.EditingCode ||
-            stateState == RCEState.State.ProfilingCode)
+        if (stateState == EditorState.EditingCode ||
+            stateState == EditorState.ProfilingCode)
         {
             Enabled = rce.ActiveState.ActiveCode != null;
             return;

@@ -30,6 +30,9 @@ sealed class ExplorerChangeDirectoryCommand : ChangeDirectoryCommand
         /// </summary>
         static readonly string s_name = Localization.LocalizeString("Explore {0}", 651);
         static readonly string s_clear = Localization.LocalizeString("Clear Explorer", 652);
+
+        public Action(ChangeDirectoryCommand command, Uri undoTo, Uri redoTo)
+            : base(command, redoTo is null ? s_clear : string.Format(s_name, redoTo), undoTo, redoTo) { }
     }
 
     public ExplorerChangeDirectoryCommand()

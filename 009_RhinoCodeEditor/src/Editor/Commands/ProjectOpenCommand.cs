@@ -16,11 +16,9 @@ using RhinoCodeEditor.Languages;
 using RhinoCodeEditor.Themes;
 using System;
 using RhinoCodeEditor.Editor.Dialogs;
-using RhinoCodeEditor.Editor.Panels.Browsers.SearchTray;
-using RhinoCodeEditor.Editor.Panels.Code;
+using static RhinoCodeEditor.Editor.Panels.Browsers.SearchTray;
 using RhinoCodeEditor.Editor.Panels.Messages;
 using RhinoCodeEditor.Editor.Panels.Outline;
-using RhinoCodeEditor.Editor.Panels.Terminal;
 using RhinoCodeEditor.Editor.Panels.Toolbar;
 using Rhino.UI;
 using RhinoCodeEditor.Editor.Inputs;
@@ -195,7 +193,7 @@ internal sealed class ProjectOpenCommand : WithEditorReadyNotEmbeddedCommand, IC
         }
         else if (ProjectServerCommandArgs.TryGetPlatform(this, out var server))
         {
-            var site = await rce.SelectStorageSiteWhereCanOpenAsync();
+            var site = await rce.SelectStorageSiteWhereCanOpenAsync<Form>();
             if (site is not null)
             {
                 await CreateAndOpenProject(rce, server, site);
@@ -211,7 +209,7 @@ internal sealed class ProjectOpenCommand : WithEditorReadyNotEmbeddedCommand, IC
                 var title = string.Format(
                     Localization.LocalizeString("Open Project ({0})", "Save Project dialog text with project platform id number"),
                     selected.Id.Name);
-                var site = await rce.SelectStorageSiteWhereCanOpenAsync(title);
+                var site = await rce.SelectStorageSiteWhereCanOpenAsync<Form>(title);
                 if (site is not null)
                 {
                     await CreateAndOpenProject(rce, selected, site);

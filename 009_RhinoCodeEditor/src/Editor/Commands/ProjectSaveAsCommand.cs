@@ -21,7 +21,7 @@ internal sealed class ProjectSaveAsCommand : WithProjectCommand
     {
         var project = rce.ActiveState.ActiveProject?.Project;
         if (project is not null
-            && await rce.SelectStorageSiteWhereCanOpenAsync() is { } site)
+            && await rce.SelectStorageSiteWhereCanOpenAsync<Form>() is { } site)
         {
             SaveProjectAs(rce, site, project);
         }

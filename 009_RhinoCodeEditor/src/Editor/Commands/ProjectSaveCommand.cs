@@ -24,7 +24,7 @@ internal sealed class ProjectSaveCommand : WithProjectCommand
     {
         var project = rce.ActiveState.ActiveProject?.Project;
         if (project is not null
-            && await rce.SelectStorageSiteWhereCanOpenAsync() is { } site)
+            && await rce.SelectStorageSiteWhereCanOpenAsync<Form>() is { } site)
         {
             SaveProject(rce, site, project);
         }
@@ -35,9 +35,9 @@ internal sealed class ProjectSaveCommand : WithProjectCommand
         base.UpdateState(rce);
         if (rce.ActiveState.ActiveProject is { } active)
         {
-            // Enabled only while the stored status is below Stored; ProjectStorageChange in the
+            // Enabled only while the project is not stored as it is; ProjectStorageChange in the
             // scope re-evaluates this after a save.
-            Enabled &= active.LastStoredStatus < ProjectStoredStatus.Stored;
+            Enabled &= active.LastStoredStatus != StorageStatus.Stored;
         }
     }
 }

@@ -4,7 +4,7 @@ using Rhino.Runtime.Code.History;
 using Rhino.Runtime.Code.Text;
 using RhinoCodeEditor.Attributes;
 using RhinoCodeEditor.Editor.Inputs;
-using RhinoCodeEditor.Editor.Panels.Browsers.SearchTray;
+using static RhinoCodeEditor.Editor.Panels.Browsers.SearchTray;
 using RhinoCodeEditor.Editor.Panels.Messages;
 using Rhino.UI;
 using System.Threading.Tasks;

@@ -42,7 +42,7 @@ internal sealed class SetRhinoCodeDirectoryCommand : WithRhinoCodePluginCommand
       IStorageSite storageSite = RhinoCode.StorageSites.LocalSite<Form>();
       if (storageSite is not null)
       {
-        using IStorageSiteContext fileSiteContext = storageSite.Open<Form>(
+        using IStorageSiteContext<Form> fileSiteContext = storageSite.Open<Form>(
           rce, ThemeRegistry.StorageSiteTheme);
         // A null path means the user cancelled the picker; the setting is then left unchanged.
         System.Uri path = fileSiteContext.GetPath(

@@ -9,13 +9,13 @@ namespace RhinoCodeEditor.Editor.Commands
 	/// The shortcut is given as a raw Keys value, not a named member.
 	/// </summary>
 	[CommandId("rhinocode.editor.showDiagnosticsTray", null, (Keys)40, true, false)]
-	class ShowDiagnosticsTrayCommand : ConsoleTrayToggleCommand
+	class ToggleDiagnosticsTrayCommand : ConsoleTrayToggleCommand
 	{
 		/// <summary>
 		/// This uses the plain tray toggle base, not the debug tray base used by the call stack,
 		/// variables and watch trays.
 		/// </summary>
-		public ShowDiagnosticsTrayCommand() : base(ConsoleTray.Diagnostics)
+		public ToggleDiagnosticsTrayCommand() : base(ConsoleTray.Diagnostics)
 		{
 			Title = Localization.LocalizeString("Show Problems Tray", 148);
 			Description = Localization.LocalizeString("Show problems tray", 149);

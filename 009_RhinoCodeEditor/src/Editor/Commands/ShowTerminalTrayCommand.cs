@@ -28,8 +28,8 @@ namespace RhinoCodeEditor.Editor.Commands
 			var code = rce.ActiveState.ActiveCode?.Code;
 			switch (state.CurrentState)
 			{
-				case RCEState.State.None:
-				case RCEState.State.EditingCode:
+				case EditorState.Initializing:
+				case EditorState.EditingCode:
 					Enabled = false;
 					break;
 				default:

@@ -50,5 +50,8 @@ internal sealed class TemplatesChangeDirectoryCommand : ChangeDirectoryCommand
 			Localization.LocalizeString("Explore Templates {0}", 657);
 		private static readonly string s_clear = 
 			Localization.LocalizeString("Clear Templates", 658);
+
+		public Action(ChangeDirectoryCommand command, Uri undoTo, Uri redoTo)
+			: base(command, redoTo is null ? s_clear : string.Format(s_name, redoTo), undoTo, redoTo) { }
 	}
 }

@@ -44,5 +44,8 @@ internal sealed class TestsChangeDirectoryCommand : ChangeDirectoryCommand
 	{
 		private static readonly string s_name = LOC.STR("Explore Tests {0}");
 		private static readonly string s_clear = LOC.STR("Clear Tests");
+
+		public Action(ChangeDirectoryCommand command, Uri undoTo, Uri redoTo)
+			: base(command, redoTo is null ? s_clear : string.Format(s_name, redoTo), undoTo, redoTo) { }
 	}
 }

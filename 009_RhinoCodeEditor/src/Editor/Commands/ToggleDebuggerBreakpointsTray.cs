@@ -7,9 +7,9 @@ using RhinoCodeEditor.Editor.Panels;
 namespace RhinoCodeEditor.Editor.Commands
 {
   [CommandId("editor.toggleBreakpointsTray")]
-  sealed class ToggleDebuggerBreakpointsTray : ConsoleTrayToggleCommand
+  sealed class ToggleDebuggerBreakpointsTrayCommand : ConsoleTrayToggleCommand
   {
-    public ToggleDebuggerBreakpointsTray()
+    public ToggleDebuggerBreakpointsTrayCommand()
       : base(ConsoleTray.Breakpoints)
     {
       Title = "Toggle Breakpoints Tray".Localize();
@@ -25,9 +25,10 @@ namespace RhinoCodeEditor.Editor.Commands
 
       switch (rce.ActiveState.CurrentState)
       {
-        // No code is ready in these states, so the tray cannot be toggled.
-        case EditorState.NullState:
-        case EditorState.WaitingForUser:
+        // No code is ready in these states, so the tray cannot be toggled (the states before
+        // editing, as the editor state names them).
+        case EditorState.Initializing:
+        case EditorState.Idling:
           Enabled = false;
           break;
         default:

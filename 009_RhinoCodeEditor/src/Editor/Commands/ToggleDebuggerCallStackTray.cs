@@ -9,9 +9,9 @@ namespace RhinoCodeEditor.Editor.Commands
   /// Shows or hides the call stack tray; enabling rules come from the debug tray base.
   /// </summary>
   [CommandId("editor.toggleCallStackTray")]
-  sealed class ToggleDebuggerCallStackTray : ConsoleDebugTrayToggleCommand
+  sealed class ToggleDebuggerCallStackTrayCommand : ConsoleDebugTrayToggleCommand
   {
-    public ToggleDebuggerCallStackTray()
+    public ToggleDebuggerCallStackTrayCommand()
       : base(ConsoleTray.CallStack)
     {
       Title = "Toggle Call Stack Tray".Localize();

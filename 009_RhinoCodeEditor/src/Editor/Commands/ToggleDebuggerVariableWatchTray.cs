@@ -7,9 +7,9 @@ namespace RhinoCodeEditor.Editor.Commands
   /// Shows or hides the watch tray, gated by the debug tray base.
   /// </summary>
   [CommandId("editor.toggleVariableWatchTray")]
-  sealed class ToggleDebuggerVariableWatchTray : ConsoleDebugTrayToggleCommand
+  sealed class ToggleDebuggerVariableWatchTrayCommand : ConsoleDebugTrayToggleCommand
   {
-    public ToggleDebuggerVariableWatchTray()
+    public ToggleDebuggerVariableWatchTrayCommand()
       : base(ConsoleTray.Watch)
     {
       Title = "Toggle Watch Tray".Localize();

@@ -7,9 +7,9 @@ namespace RhinoCodeEditor.Editor.Commands
   /// Shows or hides the variables tray, gated by the debug tray base.
   /// </summary>
   [CommandId("editor.toggleVariablesTray")]
-  sealed class ToggleDebuggerVariablesTray : ConsoleDebugTrayToggleCommand
+  sealed class ToggleDebuggerVariablesTrayCommand : ConsoleDebugTrayToggleCommand
   {
-    public ToggleDebuggerVariablesTray()
+    public ToggleDebuggerVariablesTrayCommand()
       : base(ConsoleTray.Variables)
     {
       Title = "Toggle Variables Tray".Localize();

@@ -11,15 +11,15 @@ using RhinoCodeEditor.Editor.Languages;
 namespace RhinoCodeEditor.Editor.Commands
 {
   [CommandId("editor.toggleSelectedBreakpoints")]
-  sealed class ToggleSelectedBreakpoints : WithCodeCommand
+  sealed class ToggleSelectedBreakpointsCommand : WithCodeCommand
   {
     /// <summary>
     /// Also refreshes when debugger breakpoints change, so enablement tracks the breakpoint list.
     /// </summary>
-    public override StateScope StateScope { get; } = StateScope.AnyEditor
+    public override StateScope StateScope { get; protected set; } = StateScope.AnyEditor
                                                    | StateScope.CodeDebuggerBreakpointsChange;
 
-    public ToggleSelectedBreakpoints()
+    public ToggleSelectedBreakpointsCommand()
     {
       Title = "Toggle Selected Breakpoints".Localize();
       Description = "Toggle selected breakpoints".Localize();

@@ -11,7 +11,7 @@ namespace RhinoCodeEditor.Editor.Commands
 			var state = rce.ActiveState;
 			var changed = state.CurrentStateChange;
 
-			if (state.CurrentState == RCEState.State.DebuggingCode)
+			if (state.CurrentState == EditorState.DebuggingCode)
 			{
 				// Any other debugger change leaves Enabled unchanged, so the last paused or
 				// stopped result persists.

@@ -19,4 +19,6 @@ internal class CommandAnimatedButton : RhinoCodeEditor.Controls.CommandAnimatedB
   /// The RCE argument is not used; the button re-reads the active theme itself.
   /// </summary>
   public void UpdateStyle(RCE rce) => UpdateTheme();
+
+  public StyleScope StyleScope => StyleScope.Theme;
 }

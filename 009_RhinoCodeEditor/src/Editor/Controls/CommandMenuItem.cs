@@ -9,6 +9,8 @@ internal class CommandMenuItem : RhinoCodeEditor.Menus.CommandMenuItem, IStyledC
     {
     }
 
+    StyleScope IStyledControl.StyleScope => StyleScope.Theme;
+
     /// <summary>
     /// Refreshes the theme whenever the editor style changes.
     /// </summary>

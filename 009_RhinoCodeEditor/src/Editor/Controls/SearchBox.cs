@@ -22,9 +22,22 @@ class SearchBox : RhinoCodeEditor.Controls.FlatTextBox_Padded
     {
         Text = string.Empty;
     }
+
+    /// <summary>Off while text is set from code: no change is raised.</summary>
+    public bool AllowTextChanged { get; set; } = true;
+
+    /// <summary>Raised on every keystroke, before the delayed TextChanged.</summary>
+    public event EventHandler TextChangedNoDelay;
+
+    public void ShowError(bool error) => TextColor = error
+        ? RhinoCodeEditor.Themes.ThemeRegistry.ActiveTheme?.MessageErrorColor ?? Colors.Red
+        : RhinoCodeEditor.Themes.ThemeRegistry.ActiveTheme?.TextColor ?? SystemColors.ControlText;
     
     protected override void OnTextChanged(EventArgs e)
     {
+        if (!AllowTextChanged)
+            return;
+        TextChangedNoDelay?.Invoke(this, e);
         // Restarting the timer on each keystroke delays the search until typing has paused for the
         // interval, 500 ms by default.
         _triggerTimer.Stop();

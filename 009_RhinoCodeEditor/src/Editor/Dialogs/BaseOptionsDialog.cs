@@ -2,7 +2,7 @@ using Rhino.Runtime.Code.Languages;
 
 namespace RhinoCodeEditor.Editor.Dialogs;
 
-abstract class BaseOptionsDialog : BaseRCEDialog
+abstract partial class BaseOptionsDialog : BaseRCEDialog
 {
   protected readonly Button m_okbutton;
   protected readonly Button m_cancelbutton;

@@ -7,7 +7,7 @@ namespace RhinoCodeEditor.Editor.Dialogs;
 /// <summary>
 /// Asks for a directory path, which is resolved against a base Uri.
 /// </summary>
-sealed class EditPathDialog : BaseRCEDialog
+sealed partial class EditPathDialog : BaseRCEDialog
 {
     private readonly Label _pathLabel;
     private readonly TextBox _pathBox;

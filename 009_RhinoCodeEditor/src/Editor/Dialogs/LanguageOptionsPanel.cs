@@ -180,7 +180,7 @@ internal class LanguageOptionsPanel : EditorPanel
             // Uri are listed; other entries are dropped silently.
             foreach (var stored in CodeEditor.Configs.GetSearchPaths(LanguageSpec))
             {
-                if (LanguageSpec.Matches(stored.Source.LanguageSpec) && stored.Path.ToUri() is { } uri)
+                if (LanguageSpec.Matches(stored.File.LanguageSpec) && stored.Path.ToUri() is { } uri)
                 {
                     userSearchPaths.Add(uri);
                 }
@@ -242,7 +242,7 @@ internal class LanguageOptionsPanel : EditorPanel
         {
             var splist = SearchPaths.GetSearchPaths();
             var str = splist.Select(u => u.ToPath()).ToArray();
-            foreach (var lang in RhinoCode.Languages.WherePasses(LanguageSpec).Where(l => l.Environs is IEnviron))
+            foreach (var lang in RhinoCode.Languages.WherePasses(LanguageSpec).Where(l => l.Environs is IEnvirons))
             {
                 try
                 {

@@ -13,7 +13,7 @@ internal abstract class BaseContextMenu : RhinoCodeEditor.Menus.BaseContextMenu,
     protected static void BuildLanguageMenu(ISubmenu menu, Rhino.Runtime.Code.Languages.LanguageSpec languageSpec, Action<Rhino.Runtime.Code.Languages.ILanguage> onClick)
     {
         // Get registered languages
-        var languages = RCE.EditableLanguages.WherePasses(languageSpec);
+        var languages = RCE.EditableRegisteredLanguages.WherePasses(languageSpec);
         foreach (var lang in languages)
         {
             ThemeRegistry.ActiveTheme.TryGetIcon(
@@ -39,7 +39,7 @@ internal abstract class BaseContextMenu : RhinoCodeEditor.Menus.BaseContextMenu,
             menu.Items.Add(new LabelMenuItem { Text = storageSite.Id.Name });
 
             // Get registered languages
-            var languages = RCE.EditableLanguages.WherePasses(languageSpec);
+            var languages = RCE.EditableRegisteredLanguages.WherePasses(languageSpec);
 
             // Add submenu items
             foreach (var lang in languages)
@@ -56,6 +56,8 @@ internal abstract class BaseContextMenu : RhinoCodeEditor.Menus.BaseContextMenu,
             }
         }
     }
+
+    public virtual StyleScope StyleScope => StyleScope.Theme;
 
     /// <summary>
     /// Refreshes the theme whenever the editor style changes.

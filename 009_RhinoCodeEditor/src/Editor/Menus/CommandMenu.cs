@@ -4,6 +4,8 @@ namespace RhinoCodeEditor.Editor.Menus;
 
 internal class CommandMenu : RhinoCodeEditor.Menus.CommandMenu, IStyledControl
 {
+    StyleScope IStyledControl.StyleScope => StyleScope.Theme;
+
     /// <summary>
     /// Refreshes the theme whenever the editor style changes.
     /// </summary>

@@ -1,3 +1,5 @@
+using System.Text.RegularExpressions;
+using RhinoCodeEditor.Controls;
 using RhinoCodeEditor.Editor.Controls;
 using RhinoCodeEditor.Editor.Panels.Codes;
 
@@ -33,6 +35,98 @@ internal sealed class CodesPanel : EditorPanel, IStatedControl
         }
 
         public void GotoFind(Code code, TextPosition position) => Goto(code, position);
+
+        /// <summary>
+        /// Whether the code's context shows its editor rather than its preview; a context without
+        /// a preview always edits.
+        /// </summary>
+        public bool IsEditing(Code code) =>
+            !_contexts.TryGetValue(code.Id, out var context) || context is not IEditContextPreview preview || preview.IsEditing;
+
+        public void ShowEditContext() => (ActiveEditContext as IEditContextPreview)?.Edit();
+
+        public void ShowPreviewContext() => (ActiveEditContext as IEditContextPreview)?.Preview();
+
+        public void CopySelected()
+        {
+            if (TextOf(ActiveEditContext) is { } area && SelectedText(area) is { Length: > 0 } text)
+                Clipboard.Instance.Text = text;
+        }
+
+        public void CutSelected()
+        {
+            if (TextOf(ActiveEditContext) is { } area && SelectedText(area) is { Length: > 0 } text)
+            {
+                Clipboard.Instance.Text = text;
+                ReplaceSelected(area, string.Empty, false);
+            }
+        }
+
+        public void PasteSelected()
+        {
+            if (TextOf(ActiveEditContext) is { } area && Clipboard.Instance.Text is { } text)
+                ReplaceSelected(area, text, false);
+        }
+
+        /// <summary>
+        /// The selection stays on the transformed text; a code without an open editor is left as is.
+        /// </summary>
+        public Task TransformSelectedToCase(Code code, TextCasing casing)
+        {
+            if (_contexts.TryGetValue(code.Id, out var context) && TextOf(context) is { } area && SelectedText(area) is { Length: > 0 } text)
+                ReplaceSelected(area, ToCase(text, casing), true);
+
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// The editors shown keep no folds: every line is already open.
+        /// </summary>
+        public Task UnfoldAll(Code code) => Task.CompletedTask;
+
+        public Task UnfoldRegions(Code code) => Task.CompletedTask;
+
+        /// <summary>
+        /// The text area a context edits in; none while it shows a preview.
+        /// </summary>
+        private static TextArea TextOf(IEditContext<Control> context) =>
+            context?.Control as TextArea ?? (context?.Control as Container)?.Children.OfType<TextArea>().FirstOrDefault();
+
+        private static string SelectedText(TextArea area)
+        {
+            var text = area.Text ?? string.Empty;
+            var selection = area.Selection;
+            return selection.Start >= 0 && selection.End < text.Length && selection.End >= selection.Start
+                ? text.Substring(selection.Start, selection.End - selection.Start + 1)
+                : string.Empty;
+        }
+
+        /// <summary>
+        /// Without a selection the text goes in at the caret (where the empty selection starts).
+        /// </summary>
+        private static void ReplaceSelected(TextArea area, string replacement, bool select)
+        {
+            var text = area.Text ?? string.Empty;
+            var start = Math.Min(Math.Max(area.Selection.Start, 0), text.Length);
+            var length = SelectedText(area).Length;
+
+            area.Text = text.Substring(0, start) + replacement + text.Substring(start + length);
+            // An empty range puts the caret after the new text.
+            area.Selection = select ? new Range<int>(start, start + replacement.Length - 1) : new Range<int>(start + replacement.Length, start + replacement.Length - 1);
+        }
+
+        private static string ToCase(string text, TextCasing casing) => casing switch
+        {
+            TextCasing.Upper => text.ToUpperInvariant(),
+            TextCasing.Lower => text.ToLowerInvariant(),
+            // Each word's first letter goes up; the rest stay as written.
+            TextCasing.Title => Regex.Replace(text, @"(?<![\p{L}\p{N}'])\p{L}", m => m.Value.ToUpperInvariant()),
+            // Underscores, hyphens and blanks between words go; each word after the first starts upper.
+            TextCasing.Camel => Regex.Replace(text, @"^\p{Lu}|[_ \t-]+(\p{L})", m => m.Groups[1].Success ? m.Groups[1].Value.ToUpperInvariant() : m.Value.ToLowerInvariant()),
+            // Humps and hyphens or blanks between words become underscores, all lower.
+            TextCasing.Snake => Regex.Replace(Regex.Replace(text, @"(\p{Ll}|\p{N})(\p{Lu})|(\p{Lu})(\p{Lu}\p{Ll})", "$1$3_$2$4"), @"(?<=\w)[ \t-]+(?=\w)", "_").ToLowerInvariant(),
+            _ => text,
+        };
 
         internal void Update(RCE rce, Panel host)
         {

@@ -14,7 +14,7 @@ using RhinoCodeEditor.Themes;
 
 namespace RhinoCodeEditor.Editor.Panels
 {
-    internal sealed class StatusPanel : StatusTray, IOptionsControl, IStatedControl, IStyledControl
+    internal sealed partial class StatusPanel : StatusTray, IOptionsControl, IStatedControl, IStyledControl
     {
         private readonly ControlBoardLabel _projectIdLabel;
         private readonly ControlBoardLabel _scriptIdLabel;
@@ -45,7 +45,7 @@ namespace RhinoCodeEditor.Editor.Panels
                 this.SetCanvas(this._statusBoard);
         }
 
-        OptionsScope IOptionsControl.OptionsScope { get; }
+        OptionsScope IOptionsControl.OptionsScope { get; } = OptionsScope.LayoutOptions;
 
         void IOptionsControl.UpdateOptions(RCE rce)
         {
@@ -56,7 +56,7 @@ namespace RhinoCodeEditor.Editor.Panels
             this.SetLeftTray(compactBrowser || compactConsole ? (ushort)2 : (ushort)0);
         }
 
-        StateScope IStatedControl.StateScope { get; }
+        StateScope IStatedControl.StateScope { get; } = StateScope.CurrentStateChange | StateScope.ActiveNotificationChange | StateScope.ActiveCodeChange | StateScope.ActiveProjectChange | StateScope.ActiveExecFrameChanged;
 
         void IStatedControl.UpdateState(RCE rce)
         {
@@ -131,7 +131,7 @@ namespace RhinoCodeEditor.Editor.Panels
             }
         }
 
-        StyleScope IStyledControl.StyleScope { get; }
+        StyleScope IStyledControl.StyleScope { get; } = StyleScope.Theme;
 
         void IStyledControl.UpdateStyle(RCE rce)
         {

@@ -143,7 +143,7 @@ namespace RhinoCodeEditor.Profiler.Controls
             queryView.Filters = Filters;
 
             if (_viewsPanel.Content is StackLayout s)
-                _ = s.Items.Add(queryView);
+                s.Items.Add(queryView);
 
             // Remove unsubscribes both handlers; keep the pairs in step or a removed view keeps
             // calling back into the tray.

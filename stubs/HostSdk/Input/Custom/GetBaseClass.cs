@@ -12,6 +12,7 @@ namespace Rhino.Input.Custom
     string m_prompt = string.Empty;
     string m_prompt_default;
     bool m_accept_nothing;
+    CommandLineOption m_option;
     internal Result m_result = Result.Cancel;
 
     public void SetCommandPrompt(string prompt)
@@ -41,6 +42,15 @@ namespace Rhino.Input.Custom
       return m_options.Count;
     }
 
+    public int AddOption(string englishOption) { return AddOption(englishOption, new PlainOption(false)); }
+    public int AddOption(string englishName, string englishValue, bool hiddenOption) { return AddOption(englishName, new PlainOption(hiddenOption)); }
+
+    /// <summary>The option the last get was answered with.</summary>
+    public CommandLineOption Option() { return m_option; }
+
+    /// <summary>Whether other commands may run while the get waits; the command line runs none anyway.</summary>
+    public void EnableTransparentCommands(bool enable) { }
+
     public int AddOptionDouble(string englishName, ref OptionDouble numberValue) { return AddOption(englishName, numberValue); }
     public int AddOptionInteger(string englishName, ref OptionInteger intValue) { return AddOption(englishName, intValue); }
     public int AddOptionToggle(string englishName, ref OptionToggle toggleValue) { return AddOption(englishName, toggleValue); }
@@ -52,7 +62,7 @@ namespace Rhino.Input.Custom
       if (!string.IsNullOrEmpty(m_prompt_default))
         text += " <" + m_prompt_default + ">";
       if (m_options.Count > 0)
-        text += " ( " + string.Join("  ", m_options.Select(o => o.Key + "=" + o.Value.Text)) + " )";
+        text += " ( " + string.Join("  ", m_options.Where(o => !(o.Value is PlainOption { Hidden: true })).Select(o => o.Value is PlainOption ? o.Key : o.Key + "=" + o.Value.Text)) + " )";
       return text;
     }
 
@@ -73,6 +83,7 @@ namespace Rhino.Input.Custom
       if (name.Length == 0 || matches.Count != 1)
         return false;
       ICommandLineOptionValue option = matches[0].Value;
+      m_option = new CommandLineOption(m_options.IndexOf(matches[0]) + 1, matches[0].Key);
       string value = equals < 0 ? null : line.Substring(equals + 1).Trim();
       if (value == null && option.Flip())
         return true;

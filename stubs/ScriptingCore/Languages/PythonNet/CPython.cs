@@ -191,7 +191,7 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
           foreach (var output in Outputs)
           {
             if (scope.TryGet(output.Name, out PyObject value))
-              context.Outputs.Set(output.Name, value.AsManagedObject(output.ValueType));
+              context.Outputs.Set(output.Name, value.AsManagedObject(output.ValueType.Type));
           }
         }
         finally

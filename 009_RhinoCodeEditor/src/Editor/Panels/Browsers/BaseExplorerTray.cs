@@ -11,14 +11,14 @@ using RhinoCodeEditor.Resources;
 using RhinoCodeEditor.Themes;
 using Control = Eto.Forms.Control;
 using GridColumn = Eto.Forms.GridColumn;
-using HorizontalAlignment = Eto.Drawing.HorizontalAlignment;
+using HorizontalAlignment = Eto.Forms.HorizontalAlignment;
 using TableCell = Eto.Forms.TableCell;
 using TableLayout = Eto.Forms.TableLayout;
 using TableRow = Eto.Forms.TableRow;
 using TextBox = Eto.Forms.TextBox;
 using TreeGridView = Eto.Forms.TreeGridView;
-using ToolTip = Eto.Forms.ToolTip;
 using UriKind = System.UriKind;
+using BaseCommand = RhinoCodeEditor.Editor.Commands.BaseCommand;
 
 namespace RhinoCodeEditor.Editor.Panels.Browsers;
 
@@ -92,7 +92,7 @@ internal abstract class BaseExplorerTray<TChange, TOpen, TAdd, TRename, TRemove>
 			var dir = path.ToAbsolute(library);
 			// Only local directories can be checked for a .git folder on disk.
 			return dir.IsFile &&
-				   Directory.Exists(Path.Combine(dir.ToPath(), ".git"));
+				   Directory.Exists(System.IO.Path.Combine(dir.ToPath(), ".git"));
 		}
 	}
 
@@ -508,10 +508,10 @@ internal abstract class BaseExplorerTray<TChange, TOpen, TAdd, TRename, TRemove>
 		// Only editing and solution states enable the tray. Every other state disables it.
 		switch (state.CurrentState)
 		{
-			case EditorState.ScriptEditing:
-			case EditorState.ScriptEditingIncomplete:
-			case EditorState.Solution:
-			case EditorState.SolutionFailedCompile:
+			case EditorState.Idling:
+			case EditorState.EditingCode:
+			case EditorState.PlayingForeverCode:
+			case EditorState.DebuggingCode:
 				Enabled = true;
 				break;
 			default:

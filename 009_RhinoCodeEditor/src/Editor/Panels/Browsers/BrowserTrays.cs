@@ -16,7 +16,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
   /// <summary>
   /// Templates tray; stored templates are kept in a mutable fast library over a storage site.
   /// </summary>
-  internal sealed class TemplatesTray : BaseExplorerTray<
+  internal sealed partial class TemplatesTray : BaseExplorerTray<
     TemplatesChangeDirectoryCommand,
     TemplatesOpenItemCommand,
     TemplatesAddItemCommand,
@@ -29,7 +29,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
     {
     }
 
-    public class ItemsLibrary : StorageSiteMutableFastLibrary<StoredTemplate>
+    public partial class ItemsLibrary : StorageSiteMutableFastLibrary<StoredTemplate>
     {
     }
   }

@@ -11,10 +11,12 @@ using Rhino.Runtime.Code.Editing;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Platform;
 using Rhino.UI;
+using Color = Eto.Drawing.Color;
+using Image = Eto.Drawing.Image;
 
 namespace RhinoCodeEditor.Editor.Panels.Browsers
 {
-  internal sealed class HelpTray : BaseBrowserLibraryTray, IStatedControl
+  internal sealed partial class HelpTray : BaseBrowserLibraryTray, IStatedControl
   {
     private readonly BrowserTreeItem _root;
 
@@ -65,7 +67,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
       return null;
     }
 
-    StateScope IStatedControl.StateScope { get; }
+    StateScope IStatedControl.StateScope { get; } = StateScope.HelpSearchCriteriaChanged;
 
     public void UpdateState(RCE rce)
     {

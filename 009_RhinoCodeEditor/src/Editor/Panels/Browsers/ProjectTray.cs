@@ -21,7 +21,7 @@ using static Rhino.Runtime.Code.RhinoCode;
 
 namespace RhinoCodeEditor.Editor.Panels.Browsers
 {
-    internal sealed class ProjectTray : BaseBrowserLibraryTray, IOptionsControl, IStatedControl
+    internal sealed partial class ProjectTray : BaseBrowserLibraryTray, IOptionsControl, IStatedControl
     {
         #region Fields
 
@@ -96,7 +96,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
 
         #region Stated Methods
 
-        StateScope IStatedControl.StateScope => StateScope.Project | StateScope.Activity;
+        StateScope IStatedControl.StateScope => StateScope.AnyProjectChange | StateScope.CurrentStateChange;
 
         void IStatedControl.UpdateState(RCE rce)
         {
@@ -126,7 +126,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
 
                 // The modified dot shows only when the active project's last stored status is
                 // Modified.
-                var hasProjectChanges = state.ActiveProject is IStateProject prj1 && prj1.LastStoredStatus == StoredStatus.Modified;
+                var hasProjectChanges = state.ActiveProject is IStateProject prj1 && prj1.LastStoredStatus == StorageStatus.Modified;
                 UpdateHeader(hasProjectChanges);
             }
         }
@@ -135,7 +135,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
 
         #region Options Methods
 
-        OptionsScope IOptionsControl.OptionsScope => OptionsScope.Filters;
+        OptionsScope IOptionsControl.OptionsScope => OptionsScope.EditorOptions;
 
         void IOptionsControl.UpdateOptions(RCE rce)
         {
@@ -217,7 +217,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
             }
             catch (Exception exc)
             {
-                Logger.Error($"Error refreshing project item: {item} | {exc}");
+                RhinoCode.Logger.Error($"Error refreshing project item: {item} | {exc}");
                 return Result.Fail(exc.Message, exc);
             }
         }
@@ -233,7 +233,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
             }
             catch (Exception exc)
             {
-                Logger.Error($"Error refreshing project item: {item} | {exc}");
+                RhinoCode.Logger.Error($"Error refreshing project item: {item} | {exc}");
                 return Result.Fail(exc.Message, exc);
             }
         }
@@ -324,7 +324,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
             }
             catch (Exception exc)
             {
-                Logger.Error($"Error refreshing project library item: {item} | {exc}");
+                RhinoCode.Logger.Error($"Error refreshing project library item: {item} | {exc}");
                 res = Result.Fail(exc.Message, exc);
             }
 
@@ -355,7 +355,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
             }
             catch (Exception exc)
             {
-                Logger.Error($"Error refreshing project library item: {item} | {exc}");
+                RhinoCode.Logger.Error($"Error refreshing project library item: {item} | {exc}");
                 res = Result.Fail(exc.Message, exc);
             }
 
@@ -385,7 +385,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
             }
             catch (Exception exc)
             {
-                Logger.Error($"Error refreshing project library item: {item} | {exc}");
+                RhinoCode.Logger.Error($"Error refreshing project library item: {item} | {exc}");
                 res = Result.Fail(exc.Message, exc);
             }
 
@@ -422,7 +422,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
             }
             catch (Exception exc)
             {
-                Logger.Error($"Error refreshing project library item: {item} | {exc}");
+                RhinoCode.Logger.Error($"Error refreshing project library item: {item} | {exc}");
                 res = Result.Fail(exc.Message, exc);
             }
 
@@ -842,7 +842,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
                         Uris = [uri],
                         Text = _openItemCmd.ID
                     };
-                    _ = m_treeControl.DoDragDrop(data, DragEffects.Move);
+                    m_treeControl.DoDragDrop(data, DragEffects.Move);
                 }
 
                 _grabbedPosition = default;

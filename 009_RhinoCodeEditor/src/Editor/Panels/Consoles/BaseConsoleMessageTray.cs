@@ -22,7 +22,7 @@ internal abstract class BaseConsoleMessageTray : BaseConsoleTray
   /// MessageTrayItem.
   /// </summary>
   protected readonly GridColumn m_itemsColumn = new() {
-    DataCell = new ImageTextCell { ImageIndex = 0, TextIndex = 1 },
+    DataCell = new ImageTextCell(0, 1),
     AutoSize = true,
     Resizable = false,
     Editable = false
@@ -62,7 +62,7 @@ internal abstract class BaseConsoleMessageTray : BaseConsoleTray
     if (RhinoCodeEditor.Themes.ThemeRegistry.ActiveTheme.TryGetIcon(
       TrayItemIconId,
       out var icon,
-      hover: Themes.IconStyle.Highlighted,
+      style: Themes.IconStyle.Highlighted,
       size: Themes.IconSize.Compact))
     {
       _itemIcon = icon;

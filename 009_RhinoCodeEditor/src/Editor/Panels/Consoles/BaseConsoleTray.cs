@@ -25,4 +25,11 @@ internal abstract class BaseConsoleTray : HeaderedPanel, IStyledControl
   public virtual void UpdateStyle(RCE rce) => UpdateTheme();
 
   public abstract void ClearContents();
+
+  /// <summary>
+  /// Raised when the tray's content was added to or cleared.
+  /// </summary>
+  public event EventHandler ContentChanged;
+
+  protected void ContentUpdated() => ContentChanged?.Invoke(this, EventArgs.Empty);
 }

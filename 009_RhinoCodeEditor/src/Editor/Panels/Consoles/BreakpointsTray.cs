@@ -9,7 +9,7 @@ namespace RhinoCodeEditor.Editor.Panels.Consoles;
 /// <summary>
 /// Debugger tray listing breakpoints, with buttons for toggling and clearing them.
 /// </summary>
-internal sealed class BreakpointsTray : BaseConsoleDebuggerTray<BreakpointsView>
+internal sealed partial class BreakpointsTray : BaseConsoleDebuggerTray<BreakpointsView>
 {
     #region Properties
 

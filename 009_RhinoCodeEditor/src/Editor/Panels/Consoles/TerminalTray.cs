@@ -18,7 +18,23 @@ internal sealed class TerminalTray : BaseConsoleTray
 
   public override bool HasContent => _terminal.HasText;
 
-  public override void ClearContents() => _terminal.ClearText();
+  public override void ClearContents()
+  {
+    _terminal.ClearText();
+    ContentUpdated();
+  }
+
+  public void Write(string text)
+  {
+    _terminal.Write(text);
+    ContentUpdated();
+  }
+
+  public void WriteError(string text)
+  {
+    _terminal.WriteError(text);
+    ContentUpdated();
+  }
 
   /// <summary>
   /// Clears what the terminal shows before a run writes into it.
