@@ -60,6 +60,11 @@ namespace Rhino.Runtime.Code
       }
     }
     public bool HasDebugControls => DebugControls is not null;
+    /// <summary>Whether the editor offers build, run, debug and profile for this code.</summary>
+    public virtual bool CanCompile => true;
+    public virtual bool CanRun => true;
+    public virtual bool CanDebug => true;
+    public virtual bool CanProfile => true;
     protected IThisCode This => this;
 
     IEnumerable<Param> ICode.Inputs => Inputs;

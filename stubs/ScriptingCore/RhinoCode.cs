@@ -61,6 +61,17 @@ namespace Rhino.Runtime.Code
 
     public static bool CanAccessInternet => true;
 
+    /// <summary>Whether progress (package restore, language loading) is written to the console rather than shown in a meter.</summary>
+    public static bool ReportProgressToConsole { get; set; }
+
+    /// <summary>Runs the source as a code of its language in the context; the code that ran.</summary>
+    public static Code RunScript(Execution.SourceCode source, Execution.RunContext context)
+    {
+      var code = source.CreateCode();
+      code.Run(context);
+      return code;
+    }
+
     /// <summary>Asks the address for its headers; false when it does not answer within a few seconds.</summary>
     public static bool IsWebConnected(string url)
     {

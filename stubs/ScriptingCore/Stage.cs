@@ -20,6 +20,8 @@ namespace Rhino.Runtime.Code
   {
     public float Progress { get; }
     public string Message { get; }
+    /// <summary>The last report of the work (its progress has reached one).</summary>
+    public bool IsComplete => Progress >= 1f;
 
     public ProgressReport(float progress, string message)
     {

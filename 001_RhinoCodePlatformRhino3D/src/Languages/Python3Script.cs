@@ -112,8 +112,8 @@ public sealed class Python3Script : PythonScript
   public override void SetVariable(string name, object value)
   {
     // Set on both sides so the value is visible as an input and readable back before a run.
-    _runContext.Inputs.Set(name, value, preserveExistingObjects: true, copyInsteadOfReferencing: true);
-    _runContext.Outputs.Set(name, value, preserveExistingObjects: true, copyInsteadOfReferencing: true);
+    _runContext.Inputs.Set(name, value, true, true);
+    _runContext.Outputs.Set(name, value, true, true);
   }
   public override void RemoveVariable(string name)
   {

@@ -16,6 +16,7 @@ namespace Rhino.Display
 
   public class RhinoViewport
   {
+    public string Name { get; set; } = string.Empty;
     public DisplayModeDescription DisplayMode { get; } = new DisplayModeDescription();
   }
 

@@ -5,6 +5,9 @@ namespace Rhino.Display
   {
     public bool RedrawEnabled { get; set; } = true;
 
+    /// <summary>The view in front; the host opens no view windows, so there is none.</summary>
+    public RhinoView ActiveView { get; }
+
     public void Redraw()
     {
     }

@@ -7,6 +7,8 @@ namespace Rhino.Runtime.Code.Environments
   public interface IEnvirons
   {
     IEnviron Shared { get; }
+    /// <summary>The module search paths of the shared environment (only a Python environment has them).</summary>
+    IEnumerable<string> SearchPaths { get; }
   }
 
   /// <summary>The environments of a language, one of them shared by every code.</summary>
@@ -23,6 +25,8 @@ namespace Rhino.Runtime.Code.Environments
     public abstract IEnumerable<PackageSpec> QueryPackageSpecs(string text);
 
     IEnviron IEnvirons.Shared => Shared;
+
+    IEnumerable<string> IEnvirons.SearchPaths => (Shared as PythonEnviron)?.SearchPaths ?? System.Linq.Enumerable.Empty<string>();
   }
 
   public interface IPackage

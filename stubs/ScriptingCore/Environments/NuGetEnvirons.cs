@@ -113,6 +113,16 @@ namespace Rhino.Runtime.Code.Environments
       return package is null ? null : Path.Combine(package, "build", ".NETFramework", $"v{major}.{minor}");
     }
 
+    /// <summary>The assemblies of the newest installed package fitting the spec, for each runtime asked (offline: only what is installed).</summary>
+    public static IEnumerable<string> GetPackageLibraries(PackageSpec spec, TargetRuntime runtimes)
+    {
+      var version = User.GetPackageVersions(spec).FirstOrDefault();
+      if (version is null)
+        return Enumerable.Empty<string>();
+      var package = new NuGetInstalledPackage(spec.Id, Path.Combine(User.Path, spec.Id.ToLowerInvariant(), version));
+      return new[] { TargetRuntime.NETCore, TargetRuntime.NETFramework }.Where(r => runtimes.HasFlag(r)).SelectMany(package.GetLibraries).ToArray();
+    }
+
     public static bool HasReferenceAssemblies(int major, int minor) => GetReferenceAssembliesPath(major, minor) is { } path && Directory.Exists(path);
 
     /// <summary>The reference assemblies of a .NET Framework version, with its facades when asked.</summary>

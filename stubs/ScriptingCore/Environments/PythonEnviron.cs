@@ -16,6 +16,14 @@ namespace Rhino.Runtime.Code.Environments
     string IEnviron.Path => Location;
     public virtual IEnumerable<string> SearchPaths => m_searchPaths;
 
+    /// <summary>The paths Python searches for modules become these, in their order.</summary>
+    public void SetSearchPaths(IEnumerable<string> paths)
+    {
+      m_searchPaths.Clear();
+      foreach (var path in paths)
+        m_searchPaths.Add(path);
+    }
+
     public abstract bool Contains(PackageSpec pkgSpec);
     public abstract IPackage QueryPackage(PackageSpec pkgSpec);
     public abstract IEnumerable<IPackage> QueryPackages();

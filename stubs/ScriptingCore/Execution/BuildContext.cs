@@ -85,6 +85,10 @@ namespace Rhino.Runtime.Code.Execution
     public bool SaveCode { get; set; }
     public bool RestorePackages { get; set; }
     public bool AllowDocumentUndo { get; set; }
+    /// <summary>Hears the package restore of the run.</summary>
+    public ContextProgressReporter ProgressReporter { get; set; }
+    /// <summary>Whether the inputs are applied to the code's params before it runs, and its outputs read back after.</summary>
+    public bool AutoApplyParams { get; set; }
 
     /// <summary>Whether a debug run breaks at its start and at an error.</summary>
     public bool AutoBreak { get; }
@@ -164,6 +168,8 @@ namespace Rhino.Runtime.Code.Execution
     public object Get(string name) => m_values.TryGetValue(name, out var value) ? value : null;
 
     public T Get<T>(string name) => (T)Get(name);
+
+    public bool TryGet(string name, out object value) => m_values.TryGetValue(name, out value);
 
     public bool TryGet<T>(string name, out T value)
     {

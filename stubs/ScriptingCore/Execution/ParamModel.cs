@@ -15,6 +15,57 @@ namespace Rhino.Runtime.Code
     public Type Type { get; }
 
     public ParamType(Type type) { Type = type; }
+
+    static readonly Dictionary<string, Type> s_primitives = new Dictionary<string, Type>
+    {
+      ["bool"] = typeof(bool), ["byte"] = typeof(byte), ["char"] = typeof(char), ["short"] = typeof(short),
+      ["int"] = typeof(int), ["long"] = typeof(long), ["float"] = typeof(float), ["double"] = typeof(double),
+      ["decimal"] = typeof(decimal), ["string"] = typeof(string), ["object"] = typeof(object),
+    };
+
+    /// <summary>The short name (List&lt;int&gt;, double).</summary>
+    public string Name => GetTypeRepr(Type, true);
+    public string FullName => GetTypeRepr(Type, false);
+    public bool IsPrimitive => s_primitives.ContainsValue(Type);
+
+    public static ParamType GenericFrom(Type genericDefinition, Type argument) => new ParamType(genericDefinition.MakeGenericType(argument));
+
+    /// <summary>Primitives by their keyword, generics with their arguments in angle brackets.</summary>
+    public static string GetTypeRepr(Type type, bool shortRepr = false)
+    {
+      foreach (var p in s_primitives)
+        if (p.Value == type)
+          return p.Key;
+      string name = shortRepr ? type.Name : type.FullName ?? type.Name;
+      if (!type.IsGenericType)
+        return name;
+      name = name.Substring(0, name.IndexOf('`'));
+      return name + "<" + string.Join(", ", type.GetGenericArguments().Select(a => GetTypeRepr(a, shortRepr))) + ">";
+    }
+
+    public static bool TryGetPrimitiveType(string name, out ParamType paramType)
+    {
+      paramType = s_primitives.TryGetValue(name ?? string.Empty, out var type) ? new ParamType(type) : null;
+      return paramType != null;
+    }
+
+    public static bool TryGetType(string name, out ParamType paramType) => TryGetType(Array.Empty<string>(), name, out paramType);
+
+    /// <summary>A keyword, a full name, or a name under one of the namespaces, searched in the loaded assemblies.</summary>
+    public static bool TryGetType(IEnumerable<string> namespaces, string name, out ParamType paramType)
+    {
+      if (TryGetPrimitiveType(name, out paramType))
+        return true;
+      foreach (var candidate in new[] { name }.Concat(namespaces.Select(ns => ns + "." + name)))
+        foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+          if (assembly.GetType(candidate) is Type type)
+          {
+            paramType = new ParamType(type);
+            return true;
+          }
+      paramType = null;
+      return false;
+    }
   }
 }
 

@@ -10,6 +10,8 @@ namespace Rhino.Runtime.Code.Languages
   {
     public static LanguageCapabilities None { get; } = new LanguageCapabilities(false, Editing.EditorKind.Inaccessible);
     public static LanguageCapabilities ExecutableText { get; } = new LanguageCapabilities(true, Editing.EditorKind.RequireEditing);
+    /// <summary>Text the editor edits and nothing runs (plain text, data files, Markdown).</summary>
+    public static LanguageCapabilities NonExecutableText { get; } = new LanguageCapabilities(false, Editing.EditorKind.RequireEditing);
 
     public bool CanExecute { get; }
     public Editing.EditorKind EditorKind { get; }
@@ -28,13 +30,14 @@ namespace Rhino.Runtime.Code.Languages
     ISupport Support { get; }
     LanguageCapabilities Capabilities { get; }
     LanguageStatus Status { get; }
+    IEnvirons Environs { get; }
     IDictionary<string, string> Templates { get; }
     Code CreateCode();
     LanguageStoredLibrary CreateLibrary(Uri uri);
     LanguageSourceLibrary CreateLibrary(string name);
   }
 
-  public abstract class Language<TCode> : ILanguage, ISpecifiedLanguage, IEditingLanguage where TCode : Code
+  public abstract class Language<TCode> : Language, ILanguage, ISpecifiedLanguage, IEditingLanguage where TCode : Code
   {
     public abstract LanguageIdentity Id { get; }
     public virtual IRuntime Runtime { get; }
@@ -74,6 +77,7 @@ namespace Rhino.Runtime.Code.Languages
   public sealed class LanguageEnvirons : IEnvirons
   {
     public IEnviron Shared => NuGetEnvirons.User;
+    public IEnumerable<string> SearchPaths => System.Linq.Enumerable.Empty<string>();
   }
 
   public interface ILanguageSpecifier { }
@@ -115,6 +119,12 @@ namespace Rhino.Runtime.Code.Languages
     public static IEnumerable<StorageExtensionLanguageSpecifier> VisualBasicSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".vb") };
     public static IEnumerable<StorageExtensionLanguageSpecifier> Python2Specifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".py") };
     public static IEnumerable<StorageExtensionLanguageSpecifier> Python3Specifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".py") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> PlainTextSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".txt") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> JSONSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".json") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> YamlSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".yaml"), new StorageExtensionLanguageSpecifier(".yml") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> IniSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".ini") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> GitDotFileSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".gitignore"), new StorageExtensionLanguageSpecifier(".gitattributes") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> MarkdownSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".md") };
 
     public string Extension { get; }
 

@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace Rhino.Runtime.Code.Storage
 {
-  public sealed class StorageExtensionFilter : IStorageFilter
+  public sealed class StorageExtensionFilter : IStorageExtensionFilter
   {
     public string Description { get; }
     public string[] Extensions { get; }

@@ -50,21 +50,20 @@ namespace Rhino.Runtime.Code.Storage
   }
 
   /// <summary>The dialogs of a site, shown over a parent control.</summary>
-  public interface IStorageSiteContext<TControl> : IDisposable
+  public interface IStorageSiteContext<TControl> : IStorageSiteContext
   {
     TControl Parent { get; }
-    IStorage Load(string prompt);
-    IStorage Load(IStorageFilter filter, string prompt);
-    IStorage Load(IEnumerable<IStorageFilter> filters, string prompt);
-    IStorage Store(string prompt, string title);
-    IStorage Store(IStorageFilter filter, string prompt, string title);
-    IStorage Store(IEnumerable<IStorageFilter> filters, string prompt, string title);
-    Uri GetPath(string prompt);
   }
 
   public abstract class StorageSiteContext<TControl> : IStorageSiteContext<TControl>
   {
-    public abstract TControl Parent { get; }
+    protected readonly TControl m_parent;
+
+    protected StorageSiteContext() { }
+
+    protected StorageSiteContext(TControl parent) { m_parent = parent; }
+
+    public virtual TControl Parent => m_parent;
     public abstract IStorage Load(string prompt);
     public abstract IStorage Load(IStorageFilter filter, string prompt);
     public abstract IStorage Load(IEnumerable<IStorageFilter> filters, string prompt);
@@ -72,6 +71,13 @@ namespace Rhino.Runtime.Code.Storage
     public abstract IStorage Store(IStorageFilter filter, string prompt, string title);
     public abstract IStorage Store(IEnumerable<IStorageFilter> filters, string prompt, string title);
     public abstract Uri GetPath(string prompt);
+
+    /// <summary>By default the one storage a single load gives, if any.</summary>
+    public virtual IEnumerable<IStorage> LoadMany(string prompt) => Many(Load(prompt));
+    public virtual IEnumerable<IStorage> LoadMany(IStorageFilter filter, string prompt) => Many(Load(filter, prompt));
+    public virtual IEnumerable<IStorage> LoadMany(IEnumerable<IStorageFilter> filters, string prompt) => Many(Load(filters, prompt));
+
+    static IEnumerable<IStorage> Many(IStorage storage) => storage is null ? Enumerable.Empty<IStorage>() : new[] { storage };
 
     public virtual void Dispose() { }
   }

@@ -68,7 +68,8 @@ namespace Rhino.Runtime.Code.Storage
     public IEnumerable<IStorageSite> OfUri(Uri uri) => m_sites.Where(s => s.CanOpen(uri)).ToArray();
 
     /// <summary>The sites whose dialogs open over a TParent.</summary>
-    public IEnumerable<IStorageSite> WhereCanOpen<TParent>() => m_sites.Where(s => s.GetContextTypes().Contains(typeof(TParent))).ToArray();
+    public IEnumerable<IStorageSite> WhereCanOpen<TParent>() =>
+      m_sites.Where(s => s is FileSites.FileStorageSite f ? f.CanOpen<TParent>() : s.GetContextTypes().Contains(typeof(TParent))).ToArray();
 
     public IStorage CreateStorage(Uri uri) => OfUri(uri).Select(s => s.CreateStorage(uri)).FirstOrDefault(s => s is not null);
 
@@ -77,6 +78,15 @@ namespace Rhino.Runtime.Code.Storage
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
     public void Register(IStorageSite site) => m_sites.Add(site);
+
+    /// <summary>Registers the site unless one of its identity is registered already.</summary>
+    public bool TryRegister(IStorageSite site)
+    {
+      if (m_sites.Any(s => s.Id.Id == site.Id.Id))
+        return false;
+      Register(site);
+      return true;
+    }
 
     public bool Contains<T>() where T : IStorageSite => m_sites.OfType<T>().Any();
 

@@ -1,0 +1,8 @@
+// The runtime's target runtime, not Mono.Cecil's enum of the same name (EditorLibraryLoader imports both namespaces).
+global using TargetRuntime = Rhino.Runtime.Code.TargetRuntime;
+// Python3Script sets a language's search paths through the runtime's environments.
+global using Rhino.Runtime.Code.Environments;
+// The runtime stand-in keeps its file storage site out of Storage.Local, which the editor part (with a FileStorageSite of its own) imports everywhere.
+global using FileStorageSite = Rhino.Runtime.Code.Storage.FileSites.FileStorageSite;
+// Storages/EtoFileStorageSite.cs (and Markdown) import the runtime's Rhino.Runtime.Code.Extensions, from which they use nothing; the runtime stand-in has no type there.
+namespace Rhino.Runtime.Code.Extensions { }

@@ -1,0 +1,13 @@
+// Stands in for the scripting runtime's source code of a given language: a text, and where it sits, read as a code of the language the spec names.
+using System;
+using Rhino.Runtime.Code.Languages;
+
+namespace Rhino.Runtime.Code.Execution
+{
+  public partial class SourceCode
+  {
+    public SourceCode(LanguageSpec languageSpec, string text) : this(text) { LanguageSpec = languageSpec; }
+
+    public SourceCode(LanguageSpec languageSpec, string text, Uri uri) : this(languageSpec, text) { Uri = uri; }
+  }
+}
