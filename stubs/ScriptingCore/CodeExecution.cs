@@ -16,12 +16,6 @@ namespace Rhino.Runtime.Code
 
     public bool CanExecute => Language.Capabilities.CanExecute;
 
-    public bool CanRun => CanExecute;
-
-    public bool CanDebug => CanExecute && Language.Capabilities.CanTrace && HasDebugControls;
-
-    public bool CanProfile => CanExecute && Language.Capabilities.CanTrace && HasProfiler;
-
     /// <summary>Unrestored until the code's packages are restored once.</summary>
     public RestoreStatus RestoredStatus => m_restored ? RestoreStatus.Restored : RestoreStatus.Unrestored;
 

@@ -13,6 +13,8 @@ using Xunit;
 
 namespace CodeEditor.Tests
 {
+  // The active theme is shared with the editor windows, so these run apart from them.
+  [Collection("editor windows")]
   public class ThemeTests
   {
     // A theme of one field colour whose icons are the ids it is given.

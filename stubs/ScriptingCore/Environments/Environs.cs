@@ -10,6 +10,8 @@ namespace Rhino.Runtime.Code.Environments
     IEnviron Shared { get; }
     IEnumerable<IEnviron> QueryEnvirons();
     IEnviron OfIdentity(string environId);
+    /// <summary>The module search paths of the shared environment (only a Python environment has them).</summary>
+    IEnumerable<string> SearchPaths { get; }
   }
 
   /// <summary>The environments of a language, one of them shared by every code.</summary>
@@ -28,6 +30,8 @@ namespace Rhino.Runtime.Code.Environments
     IEnviron IEnvirons.Shared => Shared;
     IEnumerable<IEnviron> IEnvirons.QueryEnvirons() => QueryEnvirons().Cast<IEnviron>();
     IEnviron IEnvirons.OfIdentity(string environId) => OfIdentity(environId);
+
+    IEnumerable<string> IEnvirons.SearchPaths => (Shared as PythonEnviron)?.SearchPaths ?? System.Linq.Enumerable.Empty<string>();
   }
 
   public interface IPackage

@@ -12,6 +12,8 @@ namespace Rhino.Runtime.Code.Languages
     public static LanguageCapabilities ExecutableText { get; } = new LanguageCapabilities(true, Editing.EditorKind.RequireEditing);
     /// <summary>Executable text whose runs can be traced (debugged and profiled).</summary>
     public static LanguageCapabilities ExecutableTracableText { get; } = new LanguageCapabilities(true, Editing.EditorKind.RequireEditing) { CanTrace = true };
+    /// <summary>Text the editor edits and nothing runs (plain text, data files, Markdown).</summary>
+    public static LanguageCapabilities NonExecutableText { get; } = new LanguageCapabilities(false, Editing.EditorKind.RequireEditing);
 
     public bool CanExecute { get; }
     public Editing.EditorKind EditorKind { get; }
@@ -47,7 +49,7 @@ namespace Rhino.Runtime.Code.Languages
     LanguageSourceLibrary CreateLibrary(string name);
   }
 
-  public abstract class Language<TCode> : ILanguage, ISpecifiedLanguage, IEditingLanguage where TCode : Code
+  public abstract class Language<TCode> : Language, ILanguage, ISpecifiedLanguage, IEditingLanguage where TCode : Code
   {
     public abstract LanguageIdentity Id { get; }
     public virtual IRuntime Runtime { get; }
@@ -89,6 +91,7 @@ namespace Rhino.Runtime.Code.Languages
     public IEnviron Shared => NuGetEnvirons.User;
     public IEnumerable<IEnviron> QueryEnvirons() => new[] { Shared };
     public IEnviron OfIdentity(string environId) => environId == Shared.Id ? Shared : null;
+    public IEnumerable<string> SearchPaths => System.Linq.Enumerable.Empty<string>();
   }
 
   public interface ILanguageSpecifier { }
@@ -130,6 +133,12 @@ namespace Rhino.Runtime.Code.Languages
     public static IEnumerable<StorageExtensionLanguageSpecifier> VisualBasicSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".vb") };
     public static IEnumerable<StorageExtensionLanguageSpecifier> Python2Specifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".py") };
     public static IEnumerable<StorageExtensionLanguageSpecifier> Python3Specifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".py") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> PlainTextSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".txt") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> JSONSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".json") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> YamlSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".yaml"), new StorageExtensionLanguageSpecifier(".yml") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> IniSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".ini") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> GitDotFileSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".gitignore"), new StorageExtensionLanguageSpecifier(".gitattributes") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> MarkdownSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".md") };
 
     public string Extension { get; }
 
