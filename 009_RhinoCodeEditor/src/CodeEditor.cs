@@ -18,7 +18,6 @@ namespace RhinoCodeEditor
         private ILibrary m_explorer;
         private ILibrary m_templates;
         private ILibrary m_examples;
-        private ITransaction m_edit;
 
         public CodeEditor(CodeEditorOptions options)
             : this(null, options)
@@ -149,15 +148,12 @@ namespace RhinoCodeEditor
         public void ClosePreview() => m_rce.ActiveState.ClosePreview();
 
         /// <summary>
-        /// Changes made between BeginEdit and EndEdit reach the editor's controls once, at EndEdit.
+        /// A host's editing session: BeginEdit shows the editor with the codes and commands the host
+        /// set up; EndEdit closes it, and the editor is no longer active.
         /// </summary>
-        public void BeginEdit() => m_edit ??= m_rce.ActiveState.BatchChange();
+        public void BeginEdit() => m_rce.Show();
 
-        public void EndEdit()
-        {
-            m_edit?.Dispose();
-            m_edit = null;
-        }
+        public void EndEdit() => Dispose();
 
         public EditorOptions GetEditingOptions(LanguageSpec spec) => m_rce.ActiveOptions.GetEditorOptions(spec);
 
@@ -190,6 +186,12 @@ namespace RhinoCodeEditor
             else
                 m_rce.NotifyError(exception.Message);
         }
+
+        public void NotifyCompileError(Code code, ContextIdentity contextId, CompileException exception) =>
+            m_rce.NotifyCompileError(code, contextId, exception);
+
+        public void NotifyExecuteError(Code code, ContextIdentity contextId, ExecuteException exception) =>
+            m_rce.NotifyExecuteError(code, contextId, exception);
 
         public void ClearTerminal() => m_rce.Console.ResetTerminal();
 

@@ -28,7 +28,7 @@ namespace RhinoCodeEditor
         /// <summary>
         /// Codes of one editor run in one group.
         /// </summary>
-        public Guid RunGroup { get; } = Guid.NewGuid();
+        public Guid RunGroup { get; }
 
         /// <summary>
         /// The name runs of this editor are known by.
@@ -46,6 +46,8 @@ namespace RhinoCodeEditor
             DebugControlsPlatform = options.DebugControlsPlatform;
             Embedded = options.Embedded;
             MinimizeOnExecute = options.MinimizeOnExecute;
+            StartLocation = options.StartLocation;
+            RunGroup = options.RunGroup == Guid.Empty ? Guid.NewGuid() : options.RunGroup;
             StartSize = options.StartSize ??
                 (options.Width is int w && options.Height is int h ? new Size(w, h) : null);
         }

@@ -41,6 +41,12 @@ namespace RhinoCodeEditor
         public bool PlatformWriteOutputs { get; set; } = true;
         public bool PlatformWriteErrors { get; set; } = true;
         public Size? StartSize { get; set; }
+        public Point? StartLocation { get; set; }
+        /// <summary>
+        /// The group the editor's runs are known by; editors given one group run as one (unset, each
+        /// editor has a group of its own).
+        /// </summary>
+        public Guid RunGroup { get; set; }
         public int? Width { get; set; }
         public int? Height { get; set; }
         public bool ShowConsole { get; set; } = true;
@@ -67,6 +73,8 @@ namespace RhinoCodeEditor
             PlatformWriteOutputs = other.PlatformWriteOutputs;
             PlatformWriteErrors = other.PlatformWriteErrors;
             StartSize = other.StartSize;
+            StartLocation = other.StartLocation;
+            RunGroup = other.RunGroup;
             Width = other.Width;
             Height = other.Height;
             ShowConsole = other.ShowConsole;

@@ -18,6 +18,7 @@ namespace Host
       "ShrinkWrap.dll",
       "RhinoRoslyn.dll",
       "RhinoCPython.dll",
+      "RhinoCodePlugin.Commands.Tests.dll",
     };
 
     /// <summary>The node-editor libraries loaded from beside Host.exe (each a ProjectReference of Host.csproj).</summary>
@@ -60,6 +61,8 @@ namespace Host
     public static void Start()
     {
       EtoHeadless.HeadlessPlatform.Initialize();
+      // The scripting platform started for editing, in place of 012's plug-in class (see HostPlatform.cs).
+      HostPlatform.StartScriptEditing();
       var folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
       foreach (var name in PlugInAssemblies)
         Load(Assembly.LoadFrom(Path.Combine(folder, name)));

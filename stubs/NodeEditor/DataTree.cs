@@ -5,7 +5,7 @@ using Grasshopper.Kernel.Data;
 
 namespace Grasshopper
 {
-  public class DataTree<T>
+  public class DataTree<T> : IGH_DataTree
   {
     readonly SortedDictionary<GH_Path, List<T>> m_data = new SortedDictionary<GH_Path, List<T>>();
 
@@ -16,6 +16,10 @@ namespace Grasshopper
     public int DataCount => m_data.Values.Sum(b => b.Count);
 
     public List<T> Branch(GH_Path path) => m_data.TryGetValue(path, out var branch) ? branch : null;
+
+    public GH_Path Path(int index) => m_data.Keys.ElementAt(index);
+
+    public List<T> Branch(int index) => m_data.Values.ElementAt(index);
 
     public List<T> EnsurePath(GH_Path path)
     {

@@ -75,6 +75,7 @@ namespace Rhino.Runtime.Code
       Language = language;
       Uri = new Uri("memory:///" + Id);
       Text = new TextContainer(string.Empty, () => GetReferencedSources()) { Owner = this };
+      Text.Changed += (_, _) => OnTextChanged(new TextChange(true));
       Inputs.Owner = this;
       Outputs.Owner = this;
     }
@@ -92,6 +93,10 @@ namespace Rhino.Runtime.Code
     #region Build and run
     public void Build(BuildContext context)
     {
+      // the symbols the platforms define (RHINO_8_OR_GREATER, ...)
+      foreach (var guard in RhinoCode.Platforms.GetCompileGuards(context.BuildKind))
+        if (!context.CompileGuards.Any(g => g.Identifier == guard.Identifier))
+          context.CompileGuards.Add(guard);
       if (!IsCached(context))
         Compile(context);
     }
@@ -152,11 +157,22 @@ namespace Rhino.Runtime.Code
       BeginStreams(context);
       if (tracer is not null)
         BeginTrace(tracer);
+      // a run that records undo is one undo record on each platform's document
+      m_documentStates.Clear();
+      if (context.RecordDocumentUndo)
+        foreach (Platform.Platform platform in RhinoCode.Platforms)
+          if (platform.ActiveDocument is { } document && document.TryBeginContext(context.Identity ?? new ContextIdentity(context.Name), out var state))
+            m_documentStates.Add(state);
       OnRunBegin(context);
     }
 
+    readonly List<Platform.PlatformDocumentState> m_documentStates = new List<Platform.PlatformDocumentState>();
+
     void EndRun(RunContext context, IExecTracer tracer)
     {
+      foreach (var state in m_documentStates)
+        state.Document.TryEndContext(context.Identity ?? new ContextIdentity(context.Name), state);
+      m_documentStates.Clear();
       OnRunEnd(context);
       if (tracer is not null)
         EndTrace();

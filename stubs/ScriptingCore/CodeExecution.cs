@@ -38,6 +38,8 @@ namespace Rhino.Runtime.Code
     {
       if (!HasStorage)
         throw new InvalidOperationException($"{Title} has no storage");
+      if (!Permissions.AllowStore)
+        throw new InvalidOperationException($"{Title} may not be stored");
       Storage.Store(new StorageCharData((string)Text));
       m_storedText = Text;
     }

@@ -41,7 +41,7 @@ namespace Rhino.Runtime.Code
     public ExecuteException Throw(RunContext context, Exception exception) => ParseException(context, exception);
 
     /// <summary>Opens the code in its language's own editor (a self-editing language); the edit context options have no settings here.</summary>
-    public Editing.IEditContext<TControl> Edit<TControl>(Editing.EditorOptions options, Editing.EditorTheme theme) =>
+    public virtual Editing.IEditContext<TControl> Edit<TControl>(Editing.EditorOptions options, Editing.EditorTheme theme) =>
       (Language as Languages.IEditingLanguage ?? throw new NotSupportedException($"{Language.Id.Name} has no editor of its own")).Edit<TControl>(this, theme);
   }
 }

@@ -27,6 +27,18 @@ namespace Rhino.Runtime.Code
         OnStorageSet(new CodeStorageSetEventArgs(previous));
     }
 
+    /// <summary>Writes the text to another storage, which the code keeps from then on (its uri and title too).</summary>
+    public void Store(IStorage storage)
+    {
+      var previous = Storage;
+      Storage = storage;
+      Uri = storage.Uri;
+      Title = storage.Title;
+      Store();
+      if (!ReferenceEquals(previous, storage))
+        OnStorageSet(new CodeStorageSetEventArgs(previous));
+    }
+
     /// <summary>Detaches the code from its storage: it keeps its text and is stored nowhere.</summary>
     public void Unstore()
     {
@@ -37,6 +49,13 @@ namespace Rhino.Runtime.Code
       Storage = null;
       m_storedText = null;
       OnStorageSet(new CodeStorageSetEventArgs(previous));
+    }
+
+    /// <summary>Drops the edits: the text goes back to what the storage holds.</summary>
+    public void Restore()
+    {
+      if (HasStorage)
+        Load(Storage);
     }
 
     public bool TryBuild(RunContext context, out Diagnosis diagnosis)

@@ -54,6 +54,28 @@ namespace Rhino.Runtime.Code
 
     public static string Directory { get; set; } = DefaultDirectory;
 
+    /// <summary>Moves the runtime's folder (the host's root path setting).</summary>
+    public static void SetDirectory(string path) => Directory = path;
+
+    /// <summary>Where the runtime unpacks what it needs only for a while (runtime packages before they are installed).</summary>
+    public static string TempDirectory => System.IO.Path.Combine(Directory, "temp");
+
+    /// <summary>Removes the entries of the temporary folder older than the age.</summary>
+    public static System.Threading.Tasks.Task RunPurgeAsync(TimeSpan age) => System.Threading.Tasks.Task.Run(() =>
+    {
+      if (!System.IO.Directory.Exists(TempDirectory))
+        return;
+      foreach (var entry in new System.IO.DirectoryInfo(TempDirectory).GetFileSystemInfos())
+      {
+        if (DateTime.Now - entry.LastWriteTime <= age)
+          continue;
+        if (entry is System.IO.DirectoryInfo folder)
+          folder.Delete(true);
+        else
+          entry.Delete();
+      }
+    });
+
     /// <summary>The base of the uris of the runtime's own items (editor libraries).</summary>
     public static Uri Base { get; } = new Uri("rhinocode:///");
 
@@ -90,7 +112,7 @@ namespace Rhino.Runtime.Code
     }
   }
 
-  public sealed class Logger
+  public sealed class Logger : Logging.ILogger
   {
     public void Info(string message) => Write("INFO", message);
 

@@ -30,9 +30,22 @@ namespace CodeEditor.Tests
     }
 
     static readonly TestPlatform s_platform = new();
+    static readonly TelteRaCSharp s_csharp = new();
 
-    static RCE Window(RhinoCodeEditor.CodeEditor editor) =>
+    internal static RCE Window(RhinoCodeEditor.CodeEditor editor) =>
       (RCE)typeof(RhinoCodeEditor.CodeEditor).GetField("m_rce", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor);
+
+    /// <summary>A new editor on the headless platform, with the theme, the test platform and the C# language registered.</summary>
+    internal static RhinoCodeEditor.CodeEditor Open()
+    {
+      HeadlessPlatform.Initialize();
+      ThemeRegistry.ActiveTheme ??= new Rhino3DTheme();
+      if (!RhinoCode.Languages.Contains<TelteRaCSharp>())
+        RhinoCode.Languages.Register(s_csharp);
+      if (!RhinoCode.Platforms.Contains(s_platform))
+        RhinoCode.Platforms.Register(s_platform);
+      return new RhinoCodeEditor.CodeEditor(new CodeEditorOptions { Title = "Test Editor", ShowConsole = true, DebugControlsPlatform = s_platform.Id });
+    }
 
     static string TerminalText(RCE rce) =>
       rce.Console.Terminal.Children.OfType<RhinoCodeEditor.Controls.Terminal>().Single().Text;
@@ -42,16 +55,8 @@ namespace CodeEditor.Tests
     [Fact]
     public void RunCommandWritesTheCodesOutputIntoTheTerminal()
     {
-      HeadlessPlatform.Initialize();
-      ThemeRegistry.ActiveTheme ??= new Rhino3DTheme();
-      var csharp = new TelteRaCSharp();
-      if (!RhinoCode.Languages.Contains<TelteRaCSharp>())
-        RhinoCode.Languages.Register(csharp);
-      if (!RhinoCode.Platforms.Contains(s_platform))
-        RhinoCode.Platforms.Register(s_platform);
-
-      using var editor = new RhinoCodeEditor.CodeEditor(new CodeEditorOptions { Title = "Test Editor", ShowConsole = true, DebugControlsPlatform = s_platform.Id });
-      var code = csharp.CreateCode();
+      using var editor = Open();
+      var code = s_csharp.CreateCode();
       code.Text.Set("using System;\nConsole.Write(6 * 7);\n");
       editor.AddCode(code, true, false);
       editor.Show();

@@ -11,7 +11,7 @@ namespace RhinoCodePlatform.Rhino3D.GH
     /// </summary>
     public abstract class ScriptContextCommand<TScriptContext, TScript> : CodeEditorCommand
         where TScriptContext : ScriptContext<TScript>
-        where TScript : Rhino.Runtime.Code.Script, new()
+        where TScript : RhinoCodePlatform.GH.Script, new()
     {
         protected TScriptContext m_context;
         public ScriptContextCommand(string id, TScriptContext context, string iconId) : base(id, context.ScriptEditor.CodeEditor, iconId)

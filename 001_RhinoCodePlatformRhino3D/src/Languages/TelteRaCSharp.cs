@@ -1,16 +1,16 @@
 using Rhino.Runtime.Code.Execution;
 using Rhino.Runtime.Code.Languages.Roslyn;
 
-namespace RhinoCodePlatform.Rhino3D.Languages;
+namespace RhinoCodePlatform.Rhino3D.Languages.CSharp;
 
 sealed class TelteRaCSharp : CSharp<TelteRaCSharpCode>
 {
   /// <summary>
   /// The host references are added before this assembly, so scripts can use the helper types.
   /// </summary>
-  public TelteRaCSharp() : base("C#", "teltera.roslyn.csharp")
+  public TelteRaCSharp(Rhino.Runtime.Code.Languages.LanguageIdentity identity) : base(identity.Name, identity.Taxon.Id)
   {
-    Rhino3DPlatform.ApplyRuntimeReferences(Runtime);
+    RuntimeSupport.ApplyRuntimeReferences(Runtime);
     Runtime.References.Add(typeof(TelteRaCSharp).Assembly);
   }
 

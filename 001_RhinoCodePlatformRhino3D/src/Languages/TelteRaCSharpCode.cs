@@ -1,7 +1,7 @@
 using Rhino.Runtime.Code.Environments;
 using Rhino.Runtime.Code.Languages.Roslyn;
 
-namespace RhinoCodePlatform.Rhino3D.Languages;
+namespace RhinoCodePlatform.Rhino3D.Languages.CSharp;
 
 sealed class TelteRaCSharpCode : CSharpCode
 {
@@ -11,7 +11,7 @@ sealed class TelteRaCSharpCode : CSharpCode
   public TelteRaCSharpCode(TelteRaCSharp lang, IEnviron env)
     : base(lang, env, lang.CSharpVersion, @"// #! csharp
 using System;
-")
+", false)
   {
   }
 }

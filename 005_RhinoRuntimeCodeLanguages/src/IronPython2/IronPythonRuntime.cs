@@ -78,7 +78,7 @@ namespace Rhino.Runtime.Code.Languages.IronPython2
       if (extract.Failure)
         throw new EnvironException($"Runtime package {package.Id} can not be extracted");
 
-      string target = Path.Combine(RuntimeDirectory, package.Id);
+      string target = GetPackagePath(package);
       if (Directory.Exists(target))
         Directory.Delete(target, true);
       ZipFile.ExtractToDirectory(extract.Value.Path, target);
@@ -86,6 +86,8 @@ namespace Rhino.Runtime.Code.Languages.IronPython2
       m_packagePaths.Add(target);
       UpdateSearchPaths();
     }
+
+    protected override string GetPackagePath(RuntimePackage package) => Path.Combine(RuntimeDirectory, package.Id);
 
     /// <summary>
     /// Removes the deployment and deploys afresh with a new engine.

@@ -8,5 +8,5 @@ namespace RhinoCodePlatform.GH.Commands;
 /// </summary>
 class RunProfileCodeCommand : ExecuteCommand
 {
-  public RunProfileCodeCommand(IScriptObject scriptObj) : base(scriptObj, BuildKind.Profile) { }
+  public RunProfileCodeCommand(CodeEditor editor, IScriptObject scriptObj) : base("editor.profileCode", editor, scriptObj, BuildKind.Profile) { }
 }

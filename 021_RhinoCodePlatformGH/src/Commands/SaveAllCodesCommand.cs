@@ -4,13 +4,13 @@ namespace RhinoCodePlatform.GH.Commands;
 
 class SaveAllCodesCommand : BaseCommand
 {
-  public SaveAllCodesCommand(IScriptObject scriptObj) : base(scriptObj) { }
+  public SaveAllCodesCommand(CodeEditor editor, IScriptObject scriptObj) : base("editor.saveAllCodes", editor, scriptObj) { }
 
-  public override void OnCommandExecute(CodeEditor rce)
+  public override async Task OnExecute(CommandArgs args)
   {
-    foreach (var code in rce.Codes)
+    foreach (var code in m_editor.Codes)
     {
-      if (code.StoredStatus > Rhino.Runtime.Code.Code.StorageStatus.Actual)
+      if (code.StoredStatus > StorageStatus.Actual)
       {
         if (!code.Storage.IsReadOnly)
         {
@@ -19,10 +19,10 @@ class SaveAllCodesCommand : BaseCommand
       }
 
       // Save runs once for every open code, including codes that were not stored.
-      ScriptObject.Save();
+      m_scriptObj.Save();
     }
 
     // Recomputes once, after all codes have been handled.
-    ScriptObject.ReCompute(Rhino.Runtime.Code.Execution.BuildKind.Release);
+    m_scriptObj.ReCompute(Rhino.Runtime.Code.Execution.BuildKind.Release);
   }
 }

@@ -7,7 +7,7 @@ namespace RhinoCodePlatform.GH.Commands;
 
 class SaveCodeCommand : BaseCommand
 {
-  public SaveCodeCommand(IScriptObject scriptObj) : base(scriptObj) { }
+  public SaveCodeCommand(CodeEditor editor, IScriptObject scriptObj) : base("editor.saveCode", editor, scriptObj) { }
 
   public override void OnStateChanged(CodeEditor rce)
   {
@@ -15,24 +15,24 @@ class SaveCodeCommand : BaseCommand
 
     var code = rce.ActiveCode;
     // Marks the owning document modified while the active code has unsaved edits.
-    if (code?.StoredStatus == Code.StorageStatus.Modified)
+    if (code?.StoredStatus == StorageStatus.Modified)
     {
-      ScriptObject.Modify();
+      m_scriptObj.Modify();
     }
   }
 
-  public override void OnCommandExecute(CodeEditor rce)
+  public override async Task OnExecute(CommandArgs args)
   {
-    var code = rce.ActiveCode;
+    var code = m_editor.ActiveCode;
     // Stores the code, marks the document for saving and recomputes, but only when the storage is
     // writable.
-    if (code is not null && code.StoredStatus > Code.StorageStatus.Actual)
+    if (code is not null && code.StoredStatus > StorageStatus.Actual)
     {
       if (!code.Storage.IsReadOnly)
       {
         code.Store();
-        ScriptObject.Save();
-        ScriptObject.ReCompute(BuildKind.Release);
+        m_scriptObj.Save();
+        m_scriptObj.ReCompute(BuildKind.Release);
       }
     }
   }

@@ -14,6 +14,18 @@ public interface IScriptEditor
   bool HasEditor { get; }
   /// <summary> True while an open editor is visible. </summary>
   bool HasVisibleEditor { get; }
+  /// <summary> The open editor (null when none is open). </summary>
+  RhinoCodeEditor.CodeEditor CodeEditor { get; }
+  /// <summary> The host's menu and controls shown in the open editor. </summary>
+  RhinoCodeEditor.CodeEditorDashboard Dashboard { get; set; }
+  /// <summary> The bounds the editor opens at; equal to <see cref="DefaultBounds"/> when none were kept. </summary>
+  Eto.Drawing.Rectangle StartBounds { get; set; }
+  /// <summary> The start bounds of an editor that has kept none. </summary>
+  Eto.Drawing.Rectangle DefaultBounds { get; }
+  /// <summary> The bounds of the open editor. </summary>
+  Eto.Drawing.Rectangle GetBounds();
+  /// <summary> The screen of the open editor. </summary>
+  Screen GetScreen();
 
   /// <summary> Opens the editor on the script over the window, in the culture (or the default culture). </summary>
   bool BeginEdit(Window window, Script script, CultureInfo culture, CultureInfo defaultCulture);

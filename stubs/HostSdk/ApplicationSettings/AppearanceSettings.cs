@@ -5,6 +5,9 @@ namespace Rhino.ApplicationSettings
 {
   public static class AppearanceSettings
   {
+    /// <summary>The host's interface language (the culture identifier of the user's interface language).</summary>
+    public static int LanguageIdentifier => System.Globalization.CultureInfo.CurrentUICulture.LCID;
+
     /// <summary>The host's paint colours (its light scheme; the scheme does not change here).</summary>
     static readonly System.Collections.Generic.Dictionary<PaintColor, Color> s_paint = new System.Collections.Generic.Dictionary<PaintColor, Color>
     {

@@ -10,9 +10,15 @@ namespace Rhino.Runtime
 
     public static bool RunningOnOSX { get { return Environment.OSVersion.Platform == PlatformID.MacOSX; } }
 
+    public delegate void ExceptionReportDelegate(string source, Exception ex);
+
+    /// <summary>Raised with each exception reported, and the source it came from.</summary>
+    public static event ExceptionReportDelegate OnExceptionReport;
+
     public static void ExceptionReport(Exception ex)
     {
       RhinoApp.WriteLine(ex.ToString());
+      OnExceptionReport?.Invoke(ex.Source, ex);
     }
 
     /// <summary>The core assemblies of the framework the host runs on, for scripts to compile against.</summary>

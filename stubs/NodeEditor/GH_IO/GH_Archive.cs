@@ -3,7 +3,7 @@ using System.Xml.Linq;
 
 namespace GH_IO.Serialization
 {
-  public class GH_Archive
+  public partial class GH_Archive
   {
     GH_Chunk m_root;
 

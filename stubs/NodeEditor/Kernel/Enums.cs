@@ -22,6 +22,12 @@ namespace Grasshopper.Kernel
     primary = 2,
     secondary = 4,
     tertiary = 8,
+    quarternary = 16,
+    quinary = 32,
+    senary = 64,
+    septenary = 128,
+    octonary = 256,
+    obscure = 512,
   }
 
   public enum GH_ParameterSide

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Grasshopper.Kernel
 {
-  public class GH_Document
+  public partial class GH_Document
   {
     readonly List<IGH_DocumentObject> m_objects = new List<IGH_DocumentObject>();
     bool m_solving;
@@ -51,6 +51,18 @@ namespace Grasshopper.Kernel
       return true;
     }
 
+    public GH_PreviewMode PreviewMode { get; set; } = GH_PreviewMode.Shaded;
+
+    /// <summary>Removes every object from the document.</summary>
+    public void Dispose()
+    {
+      foreach (var obj in m_objects.ToList())
+        RemoveObject(obj, false);
+    }
+
+    /// <summary>Whether the document solves; a disabled document ignores solution requests.</summary>
+    public bool Enabled { get; set; } = true;
+
     public IGH_DocumentObject FindObject(Guid id, bool topLevelOnly) => m_objects.FirstOrDefault(o => o.InstanceGuid == id);
 
     public void RecordUndoEvent(string name) => UndoRecords.Add(name);
@@ -58,7 +70,7 @@ namespace Grasshopper.Kernel
     /// <summary>Solves every component in document order; a request made while solving is ignored.</summary>
     public void NewSolution(bool expireAllObjects)
     {
-      if (m_solving)
+      if (m_solving || !Enabled)
         return;
       m_solving = true;
       try

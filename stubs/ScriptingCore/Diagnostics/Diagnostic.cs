@@ -101,5 +101,12 @@ namespace Rhino.Runtime.Code.Diagnostics
     {
       Diagnosis = new Diagnosis(diagnostics ?? Enumerable.Empty<Diagnostic>());
     }
+
+    /// <summary>The diagnostic of an error met while compiling (the inner exception).</summary>
+    public CompileException(Diagnostic diagnostic, Exception inner)
+      : base("Error compiling code" + Environment.NewLine + new Diagnosis(new[] { diagnostic }), inner)
+    {
+      Diagnosis = new Diagnosis(new[] { diagnostic });
+    }
   }
 }

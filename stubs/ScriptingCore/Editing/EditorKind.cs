@@ -7,5 +7,7 @@ namespace Rhino.Runtime.Code.Editing
     RequireEditing,
     SelfEditing,
     CodeEditor,
+    /// <summary>Edited as a whole script in the full editor: the kind executable languages are registered with.</summary>
+    FullScript = RequireEditing,
   }
 }

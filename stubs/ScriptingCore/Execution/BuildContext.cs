@@ -14,6 +14,8 @@ namespace Rhino.Runtime.Code.Execution
     Default = Release,
     /// <summary>A run: its code is built as a release.</summary>
     Play = Release,
+    /// <summary>A plain run (a script context's kind when it neither debugs nor profiles).</summary>
+    Run = Release,
     Debug = 2,
     Profile = 3,
   }
@@ -40,7 +42,12 @@ namespace Rhino.Runtime.Code.Execution
   {
     public string Identifier { get; }
 
+    /// <summary>Whether the symbol is defined (a guard may name a symbol to leave undefined).</summary>
+    public bool IsDefined { get; } = true;
+
     public CompileGuard(string identifier) { Identifier = identifier; }
+
+    public CompileGuard(string identifier, bool isDefined) : this(identifier) { IsDefined = isDefined; }
   }
 
   public class BuildOptions
@@ -108,17 +115,48 @@ namespace Rhino.Runtime.Code.Execution
 
     public RunContext(string name) : this(name, BuildKind.Release) { }
 
+    public RunContext(string name, bool autoBreak, bool autoErrorBreak) : this(name)
+    {
+      AutoBreak = autoBreak;
+      AutoErrorBreak = autoErrorBreak;
+    }
+
     public RunContext(ContextIdentity identity) : this(identity.Name) { Identity = identity; }
 
     /// <summary>The context a traced run is known by (its name when none was given).</summary>
     public ContextIdentity Identity { get; protected set; }
 
+    /// <summary>The identity of the context (its name when none was given), as editors and script objects know it.</summary>
+    public ContextIdentity Id => Identity ?? new ContextIdentity(Name);
+
+    /// <summary>What the code's storage held when the run was prepared (null for code that is not stored).</summary>
+    public Storage.StorageState StorageState { get; set; }
+
+    /// <summary>Writes the exception to the error stream; false when the context has none.</summary>
+    public bool TryWriteException(Exception exception)
+    {
+      if (ErrorStream is null || !ErrorStream.CanWrite)
+        return false;
+      var bytes = System.Text.Encoding.UTF8.GetBytes(exception.Message + Environment.NewLine);
+      ErrorStream.Write(bytes, 0, bytes.Length);
+      ErrorStream.Flush();
+      return true;
+    }
+
     protected RunContext(string name, BuildKind kind) : base(kind) { Name = name; }
+
+    protected RunContext(string name, BuildKind kind, bool autoBreak, bool autoErrorBreak) : this(name, kind)
+    {
+      AutoBreak = autoBreak;
+      AutoErrorBreak = autoErrorBreak;
+    }
   }
 
   public class DebugContext : RunContext
   {
     public DebugContext() : base("Debug", BuildKind.Debug) { }
+
+    public DebugContext(bool autoBreak, bool autoErrorBreak) : base("Debug", BuildKind.Debug, autoBreak, autoErrorBreak) { }
 
     public DebugContext(ContextIdentity identity) : this() { Identity = identity; }
   }
@@ -126,6 +164,8 @@ namespace Rhino.Runtime.Code.Execution
   public class ProfileContext : RunContext
   {
     public ProfileContext() : base("Profile", BuildKind.Profile) { }
+
+    public ProfileContext(bool autoBreak, bool autoErrorBreak) : base("Profile", BuildKind.Profile, autoBreak, autoErrorBreak) { }
 
     public ProfileContext(ContextIdentity identity) : this() { Identity = identity; }
   }

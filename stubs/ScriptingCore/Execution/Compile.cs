@@ -81,7 +81,7 @@ namespace Rhino.Runtime.Code.Execution
   }
 
   /// <summary>What a build made of a code; valid while the code's text and the build kind stay the same.</summary>
-  public abstract class CompileCache<T>
+  public abstract class CompileCache<T> : IDisposable
   {
     readonly string m_text;
     readonly BuildKind m_kind;
@@ -101,6 +101,11 @@ namespace Rhino.Runtime.Code.Execution
     {
       return context.CachePolicy != CachePolicy.Never && m_kind == context.BuildKind && IsValid(code);
     }
+
+    public void Dispose() => Dispose(true);
+
+    /// <summary>Lets a cache release what it made (nothing to release here).</summary>
+    protected virtual void Dispose(bool disposing) { }
   }
 
   public abstract class CodeSpecifierResult
@@ -110,6 +115,9 @@ namespace Rhino.Runtime.Code.Execution
     public ICode Code { get; }
 
     protected CodeSpecifierResult(bool specified) { m_specified = specified; }
+
+    /// <summary>Whether the text specified anything (a found specification, even an empty one).</summary>
+    internal bool IsSpecified => m_specified;
 
     protected CodeSpecifierResult(bool specified, ICode code) : this(specified) { Code = code; }
   }

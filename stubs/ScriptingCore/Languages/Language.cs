@@ -44,6 +44,8 @@ namespace Rhino.Runtime.Code.Languages
     LanguageStatus Status { get; }
     IEnvirons Environs { get; }
     IDictionary<string, string> Templates { get; }
+    /// <summary>What tells the storages that hold the language's code (their extensions).</summary>
+    ILanguageSpecifier[] LanguageSpecifiers { get; }
     Code CreateCode();
     LanguageStoredLibrary CreateLibrary(Uri uri);
     LanguageSourceLibrary CreateLibrary(string name);
@@ -66,6 +68,14 @@ namespace Rhino.Runtime.Code.Languages
     protected Language() { Status = new LanguageStatus(this); }
 
     public abstract TCode CreateCode();
+
+    /// <summary>A code of the language with the text.</summary>
+    public TCode CreateCode(string text)
+    {
+      var code = CreateCode();
+      code.Text.Set(text);
+      return code;
+    }
 
     Code ILanguage.CreateCode() => CreateCode();
 

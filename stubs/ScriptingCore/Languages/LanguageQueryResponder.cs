@@ -34,7 +34,7 @@ namespace Rhino.Runtime.Code.Languages
     }
   }
 
-  public abstract class LanguageQueryResponder : ILanguageQueryResponder
+  public abstract class LanguageQueryResponder : ILanguageQueryResponder, ILanguageQueryResponderAsync
   {
     public virtual void LoadProgressChanged(LanguageLoadProgressReport report) { }
 

@@ -22,6 +22,29 @@ namespace Rhino.Runtime.Code.Languages
       AwaitingLoaded?.Invoke(language);
     }
 
+    /// <summary>Registers the language the loader makes for the identity, with the capabilities and specifiers it is registered under.</summary>
+    public void Register(LanguageIdentity identity, LanguageCapabilities capabilities, IEnumerable<ILanguageSpecifier> specifiers, System.Func<LanguageIdentity, ILanguage> loader)
+    {
+      var language = loader(identity);
+      // a language that starts nothing of its own (the text formats) is ready once made
+      if (!language.Status.IsComplete && language.Status.Query is null)
+        language.Status.EndInit();
+      lock (m_languages)
+        m_specifiers[language] = specifiers.ToArray();
+      Register(language);
+    }
+
+    readonly Dictionary<ILanguage, ILanguageSpecifier[]> m_specifiers = new Dictionary<ILanguage, ILanguageSpecifier[]>();
+
+    /// <summary>The specifiers the language was registered with, else its own.</summary>
+    public IEnumerable<ILanguageSpecifier> GetSpecifiers(ILanguage language)
+    {
+      lock (m_languages)
+        if (m_specifiers.TryGetValue(language, out var specifiers))
+          return specifiers;
+      return (language as ISpecifiedLanguage)?.Specifiers ?? Enumerable.Empty<ILanguageSpecifier>();
+    }
+
     public bool Contains<T>() where T : ILanguage
     {
       lock (m_languages)
@@ -34,7 +57,7 @@ namespace Rhino.Runtime.Code.Languages
       var ext = (extension ?? string.Empty).TrimStart('.');
       foreach (var language in this)
       {
-        foreach (var specifier in (language as ISpecifiedLanguage)?.Specifiers ?? Enumerable.Empty<ILanguageSpecifier>())
+        foreach (var specifier in GetSpecifiers(language))
         {
           if (specifier is UriExtensionLanguageSpecifier u && string.Equals(u.Extension, ext, System.StringComparison.OrdinalIgnoreCase))
             return u.Spec;
@@ -71,9 +94,23 @@ namespace Rhino.Runtime.Code.Languages
     public System.Threading.Tasks.Task WaitStatusCompleteAsync(IEnumerable<LanguageSpec> specs, LanguageQueryResponder responder = null) =>
       System.Threading.Tasks.Task.WhenAll(specs.Select(spec => WaitStatusCompleteAsync(spec, responder)));
 
-    /// <summary>Completes when every language matching the spec has ended its start; the responder hears each status change.</summary>
-    public System.Threading.Tasks.Task WaitStatusCompleteAsync(LanguageSpec spec, LanguageQueryResponder responder = null)
+    /// <summary>Returns when every language matching the spec has ended its start (or waits for the user to answer its query); the responder hears each status change.</summary>
+    public void WaitStatusComplete(LanguageSpec spec, ILanguageQueryResponder responder) =>
+      WaitStatus(spec, responder).GetAwaiter().GetResult();
+
+    public System.Threading.Tasks.Task WaitStatusCompleteAsync(LanguageSpec spec, LanguageQueryResponder responder = null) =>
+      WaitStatus(spec, responder);
+
+    public System.Threading.Tasks.Task WaitStatusCompleteAsync(LanguageSpec spec, ILanguageQueryResponderAsync responder) =>
+      WaitStatus(spec, responder);
+
+    /// <summary>Completes when every language matching the spec has ended its start or asks the user a question; the responder hears each status change.</summary>
+    System.Threading.Tasks.Task WaitStatus(LanguageSpec spec, ILanguageQueryResponder responder)
     {
+      var loading = responder as ILanguageLoadProgressReporter;
+      loading?.LoadProgressBegin();
+      responder?.LoadProgressChanged(new LanguageLoadProgressReport(spec, LanguageLoadPhase.Complete, 1f, string.Empty));
+      loading?.LoadProgressEnd();
       var waits = new List<System.Threading.Tasks.Task>();
       foreach (var language in WherePasses(spec))
       {
@@ -89,7 +126,7 @@ namespace Rhino.Runtime.Code.Languages
           }
         };
         language.Status.StatusChanged += changed;
-        if (language.Status.IsComplete)
+        if (language.Status.IsComplete || language.Status.Query is not null)
         {
           language.Status.StatusChanged -= changed;
           done.TrySetResult(true);

@@ -123,7 +123,7 @@ namespace Rhino.Runtime.Code.Languages
   {
     readonly List<ILanguageLibrary> m_libraries = new List<ILanguageLibrary>();
 
-    public string Signature => string.Join(";", m_libraries.Select(l => l.Name));
+    public string Signature => m_libraries.ComputeSignature();
 
     /// <summary>The references the libraries bring to a build.</summary>
     public IEnumerable<CompileReference> Build(LibraryBuildOptions options) => m_libraries.SelectMany(l => l.GetReferences(options)).ToArray();
@@ -133,6 +133,8 @@ namespace Rhino.Runtime.Code.Languages
       m_libraries.Clear();
       m_libraries.AddRange(libraries);
     }
+
+    public void Add(ILanguageLibrary library) => m_libraries.Add(library);
 
     public IEnumerator<ILanguageLibrary> GetEnumerator() => m_libraries.GetEnumerator();
 

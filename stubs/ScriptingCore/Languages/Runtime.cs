@@ -15,7 +15,8 @@ namespace Rhino.Runtime.Code.Languages
     CultureInfo CurrentCulture { get; set; }
     IEnumerable<Assembly> GetGeneratedAssemblies();
     void AddPackage(PackageSpec pkgSpec);
-    void AddPackage(RuntimePackage package);
+    /// <summary>Installs the package; the folder it is installed in.</summary>
+    string AddPackage(RuntimePackage package);
     void Reset();
     /// <summary>Loads the runtime's modules again (those its codes imported).</summary>
     void Reload();
@@ -32,6 +33,15 @@ namespace Rhino.Runtime.Code.Languages
     public abstract void AddPackage(PackageSpec pkgSpec);
 
     public virtual void AddPackage(RuntimePackage package) => throw new NotSupportedException();
+
+    string IRuntime.AddPackage(RuntimePackage package)
+    {
+      AddPackage(package);
+      return GetPackagePath(package);
+    }
+
+    /// <summary>The folder the package is installed in.</summary>
+    protected virtual string GetPackagePath(RuntimePackage package) => throw new NotSupportedException();
 
     public abstract void Reset();
 
@@ -52,6 +62,14 @@ namespace Rhino.Runtime.Code.Languages
 
     public RuntimePackage(Uri location) { Location = location; }
 
+    /// <summary>The architecture the package is built for.</summary>
+    public TargetArchitecture Architecture { get; }
+
+    public RuntimePackage(string id, Assembly assembly, string resource, TargetArchitecture architecture) : this(id, assembly, resource)
+    {
+      Architecture = architecture;
+    }
+
     public RuntimePackage(string id, Assembly assembly, string resource)
     {
       Id = id;
@@ -67,7 +85,7 @@ namespace Rhino.Runtime.Code.Languages
       {
         if (stream is null)
           return new ExtractResult(null);
-        var folder = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        var folder = System.IO.Path.Combine(RhinoCode.TempDirectory, Guid.NewGuid().ToString("N"));
         System.IO.Directory.CreateDirectory(folder);
         var path = System.IO.Path.Combine(folder, m_resource);
         using (var file = System.IO.File.Create(path))

@@ -1,4 +1,4 @@
-// Stands in for the scripting runtime's source library: the codes a storage site holds under a base uri, for one language spec.
+// Stands in for the scripting runtime's language queries on sources (the source library itself is Execution.SourceLibrary, in Execution/CodeListLibraries.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,21 +6,6 @@ using Rhino.Runtime.Code.Storage;
 
 namespace Rhino.Runtime.Code.Languages
 {
-  public abstract class SourceLibrary
-  {
-    public Uri Base { get; set; }
-    public LanguageSpec LanguageSpec { get; set; }
-
-    protected SourceLibrary(Uri basePath, LanguageSpec languageSpec)
-    {
-      Base = basePath;
-      LanguageSpec = languageSpec;
-    }
-
-    public IEnumerable<ICode> GetCodes() =>
-      RhinoCode.StorageSites.TryQuerySites(Base, LanguageSpec, out var library) ? library.GetCodes() : Enumerable.Empty<ICode>();
-  }
-
   public static class LanguageQueries
   {
     /// <summary>The language's own spec (its taxon and version).</summary>

@@ -9,6 +9,14 @@ namespace Rhino.Runtime.Code.Languages
     public bool CanComplete { get; set; }
     public bool CanHover { get; set; }
     public bool CanDiagnose { get; set; }
+
+    public static SupportCapabilities Completion => new SupportCapabilities { CanComplete = true };
+    public static SupportCapabilities Diagnostics => new SupportCapabilities { CanDiagnose = true };
+    public static SupportCapabilities Any => new SupportCapabilities { CanComplete = true, CanHover = true, CanDiagnose = true };
+
+    /// <summary>What either offers.</summary>
+    public static SupportCapabilities operator |(SupportCapabilities a, SupportCapabilities b) =>
+      new SupportCapabilities { CanComplete = a.CanComplete || b.CanComplete, CanHover = a.CanHover || b.CanHover, CanDiagnose = a.CanDiagnose || b.CanDiagnose };
   }
 
   public interface ISupport

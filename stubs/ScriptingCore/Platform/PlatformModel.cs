@@ -32,6 +32,23 @@ namespace Rhino.Runtime.Code.Platform
     public void BeginInit() => IsReady = false;
 
     public void EndInit() => IsReady = true;
+
+    /// <summary>Ends the start with an error: the platform is not ready, and the error says why.</summary>
+    public void EndInit(string message, Diagnostics.Diagnostic error)
+    {
+      IsReady = false;
+      Message = message;
+      Error = error;
+    }
+
+    public string Message { get; private set; }
+    public Diagnostics.Diagnostic Error { get; private set; }
+  }
+
+  /// <summary>What the host lets scripts do.</summary>
+  public sealed class PlatformOptions
+  {
+    public bool CanAccessInternet { get; set; }
   }
 
   public sealed class PauseContext

@@ -21,13 +21,47 @@ namespace Rhino.Runtime.Code.Platform
 
     public virtual IEnumerable<Editing.EditorLibrary> EditorLibraries => Enumerable.Empty<Editing.EditorLibrary>();
 
+    /// <summary>The file kinds a code may reference assemblies of (beyond .dll).</summary>
+    public virtual IEnumerable<Storage.IStorageExtensionFilter> ReferenceFilters => Enumerable.Empty<Storage.IStorageExtensionFilter>();
+
+    public virtual PlatformOptions Options => new PlatformOptions();
+
+    /// <summary>The host document runs work on; null when it has none.</summary>
+    public virtual IPlatformDocument ActiveDocument => null;
+
+    /// <summary>The converters of host values to script values the platform adds.</summary>
+    public virtual IEnumerable<Execution.IParamValueConverter> Converters => Enumerable.Empty<Execution.IParamValueConverter>();
+
+    /// <summary>The symbols defined for every compile on the platform.</summary>
+    public virtual IEnumerable<Execution.CompileGuard> GetCompileGuards(Execution.BuildKind buildKind) => Enumerable.Empty<Execution.CompileGuard>();
+
+    /// <summary>Writes to the host's console (standard output and error when the platform has none).</summary>
+    public virtual void Write(string text) => System.Console.Out.Write(text);
+
+    public virtual void WriteError(string text) => System.Console.Error.Write(text);
+
+    /// <summary>The path of a library the platform ships, looked for beside the running program.</summary>
+    public virtual bool TryGetAssemblyPath(string name, out string path)
+    {
+      path = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, name);
+      if (System.IO.File.Exists(path))
+        return true;
+      path = null;
+      return false;
+    }
+
+    /// <summary>The host has loaded, is idle, or unloads.</summary>
+    protected virtual void OnLoaded() => Status.EndInit();
+
+    protected virtual void OnIdle() { }
+
+    protected virtual void OnUnloaded() => Unloaded?.Invoke(this);
+
     public abstract Execution.Debugging.IDebugControls CreateDebugControls();
     public abstract void Pause(PauseContext context);
     public abstract void Resume();
 
     protected void OnErrored(PlatfromErrorArgs args) => Errored?.Invoke(this, args);
-
-    protected void OnUnloaded() => Unloaded?.Invoke(this);
   }
 
   public sealed class PlatformRegistry : IEnumerable<IPlatform>
@@ -45,9 +79,17 @@ namespace Rhino.Runtime.Code.Platform
 
     public IEnumerable<IPlatform> WherePasses(System.Func<IPlatform, bool> filter) => this.Where(filter).ToArray();
 
-    /// <summary>The registered platform of the identity's taxon with the highest version, or null.</summary>
+    /// <summary>The registered platform of the identity's taxon (of any, when none is given) with the highest version, or null.</summary>
     public IPlatform QueryLatest(PlatformIdentity id) =>
-      this.Where(p => string.Equals(p.Id.Taxon, id?.Taxon, System.StringComparison.OrdinalIgnoreCase)).OrderByDescending(p => p.Id.Version).FirstOrDefault();
+      this.Where(p => id is null || string.Equals(p.Id.Taxon, id.Taxon, System.StringComparison.OrdinalIgnoreCase)).OrderByDescending(p => p.Id.Version).FirstOrDefault();
+
+    /// <summary>Readies the registered platforms not started yet (each is made when registered, so only its status is left to end); one whose start failed stays so.</summary>
+    public void Activate()
+    {
+      foreach (var platform in this)
+        if (!platform.Status.IsReady && platform.Status.Error is null)
+          platform.Status.EndInit();
+    }
 
     /// <summary>Asks every platform to hold until resumed (the editor restoring packages, for example).</summary>
     public void Pause(PauseContext context)
@@ -78,15 +120,19 @@ namespace Rhino.Runtime.Code.Platform
 
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
-    /// <summary>The path of a library the platforms ship (a native library, for example), looked for beside the running program.</summary>
+    /// <summary>The path of a library a platform ships (a native library, for example), from the first platform that finds it.</summary>
     public bool TryGetAssemblyPath(string name, out string path)
     {
-      path = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, name);
-      if (System.IO.File.Exists(path))
-        return true;
+      foreach (var platform in m_platforms.ToArray())
+        if (platform.TryGetAssemblyPath(name, out path))
+          return true;
       path = null;
       return false;
     }
+
+    /// <summary>The symbols the platforms define for a build of the kind.</summary>
+    public IEnumerable<CompileGuard> GetCompileGuards(BuildKind buildKind) =>
+      m_platforms.ToArray().SelectMany(p => p.GetCompileGuards(buildKind)).ToArray();
 
     public IEnumerable<CompileReference> GetReferences()
     {
@@ -94,9 +140,21 @@ namespace Rhino.Runtime.Code.Platform
         return m_platforms.SelectMany(p => p.References).Distinct().ToArray();
     }
 
-    /// <summary>Writes to the console of the host the platforms run in (its standard output and error).</summary>
-    public void Write(string text) => System.Console.Out.Write(text);
+    /// <summary>Writes to the console of the host the platforms run in (the latest platform's, or standard output and error when none is registered).</summary>
+    public void Write(string text)
+    {
+      if (QueryLatest(null) is Platform platform)
+        platform.Write(text);
+      else
+        System.Console.Out.Write(text);
+    }
 
-    public void WriteError(string text) => System.Console.Error.Write(text);
+    public void WriteError(string text)
+    {
+      if (QueryLatest(null) is Platform platform)
+        platform.WriteError(text);
+      else
+        System.Console.Error.Write(text);
+    }
   }
 }

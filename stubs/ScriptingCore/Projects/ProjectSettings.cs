@@ -7,8 +7,13 @@ namespace Rhino.Runtime.Code
   public enum TargetArchitecture
   {
     Any = 0,
+    /// <summary>Built for no architecture in particular (a package of scripts).</summary>
+    None = Any,
+    NONE = None,
     X64 = 1,
     Arm64 = 2,
+    /// <summary>The architecture of the running process.</summary>
+    Auto = 3,
   }
 }
 

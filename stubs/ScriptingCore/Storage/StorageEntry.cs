@@ -63,7 +63,7 @@ namespace Rhino.Runtime.Code.Storage
     public bool HasUri() => Uri is not null;
 
     /// <summary>The language of a registered language whose extension the uri ends in, else any.</summary>
-    protected void SetLanguageSpec()
+    protected override void SetLanguageSpec()
     {
       LanguageSpec = Uri is null ? LanguageSpec.Any : RhinoCode.Languages.SpecOfExtension(Path.GetExtension(Uri.AbsolutePath)) ?? LanguageSpec.Any;
     }
@@ -92,9 +92,15 @@ namespace Rhino.Runtime.Code.Storage
       return LanguageSpec;
     }
 
-    /// <summary>The code of the entry's language, with the entry's text (read from its uri when it holds none).</summary>
+    /// <summary>The code of the entry's language, with the entry's text, or else loaded from (and kept on) the storage the sites make for its uri.</summary>
     public override Code CreateCode()
     {
+      if (Text is null && Uri is not null && RhinoCode.StorageSites.CreateStorage(Uri) is { } storage)
+      {
+        var code = (RhinoCode.Languages.QueryLatest(LanguageSpec) ?? throw new Registry.LanguageMissingException(LanguageSpec)).CreateCode();
+        code.Load(storage);
+        return code;
+      }
       Text = ReadText();
       return base.CreateCode();
     }

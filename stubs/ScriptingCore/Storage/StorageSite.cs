@@ -6,7 +6,7 @@ using Rhino.Runtime.Code.Languages;
 
 namespace Rhino.Runtime.Code.Storage
 {
-  public abstract class StorageSite<TStorage> : IStorageSite where TStorage : IStorage
+  public abstract class StorageSite<TStorage> : IStorageSite, ISiteOpensOver where TStorage : IStorage
   {
     readonly string[] m_schemes;
 
@@ -30,15 +30,19 @@ namespace Rhino.Runtime.Code.Storage
     public abstract TStorage Store(Uri uri);
     public abstract bool Move(Uri uri, Uri newUri);
     public abstract bool Delete(Uri uri);
-    public abstract Type[] GetContextTypes();
-    public abstract IStorageSiteContext<TControl> CreateContext<TControl>(TControl parent, StorageSiteContextTheme theme);
+    /// <summary>A site answers the control types its dialogs open over, or CanOpen&lt;TParent&gt; and Open in their place.</summary>
+    public virtual Type[] GetContextTypes() => Type.EmptyTypes;
+    public virtual IStorageSiteContext<TControl> CreateContext<TControl>(TControl parent, StorageSiteContextTheme theme) => null;
+    public virtual bool CanOpen<TParent>() => GetContextTypes().Contains(typeof(TParent));
 
     bool IStorageSite.CanOpen(Uri uri) => Handles(uri);
 
     IStorage IStorageSite.CreateStorage(Uri uri) => Load(uri);
 
     /// <summary>The site's dialogs over the parent (the theme is left to the dialogs).</summary>
-    public IStorageSiteContext<TControl> Open<TControl>(TControl parent, StorageSiteTheme theme) => CreateContext(parent, StorageSiteContextTheme.Empty);
+    public virtual IStorageSiteContext Open<TControl>(TControl parent, StorageSiteTheme theme = StorageSiteTheme.Automatic) => CreateContext(parent, StorageSiteContextTheme.Empty);
+
+    IStorageSiteContext<TControl> IStorageSite.Open<TControl>(TControl parent, StorageSiteTheme theme) => Open(parent, theme) as IStorageSiteContext<TControl>;
 
     IStorageSiteLibrary IStorageSite.Query(Uri uri, LanguageSpec languageSpec) => Query(uri, languageSpec);
 

@@ -29,6 +29,12 @@ namespace Rhino.Runtime.Code.Storage
     IStorageSiteContext<TControl> Open<TControl>(TControl parent, StorageSiteTheme theme);
   }
 
+  /// <summary>A site that answers itself whether its dialogs open over a TParent.</summary>
+  interface ISiteOpensOver
+  {
+    bool CanOpen<TParent>();
+  }
+
   /// <summary>Files and folders on this machine; a folder's codes are its files.</summary>
   public sealed class LocalStorageSite : IStorageSite
   {
@@ -93,7 +99,7 @@ namespace Rhino.Runtime.Code.Storage
 
     /// <summary>The sites whose dialogs open over a TParent.</summary>
     public IEnumerable<IStorageSite> WhereCanOpen<TParent>() =>
-      m_sites.Where(s => s is FileSites.FileStorageSite f ? f.CanOpen<TParent>() : s.GetContextTypes().Contains(typeof(TParent))).ToArray();
+      m_sites.Where(s => s is ISiteOpensOver o ? o.CanOpen<TParent>() : s.GetContextTypes().Contains(typeof(TParent))).ToArray();
 
     public IStorage CreateStorage(Uri uri) => OfUri(uri).Select(s => s.CreateStorage(uri)).FirstOrDefault(s => s is not null);
 

@@ -57,19 +57,23 @@ namespace Rhino.Runtime.Code.Storage
     string Title { get; }
     bool IsReadOnly { get; }
     StorageState Load();
+    /// <summary>What the storage held when it was last loaded or stored (null before either).</summary>
+    StorageState LastState { get; }
     void Store(StorageData data);
     /// <summary>Raised while Events is on.</summary>
     event Local.StorageChangedEventHandler Changed;
     bool Events { get; set; }
   }
 
-  public abstract class Storage : IStorage
+  public abstract partial class Storage : IStorage
   {
     public abstract Uri Uri { get; protected set; }
-    public string Title { get; protected set; }
+    public virtual string Title { get; protected set; }
     public bool IsReadOnly { get; protected set; }
 
-    public StorageState Load() => new StorageState(Uri, LoadData());
+    public StorageState Load() => LastState = new StorageState(Uri, LoadData());
+
+    public StorageState LastState { get; private set; }
 
     public event Local.StorageChangedEventHandler Changed;
 
@@ -83,6 +87,7 @@ namespace Rhino.Runtime.Code.Storage
       if (IsReadOnly)
         throw new ReadOnlyStorageException();
       StoreData(data);
+      LastState = new StorageState(Uri, data);
     }
 
     protected abstract StorageData LoadData();

@@ -27,12 +27,16 @@ namespace Rhino.Runtime.Code.Text
     /// <summary>The sources other codes add to this one (load lines).</summary>
     public SourceCodeReferences References { get; }
 
+    /// <summary>The readers that derive specifications (such as the params a script declares) from the text.</summary>
+    public CodeSpecifiers Specifiers { get; }
+
     public TextContainer(string text) : this(text, Enumerable.Empty<SourceCode>) { }
 
     internal TextContainer(string text, Func<IEnumerable<SourceCode>> references)
     {
       m_text = text ?? string.Empty;
       References = new SourceCodeReferences(references);
+      Specifiers = new CodeSpecifiers(() => Owner);
     }
 
     /// <summary>The code this text belongs to, handed to Changed.</summary>
@@ -41,10 +45,14 @@ namespace Rhino.Runtime.Code.Text
     public event Action<Code, Code.TextChangedArgs> Changed;
     public event Action<Code, Code.TextReadOnlySetEventArgs> ReadOnlySet;
 
-    public void Set(string text)
+    public void Set(string text) => Set(text, true);
+
+    /// <summary>Sets the text, telling Changed when notify is on.</summary>
+    public void Set(string text, bool notify)
     {
       m_text = text ?? string.Empty;
-      Changed?.Invoke(Owner, new Code.TextChangedArgs());
+      if (notify)
+        Changed?.Invoke(Owner, new Code.TextChangedArgs());
     }
 
     public ExecSpecs GetExecSpecs() => new ExecSpecs(m_text);

@@ -15,7 +15,13 @@ namespace Rhino.Runtime.Code.Text
     Tracer,
   }
 
-  public sealed class CodeTransformOptions { }
+  public class CodeTransformOptions
+  {
+    public CodeTransformOptions() { }
+
+    /// <summary>Options of a derived kind made from plain ones (nothing to copy here).</summary>
+    protected CodeTransformOptions(CodeTransformOptions options) { }
+  }
 
   public abstract class CodeSourceTransformer
   {

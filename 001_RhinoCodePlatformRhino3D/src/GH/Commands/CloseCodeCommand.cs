@@ -77,7 +77,7 @@ internal sealed class CloseCodeCommand : BaseCommand
   }
 
 
-  public override void OnExecute(CommandArgs args)
+  public override async Task OnExecute(CommandArgs args)
   {
     if (args.TargetCode is Code activeCode &&
         TryCloseCode(m_editor, m_scriptObj, activeCode, args))

@@ -16,7 +16,7 @@ internal sealed class CloseEditorCommand : BaseCommand
   }
 
 
-  public override void OnExecute(CommandArgs args)
+  public override async Task OnExecute(CommandArgs args)
   {
     if (m_editor.ActiveCode is Code activeCode)
     {

@@ -15,7 +15,7 @@ internal sealed class CopyCodePathCommand : BaseCommand
     Description = "Copy absolute path of active script to clipboard";
   }
 
-  public override void OnExecute(CommandArgs args)
+  public override async Task OnExecute(CommandArgs args)
   {
     var code = m_editor.ActiveCode;
 

@@ -20,7 +20,7 @@ internal abstract class ExecuteCommand : BaseCommand
     Enabled = !m_editor.IsExecuting;
   }
 
-  public override void OnExecute(CommandArgs args)
+  public override async Task OnExecute(CommandArgs args)
   {
     var code = m_editor.ActiveCode;
 

@@ -13,7 +13,7 @@ internal sealed class RevealCodeCommand : BaseCommand
     Description = "Reveal active script in finder";
   }
 
-  public override void OnExecute(CommandArgs args)
+  public override async Task OnExecute(CommandArgs args)
   {
     var code = m_editor.ActiveCode;
 

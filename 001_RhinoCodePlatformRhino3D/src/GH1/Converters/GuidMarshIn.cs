@@ -18,8 +18,8 @@ namespace RhinoCodePlatform.Rhino3D.GH1.Converters
   {
     public static ParamConverterIdentity Identity { get; } = new ParamConverterIdentity(new Guid("7595b344-0721-43b3-9525-411a098e0ae9"), "Guid Input Marshaller", "teltera.gh1.grasshopper");
 
-    private readonly RhinoCodePlatform.Rhino3D.GH1.Legacy.ProxyDocument _proxy;
-    private readonly RhinoCodePlatform.Rhino3D.GH1.Legacy.ProxyObjectTable _proxyObjs;
+    private readonly RhinoCodePlatform.Rhino3D.Languages.GH1.Legacy.ProxyDocument _proxy;
+    private readonly RhinoCodePlatform.Rhino3D.Languages.GH1.Legacy.ProxyObjectTable _proxyObjs;
 
     readonly IParamValueConverter _converter;
     readonly bool _hasConverter;
@@ -28,7 +28,7 @@ namespace RhinoCodePlatform.Rhino3D.GH1.Converters
     /// Private because the public constructor always requires an item converter. The object table
     /// is captured once here.
     /// </summary>
-    private GuidMarshIn(RhinoCodePlatform.Rhino3D.GH1.Legacy.ProxyDocument proxy)
+    private GuidMarshIn(RhinoCodePlatform.Rhino3D.Languages.GH1.Legacy.ProxyDocument proxy)
       : base(Identity, new ParamType(typeof(Guid)))
     {
       if (proxy == null)
@@ -39,7 +39,7 @@ namespace RhinoCodePlatform.Rhino3D.GH1.Converters
       Description = "Marshalls Rhino objects into guids";
     }
 
-    public GuidMarshIn(RhinoCodePlatform.Rhino3D.GH1.Legacy.ProxyDocument proxy, IParamValueConverter converter)
+    public GuidMarshIn(RhinoCodePlatform.Rhino3D.Languages.GH1.Legacy.ProxyDocument proxy, IParamValueConverter converter)
       : this(proxy)
     {
       if (converter is null)

@@ -26,13 +26,13 @@ sealed partial class GH_ContextParam : GH_ScriptParam
     name = string.IsNullOrWhiteSpace(name) ? param.NickName : name;
 
     string desc = name;
-    var kind = GH.ScriptParamKind.Default;
+    var kind = RhinoCodePlatform.GH.ScriptParamKind.Default;
     if (param is IGH_ContextualParameter cp) {
       // An empty prompt falls back to the name, and the name falls back to the parameter nickname.
       desc = string.IsNullOrWhiteSpace(cp.Prompt) ? desc : cp.Prompt;
 
       if (param is ContextualComponents.GetFilePathParameter) {
-        kind = GH.ScriptParamKind.PathString;
+        kind = RhinoCodePlatform.GH.ScriptParamKind.PathString;
       }
     }
 

@@ -87,7 +87,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
     /// <typeparam name="TControl"></typeparam>
     /// <returns></returns>
     /// <since>8.2</since>
-    public override ICodeEditContext Edit<TControl>(EditorOptions options, EditorTheme theme)
+    public override IEditContext<TControl> Edit<TControl>(EditorOptions options, EditorTheme theme)
     {
       // Opening the document must come first, because the object lookup below searches the active
       // document.

@@ -41,7 +41,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
     /// <param name="scriptParam">The <see cref="ScriptParam"/> to create the <see cref="IGH_Param"/> from.</param>
     /// <param name="majorVersion">The major version of Rhino. If not specified, the current version is used.</param>
     /// <returns></returns>
-    public static IGH_Param CreateParameter(this GH.ScriptParam scriptParam, int majorVersion = -1)
+    public static IGH_Param CreateParameter(this RhinoCodePlatform.GH.ScriptParam scriptParam, int majorVersion = -1)
     {
       // The persistent data is copied whether or not a typed parameter was found. If nothing
       // matches, the generic object parameter receives the data instead.
@@ -77,7 +77,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
       return new Param_GenericObject();
     }
 
-    public static bool TryCreateParameter(this GH.ScriptParam scriptParam, out IGH_Param param, int majorVersion = -1)
+    public static bool TryCreateParameter(this RhinoCodePlatform.GH.ScriptParam scriptParam, out IGH_Param param, int majorVersion = -1)
     {
       var type = ParseType(scriptParam.ValueType.Type, scriptParam.Access);
       return TryCreateParameter(type, out param, scriptParam.Kind, majorVersion);
@@ -102,11 +102,11 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
       return TryCreateParamFromType(type, majorVersion, kind, out param);
     }
 
-    private static Type ParseType(Type type, GH.ScriptParamAccess access)
+    private static Type ParseType(Type type, RhinoCodePlatform.GH.ScriptParamAccess access)
     {
       // List and tree inputs take the first generic argument, so List<Curve> picks a curve
       // parameter. Item access keeps the full type, so an item of type List<int> is not unwrapped.
-      if (access != GH.ScriptParamAccess.Item)
+      if (access != RhinoCodePlatform.GH.ScriptParamAccess.Item)
       {
         if (type.IsGenericType)
         {
@@ -489,7 +489,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
       return false;
     }
 
-    private static bool TrySetPersistentData(IGH_Param param, GH.ScriptParam fromParam)
+    private static bool TrySetPersistentData(IGH_Param param, RhinoCodePlatform.GH.ScriptParam fromParam)
     {
       try
       {

@@ -19,7 +19,7 @@ abstract class BaseSaveCodeCommand : WithCodeWriteCommand
     /// Save-as always asks for a new location; otherwise it asks only for code that was never
     /// stored, saves in place when stored, and reports when nothing needs saving.
     /// </summary>
-    protected static void SaveCode(RCE rce, RCEState.StateCode stateCode, bool saveAs = false)
+    protected static void SaveCode(RCE rce, IStateCode stateCode, bool saveAs = false)
     {
         var code = stateCode.Code;
         var status = code.StoredStatus;
@@ -49,7 +49,7 @@ abstract class BaseSaveCodeCommand : WithCodeWriteCommand
                 }
             }
         }
-        else if (status == StorageStatus.Unknown)
+        else if (status == StorageStatus.None)
         {
             var site = rce.LaunchOptions.StorageSite;
             if (site is not null)
@@ -78,7 +78,7 @@ abstract class BaseSaveCodeCommand : WithCodeWriteCommand
             RhinoCode.Logger.Error(Localization.LocalizeString("Error saving script | script storage is read-only", 236));
             return;
         }
-        else if (StorageStatus.Stored == status)
+        else if (StorageStatus.Modified == status)
         {
             try
             {

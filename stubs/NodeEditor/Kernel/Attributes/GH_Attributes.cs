@@ -16,6 +16,9 @@ namespace Grasshopper.Kernel.Attributes
 
     public IGH_DocumentObject DocObject => Owner;
 
+    /// <summary>Draws the object in one channel of the canvas (nothing is drawn here).</summary>
+    protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) { }
+
     public virtual GH_ObjectResponse RespondToMouseDoubleClick(GH_Canvas sender, GH_CanvasMouseEvent e) => GH_ObjectResponse.Ignore;
 
     public virtual void SetupTooltip(PointF canvasPoint, GH_TooltipDisplayEventArgs e)

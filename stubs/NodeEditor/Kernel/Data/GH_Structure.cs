@@ -32,6 +32,8 @@ namespace Grasshopper.Kernel.Data
 
     public List<T> get_Branch(GH_Path path) => m_data.TryGetValue(path, out var branch) ? branch : null;
 
+    public List<T> get_DataList(int index) => m_data.Values.ElementAt(index);
+
     public List<T> EnsurePath(GH_Path path)
     {
       if (!m_data.TryGetValue(path, out var branch))

@@ -49,6 +49,7 @@ namespace Grasshopper.Kernel.Parameters
   /// <summary>How a script input casts what it receives to the type the script declares.</summary>
   public interface IGH_TypeHint
   {
+    Guid HintID { get; }
     string TypeName { get; }
     bool Cast(object data, out object target);
   }

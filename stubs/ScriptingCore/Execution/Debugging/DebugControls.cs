@@ -13,6 +13,8 @@ namespace Rhino.Runtime.Code.Execution.Debugging
     DebugExpressionSet Expressions { get; }
     DebugResults Results { get; }
     DebugPauseOnExceptionPolicy PauseOnExceptionPolicy { get; }
+    /// <summary>Where the controls stand with the code they debug.</summary>
+    DebugControlsState State { get; }
 
     event Action<Guid, IExecTracer> Attached;
     event Action<IExecTracer> Detached;
@@ -34,7 +36,7 @@ namespace Rhino.Runtime.Code.Execution.Debugging
   }
 
   /// <summary>Ends a debug run that was told to stop.</summary>
-  public sealed class DebugStopException : Exception
+  public sealed class DebugStopException : ExecuteException
   {
     public DebugStopException() : base("Debugging stopped") { }
   }
@@ -221,6 +223,7 @@ namespace Rhino.Runtime.Code.Execution.Debugging
     public DebugExpressionSet Expressions { get; } = new DebugExpressionSet();
     public DebugResults Results { get; } = new DebugResults();
     public DebugPauseOnExceptionPolicy PauseOnExceptionPolicy { get; private set; } = DefaultPolicy;
+    public DebugControlsState State { get; private set; }
 
     public event Action<Guid, IExecTracer> Attached;
     public event Action<IExecTracer> Detached;
@@ -240,6 +243,7 @@ namespace Rhino.Runtime.Code.Execution.Debugging
       m_stepping = DebugAction.None;
       m_stopping = false;
       m_connected = true;
+      State = DebugControlsState.Connected;
       Results.BeginRun(context);
       Attached?.Invoke(id, this);
       Connected?.Invoke(id, this);
@@ -249,6 +253,9 @@ namespace Rhino.Runtime.Code.Execution.Debugging
     internal void Disconnect()
     {
       m_connected = false;
+      // A run the debugger let go of (run to end) stays disconnected; any other ends idle.
+      if (State != DebugControlsState.Disconnected)
+        State = DebugControlsState.None;
       Detached?.Invoke(this);
       Disconnected?.Invoke(this);
     }
@@ -312,6 +319,8 @@ namespace Rhino.Runtime.Code.Execution.Debugging
           Stop();
           throw new DebugStopException();
         case DebugAction.RunToEnd:
+          // The debugger lets go of the run: it goes on to its end untraced by breakpoints and steps.
+          State = DebugControlsState.Disconnected;
           Continued?.Invoke(this);
           break;
         default:

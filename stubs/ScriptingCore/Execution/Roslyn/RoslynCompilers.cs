@@ -33,7 +33,7 @@ namespace Rhino.Runtime.Code.Execution.Roslyn
     }
 
     /// <summary>The pre-processor symbols: the build's compile guards.</summary>
-    public IEnumerable<string> Defines => Options.CompileGuards.Select(g => g.Identifier);
+    public IEnumerable<string> Defines => Options.CompileGuards.Where(g => g.IsDefined).Select(g => g.Identifier);
 
     internal IEnumerable<MetadataReference> GetMetadataReferences() =>
       References.Where(r => r.PathExists).Distinct().Select(r => (MetadataReference)MetadataReference.CreateFromFile(r.Path));

@@ -30,6 +30,8 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
         Status.BeginStep("Starting Python", 0.1f);
         m_runtime.Start();
         Id = new LanguageIdentity(name, taxonomy, m_runtime.Version);
+        m_runtime.Id = CreateRuntimeId(m_runtime.Version.Major, m_runtime.Version.Minor, m_runtime.Version.Build);
+        InitRuntime(new PythonLanuageConfigs());
         InitRuntimeAsync().GetAwaiter().GetResult();
         Status.EndInit();
       }
@@ -37,10 +39,30 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
       {
         Id ??= new LanguageIdentity(name, taxonomy, new Version(3, 0));
         Status.EndInit("Error Initializing Python", new RuntimeInitError("PY3001", Id, e));
+        return;
+      }
+
+      // a failing hook is only logged: the runtime has started
+      try
+      {
+        OnRuntimeReady();
+      }
+      catch (Exception e)
+      {
+        RhinoCode.Logger.Error($"Error calling OnRuntimeReady | {e}");
       }
     }
 
+    /// <summary>The name of the runtime's folder (py311 for Python 3.11).</summary>
+    protected virtual string CreateRuntimeId(int major, int minor, int patch) => $"py{major}{minor}";
+
+    /// <summary>Adds the language's packages and completion settings once the runtime has started.</summary>
+    protected virtual void InitRuntime(PythonLanuageConfigs configs) { }
+
     protected virtual Task InitRuntimeAsync() => Task.CompletedTask;
+
+    /// <summary>Called once the language is ready.</summary>
+    protected virtual void OnRuntimeReady() { }
 
     public void Shutdown() => m_runtime.Shutdown();
   }
@@ -50,8 +72,11 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
   {
     public Version Version { get; private set; }
 
+    /// <summary>The name of the runtime's folder.</summary>
+    public string Id { get; set; }
+
     /// <summary>Where runtime packages are unpacked.</summary>
-    public string Directory => Path.Combine(RhinoCode.Directory, $"py{Version.Major}{Version.Minor}");
+    public string Directory => Path.Combine(RhinoCode.Directory, Id ?? $"py{Version.Major}{Version.Minor}");
 
     /// <summary>Asks python3 for its version and shared library (LIBDIR with LDLIBRARY, else INSTSONAME) and starts it.</summary>
     public void Start()
@@ -98,13 +123,15 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
       var extract = package.Extract();
       if (extract.Failure)
         throw new EnvironException($"Runtime package {package.Id} can not be extracted");
-      var target = Path.Combine(Directory, package.Id);
+      var target = GetPackagePath(package);
       if (System.IO.Directory.Exists(target))
         System.IO.Directory.Delete(target, true);
       ZipFile.ExtractToDirectory(extract.Value.Path, target);
       using (Py.GIL())
         Py.Import("sys").GetAttr("path").InvokeMethod("insert", new PyInt(0), new PyString(target));
     }
+
+    protected override string GetPackagePath(RuntimePackage package) => Path.Combine(Directory, package.Id);
 
     /// <summary>The process keeps its one CPython; nothing else is held.</summary>
     public override void Reset() { }
@@ -116,6 +143,7 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
     readonly HashSet<string> m_references = new HashSet<string>();
     PyObject m_compiled;
     string m_compiledText;
+    PyModule m_scope;
     StreamWriter m_output;
     StreamWriter m_error;
 
@@ -127,6 +155,38 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
     }
 
     protected virtual void InsertScriptBefore(StringBuilder builder, bool debug) { }
+
+    /// <summary>The scope of the run group, else of the last run.</summary>
+    public object GetScope() => m_scope;
+
+    /// <summary>Holds the interpreter lock until disposed.</summary>
+    protected IDisposable GIL() => Py.GIL();
+
+    /// <summary>Runs the script in the scope (the lock held).</summary>
+    protected void RunInScope(object scope, string script)
+    {
+      using (Py.GIL())
+        ((PyModule)scope).Exec(script);
+    }
+
+    /// <summary>The runs of a group share one scope, made when the group begins.</summary>
+    protected override void BeginRunGroup(RunGroup runGroup)
+    {
+      using (Py.GIL())
+        m_scope = Py.CreateScope();
+    }
+
+    protected override void EndRunGroup(RunGroup runGroup)
+    {
+      using (Py.GIL())
+        m_scope?.Dispose();
+      m_scope = null;
+    }
+
+    /// <summary>Called in the run's scope before the script runs and after it (the lock held).</summary>
+    protected virtual void BeginRun(RunContext context, object scope) { }
+
+    protected virtual void EndRun(RunContext context, object scope) { }
 
     protected virtual void InsertScriptAfter(StringBuilder builder, bool debug) { }
 
@@ -163,8 +223,14 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
       InsertScriptAfter(after, debug);
 
       using (Py.GIL())
-      using (var scope = Py.CreateScope())
       {
+        // a run outside a group has a scope of its own, kept until the next run
+        if (!m_inRunGroup)
+        {
+          m_scope?.Dispose();
+          m_scope = Py.CreateScope();
+        }
+        var scope = m_scope;
         var sys = Py.Import("sys");
         foreach (var reference in Language.Runtime.References)
         {
@@ -180,12 +246,14 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
         try
         {
           scope.Exec(before.ToString());
+          BeginRun(context, scope);
           try
           {
             scope.Execute(m_compiled);
           }
           finally
           {
+            EndRun(context, scope);
             scope.Exec(after.ToString());
           }
           foreach (var output in Outputs)

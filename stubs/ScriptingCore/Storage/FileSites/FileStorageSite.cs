@@ -7,7 +7,7 @@ using Rhino.Runtime.Code.Languages;
 
 namespace Rhino.Runtime.Code.Storage.FileSites
 {
-  public abstract class FileStorageSite : IStorageSite
+  public abstract class FileStorageSite : IStorageSite, ISiteOpensOver
   {
     public abstract StorageSiteIdentity Id { get; }
     public virtual bool IsReadOnly => false;

@@ -1,0 +1,20 @@
+using Grasshopper.Kernel;
+
+using RhinoCodePlatform.GH1;
+
+namespace RhinoCodePlatform.Rhino3D.Languages.GH1;
+
+/// <summary>
+/// A script a node-editor component runs: a plain script or a whole document with contextual
+/// inputs and outputs.
+/// </summary>
+public interface IGrasshopper1Script : IScriptArchive
+{
+  void Prepare();
+
+  void CreateAttributes(GH_Component component);
+
+  void RegisterInputs(GH_Component component);
+
+  void RegisterOutputs(GH_Component component);
+}

@@ -1,0 +1,5 @@
+# Runs once when the Python 3 language is ready: the host's assemblies become importable and the
+# script context module is loaded before any script runs.
+import clr
+clr.AddReference("RhinoCommon")
+import scriptcontext

@@ -1,0 +1,91 @@
+using System;
+using System.IO;
+using System.Linq;
+using Rhino.Runtime.Code;
+using Rhino.Runtime.Code.Languages;
+using Rhino.Runtime.Code.Storage;
+using RhinoCodeEditor.Editor;
+using RhinoCodeEditor.Editor.Commands;
+using Xunit;
+
+namespace CodeEditor.Tests
+{
+  // The editor's jobs through its own commands on a shown editor (headless platform).
+  [Collection("editor windows")]
+  public class EditorJobTests : IDisposable
+  {
+    readonly string m_folder = Path.Combine(Path.GetTempPath(), "editor-jobs-" + Guid.NewGuid().ToString("N"));
+
+    public EditorJobTests() => Directory.CreateDirectory(m_folder);
+
+    public void Dispose() => Directory.Delete(m_folder, true);
+
+    Uri WriteFile(string name, string text)
+    {
+      var path = Path.Combine(m_folder, name);
+      File.WriteAllText(path, text);
+      return new Uri(path);
+    }
+
+    // A template makes a new code of its language with the template's text, stored nowhere yet.
+    [Fact]
+    public void NewCodeFromTemplate()
+    {
+      using var editor = EditorTests.Open();
+      editor.Show();
+      var template = new Template("// template\n") { Title = "Template", LanguageSpec = LanguageSpec.CSharp };
+
+      EditorTests.Window(editor).ActiveCommands.Execute(new CodeNewOfTemplateCommand(template, string.Empty, string.Empty)).Wait(TimeSpan.FromSeconds(30));
+
+      Assert.Equal("// template\n", (string)editor.ActiveCode.Text);
+      Assert.True(LanguageSpec.CSharp.Matches(editor.ActiveCode.Language.Id));
+      Assert.False(editor.ActiveCode.HasStorage);
+    }
+
+    // A file from a folder opens, is edited, and the save command writes the edit to the file.
+    [Fact]
+    public void OpenEditAndSaveAFile()
+    {
+      using var editor = EditorTests.Open();
+      editor.Show();
+      var rce = EditorTests.Window(editor);
+      var uri = WriteFile("Script.cs", "int a = 1;\n");
+
+      CodeOpenTargetCodeCommand.Open(rce, new CodeOpenArgs(new StorageEntry(uri))).Wait(TimeSpan.FromSeconds(30));
+      var code = editor.ActiveCode;
+      Assert.Equal(uri, code.Uri);
+      code.Text.Set("int a = 2;\n");
+      Assert.Equal(StorageStatus.Modified, code.StoredStatus);
+
+      rce.ActiveCommands.Execute<CodeSaveCommand>().Wait(TimeSpan.FromSeconds(30));
+
+      Assert.Equal("int a = 2;\n", File.ReadAllText(uri.LocalPath));
+      Assert.Equal(StorageStatus.Stored, code.StoredStatus);
+    }
+
+    // The browser tray toggles on and off through its command.
+    [Fact]
+    public void ToggleBrowserTray()
+    {
+      using var editor = EditorTests.Open();
+      editor.Show();
+      var rce = EditorTests.Window(editor);
+      var shown = rce.ActiveOptions.ShowBrowser;
+
+      rce.ActiveCommands.Execute<BrowserToggleCommand>().Wait(TimeSpan.FromSeconds(30));
+      Assert.Equal(!shown, rce.ActiveOptions.ShowBrowser);
+      rce.ActiveCommands.Execute<BrowserToggleCommand>().Wait(TimeSpan.FromSeconds(30));
+      Assert.Equal(shown, rce.ActiveOptions.ShowBrowser);
+    }
+
+    // The options dialog opens (and, headless, returns at once) through its command.
+    [Fact]
+    public void OpenOptionsDialog()
+    {
+      using var editor = EditorTests.Open();
+      editor.Show();
+
+      Assert.True(EditorTests.Window(editor).ActiveCommands.Execute<OpenEditorOptionsCommand>().Wait(TimeSpan.FromSeconds(30)));
+    }
+  }
+}
