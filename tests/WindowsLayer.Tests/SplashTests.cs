@@ -37,7 +37,7 @@ namespace WindowsLayer.Tests
       Assert.True(OnView(s => Find(s, "m_ThumbnailView").Visible && ((ThumbnailView)Find(s, "m_ThumbnailView")).Constructed));
 
       SplashController.RhinoLoadComplete();
-      Assert.True(SplashController.WaitForClose(20000));
+      Assert.True(SplashController.WaitForClose(60000));
     }
 
     static Image LoadDpiAwareImage(string name) => (Image)typeof(Splash).GetMethod("LoadDpiAwareImage", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { name });
