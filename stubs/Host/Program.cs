@@ -38,20 +38,23 @@ namespace Host
       Start();
       if (splash)
         RhinoSplash.SplashController.RhinoLoadComplete();
+      RaiseApp("OnInitialized");
       while (true)
       {
+        RaiseApp("OnIdle");
         Console.Write("Command: ");
         var line = Console.ReadLine();
         if (line == null)
         {
           Console.WriteLine();
+          RaiseApp("OnClosing");
           return;
         }
         if (Console.IsInputRedirected)
           Console.WriteLine(line);
         // An ESC character for a line is the escape key, pressed with no command running.
         if (line == "\u001b")
-          typeof(RhinoApp).GetMethod("OnEscapeKeyPressed", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
+          RaiseApp("OnEscapeKeyPressed");
         else if (line.Trim().Length > 0)
           RunCommand(line);
       }
@@ -127,6 +130,7 @@ namespace Host
         return Result.Failure;
       }
       var runCommand = typeof(Command).GetMethod("RunCommand", BindingFlags.Instance | BindingFlags.NonPublic);
+      RaiseApp("OnCommandBegin");
       try
       {
         return (Result)runCommand.Invoke(command, new object[] { RhinoDoc.ActiveDoc, mode });
@@ -136,6 +140,14 @@ namespace Host
         RhinoApp.WriteLine($"{command.EnglishName} failed: {e.InnerException}");
         return Result.Failure;
       }
+      finally
+      {
+        RaiseApp("OnCommandEnd");
+      }
     }
+
+    /// <summary>Tells the host SDK of an application event (the escape key, start, idle, closing, a command's begin and end).</summary>
+    static void RaiseApp(string name) =>
+      typeof(RhinoApp).GetMethod(name, BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
   }
 }

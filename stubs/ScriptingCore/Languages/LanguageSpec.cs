@@ -37,9 +37,11 @@ namespace Rhino.Runtime.Code.Languages
       spec = null;
       if (string.IsNullOrWhiteSpace(text))
         return false;
-      var dash = text.IndexOf('-');
+      // "python-3" or, as a "#!" line writes it, "python 3"
+      text = text.Trim();
+      var dash = text.IndexOfAny(new[] { '-', ' ' });
       var taxon = dash < 0 ? text : text.Substring(0, dash);
-      var version = dash < 0 ? null : text.Substring(dash + 1);
+      var version = dash < 0 ? null : text.Substring(dash + 1).Trim();
       var parts = taxon.Split('.');
       if (parts.Length > 3 || parts.Any(p => p.Length == 0))
         return false;

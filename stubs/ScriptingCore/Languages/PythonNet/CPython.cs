@@ -21,10 +21,12 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
 
     public override LanguageIdentity Id { get; }
     public override IRuntime Runtime => m_runtime;
+    public override IEnvirons Environs { get; }
     public override IEnumerable<ILanguageSpecifier> Specifiers => StorageExtensionLanguageSpecifier.Python3Specifiers;
 
     protected CPython(string name, string taxonomy)
     {
+      Environs = new CPythonEnvirons(m_runtime);
       try
       {
         Status.BeginStep("Starting Python", 0.1f);
@@ -232,6 +234,10 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
         }
         var scope = m_scope;
         var sys = Py.Import("sys");
+        // the language's module search paths, after the runtime's packages
+        foreach (var path in Language.Environs.SearchPaths)
+          if (!sys.GetAttr("path").InvokeMethod("__contains__", new PyString(path)).IsTrue())
+            sys.GetAttr("path").InvokeMethod("append", new PyString(path));
         foreach (var reference in Language.Runtime.References)
         {
           if (m_references.Add(reference.Path))
