@@ -10,5 +10,7 @@ global using CompileException = Rhino.Runtime.Code.Diagnostics.CompileException;
 global using Result = Rhino.Commands.Result;
 // Rhino3DPlatform names the host's Rhino.ApplicationSettings namespace as ApplicationSettings (importing only Rhino).
 global using ApplicationSettings = Rhino.ApplicationSettings;
+// The editable component source hears its storage's changes; the runtime keeps their arguments in Rhino.Runtime.Code.Storage.Local.
+global using StorageChangedEventArgs = Rhino.Runtime.Code.Storage.Local.StorageChangedEventArgs;
 // Storages/EtoFileStorageSite.cs (and Markdown) import the runtime's Rhino.Runtime.Code.Extensions, from which they use nothing; the runtime stand-in has no type there.
 namespace Rhino.Runtime.Code.Extensions { }

@@ -29,6 +29,12 @@ namespace RhinoCodePlatform.Projects
         /// Transparent and hidden command.
         /// </summary>
         [EnumValueName("transparent&hidden")]
-        TransparentAndHidden
+        TransparentAndHidden,
+
+        /// <summary>
+        /// Command added to an editable project from a script; built as a normal command.
+        /// </summary>
+        [EnumValueName("custompython")]
+        CustomPython
     }
 }

@@ -42,6 +42,15 @@ public sealed class Rhino3DProjectPath : ProjectPath
   : base(id, uri, languageSpec, readOnly, readOnlyCollection)
   { }
 
+  // Paths of the project's tree: a folder, and one the project makes up itself (the editable project's paths).
+  public Rhino3DProjectPath(Guid id, Uri uri, LanguageSpec languageSpec, bool isDirectory, bool isSpecial, bool readOnly = false)
+  : base(id, uri, languageSpec, isDirectory, isSpecial, readOnly)
+  { }
+
+  public Rhino3DProjectPath(Guid id, Uri uri, bool isDirectory, bool isSpecial, bool readOnly = false)
+  : base(id, uri, null, isDirectory, isSpecial, readOnly)
+  { }
+
   #endregion
 
   /// <summary>

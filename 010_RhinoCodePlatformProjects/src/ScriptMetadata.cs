@@ -18,7 +18,7 @@ public sealed class ScriptMetadata : ISerializable, IEquatable<ScriptMetadata>
   public string Description { get; private set; } = string.Empty;
   public string SubCategory { get; private set; } = string.Empty;
   public ScriptExposure? Exposure { get; private set; }
-  public ScriptImageSet Image { get; private set; } = ScriptImageSet.Empty;
+  public ScriptImageSet Image { get; set; } = ScriptImageSet.Empty;
 
   [DataConstructor]
   private ScriptMetadata() { }

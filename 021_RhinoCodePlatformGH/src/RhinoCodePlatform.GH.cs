@@ -671,6 +671,15 @@ namespace RhinoCodePlatform.GH
 
     public ScriptLibrary(Uri basePath, LanguageSpec langSpec) : base(basePath, langSpec) { }
 
+    public ScriptLibrary(Uri basePath, ILanguage language) : this(basePath, language.Id) { }
+
+    /// <summary>A library of the same uri and language spec holding the same codes.</summary>
+    public ScriptLibrary(ScriptLibrary library) : this(library.Uri, library.LanguageSpec)
+    {
+      foreach (var code in library)
+        Add(code);
+    }
+
     private LanguageSpec QueryLanguageSpec(Uri basePath, LanguageSpec langSpec)
     {
       if (RhinoCode.StorageSites.TryQuerySites(basePath, langSpec, out var library))
@@ -831,6 +840,14 @@ namespace RhinoCodePlatform.GH
 
     [DataConstructor]
     protected ScriptParamCTX() { }
+
+    /// <summary>A parameter for a node-editor parameter (its id is kept as the target); the editor's access item, list and tree map to Item, List and Tree.</summary>
+    protected ScriptParamCTX(string name, Guid targetParamId, Type type, TConstraint constraint, string prettyName, string description, Grasshopper.Kernel.GH_ParamAccess access, ScriptParamKind kind, bool isOptional)
+      : base(name, type, prettyName, description, ScriptParamAccess.Item + (int)access, kind, isOptional: isOptional)
+    {
+      m_targetParamId = targetParamId;
+      Constraint = constraint;
+    }
 
     public override void Read(IReader reader)
     {

@@ -30,6 +30,10 @@ namespace Grasshopper
 
     public void AddRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
 
+    public void Add(T data, GH_Path path) => EnsurePath(path).Add(data);
+
+    System.Collections.IList IGH_DataTree.Branch(GH_Path path) => Branch(path);
+
     public override string ToString() => $"Tree (Branches: {BranchCount}, Items: {DataCount})";
   }
 }

@@ -22,6 +22,11 @@ namespace Grasshopper
 
     public static GH_DocumentServer DocumentServer { get; } = new GH_DocumentServer();
 
+    /// <summary>The document on the canvas; none without a canvas.</summary>
+    public static GH_Document ActiveDocument => ActiveCanvas?.Document;
+
+    public static GH_ComponentServer ComponentServer { get; } = new GH_ComponentServer();
+
     public static GH_SettingsServer Settings { get; } = new GH_SettingsServer("grasshopper_kernel");
   }
 }

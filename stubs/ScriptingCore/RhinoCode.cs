@@ -39,6 +39,8 @@ namespace Rhino.Runtime.Code
 
     public static Projects.ProjectServerRegistry ProjectServers { get; } = new Projects.ProjectServerRegistry();
 
+    public static Execution.ParamConverterRegistry ParamConverters { get; } = new Execution.ParamConverterRegistry();
+
     /// <summary>The runtime the process runs on (Mono runs the .NET Framework API).</summary>
     public static TargetRuntime TargetRuntime { get; } =
       Type.GetType("System.Runtime.Loader.AssemblyLoadContext") is null ? TargetRuntime.NETFramework : TargetRuntime.NETCore;

@@ -84,7 +84,7 @@ public sealed class Rhino3DCommandEditable : Rhino3DCommand
       {
         if (Rhino3DProjectServer.TryRenderSvg(svg, Rhino3DProject.GH1CommandIconSize, out var svgBitmapSet))
         {
-          Image = new GH.Display.ScriptImageSet(Image, new GH.Display.RenderedSet(svgBitmapSet, svgBitmapSet));
+          Image = new RhinoCodePlatform.GH.Display.ScriptImageSet(Image, new RhinoCodePlatform.GH.Display.RenderedSet(svgBitmapSet, svgBitmapSet));
         }
       }
     }

@@ -11,13 +11,26 @@ public class RenderedSet : ImageSet<Bitmap, Bitmap>
   [DataConstructor]
   protected RenderedSet() : base(null, null) { }
 
+  readonly byte[] m_ico;
+
   public RenderedSet(Bitmap light, Bitmap dark) : base(light, dark) { }
+
+  /// <summary> With the icon file made already (read from the stream). </summary>
+  public RenderedSet(Bitmap light, Bitmap dark, System.IO.Stream ico) : base(light, dark)
+  {
+    using var data = new System.IO.MemoryStream();
+    ico.Position = 0;
+    ico.CopyTo(data);
+    m_ico = data.ToArray();
+  }
 
   /// <summary> The light bitmap as an icon file (one PNG image); empty without one. </summary>
   public byte[] ICOData
   {
     get
     {
+      if (m_ico is not null)
+        return m_ico;
       if (Light is not { HasImage: true } light)
         return Array.Empty<byte>();
 

@@ -9,6 +9,8 @@ namespace RhinoCodePlatform.GH1;
 public interface IScriptArchive : ISerializable
 {
   Guid Id { get; }
+  /// <summary> Where the script comes from. </summary>
+  Uri Base { get; }
   string Name { get; set; }
   string NickName { get; set; }
   string Description { get; set; }

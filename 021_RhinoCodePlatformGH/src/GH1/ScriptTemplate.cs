@@ -25,6 +25,7 @@ public class ScriptTemplate : Script, IScriptArchive
   public bool MarshGuids { get; set; }
 
   public string Name { get => Title; set => Title = value; }
+  public Uri Base => Uri;
   public string NickName { get; set; } = string.Empty;
   public string Description { get; set; } = string.Empty;
   public string SubCategory { get; set; } = string.Empty;

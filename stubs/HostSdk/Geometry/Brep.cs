@@ -1,7 +1,7 @@
 // Stands in for the host SDK's Rhino.Geometry.Brep: the host's files here carry no surfaces, so a brep holds none.
 namespace Rhino.Geometry
 {
-  public class Brep : GeometryBase
+  public partial class Brep : GeometryBase
   {
     public override DocObjects.ObjectType ObjectType { get { return DocObjects.ObjectType.Brep; } }
 

@@ -12,6 +12,11 @@ namespace Grasshopper.GUI
   public static class GH_FontServer
   {
     public static Font NewFont(Font font, FontStyle style) => new Font(font, style);
+
+    public static Font Standard { get; } = new Font(FontFamily.GenericSansSerif, 8f);
+
+    /// <summary>The standard font at the size used when the canvas is zoomed in.</summary>
+    public static Font StandardAdjusted { get; } = new Font(FontFamily.GenericSansSerif, 8f * 0.9f);
   }
 
   public class GH_TooltipDisplayEventArgs : EventArgs

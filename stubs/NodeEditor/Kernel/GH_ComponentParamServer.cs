@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Grasshopper.Kernel
 {
-  public class GH_ComponentParamServer
+  public class GH_ComponentParamServer : IEnumerable<IGH_Param>
   {
     readonly IGH_Component m_owner;
 
@@ -31,6 +31,7 @@ namespace Grasshopper.Kernel
       if (param == null || list.Contains(param))
         return false;
       list.Insert(Math.Max(0, Math.Min(index, list.Count)), param);
+      GH_ParamKinds.Set(param, list == Input ? GH_ParamKind.input : GH_ParamKind.output);
       param.ObjectChanged += (sender, e) => ParameterChanged?.Invoke(this, new GH_ParamServerEventArgs(e));
       return true;
     }
@@ -43,6 +44,20 @@ namespace Grasshopper.Kernel
       if (isolate)
         param.ClearData();
       return true;
+    }
+
+    /// <summary>The inputs, then the outputs.</summary>
+    public IEnumerator<IGH_Param> GetEnumerator() => Input.Concat(Output).GetEnumerator();
+
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+
+    /// <summary>Marks every input and output as this component's again (after parameters were replaced).</summary>
+    public void RepairParamAssociations()
+    {
+      foreach (var param in Input)
+        GH_ParamKinds.Set(param, GH_ParamKind.input);
+      foreach (var param in Output)
+        GH_ParamKinds.Set(param, GH_ParamKind.output);
     }
 
     public void OnParametersChanged() => (m_owner as GH_Component)?.OnObjectChanged(GH_ObjectEventType.Layout);

@@ -35,6 +35,17 @@ namespace Grasshopper.Kernel
       return sb.ToString();
     }
 
+    /// <summary>Text from a value: primary takes text and text goo only, secondary also anything else by its invariant text.</summary>
+    public static bool ToString(object data, out string destination, GH_Conversion conversion)
+    {
+      if (data is IGH_Goo goo)
+        data = goo.ScriptVariable();
+      destination = data as string;
+      if (destination is null && data != null && conversion != GH_Conversion.Primary)
+        destination = Convert.ToString(data, System.Globalization.CultureInfo.InvariantCulture);
+      return destination != null;
+    }
+
     public static IGH_Goo ToGoo(object data)
     {
       switch (data)

@@ -63,7 +63,7 @@ namespace Grasshopper.Kernel
     /// <summary>Whether the document solves; a disabled document ignores solution requests.</summary>
     public bool Enabled { get; set; } = true;
 
-    public IGH_DocumentObject FindObject(Guid id, bool topLevelOnly) => m_objects.FirstOrDefault(o => o.InstanceGuid == id);
+    public IGH_DocumentObject FindObject(Guid id, bool ignoreIndex) => m_objects.FirstOrDefault(o => o.InstanceGuid == id);
 
     public void RecordUndoEvent(string name) => UndoRecords.Add(name);
 

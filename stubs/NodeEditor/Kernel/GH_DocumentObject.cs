@@ -74,6 +74,9 @@ namespace Grasshopper.Kernel
 
     public virtual void ExpirePreview(bool redraw) { }
 
+    /// <summary>Tells the canvas the object's look changed (no canvas is drawn here).</summary>
+    public void OnDisplayExpired(bool redraw) { }
+
     public void RecordUndoEvent(string name) => OnPingDocument()?.RecordUndoEvent(name);
 
     public void TriggerAutoSave() => TriggerAutoSave(GH_AutoSaveTrigger.object_generic);

@@ -157,5 +157,22 @@ namespace Grasshopper.Kernel
           Append(m_component.Params.Output[paramIndex], item);
       return true;
     }
+
+    public bool SetDataTree(int paramIndex, IGH_Structure tree) => SetTree(paramIndex, tree?.Paths, p => tree.get_Branch(p));
+
+    public bool SetDataTree(int paramIndex, IGH_DataTree tree) => SetTree(paramIndex, tree?.Paths, p => tree.Branch(p));
+
+    /// <summary>Appends each branch of a tree to the output under its own path.</summary>
+    bool SetTree(int paramIndex, IList<GH_Path> paths, Func<GH_Path, IList> branch)
+    {
+      if (paramIndex < 0 || paramIndex >= m_component.Params.Output.Count || paths == null)
+        return false;
+      m_set.Add(paramIndex);
+      var param = m_component.Params.Output[paramIndex];
+      foreach (var path in paths)
+        foreach (var item in branch(path))
+          param.AddVolatileData(path, param.VolatileData.get_Branch(path)?.Count ?? 0, item);
+      return true;
+    }
   }
 }

@@ -1,5 +1,6 @@
 // Stands in for the node editor's Grasshopper.Kernel.GH_Param<T>: a parameter holding the data a user set on it and the data of the current solution.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using GH_IO.Serialization;
 using Grasshopper.Kernel.Data;
@@ -22,6 +23,28 @@ namespace Grasshopper.Kernel
     public GH_Structure<T> PersistentData { get; } = new GH_Structure<T>();
     public GH_Structure<T> VolatileData { get; } = new GH_Structure<T>();
     IGH_Structure IGH_Param.VolatileData => VolatileData;
+
+    public Type Type => typeof(T);
+    public GH_ParamKind Kind { get; internal set; } = GH_ParamKind.floating;
+    public List<IGH_Param> Sources { get; } = new List<IGH_Param>();
+    public int SourceCount => Sources.Count;
+    public bool Locked { get; set; }
+
+    public GH_ParamData DataType => SourceCount > 0 ? GH_ParamData.remote : PersistentData.DataCount > 0 ? GH_ParamData.local : GH_ParamData.@void;
+
+    public bool AddVolatileDataTree(IGH_Structure tree)
+    {
+      if (tree is null)
+        return false;
+      foreach (var path in tree.Paths)
+      {
+        var offset = VolatileData.EnsurePath(path).Count;
+        var branch = tree.get_Branch(path);
+        for (int i = 0; i < branch.Count; i++)
+          AddVolatileData(path, offset + i, branch[i]);
+      }
+      return true;
+    }
 
     public override void CreateAttributes() => m_attributes = new Attributes.GH_Attributes<IGH_Param>(this);
 

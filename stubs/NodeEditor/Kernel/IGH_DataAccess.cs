@@ -15,5 +15,7 @@ namespace Grasshopper.Kernel
     bool GetDataTree<T>(int index, out GH_Structure<T> tree) where T : IGH_Goo;
     bool SetData(int paramIndex, object data);
     bool SetDataList(int paramIndex, IEnumerable data);
+    bool SetDataTree(int paramIndex, IGH_Structure tree);
+    bool SetDataTree(int paramIndex, IGH_DataTree tree);
   }
 }

@@ -19,6 +19,7 @@ namespace Grasshopper.Kernel
     Guid ComponentGuid { get; }
     Bitmap Icon_24x24 { get; }
     IGH_Attributes Attributes { get; set; }
+    bool Obsolete { get; }
     GH_Document OnPingDocument();
     void ExpireSolution(bool recompute);
     event ObjectChangedEventHandler ObjectChanged;
@@ -44,12 +45,24 @@ namespace Grasshopper.Kernel
     void ClearData();
     void AddVolatileData(GH_Path path, int index, object data);
     void CollectData();
+    /// <summary>The goo type of the parameter's data.</summary>
+    Type Type { get; }
+    GH_ParamKind Kind { get; }
+    GH_ParamData DataType { get; }
+    /// <summary>The parameters whose data flows into this one.</summary>
+    System.Collections.Generic.List<IGH_Param> Sources { get; }
+    int SourceCount { get; }
+    bool Locked { get; set; }
+    /// <summary>Appends a tree's data to the data of this solution, branch by branch.</summary>
+    bool AddVolatileDataTree(IGH_Structure tree);
   }
 
   /// <summary>The attributes of an object on the canvas.</summary>
   public interface IGH_Attributes
   {
     IGH_DocumentObject DocObject { get; }
+    bool Selected { get; set; }
+    RectangleF Bounds { get; set; }
   }
 
   /// <summary>A component whose inputs and outputs the user adds and removes.</summary>

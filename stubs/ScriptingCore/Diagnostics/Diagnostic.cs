@@ -14,6 +14,8 @@ namespace Rhino.Runtime.Code.Diagnostics
     Info = Information,
     Warning,
     Error,
+    Debug,
+    Trace,
   }
 
   public sealed class CodeReference

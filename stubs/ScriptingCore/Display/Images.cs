@@ -15,6 +15,8 @@ namespace Rhino.Runtime.Code.Display
   /// <summary>Encoded bitmap bytes of a square image of the given size.</summary>
   public sealed class Bitmap : Image
   {
+    public static Bitmap Empty { get; } = new Bitmap();
+
     public byte[] Bytes { get; private set; } = Array.Empty<byte>();
     public int Size { get; private set; }
 
@@ -105,8 +107,8 @@ namespace Rhino.Runtime.Code.Display
 
   public class ImageSet<TLight, TDark> : ImageSet where TLight : Image where TDark : Image
   {
-    public new TLight Light => (TLight)base.Light;
-    public new TDark Dark => (TDark)base.Dark;
+    public new TLight Light { get => (TLight)base.Light; protected set => base.Light = value; }
+    public new TDark Dark { get => (TDark)base.Dark; protected set => base.Dark = value; }
 
     public ImageSet(TLight light, TDark dark) : base(light, dark) { }
   }

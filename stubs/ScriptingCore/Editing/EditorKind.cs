@@ -7,6 +7,8 @@ namespace Rhino.Runtime.Code.Editing
     RequireEditing,
     SelfEditing,
     CodeEditor,
+    /// <summary>Edited in a visual editor of its own (not as text).</summary>
+    Visual,
     /// <summary>Edited as a whole script in the full editor: the kind executable languages are registered with.</summary>
     FullScript = RequireEditing,
   }

@@ -14,7 +14,8 @@ namespace Rhino.Runtime.Code.Editing
   public interface ITemplateEditContext : IValidatedContext, IDisposable
   {
     string Title { get; }
-    Template Template { get; }
+    /// <summary>The code whose template is edited.</summary>
+    ICode Template { get; }
     TWidget GetWidget<TWidget>();
     void ApplyEdits();
   }

@@ -133,7 +133,7 @@ namespace Rhino.Runtime.Code.Environments
       var version = User.GetPackageVersions(spec).FirstOrDefault();
       if (version is null)
         return Enumerable.Empty<string>();
-      var package = new NuGetInstalledPackage(spec.Id, Path.Combine(User.Path, spec.Id.ToLowerInvariant(), version));
+      var package = new NuGetInstalledPackage(spec.Id, Path.Combine(User.Path, spec.Id.ToLowerInvariant(), version.ToNormalizedString()));
       return new[] { TargetRuntime.NETCore, TargetRuntime.NETFramework }.Where(r => runtimes.HasFlag(r)).SelectMany(package.GetLibraries).ToArray();
     }
 

@@ -38,17 +38,16 @@ namespace Rhino.Runtime.Code.Environments
   public static class NuGetPackageVersions
   {
     /// <summary>The installed versions of the package that fit the spec's version ("8.*" any 8, "8.4" any 8.4, none any), the newest first.</summary>
-    public static IEnumerable<string> GetPackageVersions(this NuGetEnviron environ, PackageSpec spec)
+    public static IEnumerable<NuGetVersion> GetPackageVersions(this NuGetEnviron environ, PackageSpec spec)
     {
       var folder = System.IO.Path.Combine(environ.Path, spec.Id.ToLowerInvariant());
       if (!Directory.Exists(folder))
-        return Enumerable.Empty<string>();
+        return Enumerable.Empty<NuGetVersion>();
       var pattern = spec.Version?.TrimEnd('*').TrimEnd('.');
       return Directory.GetDirectories(folder)
         .Select(d => NuGetVersion.TryParse(System.IO.Path.GetFileName(d), out var v) ? v : null)
         .Where(v => v is not null && (string.IsNullOrEmpty(pattern) || v.ToNormalizedString() == pattern || v.ToNormalizedString().StartsWith(pattern + ".")))
         .OrderByDescending(v => v)
-        .Select(v => v.ToNormalizedString())
         .ToArray();
     }
   }

@@ -79,6 +79,11 @@ namespace Rhino.Runtime.Code.Execution
 
     public BuildContext(BuildKind kind) : base(kind) { }
 
+    public BuildContext() : this(BuildKind.Default) { }
+
+    /// <summary>What the code's storage held when the build or run was prepared (null for code that is not stored).</summary>
+    public Storage.StorageState StorageState { get; set; }
+
     /// <summary>An assembly version from a time stamp and a revision.</summary>
     public static Version GetVersionFromTimeStamp(int timeStamp, int revision) => new Version(1, 0, timeStamp, revision);
   }
@@ -87,7 +92,7 @@ namespace Rhino.Runtime.Code.Execution
   {
     public string Name { get; }
     public ContextParams Inputs { get; } = new ContextParams();
-    public ContextParams Outputs { get; } = new ContextParams();
+    public ContextParams Outputs { get; } = new ContextParams(ConvertDirection.Outgoing);
     public Stream OutputStream { get; set; }
     public Stream ErrorStream { get; set; }
     public bool HasOutputStream => OutputStream is not null;
@@ -128,9 +133,6 @@ namespace Rhino.Runtime.Code.Execution
 
     /// <summary>The identity of the context (its name when none was given), as editors and script objects know it.</summary>
     public ContextIdentity Id => Identity ?? new ContextIdentity(Name);
-
-    /// <summary>What the code's storage held when the run was prepared (null for code that is not stored).</summary>
-    public Storage.StorageState StorageState { get; set; }
 
     /// <summary>Writes the exception to the error stream; false when the context has none.</summary>
     public bool TryWriteException(Exception exception)
@@ -205,7 +207,7 @@ namespace Rhino.Runtime.Code.Execution
   }
 
   /// <summary>Named values passed into a run or set by it.</summary>
-  public sealed class ContextParams
+  public sealed partial class ContextParams
   {
     readonly Dictionary<string, object> m_values = new Dictionary<string, object>();
 

@@ -14,6 +14,8 @@ namespace Rhino.Runtime.Code.Execution
     /// <summary>Orders the contexts of one run group (an iteration, for example).</summary>
     public int Order { get; }
 
+    public static implicit operator ContextIdentity(string name) => new ContextIdentity(name);
+
     public ContextIdentity(string name, int order = 0)
     {
       Name = name ?? string.Empty;

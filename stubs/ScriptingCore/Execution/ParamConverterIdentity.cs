@@ -1,5 +1,6 @@
 // Stands in for the scripting runtime's identity of a parameter value converter: its id, name and category.
 using System;
+using Rhino.Runtime.Code.Languages;
 
 namespace Rhino.Runtime.Code.Execution
 {
@@ -8,6 +9,8 @@ namespace Rhino.Runtime.Code.Execution
     public Guid Id { get; }
     public string Name { get; }
     public string Category { get; }
+    /// <summary>The category read as a taxon (developer.implementation.family).</summary>
+    public LanguageTaxon Taxon => LanguageTaxon.Parse(Category);
 
     public ParamConverterIdentity(Guid id, string name, string category)
     {

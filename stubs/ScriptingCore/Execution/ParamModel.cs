@@ -8,7 +8,7 @@ using Rhino.Runtime.Code.Serialization;
 namespace Rhino.Runtime.Code
 {
   /// <summary>The value type of a parameter.</summary>
-  public sealed class ParamType
+  public sealed partial class ParamType
   {
     public static ParamType Any { get; } = new ParamType(typeof(object));
 

@@ -14,6 +14,8 @@ namespace Rhino.Runtime.Code.Languages
     public static LanguageCapabilities ExecutableTracableText { get; } = new LanguageCapabilities(true, Editing.EditorKind.RequireEditing) { CanTrace = true };
     /// <summary>Text the editor edits and nothing runs (plain text, data files, Markdown).</summary>
     public static LanguageCapabilities NonExecutableText { get; } = new LanguageCapabilities(false, Editing.EditorKind.RequireEditing);
+    /// <summary>Codes that run and have no editor unless one is given.</summary>
+    public static LanguageCapabilities Execution { get; } = new LanguageCapabilities(true, Editing.EditorKind.Inaccessible);
 
     public bool CanExecute { get; }
     public Editing.EditorKind EditorKind { get; }
@@ -25,6 +27,8 @@ namespace Rhino.Runtime.Code.Languages
     public bool CanTrace { get; private set; }
 
     public LanguageCapabilities WithSupport(SupportCapabilities support) => new LanguageCapabilities(CanExecute, EditorKind) { Support = support, HasEnviron = HasEnviron, CanTrace = CanTrace };
+
+    public LanguageCapabilities WithEditor(Editing.EditorKind editorKind) => new LanguageCapabilities(CanExecute, editorKind) { Support = Support, HasEnviron = HasEnviron, CanTrace = CanTrace };
 
     public LanguageCapabilities WithEnviron() => new LanguageCapabilities(CanExecute, EditorKind) { Support = Support, HasEnviron = true, CanTrace = CanTrace };
 
@@ -153,5 +157,16 @@ namespace Rhino.Runtime.Code.Languages
     public string Extension { get; }
 
     StorageExtensionLanguageSpecifier(string extension) { Extension = extension; }
+
+    /// <summary>Storages whose name ends in the extension hold codes of the language spec.</summary>
+    public StorageExtensionLanguageSpecifier(string title, string extension, LanguageSpec spec)
+    {
+      Title = title;
+      Extension = extension.StartsWith(".") ? extension : "." + extension;
+      Spec = spec;
+    }
+
+    public string Title { get; }
+    public LanguageSpec Spec { get; }
   }
 }

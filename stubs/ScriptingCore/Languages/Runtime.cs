@@ -20,10 +20,18 @@ namespace Rhino.Runtime.Code.Languages
     void Reset();
     /// <summary>Loads the runtime's modules again (those its codes imported).</summary>
     void Reload();
+    /// <summary>Whether the runtime hands a list input to its scripts as its own list type.</summary>
+    bool CanMarshLists { get; }
+    /// <summary>A converter that turns a list into the runtime's own list, each item through the item converter.</summary>
+    IParamValueConverter CreateListMarshaller(IParamValueConverter itemConverter);
   }
 
   public abstract class Runtime : IRuntime
   {
+    public virtual bool CanMarshLists => false;
+
+    public virtual IParamValueConverter CreateListMarshaller(IParamValueConverter itemConverter) => throw new NotSupportedException();
+
     public ICollection<CompileReference> References { get; protected set; } = new HashSet<CompileReference>();
 
     public virtual CultureInfo CurrentCulture { get; set; } = CultureInfo.InvariantCulture;

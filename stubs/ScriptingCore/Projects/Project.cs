@@ -27,6 +27,10 @@ namespace Rhino.Runtime.Code.Projects
     where TResources : IEnumerable<ProjectResource>, ISerializable, new()
   {
     protected HashSet<TCode> m_codes = new HashSet<TCode>();
+    /// <summary>The root of the project's tree of paths; the project's own paths and codes hang under it.</summary>
+    protected readonly Uri m_rootUri = new Uri("./", UriKind.Relative);
+    protected TPath m_rootPath;
+    bool m_events;
 
     public Guid Id { get; protected set; } = Guid.NewGuid();
     public virtual TIdentity Identity { get; protected set; } = new TIdentity();
@@ -34,7 +38,7 @@ namespace Rhino.Runtime.Code.Projects
     public TLibraries Libraries { get; protected set; } = new TLibraries();
     public TResources Resources { get; protected set; } = new TResources();
 
-    public IProjectServer Server { get; set; }
+    public virtual IProjectServer Server { get; set; }
     public IStorage Storage { get; private set; }
     public bool HasStorage => Storage is not null;
     public StorageStatus StoredStatus { get; private set; } = StorageStatus.None;
@@ -49,38 +53,131 @@ namespace Rhino.Runtime.Code.Projects
     ProjectResources IProject.Resources => Resources as ProjectResources;
 
     public event Action<ILibrary> Changed;
-    public bool Events { get; set; }
+
+    /// <summary>Switching events on or off tells the project, which may watch its codes meanwhile.</summary>
+    public bool Events
+    {
+      get => m_events;
+      set
+      {
+        if (m_events == value)
+          return;
+        m_events = value;
+        if (value) OnEventsEnabled();
+        else OnEventsDisabled();
+      }
+    }
+
     public LibraryEventFilter EventsFilter { get; set; }
 
-    /// <summary>One path, the project's base.</summary>
-    public IEnumerable<ILibraryPath> GetPaths() => new ILibraryPath[] { new ProjectPath(Guid.Empty, Base) { IsRoot = true } };
+    public IEnumerable<ILibraryPath> GetPaths()
+    {
+      lock (m_codes)
+        return SafeGetPaths().ToArray();
+    }
 
-    /// <summary>The project keeps its codes in one list: the root shelf holds them all, other paths none.</summary>
-    public ILibraryShelf Traverse(ILibraryPath path) =>
-      new LibraryShelf<ProjectPath, TCode>(Enumerable.Empty<ProjectPath>(), path.IsRoot ? GetCodes() : Enumerable.Empty<TCode>());
+    /// <summary>The paths and codes under a path of the project's tree (a root path of another kind stands for the project's root).</summary>
+    public ILibraryShelf Traverse(ILibraryPath path)
+    {
+      var projectPath = path as TPath ?? (path.IsRoot ? m_rootPath : null);
+      if (projectPath is null)
+        return new LibraryShelf<ProjectPath, TCode>(Enumerable.Empty<ProjectPath>(), Enumerable.Empty<TCode>());
+
+      lock (m_codes)
+        return new LibraryShelf<ProjectPath, TCode>(SafeTraversePaths(projectPath), SafeTraverseCodes(projectPath));
+    }
 
     public ILibraryShelf Traverse(ILibraryPath path, ILibraryFilter filter) => ((LibraryShelf<ProjectPath, TCode>)Traverse(path)).Filter(filter);
     public event Action<IProject, ProjectLibrariesSetEventArgs> LibrariesSet;
     public event Action<IProject, ProjectResourcesSetEventArgs> ResourcesSet;
     public event Action<IProject, ProjectStorageSetEventArgs> StorageSet;
 
-    protected Project() { }
+    protected Project() { m_rootPath = CreateRootPath(); }
 
-    protected Project(Guid id) { Id = id; }
+    protected Project(Guid id)
+    {
+      Id = id;
+      m_rootPath = CreateRootPath();
+    }
+
+    TPath CreateRootPath()
+    {
+      var root = CreatePath(m_rootUri);
+      root.IsRoot = true;
+      return root;
+    }
 
     protected Project(Guid id, IEnumerable<TCode> codes) : this(id) { m_codes = new HashSet<TCode>(codes); }
 
     protected abstract TCode CreateCode(ICode code);
     protected abstract TPath CreatePath(Uri uri);
 
-    public IEnumerable<TCode> GetCodes() => m_codes.ToArray();
+    public IEnumerable<TCode> GetCodes()
+    {
+      lock (m_codes)
+        return SafeGetCodes().ToArray();
+    }
+
+    /// <summary>The codes at a path of the project's tree.</summary>
+    public IEnumerable<TCode> GetCodes(TPath path)
+    {
+      lock (m_codes)
+        return SafeGetCodes(path).ToArray();
+    }
+
+    // The Safe members run under the lock of the codes.
+    protected virtual IEnumerable<TPath> SafeGetPaths()
+    {
+      yield return m_rootPath;
+    }
+
+    protected virtual IEnumerable<TCode> SafeGetCodes() => m_codes;
+
+    protected virtual IEnumerable<TCode> SafeGetCodes(TPath path) => path.IsRoot ? SafeGetCodes() : Enumerable.Empty<TCode>();
+
+    protected virtual IEnumerable<TPath> SafeTraversePaths(TPath path) => Enumerable.Empty<TPath>();
+
+    protected virtual IEnumerable<TCode> SafeTraverseCodes(TPath path) => SafeGetCodes(path);
+
+    protected virtual void OnEventsEnabled() { }
+
+    protected virtual void OnEventsDisabled() { }
+
+    /// <summary>Called for each code the project takes in.</summary>
+    protected virtual void OnCodeAdded(TCode code) { }
+
+    /// <summary>Adds the code under the lock of the codes and tells of the change.</summary>
+    protected void LockAndAdd(TCode code)
+    {
+      lock (m_codes)
+        m_codes.Add(code);
+      OnCodeAdded(code);
+      Changed?.Invoke(this);
+    }
 
     IEnumerable<ICode> IStorageSiteLibrary.GetCodes() => GetCodes().Select(c => (ICode)c.CreateCode());
 
-    public void Add(TCode code)
+    public virtual TCode Add(TCode code)
     {
-      m_codes.Add(code);
-      Changed?.Invoke(this);
+      LockAndAdd(code);
+      return code;
+    }
+
+    /// <summary>Adds the code at a path of the project's tree; the plain project keeps all its codes at its root.</summary>
+    public virtual TCode Add(TPath path, TCode code) => Add(code);
+
+    /// <summary>Removes what the path holds; the plain project has no paths to remove.</summary>
+    public virtual bool Remove(TPath path) => false;
+
+    /// <summary>Removes the project's code of the id.</summary>
+    public bool Remove(Guid id)
+    {
+      int removed;
+      lock (m_codes)
+        removed = m_codes.RemoveWhere(c => c.Id == id);
+      if (removed > 0)
+        Changed?.Invoke(this);
+      return removed > 0;
     }
 
     /// <summary>The project's code of the id, or null.</summary>
@@ -100,9 +197,7 @@ namespace Rhino.Runtime.Code.Projects
     /// <summary>Adds a code of the project's own kind made from a runtime code.</summary>
     public TCode Add(ICode code)
     {
-      var projectCode = CreateCode(code);
-      Add(projectCode);
-      return projectCode;
+      return Add(CreateCode(code));
     }
 
     ProjectCode IProject.Add(ICode code) => Add(code);

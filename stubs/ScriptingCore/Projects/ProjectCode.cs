@@ -10,15 +10,21 @@ using Rhino.Runtime.Code.Storage;
 
 namespace Rhino.Runtime.Code.Projects
 {
-  /// <summary>How a project shows a code; codes below Utility are the runtime ones.</summary>
+  /// <summary>How a project shows a code: codes below Utility are built into the project's plug-in (plain ones, and those shown on a primary or secondary panel), the others are not.</summary>
   public enum ProjectCodeExposure
   {
     Viewable,
+    Visible,
+    Secondary,
     Utility,
     Unsupported,
     /// <summary>Shown as an older script kept for compatibility.</summary>
     Legacy,
+    /// <summary>Left out of the build by the user.</summary>
+    Excluded,
     Regular = Viewable,
+    Included = Viewable,
+    Primary = Visible,
   }
 
   public abstract class ProjectCode : ISerializable, ICode
@@ -70,8 +76,14 @@ namespace Rhino.Runtime.Code.Projects
 
     public bool HasUri() => Uri is not null;
 
-    /// <summary>A code whose file is marked read-only.</summary>
-    public bool IsReadOnly => HasUri() && Uri.IsAbsoluteUri && Uri.IsFile && System.IO.File.Exists(Uri.LocalPath) && new System.IO.FileInfo(Uri.LocalPath).IsReadOnly;
+    bool m_readOnly;
+
+    /// <summary>A code marked read-only, or whose file is.</summary>
+    public bool IsReadOnly
+    {
+      get => m_readOnly || HasUri() && Uri.IsAbsoluteUri && Uri.IsFile && System.IO.File.Exists(Uri.LocalPath) && new System.IO.FileInfo(Uri.LocalPath).IsReadOnly;
+      set => m_readOnly = value;
+    }
     public bool HasText() => !string.IsNullOrEmpty(Text);
     public bool HasTitle() => !string.IsNullOrEmpty(Title);
 
@@ -82,6 +94,20 @@ namespace Rhino.Runtime.Code.Projects
     public abstract ProjectCode Clone();
 
     public abstract Code CreateCode();
+
+    /// <summary>Gives the created code the id of this project code.</summary>
+    protected static Code ResetCodeId(Code code, Guid id)
+    {
+      code.Id = id;
+      return code;
+    }
+
+    /// <summary>Whether the code offers an editor of its template in a widget of the type.</summary>
+    public virtual bool CanEdit<TWidget>() => false;
+
+    /// <summary>The editor of the code's template within the library (its project); the plain code offers none.</summary>
+    public virtual Editing.ITemplateEditContext Edit<TWidget>(ILibrary library, Editing.EditorTheme theme) =>
+      throw new NotSupportedException($"{this} has no template editor");
 
     public virtual bool TryDiagnose(out Diagnosis diagnosis)
     {

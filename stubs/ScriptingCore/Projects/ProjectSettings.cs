@@ -45,6 +45,19 @@ namespace Rhino.Runtime.Code.Projects
     }
 
     public override string ToString() => HasMinor ? $"{Major}.{Minor}" : $"{Major}.*";
+
+    // Specs order by major, then minor; a spec of any minor ("8.*") comes before every minor of its major.
+    static int Compare(HostVersionSpec a, HostVersionSpec b) => a.Major != b.Major ? a.Major.CompareTo(b.Major) : a.Minor.CompareTo(b.Minor);
+
+    public override bool Equals(object obj) => obj is HostVersionSpec other && Compare(this, other) == 0;
+    public override int GetHashCode() => Major * 397 ^ Minor;
+
+    public static bool operator ==(HostVersionSpec a, HostVersionSpec b) => a is null ? b is null : a.Equals(b);
+    public static bool operator !=(HostVersionSpec a, HostVersionSpec b) => !(a == b);
+    public static bool operator >=(HostVersionSpec a, HostVersionSpec b) => Compare(a, b) >= 0;
+    public static bool operator <=(HostVersionSpec a, HostVersionSpec b) => Compare(a, b) <= 0;
+    public static bool operator >(HostVersionSpec a, HostVersionSpec b) => Compare(a, b) > 0;
+    public static bool operator <(HostVersionSpec a, HostVersionSpec b) => Compare(a, b) < 0;
   }
 
   /// <summary>The host application a build aims at.</summary>

@@ -60,9 +60,19 @@ namespace Rhino.Runtime.Code.Projects
     public bool IsReadOnlyCollection => ReadOnlyCollection;
     public bool IsReadOnly => ReadOnly;
     public bool IsRoot { get; internal set; }
+    /// <summary>A path that holds other paths or codes, and one the project makes up itself (not a file of the project).</summary>
+    public bool IsDirectory { get; }
+    public bool IsSpecial { get; }
 
     public ProjectPath(Guid id, Uri uri, bool readOnly = false, bool readOnlyCollection = false)
       : this(id, uri, null, readOnly, readOnlyCollection) { }
+
+    public ProjectPath(Guid id, Uri uri, LanguageSpec languageSpec, bool isDirectory, bool isSpecial, bool readOnly = false)
+      : this(id, uri, languageSpec, readOnly)
+    {
+      IsDirectory = isDirectory;
+      IsSpecial = isSpecial;
+    }
 
     public ProjectPath(Guid id, Uri uri, LanguageSpec languageSpec, bool readOnly = false, bool readOnlyCollection = false)
     {
@@ -72,6 +82,11 @@ namespace Rhino.Runtime.Code.Projects
       ReadOnly = readOnly;
       ReadOnlyCollection = readOnlyCollection;
     }
+
+    /// <summary>Paths of the same id and uri are the same path of a project's tree.</summary>
+    public override bool Equals(object obj) => obj is ProjectPath other && other.Id == Id && Equals(other.Uri, Uri);
+
+    public override int GetHashCode() => Id.GetHashCode() ^ (Uri?.GetHashCode() ?? 0);
 
     /// <summary>A path with nothing to report gives no diagnosis.</summary>
     public virtual bool TryDiagnose(out Diagnostics.Diagnosis diagnosis)

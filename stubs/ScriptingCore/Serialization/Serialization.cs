@@ -27,6 +27,9 @@ namespace Rhino.Runtime.Code.Serialization
     bool TryReadEnum<T>(string key, out T value) where T : struct, Enum;
     Guid ReadGuid(string key);
     int ReadInt32(string key);
+    long ReadInt64(string key);
+    /// <summary>A reader of the object written under the key.</summary>
+    IReader GetReader(string key);
     /// <summary>The one unnamed string of an object written by <see cref="IWriter.WriteString(string)"/>.</summary>
     string ReadString();
     T[] ReadArray<T>(string key);
@@ -44,6 +47,7 @@ namespace Rhino.Runtime.Code.Serialization
     void WriteArray<T>(string key, IEnumerable<T> values);
     void Write<T>(string key, T value);
     void WriteInt32(string key, int value);
+    void WriteInt64(string key, long value);
     void WriteGuid(string key, Guid value);
     void WriteBoolean(string key, bool value);
     void WriteEnum<T>(string key, T value) where T : struct, Enum;

@@ -9,6 +9,10 @@ namespace Rhino.Runtime.Code.Storage
     public static StorageData FromBase64(string base64) => new StorageData(Convert.FromBase64String(base64 ?? string.Empty));
 
     public string ToBase64() => Convert.ToBase64String(Bytes);
+
+    public static byte[] BytesFromBase64(string base64) => Convert.FromBase64String(base64 ?? string.Empty);
+
+    public static string ToBase64(byte[] bytes) => Convert.ToBase64String(bytes ?? Array.Empty<byte>());
   }
 
   public sealed partial class StorageCharData

@@ -19,6 +19,13 @@ namespace Rhino.Runtime.Code.Storage
     public static IStorage GetStorage(this Uri uri) =>
       uri is not null && uri.IsAbsoluteUri && uri.IsFile ? new FileStorage(uri) : throw new StorageSiteException($"No storage for {uri}", uri);
 
+    /// <summary>The storage a registered site makes of the uri, if any.</summary>
+    public static bool TryGetStorage(this Uri uri, out IStorage storage)
+    {
+      storage = uri is not null && uri.IsAbsoluteUri ? RhinoCode.StorageSites.CreateStorage(uri) : null;
+      return storage is not null;
+    }
+
     /// <summary>The last segment of the uri without its extension and separators ("lib" of "file:///a/lib/").</summary>
     public static string GetEndpointTitleNoSeparator(this Uri uri)
     {

@@ -63,6 +63,7 @@ namespace Rhino.Runtime.Code.Storage
     /// <summary>Raised while Events is on.</summary>
     event Local.StorageChangedEventHandler Changed;
     bool Events { get; set; }
+    StorageEventFilter EventsFilter { get; set; }
   }
 
   public abstract partial class Storage : IStorage
@@ -79,6 +80,9 @@ namespace Rhino.Runtime.Code.Storage
 
     /// <summary>A storage that does not watch its source raises no changes.</summary>
     public virtual bool Events { get; set; }
+
+    /// <summary>Which changes the storage watches for while Events is on.</summary>
+    public virtual StorageEventFilter EventsFilter { get; set; } = StorageEventFilter.Changes;
 
     protected void OnChanged(Local.StorageChangedEventArgs args) => Changed?.Invoke(this, args);
 

@@ -23,6 +23,11 @@ namespace Rhino.Runtime.Code.Text
     }
     public TransformerStack Transformers { get; } = new TransformerStack();
     public CodeTransformOptions TransformOptions { get; } = new CodeTransformOptions();
+    /// <summary>Which transforms the text gets by itself (none are applied here; callers set it).</summary>
+    public TextTransformPolicy AutoTextTransformPolicy { get; set; } = TextTransformPolicy.Default;
+
+    /// <summary>The namespaces the text imports.</summary>
+    public IEnumerable<string> GetImportedNamespaces() => m_text.GetImportedNamespaces();
 
     /// <summary>The sources other codes add to this one (load lines).</summary>
     public SourceCodeReferences References { get; }

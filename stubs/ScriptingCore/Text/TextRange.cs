@@ -3,8 +3,12 @@ namespace Rhino.Runtime.Code.Text
 {
   public readonly struct TextRange
   {
+    /// <summary>No range (a context menu opened where no text is).</summary>
+    public static TextRange Empty { get; } = new TextRange(0, 0, 0, 0);
+
     public TextPosition Start { get; }
     public TextPosition End { get; }
+    public int EndLine => End.LineNumber;
 
     public TextRange(int startLine, int startColumn, int endLine, int endColumn)
     {

@@ -133,7 +133,7 @@ public sealed class PolylineConverter : BaseHintWrapper<GH_PolylineHint, Param_L
   {
     // Null passes through toward the script side; in the other direction it falls through to the
     // base cast.
-    if (data is null && ConvertDirection.ToTarget == direction)
+    if (data is null && ConvertDirection.Incoming == direction)
     {
       target = data;
       return true;

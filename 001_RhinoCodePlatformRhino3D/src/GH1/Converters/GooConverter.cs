@@ -23,6 +23,12 @@ namespace RhinoCodePlatform.Rhino3D.GH1.Converters
       return data;
     }
 
+    /// <summary>
+    /// Goo the item converter takes as it is stays goo; anything else is unwrapped as Cast does.
+    /// </summary>
+    public static object CastFor(IParamValueConverter converter, ConvertDirection direction, object data) =>
+      converter?.TargetType?.Type is Type type && data is IGH_Goo && type.IsInstanceOfType(data) && type != typeof(object) ? data : Cast(direction, data);
+
     public GooConverter()
       : base(Identity, ParamType.Any)
     {

@@ -58,13 +58,13 @@ public sealed class PythonDynamicConverter : ParamValueConverter
     else if (dataType == typeof(Circle))
       target = new ArcCurve((Circle) target);
     else if (dataType == typeof(Ellipse))
-      target = ConvertDirection.ToTarget == direction ? target : ((Ellipse) target).ToNurbsCurve();
+      target = ConvertDirection.Incoming == direction ? target : ((Ellipse) target).ToNurbsCurve();
     else if (dataType == typeof(Box))
       target = Brep.CreateFromBox((Box) target);
     else if (dataType == typeof(BoundingBox))
       target = Brep.CreateFromBox((BoundingBox) target);
     else if (dataType == typeof(Rectangle3d))
-      target = ConvertDirection.ToTarget == direction ? target : ((Rectangle3d) target).ToNurbsCurve();
+      target = ConvertDirection.Incoming == direction ? target : ((Rectangle3d) target).ToNurbsCurve();
     else if (dataType == typeof(Polyline))
       target = new PolylineCurve((Polyline) target);
     return true;

@@ -274,8 +274,8 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
     private static void RunAsScript(RunContext context, GH_Document ghDoc)
     {
       // visit input params grabbing data from the visit context
-      var inputs = Grasshopper1.GetInputs(ghDoc, includeUnset: true).ToArray();
-      var outputs = Grasshopper1.GetOutputs(ghDoc, includeUnset: true).ToArray();
+      var inputs = Grasshopper1.GetInputs(ghDoc).ToArray();
+      var outputs = Grasshopper1.GetOutputs(ghDoc).ToArray();
       
       foreach (var input in inputs)
       {

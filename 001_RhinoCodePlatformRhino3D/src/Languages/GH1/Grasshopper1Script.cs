@@ -64,13 +64,13 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
       = new LanguageSpec("*.*.visualbasic");
 
     public static ScriptParam DocumentParam { get; } =
-      new ScriptParam(DOCUMENT_PARAM_NAME, typeof(ProxyDocument), DOCUMENT_PARAM_NAME, String.Empty)
+      new ScriptParam(DOCUMENT_PARAM_NAME, typeof(ProxyDocument), DOCUMENT_PARAM_NAME, String.Empty, ScriptParamAccess.Item)
     {
       AutoDeclare = true
     };
 
     public static ScriptParam EnvironParam { get; } =
-      new ScriptParam(ENVIRON_PARAM_NAME, typeof(ProxyScriptEnv), ENVIRON_PARAM_NAME, String.Empty)
+      new ScriptParam(ENVIRON_PARAM_NAME, typeof(ProxyScriptEnv), ENVIRON_PARAM_NAME, String.Empty, ScriptParamAccess.Item)
     {
       AutoDeclare = true
     };
@@ -558,18 +558,18 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
     {
       switch (exposure)
       {
-        case GH_Exposure.hidden:            return ScriptExposure.Hidden;
-        case GH_Exposure.secondary:         return ScriptExposure.Secondary;
-        case GH_Exposure.tertiary:          return ScriptExposure.Tertiary;
-        case GH_Exposure.quarternary:       return ScriptExposure.Quarternary;
+        case GH_Exposure.hidden:            return ScriptExposure.hidden;
+        case GH_Exposure.secondary:         return ScriptExposure.secondary;
+        case GH_Exposure.tertiary:          return ScriptExposure.tertiary;
+        case GH_Exposure.quarternary:       return ScriptExposure.quarternary;
         // Exposure levels after quarternary have no script equivalent and are collapsed into
         // Quarternary, so going to GH and back is lossy.
-        case GH_Exposure.quinary:           return ScriptExposure.Quarternary;
-        case GH_Exposure.senary:            return ScriptExposure.Quarternary;
-        case GH_Exposure.septenary:         return ScriptExposure.Quarternary;
-        case GH_Exposure.octonary:          return ScriptExposure.Quarternary;
-        case GH_Exposure.obscure:           return ScriptExposure.Obscure;
-        default:                            return ScriptExposure.Primary;
+        case GH_Exposure.quinary:           return ScriptExposure.quarternary;
+        case GH_Exposure.senary:            return ScriptExposure.quarternary;
+        case GH_Exposure.septenary:         return ScriptExposure.quarternary;
+        case GH_Exposure.octonary:          return ScriptExposure.quarternary;
+        case GH_Exposure.obscure:           return ScriptExposure.obscure;
+        default:                            return ScriptExposure.primary;
       }
     }
 
@@ -577,11 +577,11 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
     {
       switch (exposure)
       {
-        case ScriptExposure.Obscure:        return GH_Exposure.obscure;
-        case ScriptExposure.Hidden:         return GH_Exposure.hidden;
-        case ScriptExposure.Secondary:      return GH_Exposure.secondary;
-        case ScriptExposure.Tertiary:       return GH_Exposure.tertiary;
-        case ScriptExposure.Quarternary:    return GH_Exposure.quarternary;
+        case ScriptExposure.obscure:        return GH_Exposure.obscure;
+        case ScriptExposure.hidden:         return GH_Exposure.hidden;
+        case ScriptExposure.secondary:      return GH_Exposure.secondary;
+        case ScriptExposure.tertiary:       return GH_Exposure.tertiary;
+        case ScriptExposure.quarternary:    return GH_Exposure.quarternary;
         default: return GH_Exposure.primary;
       }
     }
@@ -2089,7 +2089,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
         param.Name = input.PrettyName;
         param.NickName = input.Name;
         param.Description = input.GetTaggedDescription();
-        param.Access = input.Access;
+        param.Access = (GH_ParamAccess)(input.Access - ScriptParamAccess.Item);
 
         if (param is IGH_PreviewObject preview)
         {
@@ -2359,7 +2359,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
             if (!dataAccess.GetData(index, ref item))
               break;
 
-            s_gooConverter.Cast(ConvertDirection.Input, item, out object item0);
+            s_gooConverter.Cast(ConvertDirection.Incoming, item, out object item0);
             context.Inputs.Set(sParam.Name, item0, true, true);
             break;
 
@@ -2374,13 +2374,13 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
               language.Runtime.CanMarshLists)
             {
               IParamValueConverter marshaller = language.Runtime.CreateListMarshaller(s_gooConverter);
-              marshaller.Cast(ConvertDirection.Input, list, out object obj);
+              marshaller.Cast(ConvertDirection.Incoming, list, out object obj);
               context.Inputs.Set(sParam.Name, obj, true, true);
             }
             else
             {
               new ListConverter(sParam.ValueType).Cast(
-                ConvertDirection.Input, list, out object obj);
+                ConvertDirection.Incoming, list, out object obj);
               context.Inputs.Set(sParam.Name, obj, true, true);
             }
             break;
@@ -2393,7 +2393,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
               if ((bool)getDataTreeMethod.Invoke(dataAccess, args))
               {
                 new TreeConverter(sParam.ValueType).Cast(
-                  ConvertDirection.Input, args[1], out object obj);
+                  ConvertDirection.Incoming, args[1], out object obj);
                 context.Inputs.Set(sParam.Name, obj, true, true);
               }
             break;
@@ -2525,8 +2525,8 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
       code.References.Add(typeof(System.Drawing.Color).Assembly);
       code.References.Add(typeof(Grasshopper.Kernel.GH_ScriptInstance).Assembly);
       code.References.Add(typeof(GH_IO.GH_ISerializable).Assembly);
-      code.References.Add(typeof(RhinoCodePlatform.GH.IScript).Assembly);
-      code.References.Add(typeof(RhinoCodePlatform.GH.Context.IScriptObject).Assembly);
+      code.References.Add(typeof(RhinoCodePlatform.GH.IScriptObject).Assembly);
+      code.References.Add(typeof(RhinoCodePlatform.GH.IScriptCommand).Assembly);
       code.References.Add(typeof(Grasshopper1).Assembly);
 
       var spec = code.LanguageSpec;
@@ -2538,21 +2538,21 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
       {
         code.Text.Transformers.Support.Push(new GH_PYScriptCompleteTransformer());
 
-        code.Text.Transformers.Push(SourceGroup.PreCompile, new GH_PYScriptTransformer());
+        code.Text.Transformers.Push(SourceGroup.Primary, new GH_PYScriptTransformer());
         code.Text.Specifiers.Add(new GH_PYScriptRunMethodSpecifier());
 
         // Tracing is added only for the pythonnet runtime and runs after compilation, so positions
         // remain those of the pre-compile text.
         if (PythonnetSpec.Matches(code.Language.Id))
         {
-          code.Text.Transformers.Push(SourceGroup.PostCompile, new GH_PYScriptTraceTransformer());
+          code.Text.Transformers.Push(SourceGroup.Tracer, new GH_PYScriptTraceTransformer());
         }
       }
       else if (LanguageSpec.CSharp.Matches(spec))
       {
         code.Text.Transformers.Support.Push(new GH_CSScriptCompleteTransformer());
 
-        code.Text.Transformers.Push(SourceGroup.PreCompile, new GH_CSScriptTransformer());
+        code.Text.Transformers.Push(SourceGroup.Primary, new GH_CSScriptTransformer());
         code.Text.Specifiers.Add(new GH_CSScriptRunMethodSpecifier());
       }
 
@@ -2808,7 +2808,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
         else if (output is System.Numerics.Complex cplx)
           dataAccess.SetData(index, (object)new global::Grasshopper.Kernel.Types.Complex(cplx.Real, cplx.Imaginary));
 
-        switch (output.GetExpandKind())
+        switch (ConverterUtils.GetExpandKind(output))
         {
           case ExpandKind.GH_Struct:
             dataAccess.SetDataTree(index, (IGH_Structure)output);

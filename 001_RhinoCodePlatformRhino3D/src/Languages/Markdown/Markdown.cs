@@ -50,10 +50,10 @@ namespace RhinoCodePlatform.Rhino3D.Languages.Markdown
         /// <summary>
         /// Only Eto Panel hosts get an editor; any other control type gets null.
         /// </summary>
-        public override ICodeEditContext Edit<TControl>(EditorOptions options, EditorTheme theme)
+        public override IEditContext<TControl> Edit<TControl>(EditorOptions options, EditorTheme theme)
         {
             if (typeof(TControl).IsAssignableFrom(typeof(Eto.Forms.Panel)))
-                return new MarkdownEditContext(this, options, theme);
+                return (IEditContext<TControl>) (object) new MarkdownEditContext(this, options, theme);
 
             return null;
         }
@@ -223,12 +223,12 @@ namespace RhinoCodePlatform.Rhino3D.Languages.Markdown
         private readonly MarkdownPreview _renderer;
         private readonly TextArea _editor;
 
-        private void OnRendererOpenCode(EditorContextOpenCodeArgs e)
+        private void OnRendererOpenCode(object sender, EditorContextOpenCodeArgs e)
         {
             OnOpenCode(e);
         }
 
-        private void OnRendererContextMenu(EditorContextMenuEventArgs e)
+        private void OnRendererContextMenu(object sender, EditorContextMenuEventArgs e)
         {
             OnContextMenu(e);
         }

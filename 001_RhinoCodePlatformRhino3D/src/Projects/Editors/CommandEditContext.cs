@@ -19,7 +19,7 @@ namespace RhinoCodePlatform.Rhino3D.Projects.Editors;
 /// Editor for a scripted command's title, icon, kind, help link and exclusion; edits reach the
 /// command only through ApplyEdits.
 /// </summary>
-internal sealed class CommandEditContext : BaseEditContext<Rhino3DCommandEditable>
+internal sealed partial class CommandEditContext : BaseEditContext<Rhino3DCommandEditable>
 {
   readonly TableLayout _layout;
   readonly CheckBox _exclude;

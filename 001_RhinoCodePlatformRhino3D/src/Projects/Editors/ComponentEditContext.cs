@@ -17,7 +17,7 @@ namespace RhinoCodePlatform.Rhino3D.Projects.Editors;
 /// Editor for a scripted component's name, nickname, description, sub-category, exposure, icon and
 /// exclusion.
 /// </summary>
-internal sealed class ComponentEditContext : BaseEditContext<Rhino3DComponentEditable>
+internal sealed partial class ComponentEditContext : BaseEditContext<Rhino3DComponentEditable>
 {
   readonly TableLayout _layout;
   readonly CheckBox _exclude;

@@ -71,6 +71,13 @@ public static class GH_ArchiveIO
 
   public static bool IsContextOutput(Guid componentId) => componentId == GH1ContextBake || componentId == GH1ContextPrint;
 
+  /// <summary> A uri whose endpoint names a document archive (binary .gh or XML .ghx). </summary>
+  public static bool IsGrasshopperArchive(Uri uri)
+  {
+    var endpoint = uri.GetEndpointTitle();
+    return endpoint.EndsWith(".gh", StringComparison.OrdinalIgnoreCase) || endpoint.EndsWith(".ghx", StringComparison.OrdinalIgnoreCase);
+  }
+
   /// <summary> An archive that is not XML text is binary; null when the uri names no file. </summary>
   public static bool? IsBinaryArchive(Uri uri)
   {

@@ -3,6 +3,23 @@ namespace Grasshopper.GUI.Canvas
 {
   public class GH_Canvas
   {
+    public Grasshopper.Kernel.GH_Document Document { get; set; }
+
+    public GH_Viewport Viewport { get; } = new GH_Viewport();
+
+    /// <summary>The canvas area in canvas units.</summary>
+    public System.Drawing.RectangleF Bounds { get; set; }
+
+    /// <summary>Redraws the canvas (nothing is drawn here).</summary>
+    public void Refresh() { }
+  }
+
+  public class GH_Viewport
+  {
+    public float Zoom { get; set; } = 1f;
+
+    /// <summary>The canvas point at the centre of the view.</summary>
+    public System.Drawing.PointF Focus { get; set; }
   }
 
   public class GH_CanvasMouseEvent

@@ -16,6 +16,10 @@ namespace Grasshopper.Kernel.Attributes
 
     public IGH_DocumentObject DocObject => Owner;
 
+    public bool Selected { get; set; }
+
+    public RectangleF Bounds { get; set; }
+
     /// <summary>Draws the object in one channel of the canvas (nothing is drawn here).</summary>
     protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) { }
 

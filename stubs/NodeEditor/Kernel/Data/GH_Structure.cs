@@ -12,9 +12,12 @@ namespace Grasshopper.Kernel.Data
     int PathCount { get; }
     int DataCount { get; }
     IList get_Branch(GH_Path path);
+    GH_Path get_Path(int index);
+    IList get_Branch(int index);
+    void Clear();
   }
 
-  public class GH_Structure<T> : IGH_Structure where T : IGH_Goo
+  public partial class GH_Structure<T> : IGH_Structure where T : IGH_Goo
   {
     readonly SortedDictionary<GH_Path, List<T>> m_data = new SortedDictionary<GH_Path, List<T>>();
 
@@ -33,6 +36,10 @@ namespace Grasshopper.Kernel.Data
     public List<T> get_Branch(GH_Path path) => m_data.TryGetValue(path, out var branch) ? branch : null;
 
     public List<T> get_DataList(int index) => m_data.Values.ElementAt(index);
+
+    public List<T> get_DataList(GH_Path path) => get_Branch(path);
+
+    IList IGH_Structure.get_Branch(int index) => get_DataList(index);
 
     public List<T> EnsurePath(GH_Path path)
     {

@@ -8,5 +8,6 @@ namespace Grasshopper.Kernel.Data
     IList<GH_Path> Paths { get; }
     int BranchCount { get; }
     int DataCount { get; }
+    System.Collections.IList Branch(GH_Path path);
   }
 }

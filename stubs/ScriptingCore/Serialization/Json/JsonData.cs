@@ -79,6 +79,7 @@ namespace Rhino.Runtime.Code.Serialization.Json
     public void Write<T>(string key, T value) => Root[key] = JsonData.ToNode(value, typeof(T));
     public void WriteString(string value) => WriteString(JsonData.ValueKey, value);
     public void WriteInt32(string key, int value) => Root[key] = value;
+    public void WriteInt64(string key, long value) => Root[key] = value;
     public void WriteGuid(string key, Guid value) => Root[key] = value.ToString();
     public void WriteBoolean(string key, bool value) => Root[key] = value;
     public void WriteEnum<T>(string key, T value) where T : struct, Enum => Root[key] = value.ToString();
@@ -126,6 +127,8 @@ namespace Rhino.Runtime.Code.Serialization.Json
     }
     public Guid ReadGuid(string key) => Read<Guid>(key);
     public int ReadInt32(string key) => Read<int>(key);
+    public long ReadInt64(string key) => Read<long>(key);
+    public IReader GetReader(string key) => m_root[key] is JsonObject obj ? new JsonDataReader(obj) : throw new KeyNotFoundException(key);
     public string ReadString() => Read<string>(JsonData.ValueKey);
     public T[] ReadArray<T>(string key) => TryReadArray(key, out T[] values) ? values : throw new KeyNotFoundException(key);
     public T Read<T>(string key) => TryGet(key, out T value) ? value : throw new KeyNotFoundException(key);

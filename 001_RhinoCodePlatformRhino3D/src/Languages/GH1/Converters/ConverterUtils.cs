@@ -28,13 +28,13 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1.Converters
 
     public static ImageSet GetParamImage(IGH_Param param, string icon)
     {
-      var t = new ImageInstance<Bitmap>(ResourceSupport.GetIcon(icon) ?? param.Icon_24x24);
+      var t = new ImageInstance<System.Drawing.Bitmap>(ResourceSupport.GetIcon(icon) ?? param.Icon_24x24);
       return new ImageSet(t, t);
     }
 
     public static ImageSet GetParamImage(IGH_Param param)
     {
-      var t = new ImageInstance<Bitmap>(param.Icon_24x24);
+      var t = new ImageInstance<System.Drawing.Bitmap>(param.Icon_24x24);
       return new ImageSet(t, t);
     }
 

@@ -100,7 +100,7 @@ public sealed class GH_ScriptParamCTX : ScriptParamCTX<IParamConstraint>
     if (Constraint is not null)
       param.Description += Environment.NewLine + Constraint.ToString();
 
-    param.Access = Access;
+    param.Access = (GH_ParamAccess)(Access - ScriptParamAccess.Item);
     param.Optional = IsOptional.GetValueOrDefault();
 
     return param;
@@ -195,11 +195,11 @@ public sealed class GH_ScriptParamCTX : ScriptParamCTX<IParamConstraint>
       case IGH_ContextualParameter c when param.ComponentGuid == GH_ArchiveIO.GH1GetParamStringPath:
         return new GH_GooConstraint(new Param_FilePath());
       case IGH_ContextualParameter c when param.ComponentGuid == GH_ArchiveIO.GH1GetParamInteger:
-        return new GH_IntegerConstraint(c);
+        return new GH_IntegerConstraint((ContextualComponents.GetIntegerParameter)c);
       case IGH_ContextualParameter c when param.ComponentGuid == GH_ArchiveIO.GH1GetParamNumber:
-        return new GH_NumberConstraint(c);
+        return new GH_NumberConstraint((ContextualComponents.GetNumberParameter)c);
       case IGH_ContextualParameter c when param.ComponentGuid == GH_ArchiveIO.GH1GetParamGeometry:
-        return new GH_GeometricGooConstraint(c);
+        return new GH_GeometricGooConstraint((ContextualComponents.GetGeometryParameter)c);
       case IGH_ContextualParameter c when param.ComponentGuid == GH_ArchiveIO.GH1GetParamBoolean:
         return new GH_GooConstraint(new Param_Boolean());
       case IGH_ContextualParameter c when param.ComponentGuid == GH_ArchiveIO.GH1GetParamPoint:
