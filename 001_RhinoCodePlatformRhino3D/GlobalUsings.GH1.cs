@@ -3,7 +3,7 @@ global using System;
 global using System.Collections.Generic;
 global using System.Linq;
 global using Rhino.Runtime.Code.Execution;
-// The node-editor language reads paths as uris with the runtime's string helper (Rhino.Runtime.Code.Text).
+// The node-editor language reads paths as uris with the runtime's string helper (Rhino.Runtime.Code.Text); the storage sites, which import Rhino.Runtime.Code.Identity and Rhino.Runtime.InProcess for it, take it from here too.
 global using Rhino.Runtime.Code.Text;
 // The older GH1/ folder keeps the only copies of most converters and constraints; the current Languages/GH1/ names them without importing their namespaces.
 global using RhinoCodePlatform.Rhino3D.GH1;
@@ -37,3 +37,4 @@ global using GH_FontServer = Grasshopper.GUI.GH_FontServer;
 namespace Grasshopper.Rhinoceros.Annotations.Params { }
 namespace RhinoCodePlatform.Rhino3D.Languages.GH1.Languages { }
 namespace RhinoCodePlatform.GH.Context { }
+namespace Rhino.Runtime.InProcess { }

@@ -37,6 +37,19 @@ public static class Registrar
   private static object s_pipeServer;
   private static object s_cpyInstance;
 
+  /// <summary>Restore reports go to the command line (the runtime's console reporting).</summary>
+  public static bool SendReportsToConsole => RhinoCode.ReportProgressToConsole;
+
+  /// <summary>Package restore progress of a run, written to the command line; reporters that show it elsewhere derive from it and hand reports here while SendReportsToConsole is on.</summary>
+  public class RhinoRestoreProgressReporter : Rhino.Runtime.Code.Execution.ContextProgressReporter
+  {
+    public override void Report(ProgressReport report)
+    {
+      if (!IsSilent(report))
+        RhinoApp.WriteLine(report.Message);
+    }
+  }
+
   public static bool IsScriptingStarted()
   {
     // Languages count as started only after both the platform and the language registrations are

@@ -64,8 +64,6 @@ namespace Host
     public static void Start()
     {
       EtoHeadless.HeadlessPlatform.Initialize();
-      // The scripting platform started for editing, in place of 012's plug-in class (see HostPlatform.cs).
-      HostPlatform.StartScriptEditing();
       var folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
       foreach (var name in PlugInAssemblies)
         Load(Assembly.LoadFrom(Path.Combine(folder, name)));

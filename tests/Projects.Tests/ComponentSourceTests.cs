@@ -80,10 +80,13 @@ namespace Projects.Tests
       script.SubCategory = "Curves";
       script.Exposure = ScriptExposure.excluded;
       source.SetScriptData(script);
-      var saved = JsonStream.Read<Rhino3DProjectCode>(JsonStream.Write<Rhino3DProjectCode>(source));
+      var json = JsonStream.Write<Rhino3DProjectCode>(source);
+      var saved = JsonStream.Read<Rhino3DProjectCode>(json);
 
       var again = Assert.Single(Assert.IsType<Rhino3DComponentSource>(saved).GetScripts(LanguageSpec.Any));
       Assert.Equal(("Curves", ScriptExposure.excluded), (again.SubCategory, again.Exposure));
+      // Written by its own name, not by the alias the edit panels use for it (Deleted).
+      Assert.Contains("\"excluded\"", json);
     }
 
     sealed class HostedProject : Rhino3DProject

@@ -578,7 +578,7 @@ public sealed class Rhino3DProjectServer : BaseRhino3DProjectServer
         // when a new rhino document is made active
         // expire cached grasshopper code in case the references have changed
         foreach (var code in _cachedCodes.Values.OfType<Grasshopper1Code>())
-            code.TryExpireCache();
+            code.ExpireCache();
     }
 
     #endregion

@@ -10,4 +10,14 @@ public enum ScriptExposure
   hidden,
   obscure,
   excluded,
+  // The names the editable project model and its edit panels use (part 001).
+  Primary = primary,
+  Secondary = secondary,
+  Level1 = primary,
+  Level2 = secondary,
+  Level3 = tertiary,
+  Level4 = quarternary,
+  Deleted = excluded,
+  Excluded = excluded,
+  Legacy,
 }

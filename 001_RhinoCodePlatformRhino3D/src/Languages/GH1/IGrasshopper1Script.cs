@@ -8,8 +8,12 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1;
 /// A script a node-editor component runs: a plain script or a whole document with contextual
 /// inputs and outputs.
 /// </summary>
-public interface IGrasshopper1Script : IScriptArchive
+public interface IGrasshopper1Script : IScriptArchive, IDisposable
 {
+  ICollection<Rhino.Runtime.Code.Languages.ILanguageLibrary> Libraries { get; }
+
+  ICollection<CompileReference> References { get; }
+
   void Prepare();
 
   void CreateAttributes(GH_Component component);

@@ -82,7 +82,9 @@ namespace Rhino.Runtime.Code.Serialization.Json
     public void WriteInt64(string key, long value) => Root[key] = value;
     public void WriteGuid(string key, Guid value) => Root[key] = value.ToString();
     public void WriteBoolean(string key, bool value) => Root[key] = value;
-    public void WriteEnum<T>(string key, T value) where T : struct, Enum => Root[key] = value.ToString();
+    // The first name declared for the value, so an enum's later alias names are never written.
+    public void WriteEnum<T>(string key, T value) where T : struct, Enum =>
+      Root[key] = typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static).FirstOrDefault(f => value.Equals(f.GetValue(null)))?.Name ?? value.ToString();
   }
 
   /// <summary>Reads keyed values from a JSON object.</summary>
