@@ -48,6 +48,9 @@ namespace Host
         {
           Console.WriteLine();
           RaiseApp("OnClosing");
+          // The splash fades on its own thread; the program ends once it has closed.
+          if (splash)
+            RhinoSplash.SplashController.WaitForClose(30000);
           return;
         }
         if (Console.IsInputRedirected)
