@@ -47,8 +47,9 @@ namespace Rhino.Runtime.Code.Languages.Roslyn
       foreach (var param in code.Outputs.Where(p => p.AutoDeclare))
         tail.Add(Statement($"{CONTEXT_NAME}.Outputs.Set(\"{param.Name}\", {param.Name});"));
 
+      // The statements' brace ends its line, so a directive leading the first statement starts a line.
       var body = SyntaxFactory.Block(head.Append(
-        SyntaxFactory.TryStatement(SyntaxFactory.Block(statements), default, SyntaxFactory.FinallyClause(SyntaxFactory.Block(tail)))));
+        SyntaxFactory.TryStatement(SyntaxFactory.Block(statements).WithOpenBraceToken(SyntaxFactory.Token(SyntaxKind.OpenBraceToken).WithTrailingTrivia(SyntaxFactory.EndOfLine("\n"))), default, SyntaxFactory.FinallyClause(SyntaxFactory.Block(tail)))));
 
       var method = (MethodDeclarationSyntax)SyntaxFactory.ParseMemberDeclaration(
         $"public {(async ? "async System.Threading.Tasks.Task" : "void")} {SCRIPT_RUN_METHOD_NAME}(Rhino.Runtime.Code.IThisCode {CODE_NAME}, Rhino.Runtime.Code.Execution.RunContext {CONTEXT_NAME})\n{{}}\n");

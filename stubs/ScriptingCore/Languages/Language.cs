@@ -60,7 +60,7 @@ namespace Rhino.Runtime.Code.Languages
     public abstract LanguageIdentity Id { get; }
     public virtual IRuntime Runtime { get; }
     public virtual ISupport Support { get; }
-    public virtual LanguageCapabilities Capabilities { get; } = LanguageCapabilities.None;
+    public virtual LanguageCapabilities Capabilities => RegisteredCapabilities ?? LanguageCapabilities.None;
     public virtual IEnumerable<ILanguageSpecifier> Specifiers => LanguageSpecifiers;
     public virtual ILanguageSpecifier[] LanguageSpecifiers { get; } = Array.Empty<ILanguageSpecifier>();
     public virtual Editing.IEditorSupport<TCode> EditorSupport { get; }

@@ -26,6 +26,8 @@ namespace Rhino.Runtime.Code.Languages
     public void Register(LanguageIdentity identity, LanguageCapabilities capabilities, IEnumerable<ILanguageSpecifier> specifiers, System.Func<LanguageIdentity, ILanguage> loader)
     {
       var language = loader(identity);
+      if (language is Language known)
+        known.RegisteredCapabilities = capabilities;
       // a language that starts nothing of its own (the text formats) is ready once made
       if (!language.Status.IsComplete && language.Status.Query is null)
         language.Status.EndInit();

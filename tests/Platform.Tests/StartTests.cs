@@ -1,0 +1,94 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Pipes;
+using System.Linq;
+using System.Text;
+using EtoHeadless;
+using Rhino;
+using Rhino.Commands;
+using Rhino.Runtime.Code;
+using Rhino.Runtime.Code.Execution;
+using RhinoCodePlatform.Projects;
+using RhinoCodePlatform.Rhino3D;
+using RhinoCodePlatform.Rhino3D.Projects;
+using Xunit;
+
+namespace Platform.Tests
+{
+  /// <summary> The platform started as the scripting plug-in starts it when the host loads it. </summary>
+  public class StartTests
+  {
+    public StartTests()
+    {
+      HeadlessPlatform.Initialize();
+      Registrar.StartScriptEditing();
+    }
+
+    [Fact]
+    public void StartRegistersTheLanguagesStorageSitesAndPlatform()
+    {
+      var taxons = RhinoCode.Languages.Select(l => l.Id.Taxon.ToString()).ToArray();
+
+      Assert.Subset(taxons.ToHashSet(), new[] { "teltera.rhinocode.text", "teltera.rhinocode.json", "teltera.rhinocode.yaml", "teltera.rhinocode.ini", "teltera.rhinocode.gitDotFile",
+        "teltera.pythonnet.python", "teltera.ironpython.python", "teltera.roslyn.csharp", "teltera.gh1.grasshopper", "teltera.markdig.markdown" }.ToHashSet());
+      Assert.Subset(RhinoCode.StorageSites.Select(s => s.Id.Id).ToHashSet(), new[] { "teltera.eto.file", "teltera.rhinoFiles.file", "console-http" }.ToHashSet());
+      Assert.Contains(Rhino3DPlatform.Instance, RhinoCode.Platforms);
+      Assert.True(Registrar.IsScriptingStarted());
+    }
+
+    [Fact]
+    public void APipeClientsScriptRequestRunsAndAnswersItsOutput()
+    {
+      using (var client = new NamedPipeClientStream(".", $"rhinocode_remotepipe_{Process.GetCurrentProcess().Id}", PipeDirection.InOut))
+      {
+        client.Connect(10000);
+        var writer = new StreamWriter(client) { AutoFlush = true };
+        writer.WriteLine("{\"script\":{\"title\":\"b.cs\",\"text\":\"Console.Write(6*7);\"}}");
+
+        Assert.Equal("{\"ok\":true,\"output\":\"42\"}", new StreamReader(client).ReadLine());
+      }
+    }
+
+    // The data is the release project the plug-in builder embeds, as a built plug-in sends it on load.
+    [Fact]
+    public void AProjectIsDeserializedAndItsCSharpCommandRuns()
+    {
+      var folder = Path.Combine(Path.GetTempPath(), "plat-" + Guid.NewGuid());
+      Directory.CreateDirectory(folder);
+      var script = Path.Combine(folder, "Mark.cs");
+      File.WriteAllText(script, "System.AppDomain.CurrentDomain.SetData(\"Mark\", 6 * 7);\n");
+      var project = new Rhino3DProject(Guid.NewGuid(), new Rhino3DProjectSettings(Rhino3DProject.CreateBuildTarget(8), null));
+      var command = project.Add(new Rhino3DCommand(Rhino3DCommandKind.Normal, new Uri(script)));
+
+      var load = new InvokeContext();
+      load.Inputs["projectAssembly"] = GetType().Assembly;
+      load.Inputs["projectId"] = project.Id;
+      load.Inputs["projectData"] = Rhino3DProject.EncryptProject(project.CreateRhinoProject());
+      Assert.True(Rhino3DProjectServer.Instance.TryInvoke("plugins/v1/deserialize", load));
+      var run = new InvokeContext();
+      run.Inputs["command"] = Rhino3DProjectServer.MockCommand;
+      run.Inputs["project"] = load.Outputs["project"];
+      run.Inputs["projectId"] = command.Id;
+      run.Inputs["doc"] = RhinoDoc.ActiveDoc;
+      run.Inputs["runMode"] = RunMode.Interactive;
+      Assert.True(Rhino3DProjectServer.Instance.TryInvoke("plugins/v1/run", run));
+
+      Assert.Equal(42, AppDomain.CurrentDomain.GetData("Mark"));
+      Assert.Equal(Rhino.Commands.Result.Success, run.Outputs["commandResult"]);
+    }
+
+    // The platform's guards start at major version 8 and name the running version.
+    [Fact]
+    public void ACSharpScriptSeesTheHostVersionGuard()
+    {
+      var context = Rhino3DProjectServer.Instance.CreateContext();
+      var output = new MemoryStream();
+      context.OutputStream = output;
+
+      RhinoCode.RunScript(new SourceCode("guard.cs", "#if RHINO_8_OR_GREATER\nConsole.Write(\"8+\");\n#endif\n#if RHINO_7_OR_GREATER\nConsole.Write(\" 7+\");\n#endif\n#if RHINO_8\nConsole.Write(\" 8\");\n#endif\n"), context);
+
+      Assert.Equal("8+ 8", Encoding.UTF8.GetString(output.ToArray()));
+    }
+  }
+}
