@@ -1,5 +1,3 @@
-using System;
-
 using Eto.Forms;
 
 namespace RhinoCodeEditor.Controls;
@@ -10,21 +8,7 @@ namespace RhinoCodeEditor.Controls;
 /// </summary>
 public abstract class ValidatedComboBox : ComboBox
 {
-    public Rhino.Runtime.Code.Result Result
-    {
-        get
-        {
-            try
-            {
-                Validate();
-                return Rhino.Runtime.Code.Result.Ok;
-            }
-            catch (Exception ex)
-            {
-                return Rhino.Runtime.Code.Result.Fail(ex.Message, ex);
-            }
-        }
-    }
+    public Rhino.Runtime.Code.Result Result => ValidatedTextBox.ResultOf(Validate);
 
     protected abstract void Validate();
 }

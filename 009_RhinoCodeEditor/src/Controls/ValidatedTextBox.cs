@@ -10,21 +10,23 @@ namespace RhinoCodeEditor.Controls;
 /// </summary>
 public abstract class ValidatedTextBox : TextBox
 {
-    public Rhino.Runtime.Code.Result Result
-    {
-        get
-        {
-            try
-            {
-                Validate();
-                return Rhino.Runtime.Code.Result.Ok;
-            }
-            catch (Exception ex)
-            {
-                return Rhino.Runtime.Code.Result.Fail(ex.Message, ex);
-            }
-        }
-    }
+    public Rhino.Runtime.Code.Result Result => ResultOf(Validate);
 
     public abstract void Validate();
+
+    /// <summary>
+    /// Ok when the check passes, else a failure with the reason the check threw.
+    /// </summary>
+    internal static Rhino.Runtime.Code.Result ResultOf(Action validate)
+    {
+        try
+        {
+            validate();
+            return Rhino.Runtime.Code.Result.Ok;
+        }
+        catch (Exception ex)
+        {
+            return Rhino.Runtime.Code.Result.Fail(ex.Message, ex);
+        }
+    }
 }
