@@ -135,7 +135,7 @@ namespace RhinoCodePluginGH
       if (s_imageCache.ContainsKey(info))
         return s_imageCache[info] as Bitmap;
 
-      if (CodeEditor.ActiveTheme.TryGetIcon(languageSpec, out var drawingIcon, icon_size: iconSize))
+      if (CodeEditor.ActiveTheme.TryGetIcon(languageSpec, out var drawingIcon, size: iconSize))
       {
         var bitmap = drawingIcon.ToSD();
         s_imageCache[info] = bitmap;

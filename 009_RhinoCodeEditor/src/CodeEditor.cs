@@ -163,7 +163,9 @@ namespace RhinoCodeEditor
         public void BindCommand(CodeEditorCommand command) => BindCommand(command.Id, command);
 
         public void BindCommand(string commandId, CodeEditorCommand command) =>
-            m_rce.ActiveCommands.BindCommand(commandId, new Bound(this, command));
+            m_rce.ActiveCommands.BindCommand(commandId, Bind(command));
+
+        internal BoundCommand Bind(CodeEditorCommand command) => command.Bound ??= new Bound(this, command);
 
         public void UnbindCommand(string commandId) => m_rce.ActiveCommands.UnbindCommand(commandId);
 
@@ -245,6 +247,7 @@ namespace RhinoCodeEditor
                 Description = command.Description;
                 IconId = command.IconId;
                 Enabled = command.Enabled;
+                Highlighted = command.Highlighted;
             }
 
             public override StateScope StateScope { get; protected set; } = StateScope.Any;
@@ -255,12 +258,14 @@ namespace RhinoCodeEditor
             {
                 _command.OnStateChanged(_editor);
                 Enabled = _command.Enabled;
+                Highlighted = _command.Highlighted;
             }
 
             public override void UpdateOptions(RCE rce)
             {
                 _command.OnOptionsChanged(_editor);
                 Enabled = _command.Enabled;
+                Highlighted = _command.Highlighted;
             }
 
             public override Task ExecuteWithArgs(RCE rce, CommandArgs args) => _command.OnExecute(args);

@@ -1,4 +1,6 @@
 using RhinoCodeEditor.Commands;
+using RhinoCodeEditor.Editor;
+using RhinoCodeEditor.Editor.Commands;
 
 namespace RhinoCodeEditor
 {
@@ -21,6 +23,16 @@ namespace RhinoCodeEditor
         public string Description { get; set; }
 
         public bool Enabled { get; set; } = true;
+
+        /// <summary>
+        /// Shown checked in menus and pressed in dashboards.
+        /// </summary>
+        public bool Highlighted { get; set; }
+
+        /// <summary>
+        /// The command as the editor's registry holds it (made when first bound or shown).
+        /// </summary>
+        internal BoundCommand Bound { get; set; }
 
         protected CodeEditorCommand(string id, CodeEditor editor)
             : this(id, editor, id)
@@ -56,6 +68,21 @@ namespace RhinoCodeEditor
         public virtual void OnStateChanged(CodeEditor rce) => OnStateChanged();
 
         public virtual void OnCommandExecute(CodeEditor rce) => _ = OnExecute(new CommandArgs());
+
+        /// <summary>
+        /// A menu item that runs the command in the editor (for a host's dashboard menu).
+        /// </summary>
+        public MenuItem CreateMenuItem() => m_editor.Bind(this).CreateMenuItem();
+
+        /// <summary>
+        /// A button that runs the command in the editor (for a host's dashboard).
+        /// </summary>
+        public Control CreateButton(bool compact) => m_editor.Bind(this).CreateButton(compact);
+
+        /// <summary>
+        /// Tells every editor command that the shared options changed, so each refreshes.
+        /// </summary>
+        protected void TriggerEditorOptionsChanged() => RCE.OnSharedOptionsChanged();
     }
 
     /// <summary>

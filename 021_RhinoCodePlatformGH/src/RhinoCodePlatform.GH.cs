@@ -741,6 +741,8 @@ namespace RhinoCodePlatform.GH
       IsOptional = isOptional;
     }
 
+    public ScriptParam(Param param, string prettyName) : this(param, prettyName, string.Empty, ScriptParamAccess.Item) { }
+
     public ScriptParam(Param param, string prettyName, string description, ScriptParamAccess access, ScriptParamKind kind = ScriptParamKind.Default, bool isHidden = false, bool isStrict = true, bool? isPreviewCapable = null, bool? isOptional = null) : base(param)
     {
       PrettyName = prettyName;

@@ -18,18 +18,26 @@ namespace Host
     static readonly Dictionary<string, Type> s_components = new Dictionary<string, Type>(StringComparer.OrdinalIgnoreCase);
     static readonly Dictionary<Guid, IGH_UpgradeObject> s_upgraders = new Dictionary<Guid, IGH_UpgradeObject>();
 
+    /// <summary>The assembly-info objects of the loaded libraries.</summary>
+    public static List<GH_AssemblyInfo> Libraries { get; } = new List<GH_AssemblyInfo>();
+
     /// <summary>The document components are put on.</summary>
     public static GH_Document Document { get; private set; }
 
-    /// <summary>Makes the library's assembly-info objects and registers its components (by name) and upgraders (by the object they replace).</summary>
+    /// <summary>Runs the library's priority hooks, makes its assembly-info objects and registers its components (by name) and upgraders (by the object they replace).</summary>
     public static void Load(Assembly assembly)
     {
       if (Document == null)
         Instances.DocumentServer.AddDocument(Document = new GH_Document());
-      foreach (var type in assembly.GetTypes().Where(t => !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null))
+      var types = assembly.GetTypes().Where(t => !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).ToList();
+      // The library's priority hooks run first; one that aborts keeps its components from loading.
+      foreach (var type in types.Where(t => typeof(GH_AssemblyPriority).IsAssignableFrom(t)))
+        if (((GH_AssemblyPriority)Activator.CreateInstance(type)).PriorityLoad() == GH_LoadingInstruction.Abort)
+          return;
+      foreach (var type in types)
       {
         if (typeof(GH_AssemblyInfo).IsAssignableFrom(type))
-          Activator.CreateInstance(type);
+          Libraries.Add((GH_AssemblyInfo)Activator.CreateInstance(type));
         else if (typeof(GH_Component).IsAssignableFrom(type))
           s_components[((GH_Component)Activator.CreateInstance(type)).Name] = type;
         else if (typeof(IGH_UpgradeObject).IsAssignableFrom(type))
@@ -149,5 +157,37 @@ namespace Host
     public override string EnglishName => "NodeUpgrade";
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode) => NodeSolveCommand.Run(true);
+  }
+
+  /// <summary>Writes the state of the component placed last to an archive file, which NodeSolve reads back.</summary>
+  public class NodeSaveCommand : Command
+  {
+    public override string EnglishName => "NodeSave";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var component = NodeEditor.Document?.Objects.OfType<GH_Component>().LastOrDefault();
+      var path = NodeEditor.ReadLine("Archive file");
+      if (component == null || string.IsNullOrEmpty(path))
+        return Result.Cancel;
+      var archive = new GH_Archive();
+      component.Write(archive.CreateTopLevelNode("Component"));
+      File.WriteAllText(path, archive.Serialize_Xml());
+      RhinoApp.WriteLine($"Saved {component.Name} to {path}");
+      return Result.Success;
+    }
+  }
+
+  /// <summary>Lists the loaded node-editor libraries as their assembly-info objects describe them.</summary>
+  public class NodeLibrariesCommand : Command
+  {
+    public override string EnglishName => "NodeLibraries";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      foreach (var library in NodeEditor.Libraries)
+        RhinoApp.WriteLine($"{library.Name} {library.Version} {library.Id} ({library.AuthorName}, {library.License}, icon {(library.Icon == null ? "none" : $"{library.Icon.Width}x{library.Icon.Height}")}): {library.Description}");
+      return Result.Success;
+    }
   }
 }

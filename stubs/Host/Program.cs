@@ -25,6 +25,8 @@ namespace Host
     public static readonly string[] NodeEditorAssemblies =
     {
       "ScriptComponents.dll",
+      "RhinoCodePluginGH.dll",
+      "XformComponents.dll",
     };
 
     static readonly Dictionary<string, Command> s_commands = new Dictionary<string, Command>(StringComparer.OrdinalIgnoreCase);
@@ -72,7 +74,7 @@ namespace Host
         Load(Assembly.LoadFrom(Path.Combine(folder, name)));
       foreach (var name in NodeEditorAssemblies)
         NodeEditor.Load(Assembly.LoadFrom(Path.Combine(folder, name)));
-      // The host's own commands (Import, LoadPlugIn, NodeSolve, NodeUpgrade).
+      // The host's own commands (Import, LoadPlugIn, NodeSolve, NodeUpgrade, NodeSave, NodeLibraries).
       Load(typeof(Program).Assembly);
     }
 

@@ -27,6 +27,12 @@ namespace Grasshopper
 
     public static GH_ComponentServer ComponentServer { get; } = new GH_ComponentServer();
 
+    /// <summary>Redraws the canvas (none is drawn here).</summary>
+    public static void RedrawCanvas() { }
+
+    /// <summary>Redraws the canvas and the host's viewports (none are drawn here).</summary>
+    public static void RedrawAll() { }
+
     public static GH_SettingsServer Settings { get; } = new GH_SettingsServer("grasshopper_kernel");
   }
 }

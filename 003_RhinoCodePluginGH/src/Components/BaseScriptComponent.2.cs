@@ -193,7 +193,7 @@ namespace RhinoCodePluginGH.Components
     {
       // A fresh state is created each solve and is released in AfterSolveInstance by End().
       // ResetSolveState leaves it alone while a solve is running.
-      _state = new SolveState( from: true );
+      _state = new SolveState( isSolving: true );
 
       // Any (non-script) parameter errors?
       bool hasInputError = default;

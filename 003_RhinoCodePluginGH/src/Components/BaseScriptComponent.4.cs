@@ -477,7 +477,7 @@ namespace RhinoCodePluginGH.Components
     /// <returns></returns>
     protected ScriptParamSet GetInputParams()
     {
-      ScriptParamSet specs = new ScriptParamSet(ConvertDirection.Input);
+      ScriptParamSet specs = new ScriptParamSet(ConvertDirection.Incoming);
       foreach (var param in Params.Input.OfType<ScriptVariableParam>())
       {
         specs.Add(param.CreateScriptParam());
@@ -490,7 +490,7 @@ namespace RhinoCodePluginGH.Components
     /// <returns></returns>
     protected ScriptParamSet GetOutputParams()
     {
-      ScriptParamSet specs = new ScriptParamSet(ConvertDirection.Output);
+      ScriptParamSet specs = new ScriptParamSet(ConvertDirection.Outgoing);
       foreach (var param in Params.Output.OfType<ScriptVariableParam>())
       {
         specs.Add(param.CreateScriptParam());
@@ -519,7 +519,7 @@ namespace RhinoCodePluginGH.Components
       }
       if (paramSpec.HasAccess)
       {
-        param.Access = paramSpec.Access.Value;
+        param.Access = (GH_ParamAccess)(paramSpec.Access.Value - ScriptParamAccess.Item);
       }
     }
     #endregion

@@ -285,7 +285,7 @@ namespace RhinoCodePluginGH.Components
                 // setup; with none awaiting, nothing happens and no error is reported.
                 if (RhinoCode.Languages.QueryRegistered().QueryAwaiting().Any())
                 {
-                    base.InitLanguages(CreateProgressReporter(document), languageSpec);
+                    base.InitLanguages(languageSpec, CreateProgressReporter(document));
                     if (RhinoCode.Languages.QueryLatest(languageSpec) is not null)
                     {
                         return;
@@ -465,7 +465,7 @@ namespace RhinoCodePluginGH.Components
 
             public bool HasInstance;
             public Code InstanceCode;
-            public object InstanceObj;
+            public dynamic InstanceObj;
 
             public SolveState(bool isSolving)
             {
@@ -587,7 +587,7 @@ namespace RhinoCodePluginGH.Components
         static readonly Guid s_runGroupId = new Guid("f9fbc2c0-b44b-47ef-8ae6-c816516923d4");
         static readonly ContextIdentity s_scopeContext = new ContextIdentity("<scope>");
 
-        public static SourceLibrary TemplatesLibrary { get; } = new SourceLibrary(new Uri(RhinoCode.Base, "ghTemplates"), readOnly: true)
+        public static SourceLibrary TemplatesLibrary { get; } = new SourceLibrary(new Uri(RhinoCode.Base, "ghTemplates"), isReadOnly: true)
         {
             Grasshopper1Script.PY3Script,
             Grasshopper1Script.PY3ScriptWithPackage,
@@ -602,6 +602,6 @@ namespace RhinoCodePluginGH.Components
             Grasshopper1Script.CSScriptInstanceWithDraw,
         };
 
-        public static SourceLibrary ExamplesLibrary { get; } = new SourceLibrary(new Uri(RhinoCode.Base, "ghExamples"), readOnly: true) { };
+        public static SourceLibrary ExamplesLibrary { get; } = new SourceLibrary(new Uri(RhinoCode.Base, "ghExamples"), isReadOnly: true) { };
     }
 }

@@ -22,7 +22,7 @@ using Rhino.Runtime.Code.Text;
 
 using RhinoCodeEditor;
 using RhinoCodeEditor.Commands;
-using RhinoCodeEditor.CodeEditorDashboard;
+using static RhinoCodeEditor.CodeEditorDashboard;
 using RhinoCodeEditor.Themes;
 
 using RhinoCodePlatform.GH;
@@ -64,6 +64,16 @@ namespace RhinoCodePluginGH.Components
       protected override void InitLanguages(LanguageSpec languageSpec)
       {
         Registrar.StartScriptingLanguages(languageSpec);
+      }
+
+      protected override Task InitLanguagesAsync(LanguageQueryResponder responder, LanguageSpec languageSpec)
+      {
+        return Registrar.StartScriptingLanguagesAsync(responder, languageSpec);
+      }
+
+      protected override Task InitLanguagesAsync(LanguageSpec languageSpec)
+      {
+        return Registrar.StartScriptingLanguagesAsync(languageSpec);
       }
 
       protected override void OnCodeCreated(Code code)
@@ -246,7 +256,7 @@ namespace RhinoCodePluginGH.Components
 
       private ScriptParamSet GetContextInputs()
       {
-        var inputs = new ScriptParamSet(ConvertDirection.In);
+        var inputs = new ScriptParamSet(ConvertDirection.Incoming);
         var hasInstance = HasScript && Script.GetInstanceInfo().HasInstance;
 
         // add public input parameters
@@ -270,7 +280,7 @@ namespace RhinoCodePluginGH.Components
           // in every case except instance-form C#.
           foreach (var param in RhinoCode.ProjectServers.GetArguments(Script.LanguageSpec))
           {
-            var newParam = new ScriptParam(param, param.Name)
+            var newParam = new RhinoCodePlatform.GH.ScriptParam(param, param.Name)
               { AutoDeclare = true };
             inputs.Add(newParam);
           }
@@ -281,7 +291,7 @@ namespace RhinoCodePluginGH.Components
 
       private ScriptParamSet GetContextOutputs()
       {
-        var outputs = new ScriptParamSet(ConvertDirection.Out);
+        var outputs = new ScriptParamSet(ConvertDirection.Outgoing);
 
         var hasInstance = HasScript && Script.GetInstanceInfo().HasInstance;
 

@@ -1,7 +1,7 @@
 using System.Windows.Forms;
 
 using Eto.Drawing;
-using Grasshopper.Instances;
+using static Grasshopper.Instances;
 using Grasshopper.Kernel;
 using Grasshopper.Kernel.Types;
 using GH_IO.Serialization;

@@ -650,8 +650,8 @@ namespace RhinoCodePluginGH.Parameters
 
     ScriptParamAccess IScriptParameter.Access
     {
-      get { return Access; }
-      set { Access = value; }
+      get { return ScriptParamAccess.Item + (int)Access; }
+      set { Access = (GH_ParamAccess)(value - ScriptParamAccess.Item); }
     }
 
     public IParamValueConverter Converter
@@ -670,9 +670,9 @@ namespace RhinoCodePluginGH.Parameters
       }
     }
 
-    public ScriptParam CreateScriptParam()
+    public RhinoCodePlatform.GH.ScriptParam CreateScriptParam()
     {
-      ScriptParamAccess access = Access;
+      ScriptParamAccess access = ScriptParamAccess.Item + (int)Access;
       ScriptParamKind kind = Converter is FilePathConverter ? ScriptParamKind.File : ScriptParamKind.Regular;
 
       // Outputs pass no persistent data and are not attached.

@@ -14,6 +14,22 @@ public static class SvgExtensions
   public static Bitmap ToEtoBitmap(this Svg svg, Size size, Appearance appearance) =>
     new Bitmap(size.Width, size.Height, PixelFormat.Format32bppRgba);
 
+  public static Bitmap ToEtoBitmap(this Svg svg, Size size) => svg.ToEtoBitmap(size, Appearance.Light);
+
+  /// <summary>
+  /// The icon's first frame as a System.Drawing bitmap.
+  /// </summary>
+  public static System.Drawing.Bitmap ToSD(this Icon icon) => icon.Frames.First().Bitmap.ToSD();
+
+  /// <summary>
+  /// The runtime's encoded bitmap bytes as a System.Drawing bitmap.
+  /// </summary>
+  public static System.Drawing.Bitmap ToSDBitmap(this Rhino.Runtime.Code.Display.Bitmap bitmap)
+  {
+    using var stream = new MemoryStream(bitmap.Bytes);
+    return new System.Drawing.Bitmap(stream);
+  }
+
   /// <summary>
   /// The bitmap as a System.Drawing bitmap, pixel by pixel.
   /// </summary>

@@ -8,5 +8,6 @@ public enum IconSize
   Default = 0,
   Medium = Default,
   Compact,
+  Small = Compact,
   Menu,
 }

@@ -39,6 +39,9 @@ namespace GH_IO.Serialization
     public void SetInt32(string itemName, int itemValue) => Set(itemName, -1, itemValue);
     public void SetBoolean(string itemName, bool itemValue) => Set(itemName, -1, itemValue);
     public void SetDrawingPoint(string itemName, Point itemValue) => Set(itemName, -1, itemValue);
+    public void SetDrawingRectangle(string itemName, Rectangle itemValue) => Set(itemName, -1, itemValue);
+    public void SetGuid(string itemName, Guid itemValue) => Set(itemName, -1, itemValue);
+    public void SetGuid(string itemName, int itemIndex, Guid itemValue) => Set(itemName, itemIndex, itemValue);
 
     public GH_IWriter CreateChunk(string chunkName) => CreateChunk(chunkName, -1);
 
@@ -56,6 +59,17 @@ namespace GH_IO.Serialization
     public int GetInt32(string itemName) => Get<int>(itemName, -1);
     public bool GetBoolean(string itemName) => Get<bool>(itemName, -1);
     public Point GetDrawingPoint(string itemName) => Get<Point>(itemName, -1);
+    public Rectangle GetDrawingRectangle(string itemName) => Get<Rectangle>(itemName, -1);
+    public Guid GetGuid(string itemName) => Get<Guid>(itemName, -1);
+    public Guid GetGuid(string itemName, int itemIndex) => Get<Guid>(itemName, itemIndex);
+
+    public bool TryGetInt32(string itemName, ref int value)
+    {
+      if (!ItemExists(itemName))
+        return false;
+      value = GetInt32(itemName);
+      return true;
+    }
 
     public bool TryGetString(string itemName, ref string value)
     {
@@ -74,6 +88,7 @@ namespace GH_IO.Serialization
     }
 
     public bool ChunkExists(string chunkName) => m_chunks.Any(c => c.Name == chunkName);
+    public int ChunkCount => m_chunks.Count;
     public GH_IReader FindChunk(string chunkName) => m_chunks.FirstOrDefault(c => c.Name == chunkName);
     public GH_IReader FindChunk(string chunkName, int chunkIndex) => m_chunks.FirstOrDefault(c => c.Name == chunkName && c.Index == chunkIndex);
 
@@ -83,9 +98,11 @@ namespace GH_IO.Serialization
       foreach (var item in m_items)
       {
         var parts = item.Key.Split('\u0000');
-        var value = item.Value is Point p ? p.X + ";" + p.Y : Convert.ToString(item.Value, System.Globalization.CultureInfo.InvariantCulture);
+        var value = item.Value is Point p ? p.X + ";" + p.Y
+          : item.Value is Rectangle r ? r.X + ";" + r.Y + ";" + r.Width + ";" + r.Height
+          : Convert.ToString(item.Value, System.Globalization.CultureInfo.InvariantCulture);
         element.Add(new XElement("item", new XAttribute("name", parts[0]), new XAttribute("index", parts.Length > 1 ? parts[1] : "-1"),
-          new XAttribute("type", item.Value.GetType().Name), value));
+          new XAttribute("type", item.Value?.GetType().Name ?? "Null"), value));
       }
       foreach (var chunk in m_chunks)
         element.Add(chunk.ToXml());
@@ -95,6 +112,15 @@ namespace GH_IO.Serialization
     internal static GH_Chunk FromXml(GH_Archive archive, XElement element)
     {
       var chunk = new GH_Chunk(archive, (string)element.Attribute("name"), (int)element.Attribute("index"));
+      chunk.Load(element);
+      return chunk;
+    }
+
+    /// <summary>Replaces the items and child chunks by those of the XML node.</summary>
+    protected void Load(XElement element)
+    {
+      m_items.Clear();
+      m_chunks.Clear();
       foreach (var item in element.Elements("item"))
       {
         var text = item.Value;
@@ -107,13 +133,18 @@ namespace GH_IO.Serialization
             var xy = text.Split(';');
             value = new Point(int.Parse(xy[0]), int.Parse(xy[1]));
             break;
+          case nameof(Rectangle):
+            var r = text.Split(';').Select(int.Parse).ToArray();
+            value = new Rectangle(r[0], r[1], r[2], r[3]);
+            break;
+          case nameof(Guid): value = new Guid(text); break;
+          case "Null": value = null; break;
           default: value = text; break;
         }
-        chunk.Set((string)item.Attribute("name"), (int)item.Attribute("index"), value);
+        Set((string)item.Attribute("name"), (int)item.Attribute("index"), value);
       }
       foreach (var child in element.Elements("chunk"))
-        chunk.m_chunks.Add(FromXml(archive, child));
-      return chunk;
+        m_chunks.Add(FromXml(Archive, child));
     }
   }
 }

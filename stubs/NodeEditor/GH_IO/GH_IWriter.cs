@@ -10,6 +10,9 @@ namespace GH_IO.Serialization
     void SetInt32(string itemName, int itemValue);
     void SetBoolean(string itemName, bool itemValue);
     void SetDrawingPoint(string itemName, Point itemValue);
+    void SetDrawingRectangle(string itemName, Rectangle itemValue);
+    void SetGuid(string itemName, System.Guid itemValue);
+    void SetGuid(string itemName, int itemIndex, System.Guid itemValue);
     GH_IWriter CreateChunk(string chunkName);
     GH_IWriter CreateChunk(string chunkName, int chunkIndex);
   }
@@ -22,11 +25,16 @@ namespace GH_IO.Serialization
     string GetString(string itemName);
     string GetString(string itemName, int itemIndex);
     int GetInt32(string itemName);
+    bool TryGetInt32(string itemName, ref int value);
+    System.Guid GetGuid(string itemName);
+    System.Guid GetGuid(string itemName, int itemIndex);
+    Rectangle GetDrawingRectangle(string itemName);
     bool GetBoolean(string itemName);
     Point GetDrawingPoint(string itemName);
     bool TryGetString(string itemName, ref string value);
     bool TryGetBoolean(string itemName, ref bool value);
     bool ChunkExists(string chunkName);
+    int ChunkCount { get; }
     GH_IReader FindChunk(string chunkName);
     GH_IReader FindChunk(string chunkName, int chunkIndex);
   }

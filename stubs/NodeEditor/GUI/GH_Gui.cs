@@ -43,30 +43,26 @@ namespace Grasshopper.GUI
     public void ResetCursor(GH_Canvas canvas) => Cursor = null;
   }
 
-  /// <summary>A text box in a menu.</summary>
-  public class GH_MenuTextBox
+  /// <summary>A text box in a menu: a menu item over a Windows Forms text box.</summary>
+  public class GH_MenuTextBox : ToolStripControlHost
   {
     public delegate void KeyDownEventHandler(GH_MenuTextBox sender, KeyEventArgs e);
     public delegate void TextChangedEventHandler(GH_MenuTextBox sender, string text);
 
-    readonly ToolStripTextBox m_box;
-
-    public GH_MenuTextBox(ToolStrip menu, string text, bool enabled, int width)
+    public GH_MenuTextBox(ToolStrip menu, string text, bool enabled, int width) : base(new TextBox())
     {
-      m_box = new ToolStripTextBox { Text = text, Enabled = enabled, Width = width };
-      m_box.KeyDown += (s, e) => KeyDown?.Invoke(this, e);
-      m_box.TextChanged += (s, e) => TextChanged?.Invoke(this, m_box.Text);
-      menu.Items.Add(m_box);
+      TextBox.Text = text;
+      TextBox.Width = width;
+      Enabled = enabled;
+      TextBox.KeyDown += (s, e) => KeyDown?.Invoke(this, e);
+      TextBox.TextChanged += (s, e) => TextChanged?.Invoke(this, TextBox.Text);
+      menu.Items.Add(this);
     }
 
-    public string Text
-    {
-      get { return m_box.Text; }
-      set { m_box.Text = value; }
-    }
+    public TextBox TextBox => (TextBox)Control;
 
-    public event KeyDownEventHandler KeyDown;
-    public event TextChangedEventHandler TextChanged;
+    public new event KeyDownEventHandler KeyDown;
+    public new event TextChangedEventHandler TextChanged;
   }
 
   public class GH_DoubleBufferedPanel : Panel

@@ -58,7 +58,17 @@ namespace Grasshopper.Kernel
     Hidden = 10,
     PersistentData = 11,
     Collapsed = 12,
+    Options = 13,
+    PreviewCaps = 14,
     Custom = int.MaxValue,
+  }
+
+  /// <summary>Whether a parameter drives the data matching of its component.</summary>
+  public enum GH_PrincipalState
+  {
+    IsPrincipal,
+    IsNotPrincipal,
+    CannotBePrincipal,
   }
 
   /// <summary>The parts of a parameter that go into its hash.</summary>

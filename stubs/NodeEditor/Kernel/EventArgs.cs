@@ -8,14 +8,17 @@ namespace Grasshopper.Kernel
 
   public class GH_ObjectChangedEventArgs : EventArgs
   {
-    public GH_ObjectChangedEventArgs(GH_ObjectEventType type, string customType = null)
+    public GH_ObjectChangedEventArgs(GH_ObjectEventType type, string customType = null, object tag = null)
     {
       Type = type;
       CustomType = customType;
+      Tag = tag;
     }
 
     public GH_ObjectEventType Type { get; }
     public string CustomType { get; }
+    /// <summary>What the sender hands along with the change.</summary>
+    public object Tag { get; }
   }
 
   public class GH_ParamServerEventArgs : EventArgs
@@ -48,5 +51,15 @@ namespace Grasshopper.Kernel
     }
 
     public IList<IGH_DocumentObject> Objects { get; }
+  }
+
+  public class GH_SolutionEventArgs : EventArgs
+  {
+    public GH_SolutionEventArgs(GH_Document document)
+    {
+      Document = document;
+    }
+
+    public GH_Document Document { get; }
   }
 }

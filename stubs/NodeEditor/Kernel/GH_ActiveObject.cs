@@ -8,6 +8,8 @@ namespace Grasshopper.Kernel
   {
     readonly List<KeyValuePair<GH_RuntimeMessageLevel, string>> m_messages = new List<KeyValuePair<GH_RuntimeMessageLevel, string>>();
 
+    protected GH_ActiveObject() { }
+
     protected GH_ActiveObject(string name, string nickname, string description, string category, string subCategory)
       : base(name, nickname, description, category, subCategory)
     {
@@ -20,6 +22,9 @@ namespace Grasshopper.Kernel
       if (!m_messages.Contains(message))
         m_messages.Add(message);
     }
+
+    /// <summary>Whether the object is disabled: a locked object does not solve.</summary>
+    public bool Locked { get; set; }
 
     public IList<string> RuntimeMessages(GH_RuntimeMessageLevel level) => m_messages.Where(m => m.Key == level).Select(m => m.Value).ToList();
 

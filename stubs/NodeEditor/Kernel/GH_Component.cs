@@ -7,15 +7,28 @@ namespace Grasshopper.Kernel
 {
   public abstract class GH_Component : GH_ActiveObject, IGH_Component
   {
+    protected GH_Component()
+    {
+      PostConstructor();
+    }
+
     protected GH_Component(string name, string nickname, string description, string category, string subCategory)
       : base(name, nickname, description, category, subCategory)
+    {
+      PostConstructor();
+    }
+
+    void PostConstructor()
     {
       Params = new GH_ComponentParamServer(this);
       RegisterInputParams(new GH_InputParamManager(this));
       RegisterOutputParams(new GH_OutputParamManager(this));
     }
 
-    public GH_ComponentParamServer Params { get; }
+    public GH_ComponentParamServer Params { get; private set; }
+
+    /// <summary>The index of the input whose data structure the outputs follow; -1 for none.</summary>
+    public int PrincipalParameterIndex { get; set; } = -1;
 
     protected abstract void RegisterInputParams(GH_InputParamManager pManager);
     protected abstract void RegisterOutputParams(GH_OutputParamManager pManager);
@@ -43,10 +56,12 @@ namespace Grasshopper.Kernel
         param.ClearData();
     }
 
-    /// <summary>Collects the inputs' data and runs SolveInstance once per iteration.</summary>
+    /// <summary>Collects the inputs' data and runs SolveInstance once per iteration; a locked component keeps no data.</summary>
     public void ComputeData()
     {
       ClearData();
+      if (Locked)
+        return;
       foreach (var param in Params.Input)
         param.CollectData();
       BeforeSolveInstance();

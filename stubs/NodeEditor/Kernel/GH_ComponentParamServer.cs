@@ -20,7 +20,9 @@ namespace Grasshopper.Kernel
 
     public event EventHandler<GH_ParamServerEventArgs> ParameterChanged;
 
-    public bool RegisterInputParam(IGH_Param param) => Register(Input, param, Input.Count);
+    public bool RegisterInputParam(IGH_Param param) => RegisterInputParam(param, Input.Count);
+
+    public bool RegisterInputParam(IGH_Param param, int index) => Register(Input, param, index);
 
     public bool RegisterOutputParam(IGH_Param param) => RegisterOutputParam(param, Output.Count);
 
@@ -31,18 +33,35 @@ namespace Grasshopper.Kernel
       if (param == null || list.Contains(param))
         return false;
       list.Insert(Math.Max(0, Math.Min(index, list.Count)), param);
-      GH_ParamKinds.Set(param, list == Input ? GH_ParamKind.input : GH_ParamKind.output);
-      param.ObjectChanged += (sender, e) => ParameterChanged?.Invoke(this, new GH_ParamServerEventArgs(e));
+      GH_ParamKinds.Set(param, list == Input ? GH_ParamKind.input : GH_ParamKind.output, m_owner);
+      param.ObjectChanged -= OnParamChanged;
+      param.ObjectChanged += OnParamChanged;
       return true;
     }
 
-    /// <summary>Removes an output; isolate drops the data it held.</summary>
-    public bool UnregisterOutputParameter(IGH_Param param, bool isolate)
+    void OnParamChanged(IGH_DocumentObject sender, GH_ObjectChangedEventArgs e) => ParameterChanged?.Invoke(this, new GH_ParamServerEventArgs(e));
+
+    public bool UnregisterInputParameter(IGH_Param param) => UnregisterInputParameter(param, true);
+
+    /// <summary>Removes an input; isolate drops the data it held and its incoming wires.</summary>
+    public bool UnregisterInputParameter(IGH_Param param, bool isolate) => Unregister(Input, param, isolate);
+
+    public bool UnregisterOutputParameter(IGH_Param param) => UnregisterOutputParameter(param, true);
+
+    /// <summary>Removes an output; isolate drops the data it held and its incoming wires.</summary>
+    public bool UnregisterOutputParameter(IGH_Param param, bool isolate) => Unregister(Output, param, isolate);
+
+    bool Unregister(List<IGH_Param> list, IGH_Param param, bool isolate)
     {
-      if (!Output.Remove(param))
+      if (!list.Remove(param))
         return false;
+      param.ObjectChanged -= OnParamChanged;
+      GH_ParamKinds.Set(param, GH_ParamKind.floating);
       if (isolate)
+      {
         param.ClearData();
+        param.Sources.Clear();
+      }
       return true;
     }
 
@@ -55,9 +74,9 @@ namespace Grasshopper.Kernel
     public void RepairParamAssociations()
     {
       foreach (var param in Input)
-        GH_ParamKinds.Set(param, GH_ParamKind.input);
+        GH_ParamKinds.Set(param, GH_ParamKind.input, m_owner);
       foreach (var param in Output)
-        GH_ParamKinds.Set(param, GH_ParamKind.output);
+        GH_ParamKinds.Set(param, GH_ParamKind.output, m_owner);
     }
 
     public void OnParametersChanged() => (m_owner as GH_Component)?.OnObjectChanged(GH_ObjectEventType.Layout);

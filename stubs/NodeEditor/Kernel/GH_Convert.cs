@@ -46,6 +46,9 @@ namespace Grasshopper.Kernel
       return destination != null;
     }
 
+    /// <summary>The smallest whole rectangle that holds the rectangle.</summary>
+    public static System.Drawing.Rectangle ToRectangle(System.Drawing.RectangleF rectangle) => System.Drawing.Rectangle.Round(rectangle);
+
     public static IGH_Goo ToGoo(object data)
     {
       switch (data)

@@ -18,6 +18,8 @@ namespace Grasshopper.Kernel
 
     public event EventHandler<GH_DocObjectEventArgs> ObjectsAdded;
     public event EventHandler<GH_DocObjectEventArgs> ObjectsDeleted;
+    public event EventHandler<GH_SolutionEventArgs> SolutionStart;
+    public event EventHandler<GH_SolutionEventArgs> SolutionEnd;
 
     /// <summary>The undo records, newest last.</summary>
     public List<string> UndoRecords { get; } = new List<string>();
@@ -63,24 +65,45 @@ namespace Grasshopper.Kernel
     /// <summary>Whether the document solves; a disabled document ignores solution requests.</summary>
     public bool Enabled { get; set; } = true;
 
-    public IGH_DocumentObject FindObject(Guid id, bool ignoreIndex) => m_objects.FirstOrDefault(o => o.InstanceGuid == id);
+    /// <summary>The object of the id: a top-level object or a parameter of a component.</summary>
+    public IGH_DocumentObject FindObject(Guid id, bool ignoreIndex) =>
+      m_objects.FirstOrDefault(o => o.InstanceGuid == id) ?? m_objects.OfType<IGH_Component>().SelectMany(c => c.Params).FirstOrDefault(p => p.InstanceGuid == id);
+
+    /// <summary>Whether any document solves; while off, solution requests are ignored.</summary>
+    public static bool EnableSolutions { get; set; } = true;
+
+    public bool IsFilePathDefined => !string.IsNullOrEmpty(FilePath);
+
+    /// <summary>Marks the document as changed since it was last saved.</summary>
+    public void Modified() => IsModified = true;
 
     public void RecordUndoEvent(string name) => UndoRecords.Add(name);
 
     /// <summary>Solves every component in document order; a request made while solving is ignored.</summary>
     public void NewSolution(bool expireAllObjects)
     {
-      if (m_solving || !Enabled)
+      if (m_solving || !Enabled || !EnableSolutions)
         return;
       m_solving = true;
+      SolutionStart?.Invoke(this, new GH_SolutionEventArgs(this));
       try
       {
-        foreach (var component in m_objects.OfType<GH_Component>().ToList())
-          component.ComputeData();
+        // Components compute; parameters on their own (floating) collect their sources' data.
+        foreach (var obj in m_objects.ToList())
+        {
+          if (obj is GH_Component component)
+            component.ComputeData();
+          else if (obj is IGH_Param param && param.Kind == GH_ParamKind.floating)
+          {
+            param.ClearData();
+            param.CollectData();
+          }
+        }
       }
       finally
       {
         m_solving = false;
+        SolutionEnd?.Invoke(this, new GH_SolutionEventArgs(this));
       }
     }
   }

@@ -1,6 +1,7 @@
 // Stands in for the node editor's document archive: a document writes its objects (each by its type name and its own chunk) and reads them back; archives read from and write to files.
 using System;
 using System.IO;
+using System.Linq;
 using GH_IO;
 using GH_IO.Serialization;
 
@@ -35,8 +36,43 @@ namespace Grasshopper.Kernel
         obj.Read(chunk.FindChunk("Container"));
         AddObject(obj, false);
       }
+      // With every object read, the wires kept as source ids are connected.
+      foreach (var obj in m_objects.ToList())
+      {
+        if (obj is IGH_ProxySources param)
+          param.ResolveProxySources(this);
+        else if (obj is IGH_Component component)
+          foreach (var p in component.Params.OfType<IGH_ProxySources>())
+            p.ResolveProxySources(this);
+      }
       return true;
     }
+  }
+
+  /// <summary>Saves a document to its file.</summary>
+  public class GH_DocumentIO
+  {
+    public GH_DocumentIO(GH_Document document)
+    {
+      Document = document;
+    }
+
+    public GH_Document Document { get; }
+
+    /// <summary>Writes the document to its file and marks it unmodified; false when it has no file.</summary>
+    public bool Save()
+    {
+      if (!Document.IsFilePathDefined)
+        return false;
+      var archive = new GH_Archive();
+      if (!archive.AppendObject(Document, "Definition") || !archive.WriteToFile(Document.FilePath, true, false))
+        return false;
+      Document.IsModified = false;
+      return true;
+    }
+
+    /// <summary>Asks the user for a file to save to; no one is asked here, so nothing is saved.</summary>
+    public bool SaveAs() => false;
   }
 }
 

@@ -1,4 +1,4 @@
-// Stands in for the node editor's data matching: walks the inputs branch by branch (longest list within a branch) and collects the outputs.
+// Stands in for the node editor's data matching: walks the inputs branch by branch (longest list within a branch; the branches of the principal input, when set) and collects the outputs.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -23,7 +23,11 @@ namespace Grasshopper.Kernel
     {
       m_component = component;
       var matched = component.Params.Input.Where(p => p.Access != GH_ParamAccess.tree).ToList();
-      m_master = matched.OrderByDescending(p => p.VolatileData.PathCount).FirstOrDefault();
+      // The principal input, when there is one, gives the branches; else the input with the most.
+      int principal = component.PrincipalParameterIndex;
+      m_master = principal >= 0 && principal < component.Params.Input.Count && matched.Contains(component.Params.Input[principal])
+        ? component.Params.Input[principal]
+        : matched.OrderByDescending(p => p.VolatileData.PathCount).FirstOrDefault();
       m_branchCount = Math.Max(1, m_master?.VolatileData.PathCount ?? 0);
       m_itemCount = ItemCount();
       Iteration = -1;

@@ -2,13 +2,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using GH_IO.Serialization;
 using Grasshopper.Kernel.Data;
 using Grasshopper.Kernel.Types;
 
 namespace Grasshopper.Kernel
 {
-  public abstract class GH_Param<T> : GH_ActiveObject, IGH_Param where T : class, IGH_Goo
+  public abstract class GH_Param<T> : GH_ActiveObject, IGH_Param, IGH_ParamKindSetter, IGH_ProxySources where T : class, IGH_Goo
   {
     protected GH_Param(string name, string nickname, string description, string category, string subCategory, GH_ParamAccess access)
       : base(name, nickname, description, category, subCategory)
@@ -21,14 +22,20 @@ namespace Grasshopper.Kernel
     public virtual string TypeName => typeof(T).Name;
 
     public GH_Structure<T> PersistentData { get; } = new GH_Structure<T>();
-    public GH_Structure<T> VolatileData { get; } = new GH_Structure<T>();
+    /// <summary>The data of the current solution.</summary>
+    protected GH_Structure<T> m_data = new GH_Structure<T>();
+    public GH_Structure<T> VolatileData => m_data;
     IGH_Structure IGH_Param.VolatileData => VolatileData;
 
     public Type Type => typeof(T);
-    public GH_ParamKind Kind { get; internal set; } = GH_ParamKind.floating;
+    GH_ParamKind m_kind = GH_ParamKind.floating;
+    public virtual GH_ParamKind Kind => m_kind;
+    void IGH_ParamKindSetter.SetKind(GH_ParamKind kind) => m_kind = kind;
+    public GH_ParamWireDisplay WireDisplay { get; set; } = GH_ParamWireDisplay.@default;
+    /// <summary>Whether the parameter's geometry is left out of the viewport preview.</summary>
+    public bool Hidden { get; set; }
     public List<IGH_Param> Sources { get; } = new List<IGH_Param>();
     public int SourceCount => Sources.Count;
-    public bool Locked { get; set; }
 
     public GH_ParamData DataType => SourceCount > 0 ? GH_ParamData.remote : PersistentData.DataCount > 0 ? GH_ParamData.local : GH_ParamData.@void;
 
@@ -46,7 +53,48 @@ namespace Grasshopper.Kernel
       return true;
     }
 
-    public override void CreateAttributes() => m_attributes = new Attributes.GH_Attributes<IGH_Param>(this);
+    public override void CreateAttributes() => m_attributes = new Attributes.GH_FloatingParamAttributes(this);
+
+    /// <summary>The ids of the sources read from an archive, wired up once the document is read.</summary>
+    readonly List<Guid> m_proxySources = new List<Guid>();
+
+    public void ClearProxySources() => m_proxySources.Clear();
+
+    void IGH_ProxySources.ResolveProxySources(GH_Document document)
+    {
+      foreach (var id in m_proxySources)
+        if (document.FindObject(id, false) is IGH_Param source)
+          AddSource(source);
+      m_proxySources.Clear();
+    }
+
+    public void AddSource(IGH_Param source)
+    {
+      if (source != null && source != this && !Sources.Contains(source))
+        Sources.Add(source);
+    }
+
+    /// <summary>An input is principal when its component's data matching follows it; other parameters cannot be.</summary>
+    public GH_PrincipalState IsPrincipal
+    {
+      get
+      {
+        if (Kind != GH_ParamKind.input || !(this.OwnerComponent() is GH_Component owner))
+          return GH_PrincipalState.CannotBePrincipal;
+        return owner.PrincipalParameterIndex >= 0 && owner.Params.Input.IndexOf(this) == owner.PrincipalParameterIndex ? GH_PrincipalState.IsPrincipal : GH_PrincipalState.IsNotPrincipal;
+      }
+    }
+
+    /// <summary>Makes this input the principal one of its component, or stops it being that.</summary>
+    public void SetPrincipal(bool isPrincipal, bool recursive, bool recordUndo)
+    {
+      if (IsPrincipal == GH_PrincipalState.CannotBePrincipal || (IsPrincipal == GH_PrincipalState.IsPrincipal) == isPrincipal)
+        return;
+      if (recordUndo)
+        RecordUndoEvent("Principal");
+      var owner = (GH_Component)this.OwnerComponent();
+      owner.PrincipalParameterIndex = isPrincipal ? owner.Params.Input.IndexOf(this) : -1;
+    }
 
     public override void ClearData()
     {
@@ -76,13 +124,50 @@ namespace Grasshopper.Kernel
       PersistentData.AppendRange(values.Select(ToGoo), new GH_Path(0));
     }
 
-    /// <summary>The data set on the parameter becomes the data of this solution.</summary>
+    /// <summary>The data of the sources (or, with none, the data set on the parameter) becomes the data of this solution; then it is post-processed.</summary>
     public virtual void CollectData()
     {
       VolatileData.Clear();
-      foreach (var path in PersistentData.Paths)
-        VolatileData.AppendRange(PersistentData.get_Branch(path).Select(g => g == null ? null : (T)g.Duplicate()), path);
+      if (SourceCount > 0)
+      {
+        foreach (var source in Sources)
+          foreach (var path in source.VolatileData.Paths)
+            VolatileData.AppendRange(source.VolatileData.get_Branch(path).Cast<IGH_Goo>().Select(ToGoo), path);
+      }
+      else
+      {
+        foreach (var path in PersistentData.Paths)
+          VolatileData.AppendRange(PersistentData.get_Branch(path).Select(g => g == null ? null : (T)g.Duplicate()), path);
+      }
+      PostProcessData();
+      OnVolatileDataCollected();
     }
+
+    public virtual void PostProcessData() { }
+
+    protected virtual void OnVolatileDataCollected() { }
+
+    /// <summary>The state badges drawn on the parameter.</summary>
+    public virtual GH_StateTagList StateTags => new GH_StateTagList();
+
+    public override bool AppendMenuItems(ToolStripDropDown menu)
+    {
+      Menu_AppendObjectName(menu);
+      Menu_AppendExtractParameter(menu);
+      AppendAdditionalMenuItems(menu);
+      return true;
+    }
+
+    protected virtual void Menu_AppendExtractParameter(ToolStripDropDown menu) => Menu_AppendItem(menu, "Extract parameter", null, SourceCount == 0);
+
+    protected void Menu_AppendWireDisplay(ToolStripDropDown menu)
+    {
+      var item = Menu_AppendItem(menu, "Wire Display");
+      foreach (GH_ParamWireDisplay display in Enum.GetValues(typeof(GH_ParamWireDisplay)))
+        Menu_AppendItem(item.DropDown, display.ToString(), (s, e) => WireDisplay = display, true, WireDisplay == display);
+    }
+
+    protected void Menu_AppendDisconnectWires(ToolStripDropDown menu) => Menu_AppendItem(menu, "Disconnect", (s, e) => Sources.Clear(), SourceCount > 0);
 
     public void AddVolatileData(GH_Path path, int index, object data)
     {
@@ -96,6 +181,9 @@ namespace Grasshopper.Kernel
     {
       base.Write(writer);
       writer.SetInt32("Access", (int)Access);
+      writer.SetInt32("SourceCount", SourceCount);
+      for (int i = 0; i < SourceCount; i++)
+        writer.SetGuid("Source", i, Sources[i].InstanceGuid);
       return true;
     }
 
@@ -104,7 +192,18 @@ namespace Grasshopper.Kernel
       base.Read(reader);
       if (reader.ItemExists("Access"))
         Access = (GH_ParamAccess)reader.GetInt32("Access");
+      m_proxySources.Clear();
+      int count = 0;
+      if (reader.TryGetInt32("SourceCount", ref count))
+        for (int i = 0; i < count; i++)
+          m_proxySources.Add(reader.GetGuid("Source", i));
       return true;
     }
+  }
+
+  /// <summary>A parameter that keeps the ids of its sources read from an archive until the document wires them up.</summary>
+  interface IGH_ProxySources
+  {
+    void ResolveProxySources(GH_Document document);
   }
 }

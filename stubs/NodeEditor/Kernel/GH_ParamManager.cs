@@ -14,7 +14,12 @@ namespace Grasshopper.Kernel
 
     public abstract int AddParameter(IGH_Param param);
 
-    protected int AddParameter(IGH_Param param, string name, string nickname, string description, GH_ParamAccess access)
+    /// <summary>How many parameters this side of the component has.</summary>
+    public abstract int ParamCount { get; }
+
+    public int RegisterParam(IGH_Param param) => AddParameter(param);
+
+    public int AddParameter(IGH_Param param, string name, string nickname, string description, GH_ParamAccess access)
     {
       param.Name = name;
       param.NickName = nickname;
@@ -25,6 +30,9 @@ namespace Grasshopper.Kernel
 
     public int AddTextParameter(string name, string nickname, string description, GH_ParamAccess access) =>
       AddParameter(new Param_String(), name, nickname, description, access);
+
+    public int AddBooleanParameter(string name, string nickname, string description, GH_ParamAccess access) =>
+      AddParameter(new Param_Boolean(), name, nickname, description, access);
   }
 
   public class GH_InputParamManager : GH_ParamManager
@@ -36,6 +44,8 @@ namespace Grasshopper.Kernel
       m_owner.Params.RegisterInputParam(param);
       return m_owner.Params.Input.Count - 1;
     }
+
+    public override int ParamCount => m_owner.Params.Input.Count;
   }
 
   public class GH_OutputParamManager : GH_ParamManager
@@ -47,5 +57,7 @@ namespace Grasshopper.Kernel
       m_owner.Params.RegisterOutputParam(param);
       return m_owner.Params.Output.Count - 1;
     }
+
+    public override int ParamCount => m_owner.Params.Output.Count;
   }
 }

@@ -19,6 +19,8 @@ namespace Grasshopper.Kernel
     Guid ComponentGuid { get; }
     Bitmap Icon_24x24 { get; }
     IGH_Attributes Attributes { get; set; }
+    void CreateAttributes();
+    void NewInstanceGuid();
     bool Obsolete { get; }
     GH_Document OnPingDocument();
     void ExpireSolution(bool recompute);
@@ -63,6 +65,10 @@ namespace Grasshopper.Kernel
     IGH_DocumentObject DocObject { get; }
     bool Selected { get; set; }
     RectangleF Bounds { get; set; }
+    PointF Pivot { get; set; }
+    IGH_Attributes GetTopLevel { get; }
+    void ExpireLayout();
+    void PerformLayout();
   }
 
   /// <summary>A component whose inputs and outputs the user adds and removes.</summary>

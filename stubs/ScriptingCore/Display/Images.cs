@@ -49,6 +49,8 @@ namespace Rhino.Runtime.Code.Display
   /// <summary>An image as SVG text.</summary>
   public sealed class Svg : Image
   {
+    public static Svg Empty { get; } = new Svg();
+
     public string SvgData { get; private set; } = string.Empty;
 
     [DataConstructor]

@@ -8,16 +8,17 @@ namespace Rhino.Runtime.Code.Execution
   /// <summary>Kinds above Release are tracing builds.</summary>
   public enum BuildKind
   {
-    None = 0,
-    Release = 1,
+    None = -1,
+    /// <summary>A plain run's build (the kind's default value).</summary>
+    Release = 0,
     /// <summary>The kind a plain run builds.</summary>
     Default = Release,
     /// <summary>A run: its code is built as a release.</summary>
     Play = Release,
     /// <summary>A plain run (a script context's kind when it neither debugs nor profiles).</summary>
     Run = Release,
-    Debug = 2,
-    Profile = 3,
+    Debug = 1,
+    Profile = 2,
   }
 
   public enum CachePolicy
@@ -130,6 +131,9 @@ namespace Rhino.Runtime.Code.Execution
 
     /// <summary>The context a traced run is known by (its name when none was given).</summary>
     public ContextIdentity Identity { get; protected set; }
+
+    /// <summary>Gives the context another identity (a phase or an iteration of one run).</summary>
+    public void Rename(ContextIdentity identity) => Identity = identity;
 
     /// <summary>The identity of the context (its name when none was given), as editors and script objects know it.</summary>
     public ContextIdentity Id => Identity ?? new ContextIdentity(Name);

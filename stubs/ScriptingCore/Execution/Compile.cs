@@ -61,25 +61,6 @@ namespace Rhino.Runtime.Code.Execution
     public CompileSource(string text, Uri uri) : this(text, uri?.ToString()) { }
   }
 
-  /// <summary>The text of a code other than the one being built, taken when it is referenced.</summary>
-  public partial class SourceCode : IEquatable<SourceCode>
-  {
-    public string Text { get; set; }
-    public Uri Uri { get; set; }
-
-    public SourceCode(ICode code)
-    {
-      Text = code.Text;
-      Uri = code.Uri;
-    }
-
-    public bool Equals(SourceCode other) => other is not null && Equals(Uri, other.Uri);
-
-    public override bool Equals(object obj) => Equals(obj as SourceCode);
-
-    public override int GetHashCode() => Uri?.GetHashCode() ?? 0;
-  }
-
   /// <summary>What a build made of a code; valid while the code's text and the build kind stay the same.</summary>
   public abstract class CompileCache<T> : IDisposable
   {
@@ -133,5 +114,27 @@ namespace Rhino.Runtime.Code.Execution
     public T Specify(ICode code) => code is null ? m_notSpecified : Parse(code);
 
     protected abstract T Parse(ICode code);
+  }
+}
+
+namespace Rhino.Runtime.Code
+{
+  /// <summary>The text of a code other than the one being built, taken when it is referenced.</summary>
+  public partial class Template : IEquatable<Template>
+  {
+    public string Text { get; set; }
+    public Uri Uri { get; set; }
+
+    public Template(ICode code)
+    {
+      Text = code.Text;
+      Uri = code.Uri;
+    }
+
+    public bool Equals(Template other) => other is not null && Equals(Uri, other.Uri);
+
+    public override bool Equals(object obj) => Equals(obj as Template);
+
+    public override int GetHashCode() => Uri?.GetHashCode() ?? 0;
   }
 }

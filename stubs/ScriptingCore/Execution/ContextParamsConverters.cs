@@ -12,6 +12,9 @@ namespace Rhino.Runtime.Code.Execution
     None = 0,
     CastOrParse = 1,
     MarshDataStructures = 2,
+    /// <summary>The names a script component gives the two policies it picks between (values marshalled to data structures, or cast as objects).</summary>
+    Structs = CastOrParse | MarshDataStructures,
+    Objects = CastOrParse,
   }
 
   public sealed partial class ContextParams

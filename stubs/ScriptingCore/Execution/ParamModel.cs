@@ -119,6 +119,8 @@ namespace Rhino.Runtime.Code.Execution
   {
     public string Name { get; }
     public ParamType Type { get; }
+    /// <summary>The declared type, as a parameter names its own (Param.ValueType).</summary>
+    public ParamType ValueType => Type;
 
     public ParamSpec(string name, ParamType type)
     {
@@ -140,6 +142,13 @@ namespace Rhino.Runtime.Code.Execution
     {
       if (parameters is not null)
         m_params.AddRange(parameters);
+    }
+
+    /// <summary>The parameter of the name; false when there is none.</summary>
+    public bool TryGet(string name, out TParam param)
+    {
+      param = m_params.FirstOrDefault(p => p.Name == name);
+      return param is not null;
     }
 
     public IEnumerator<TParam> GetEnumerator() => m_params.GetEnumerator();

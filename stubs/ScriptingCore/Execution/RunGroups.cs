@@ -1,4 +1,4 @@
-// Stands in for the scripting runtime's run groups: runs of one code held together (a node-editor solution), the code told when the group begins and when it ends.
+// Stands in for the scripting runtime's run groups: runs of one code held together (a node-editor solution), the code told when the group begins and when it ends, console writes going into the context's streams meanwhile.
 using System;
 
 namespace Rhino.Runtime.Code.Execution
@@ -6,6 +6,8 @@ namespace Rhino.Runtime.Code.Execution
   public class RunGroup : IDisposable
   {
     bool m_ended;
+    readonly System.IO.TextWriter m_out;
+    readonly System.IO.TextWriter m_error;
 
     public Code Code { get; }
     /// <summary>The context the group's runs share; null when each run brings its own.</summary>
@@ -19,6 +21,17 @@ namespace Rhino.Runtime.Code.Execution
       Code = code;
       Context = context;
       code.EnterRunGroup(this);
+      // While the group is open, console writes of its runs (a script's Print) go into the context's streams.
+      if (context?.HasOutputStream == true)
+      {
+        m_out = Console.Out;
+        Console.SetOut(new System.IO.StreamWriter(context.OutputStream, new System.Text.UTF8Encoding(false), 1024, true) { AutoFlush = true });
+      }
+      if (context?.HasErrorStream == true)
+      {
+        m_error = Console.Error;
+        Console.SetError(new System.IO.StreamWriter(context.ErrorStream, new System.Text.UTF8Encoding(false), 1024, true) { AutoFlush = true });
+      }
     }
 
     /// <summary>Ends the group on the code (once).</summary>
@@ -28,6 +41,10 @@ namespace Rhino.Runtime.Code.Execution
         return;
       m_ended = true;
       Code.ExitRunGroup(this);
+      if (m_out is not null)
+        Console.SetOut(m_out);
+      if (m_error is not null)
+        Console.SetError(m_error);
     }
   }
 

@@ -6,10 +6,11 @@ using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Registry;
 using Rhino.Runtime.Code.Serialization;
 using Rhino.Runtime.Code.Storage;
+using Rhino.Runtime.Code.Execution;
 
-namespace Rhino.Runtime.Code.Execution
+namespace Rhino.Runtime.Code
 {
-  public partial class SourceCode : ISerializable
+  public partial class Template : ISerializable
   {
     Param[] m_inputs = Array.Empty<Param>();
     Param[] m_outputs = Array.Empty<Param>();
@@ -22,13 +23,13 @@ namespace Rhino.Runtime.Code.Execution
     public IEnumerable<Param> Inputs { get => m_inputs; set => m_inputs = value?.ToArray() ?? Array.Empty<Param>(); }
     public IEnumerable<Param> Outputs { get => m_outputs; set => m_outputs = value?.ToArray() ?? Array.Empty<Param>(); }
 
-    public SourceCode() { }
+    public Template() { }
 
-    public SourceCode(string text) { Text = text; }
+    public Template(string text) { Text = text; }
 
-    public SourceCode(Uri uri) { Uri = uri; }
+    public Template(Uri uri) { Uri = uri; }
 
-    public SourceCode(IStorage storage)
+    public Template(IStorage storage)
     {
       m_storage = storage;
       Uri = storage.Uri;
@@ -36,7 +37,7 @@ namespace Rhino.Runtime.Code.Execution
       Text = StorageCharData.GetCharacters(storage.Load().Data, null);
     }
 
-    public SourceCode(SourceCode source)
+    public Template(Template source)
     {
       Text = source.Text;
       Uri = source.Uri;

@@ -2,25 +2,26 @@
 using System;
 using System.IO;
 using Rhino.Runtime.Code.Languages;
+using Rhino.Runtime.Code.Execution;
 
-namespace Rhino.Runtime.Code.Execution
+namespace Rhino.Runtime.Code
 {
-  public partial class SourceCode
+  public partial class Template
   {
-    public SourceCode(string title, string text) : this(text)
+    public Template(string title, string text) : this(text)
     {
       Title = title;
       SetLanguageSpec();
     }
 
-    public SourceCode(string title, string text, Uri uri) : this(text)
+    public Template(string title, string text, Uri uri) : this(text)
     {
       Title = title;
       Uri = uri;
       SetLanguageSpec();
     }
 
-    public SourceCode(LanguageSpec languageSpec, string title, string text) : this(languageSpec, text) { Title = title; }
+    public Template(LanguageSpec languageSpec, string title, string text) : this(languageSpec, text) { Title = title; }
 
     /// <summary>The spec a "#!" first line or the uri's extension names, else the one of the title's extension, else any.</summary>
     protected virtual void SetLanguageSpec()

@@ -50,6 +50,7 @@ namespace Rhino.Runtime.Code.Languages
     IDictionary<string, string> Templates { get; }
     /// <summary>What tells the storages that hold the language's code (their extensions).</summary>
     ILanguageSpecifier[] LanguageSpecifiers { get; }
+    IEnumerable<ILanguageSpecifier> Specifiers { get; }
     Code CreateCode();
     LanguageStoredLibrary CreateLibrary(Uri uri);
     LanguageSourceLibrary CreateLibrary(string name);

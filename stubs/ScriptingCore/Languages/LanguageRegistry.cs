@@ -83,6 +83,9 @@ namespace Rhino.Runtime.Code.Languages
 
     public LanguageRegistryEntryQuery WherePasses(System.Func<ILanguage, bool> filter) => QueryRegistered().WherePasses(filter);
 
+    /// <summary>The registered languages that can run code.</summary>
+    public LanguageRegistryEntryQuery WhereExecuteCapable() => WherePasses(l => l.Capabilities.CanExecute);
+
     /// <summary>A language is loaded once registered; the responder hears that each spec's loading is complete.</summary>
     public void WaitLoadComplete(LanguageSpec spec, LanguageQueryResponder responder = null) =>
       responder?.LoadProgressChanged(new LanguageLoadProgressReport(spec, LanguageLoadPhase.Complete, 1f, string.Empty));

@@ -31,6 +31,8 @@ namespace Rhino.Runtime.Code.Languages
     /// <summary>The languages matching the spec whose start has not completed yet.</summary>
     public IEnumerable<ILanguage> QueryAwaiting(LanguageSpec spec) => m_languages.Where(l => spec.Matches(l.Id) && !l.Status.IsComplete);
 
+    public IEnumerable<ILanguage> QueryAwaiting() => QueryAwaiting(LanguageSpec.Any);
+
     public IEnumerator<ILanguage> GetEnumerator() => m_languages.GetEnumerator();
 
     IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

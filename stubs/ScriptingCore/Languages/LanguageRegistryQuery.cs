@@ -13,6 +13,8 @@ namespace Rhino.Runtime.Code.Languages
     /// <summary>The languages of the query, in registration order.</summary>
     public IEnumerable<ILanguage> Query() => m_languages;
 
+    public bool Contains(ILanguage language) => m_languages.Contains(language);
+
     /// <summary>The language of the highest version that matches the spec, or null.</summary>
     public ILanguage QueryLatest(LanguageSpec spec) =>
       m_languages.Where(l => spec.Matches(l.Id)).OrderByDescending(l => l.Id.Version).FirstOrDefault();

@@ -191,6 +191,9 @@ namespace Rhino.Runtime.Code.Languages
     /// <summary>The spec of the language's family at its major version ("*.*.python" 3).</summary>
     public LanguageSpec LanguageFamilyMajorSpec => new LanguageSpec($"*.*.{Taxon.Family}", Version?.Major.ToString());
 
+    /// <summary>The spec of exactly this language (its taxon and version) as a plain spec.</summary>
+    public LanguageSpec LanguageSnaphotSpec => new LanguageSpec(Taxon.ToString(), Version?.ToString());
+
     public override string ToString() => $"{Taxon}@{Version}";
   }
 }

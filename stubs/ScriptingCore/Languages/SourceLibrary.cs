@@ -9,7 +9,7 @@ namespace Rhino.Runtime.Code.Languages
   public static class LanguageQueries
   {
     /// <summary>The language's own spec (its taxon and version).</summary>
-    public static bool TryQuerySpecs(this ILanguage language, Execution.SourceCode code, out LanguageSpec spec)
+    public static bool TryQuerySpecs(this ILanguage language, Template code, out LanguageSpec spec)
     {
       spec = language.Id;
       return true;
@@ -22,7 +22,7 @@ namespace Rhino.Runtime.Code.Languages
     /// The spec of a source: by its uri's extension when asked to and it has one, else by a "#! spec" first line; Any when
     /// neither names a language.
     /// </summary>
-    public static LanguageSpec QuerySpec(this LanguageRegistry registry, Execution.SourceCode code, bool byUri = false)
+    public static LanguageSpec QuerySpec(this LanguageRegistry registry, Template code, bool byUri = false)
     {
       if (byUri && code.Uri is not null && registry.SpecOfExtension(code.Uri.GetEndpointExt()) is { } byExtension)
         return byExtension;

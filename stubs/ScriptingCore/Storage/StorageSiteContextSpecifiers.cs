@@ -1,4 +1,4 @@
-// Stands in for the scripting runtime's store dialog asked by language: the storages a language's specifiers name (their extensions) as the dialog's filters.
+// Stands in for the scripting runtime's load and store dialogs asked by language: the storages a language's specifiers name (their extensions) as the dialog's filters.
 using System.Collections.Generic;
 using System.Linq;
 using Rhino.Runtime.Code.Languages;
@@ -9,6 +9,9 @@ namespace Rhino.Runtime.Code.Storage
   {
     public static IStorage Store(this IStorageSiteContext context, IEnumerable<ILanguageSpecifier> specifiers, string prompt, string title) =>
       context.Store(specifiers.Select(ToFilter).Where(f => f is not null).ToArray(), prompt, title);
+
+    public static IStorage Load(this IStorageSiteContext context, IEnumerable<ILanguageSpecifier> specifiers, string prompt) =>
+      context.Load(specifiers.Select(ToFilter).Where(f => f is not null).ToArray(), prompt);
 
     static IStorageFilter ToFilter(ILanguageSpecifier specifier) => specifier switch
     {

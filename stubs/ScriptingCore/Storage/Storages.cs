@@ -36,6 +36,9 @@ namespace Rhino.Runtime.Code.Storage
     public StorageCharData(string text) : this(text, null) { }
 
     public static string GetCharacters(StorageData data, Encoding encoding) => (encoding ?? Encoding.UTF8).GetString(data.Bytes);
+
+    /// <summary>The bytes the text is stored as (UTF-8).</summary>
+    public static byte[] GetBytes(string text) => new UTF8Encoding(false).GetBytes(text ?? string.Empty);
   }
 
   /// <summary>What a storage held when it was last loaded.</summary>
@@ -128,6 +131,9 @@ namespace Rhino.Runtime.Code.Storage
   public sealed class StorageSiteException : Exception
   {
     public Uri Uri { get; }
+
+    /// <summary>The uri the site failed on.</summary>
+    public Uri TargetUri => Uri;
 
     public StorageSiteException(string message, Uri uri, Exception inner) : base(message, inner) { Uri = uri; }
 

@@ -52,6 +52,15 @@ namespace Rhino.Runtime.Code.Text
 
     public void Set(string text) => Set(text, true);
 
+    /// <summary>Replaces the text by what the transformer makes of it; false (text kept) when it does not transform.</summary>
+    public bool Transform(ICodeTextTransformer transformer, CodeTransformOptions options)
+    {
+      if (!transformer.Transform(new Execution.BuildContext(), Owner, m_text, out var transformed, options))
+        return false;
+      Set(transformed);
+      return true;
+    }
+
     /// <summary>Sets the text, telling Changed when notify is on.</summary>
     public void Set(string text, bool notify)
     {

@@ -85,5 +85,15 @@ namespace Rhino.Runtime.Code.Text
     }
 
     public static Uri ToUri(this string path, UriKind kind) => Uri.TryCreate(path, kind, out var uri) ? uri : null;
+
+    /// <summary>The path as a uri; a relative one is resolved against the base uri when one is given.</summary>
+    public static Uri ToUri(this string path, UriKind kind, Uri baseUri)
+    {
+      var uri = path.ToUri(kind);
+      return uri is not null && !uri.IsAbsoluteUri && baseUri is not null ? new Uri(baseUri, uri) : uri;
+    }
+
+    /// <summary>The text without the line breaks it ends in.</summary>
+    public static string TrimEndNewLine(this string text) => text?.TrimEnd('\r', '\n');
   }
 }

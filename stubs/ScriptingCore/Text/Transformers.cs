@@ -44,18 +44,18 @@ namespace Rhino.Runtime.Code.Text
       (group == SourceGroup.Tracer ? m_tracer : m_primary).Add(transformer);
     }
 
-    /// <summary>The transformers a build of this kind applies, last applied first.</summary>
+    /// <summary>The transformers a build of this kind applies, in the order they apply: a debug or profile build's tracer group first, then the primary group; in each group the last pushed first (a wrapper pushed over a language's own transformer rewrites the text before it).</summary>
     public IEnumerable<CodeSourceTransformer> OfSource(BuildKind kind)
     {
-      var applied = kind > BuildKind.Release ? m_tracer.Concat(m_primary) : m_primary;
-      return applied.Reverse().ToArray();
+      var primary = Enumerable.Reverse(m_primary);
+      return (kind > BuildKind.Release ? Enumerable.Reverse(m_tracer).Concat(primary) : primary).ToArray();
     }
 
     /// <summary>Applies the transformers of the build kind in turn.</summary>
     public bool Transform(BuildContext context, ICode code, string text, out string transformedText, CodeTransformOptions options)
     {
       transformedText = text;
-      foreach (var transformer in OfSource(context.BuildKind).Reverse())
+      foreach (var transformer in OfSource(context.BuildKind))
       {
         if (!transformer.Transform(context, code, transformedText, out var next, options))
           return false;
@@ -67,7 +67,7 @@ namespace Rhino.Runtime.Code.Text
     /// <summary>Moves diagnostics from the compiled text back to the code's own text, through each transformer, last applied first.</summary>
     public IEnumerable<Diagnostic> ConvertPositions(BuildKind kind, IEnumerable<Diagnostic> diagnostics)
     {
-      var converters = OfSource(kind).Select(t => t.PositionConverter).Where(c => c is not null).ToArray();
+      var converters = OfSource(kind).Reverse().Select(t => t.PositionConverter).Where(c => c is not null).ToArray();
       foreach (var diagnostic in diagnostics ?? Enumerable.Empty<Diagnostic>())
       {
         if (!diagnostic.HasReference)

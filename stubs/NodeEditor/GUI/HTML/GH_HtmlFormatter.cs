@@ -8,6 +8,15 @@ namespace Grasshopper.GUI.HTML
   {
     readonly List<string> m_remarks = new List<string>();
 
+    public GH_HtmlFormatter() { }
+
+    /// <summary>A page titled and described after the object.</summary>
+    public GH_HtmlFormatter(Kernel.IGH_InstanceDescription obj)
+    {
+      Title = obj.Name;
+      Description = obj.Description;
+    }
+
     public string Title { get; set; }
     public string Description { get; set; }
     public string ContactURI { get; set; }

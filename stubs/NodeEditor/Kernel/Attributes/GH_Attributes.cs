@@ -1,9 +1,10 @@
-// Stands in for the node editor's Grasshopper.Kernel.Attributes: the canvas attributes of objects and components (double click and tooltip).
+// Stands in for the node editor's canvas attributes of objects (Grasshopper.Kernel.GH_Attributes<T>) and components (Grasshopper.Kernel.Attributes): layout, pivot, grips, double click and tooltip.
+using System.Collections.Generic;
 using System.Drawing;
 using Grasshopper.GUI;
 using Grasshopper.GUI.Canvas;
 
-namespace Grasshopper.Kernel.Attributes
+namespace Grasshopper.Kernel
 {
   public class GH_Attributes<T> : IGH_Attributes where T : IGH_DocumentObject
   {
@@ -20,6 +21,33 @@ namespace Grasshopper.Kernel.Attributes
 
     public RectangleF Bounds { get; set; }
 
+    public PointF Pivot { get; set; }
+
+    public PointF InputGrip => new PointF(Bounds.Left, (Bounds.Top + Bounds.Bottom) / 2);
+
+    public PointF OutputGrip => new PointF(Bounds.Right, (Bounds.Top + Bounds.Bottom) / 2);
+
+    /// <summary>The attributes of the object this one belongs to (a component's, for its parameters); null for a top-level object.</summary>
+    public IGH_Attributes Parent
+    {
+      get => m_parent ?? (Owner as IGH_Param)?.OwnerComponent()?.Attributes;
+      set => m_parent = value;
+    }
+    IGH_Attributes m_parent;
+
+    public IGH_Attributes GetTopLevel => Parent?.GetTopLevel ?? this;
+
+    /// <summary>Sizes the object around its pivot.</summary>
+    protected virtual void Layout() => Bounds = new RectangleF(Pivot, Bounds.Size);
+
+    /// <summary>With no canvas to wait for, the layout is redone at once.</summary>
+    public void ExpireLayout() => Layout();
+
+    public void PerformLayout() => Layout();
+
+    /// <summary>Draws the wires that come into the object (nothing is drawn here).</summary>
+    protected void RenderIncomingWires(GH_Painter painter, IEnumerable<IGH_Param> sources, GH_ParamWireDisplay style) { }
+
     /// <summary>Draws the object in one channel of the canvas (nothing is drawn here).</summary>
     protected virtual void Render(GH_Canvas canvas, Graphics graphics, GH_CanvasChannel channel) { }
 
@@ -33,6 +61,10 @@ namespace Grasshopper.Kernel.Attributes
     }
   }
 
+}
+
+namespace Grasshopper.Kernel.Attributes
+{
   public class GH_ComponentAttributes : GH_Attributes<IGH_Component>
   {
     public GH_ComponentAttributes(IGH_Component owner) : base(owner) { }

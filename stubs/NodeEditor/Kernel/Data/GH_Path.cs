@@ -15,6 +15,9 @@ namespace Grasshopper.Kernel.Data
 
     public int Length => m_indices.Length;
 
+    /// <summary>A new path with one more index at the end.</summary>
+    public GH_Path AppendElement(int element) => new GH_Path(m_indices.Concat(new[] { element }).ToArray());
+
     public override string ToString() => "{" + string.Join(";", m_indices) + "}";
 
     public override bool Equals(object obj) => obj is GH_Path other && m_indices.SequenceEqual(other.m_indices);

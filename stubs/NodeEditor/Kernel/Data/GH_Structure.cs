@@ -51,5 +51,17 @@ namespace Grasshopper.Kernel.Data
     public void AppendRange(IEnumerable<T> data, GH_Path path) => EnsurePath(path).AddRange(data);
 
     public void Clear() => m_data.Clear();
+
+    /// <summary>Every item, branch by branch; nulls left out when asked.</summary>
+    public IEnumerable<IGH_Goo> AllData(bool skipNulls) => m_data.Values.SelectMany(b => b).Where(g => !skipNulls || g != null).Cast<IGH_Goo>();
+
+    /// <summary>Puts an item at an index of a branch, filling the gap with nulls.</summary>
+    public void Insert(T data, GH_Path path, int index)
+    {
+      var branch = EnsurePath(path);
+      while (branch.Count < index)
+        branch.Add(default);
+      branch.Insert(index, data);
+    }
   }
 }

@@ -40,6 +40,14 @@ namespace Grasshopper.Kernel.Types
 
     public virtual object ScriptVariable() => Value;
 
+    /// <summary>The editable form of the item; null when it has none.</summary>
+    public virtual IGH_GooProxy EmitProxy() => null;
+
+    /// <summary>Writes the item into an archive chunk; items with no archive form write nothing.</summary>
+    public virtual bool Write(GH_IO.Serialization.GH_IWriter writer) => true;
+
+    public virtual bool Read(GH_IO.Serialization.GH_IReader reader) => true;
+
     public virtual bool CastFrom(object source)
     {
       if (source is T value)
