@@ -59,6 +59,12 @@ namespace EtoHeadless
 			// the machine's font families, which editors pick their font from
 			if (this is Fonts.IHandler && name == "get_AvailableFontFamilies")
 				return System.Drawing.FontFamily.Families.Select(f => new FontFamily(f.Name)).ToList();
+			// one screen, 1920x1080 at one pixel per unit, which windows are placed on
+			if (this is Eto.Forms.Screen.IScreensHandler && (name == "get_Screens" || name == "get_PrimaryScreen"))
+			{
+				var screen = (Eto.Forms.Screen)(m_values.TryGetValue("Screen", out var made) ? made : m_values["Screen"] = NewScreen());
+				return name == "get_Screens" ? new[] { screen } : (object)screen;
+			}
 			if (this is ILockableImage)
 			{
 				var ints = args.OfType<int>().ToArray();
@@ -92,6 +98,16 @@ namespace EtoHeadless
 				return value;
 			}
 			return DefaultOf(method.ReturnType);
+		}
+
+		static Eto.Forms.Screen NewScreen()
+		{
+			var handler = DispatchProxy.Create<Eto.Forms.Screen.IHandler, HeadlessHandler>();
+			var values = ((HeadlessHandler)(object)handler).m_values;
+			values["Bounds"] = values["WorkingArea"] = new RectangleF(0, 0, 1920, 1080);
+			values["Scale"] = values["RealScale"] = values["LogicalPixelSize"] = 1f;
+			values["IsPrimary"] = true;
+			return new Eto.Forms.Screen(handler);
 		}
 
 		static object DefaultOf(Type type)

@@ -28,7 +28,13 @@ namespace Host
     public static void Load(Assembly assembly)
     {
       if (Document == null)
+      {
         Instances.DocumentServer.AddDocument(Document = new GH_Document());
+        // The editor window (with a display) and its canvas, which shows the document (nothing is drawn).
+        Instances.ActiveCanvas = new Grasshopper.GUI.Canvas.GH_Canvas { Document = Document };
+        if (Environment.GetEnvironmentVariable("DISPLAY") != null)
+          Instances.DocumentEditor = new System.Windows.Forms.Form { Text = "Node Editor" };
+      }
       var types = assembly.GetTypes().Where(t => !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null).ToList();
       // The library's priority hooks run first; one that aborts keeps its components from loading.
       foreach (var type in types.Where(t => typeof(GH_AssemblyPriority).IsAssignableFrom(t)))
@@ -189,5 +195,33 @@ namespace Host
         RhinoApp.WriteLine($"{library.Name} {library.Version} {library.Id} ({library.AuthorName}, {library.License}, icon {(library.Icon == null ? "none" : $"{library.Icon.Width}x{library.Icon.Height}")}): {library.Description}");
       return Result.Success;
     }
+  }
+
+  /// <summary>Shows the context menu of the component placed last, clicks the item named on the next line (in a submenu too), then solves and prints.</summary>
+  public class NodeMenuCommand : Command
+  {
+    public override string EnglishName => "NodeMenu";
+
+    protected override Result RunCommand(RhinoDoc doc, RunMode mode)
+    {
+      var component = NodeEditor.Document?.Objects.OfType<GH_Component>().LastOrDefault();
+      if (component == null)
+        return Result.Nothing;
+      var menu = new System.Windows.Forms.ContextMenuStrip();
+      component.AppendMenuItems(menu);
+      var items = Flatten(menu.Items).ToList();
+      foreach (var item in items)
+        RhinoApp.WriteLine($"  {item.Text.Replace("&", "")}{(item.Checked ? " [x]" : "")}{(item.Enabled ? "" : " (disabled)")}");
+      var text = NodeEditor.ReadLine("Menu item");
+      var chosen = items.FirstOrDefault(i => i.Text.Replace("&", "") == text);
+      if (chosen == null)
+        return Result.Cancel;
+      chosen.PerformClick();
+      NodeEditor.SolveAndPrint(component);
+      return Result.Success;
+    }
+
+    static IEnumerable<System.Windows.Forms.ToolStripMenuItem> Flatten(System.Windows.Forms.ToolStripItemCollection items) =>
+      items.OfType<System.Windows.Forms.ToolStripMenuItem>().SelectMany(i => new[] { i }.Concat(Flatten(i.DropDownItems)));
   }
 }

@@ -41,6 +41,9 @@ namespace Grasshopper.Kernel
 
     protected virtual void AppendAdditionalComponentMenuItems(ToolStripDropDown menu) { }
 
+    /// <summary>A component's own items come from AppendAdditionalComponentMenuItems.</summary>
+    public override void AppendAdditionalMenuItems(ToolStripDropDown menu) => AppendAdditionalComponentMenuItems(menu);
+
     public virtual BoundingBox ClippingBox => BoundingBox.Empty;
 
     public virtual void DrawViewportMeshes(IGH_PreviewArgs args) { }
@@ -74,6 +77,13 @@ namespace Grasshopper.Kernel
     public override bool Write(GH_IWriter writer)
     {
       base.Write(writer);
+      // The type of each parameter, so a variable-parameter component gets the same ones back.
+      writer.SetInt32("InputCount", Params.Input.Count);
+      for (int i = 0; i < Params.Input.Count; i++)
+        writer.SetGuid("InputId", i, Params.Input[i].ComponentGuid);
+      writer.SetInt32("OutputCount", Params.Output.Count);
+      for (int i = 0; i < Params.Output.Count; i++)
+        writer.SetGuid("OutputId", i, Params.Output[i].ComponentGuid);
       for (int i = 0; i < Params.Input.Count; i++)
         Params.Input[i].Write(writer.CreateChunk("param_input", i));
       for (int i = 0; i < Params.Output.Count; i++)
@@ -84,6 +94,11 @@ namespace Grasshopper.Kernel
     public override bool Read(GH_IReader reader)
     {
       base.Read(reader);
+      if (this is IGH_VariableParameterComponent)
+      {
+        RestoreParams(reader, "Input", Params.Input);
+        RestoreParams(reader, "Output", Params.Output);
+      }
       for (int i = 0; i < Params.Input.Count; i++)
       {
         var chunk = reader.FindChunk("param_input", i);
@@ -97,6 +112,28 @@ namespace Grasshopper.Kernel
           Params.Output[i].Read(chunk);
       }
       return true;
+    }
+
+    /// <summary>Makes the side's parameters the ones the archive lists: one of the saved type where the current one differs, none past the saved count.</summary>
+    void RestoreParams(GH_IReader reader, string side, System.Collections.Generic.List<IGH_Param> list)
+    {
+      int count = 0;
+      if (!reader.TryGetInt32(side + "Count", ref count))
+        return;
+      bool input = list == Params.Input;
+      for (int i = 0; i < count; i++)
+      {
+        var id = reader.GetGuid(side + "Id", i);
+        if (i < list.Count && list[i].ComponentGuid == id)
+          continue;
+        if (!(Instances.ComponentServer.EmitObject(id) is IGH_Param param))
+          continue;
+        if (i < list.Count)
+          _ = input ? Params.UnregisterInputParameter(list[i]) : Params.UnregisterOutputParameter(list[i]);
+        _ = input ? Params.RegisterInputParam(param, i) : Params.RegisterOutputParam(param, i);
+      }
+      while (list.Count > count)
+        _ = input ? Params.UnregisterInputParameter(list[list.Count - 1]) : Params.UnregisterOutputParameter(list[list.Count - 1]);
     }
   }
 }

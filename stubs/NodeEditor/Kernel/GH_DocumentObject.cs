@@ -74,8 +74,8 @@ namespace Grasshopper.Kernel
 
     public void OnObjectChanged(string customType, object tag) => ObjectChanged?.Invoke(this, new GH_ObjectChangedEventArgs(GH_ObjectEventType.Custom, customType, tag));
 
-    /// <summary>The document this object belongs to, or null.</summary>
-    public virtual GH_Document OnPingDocument() => m_document;
+    /// <summary>The document this object belongs to (a component's parameter: its component's), or null.</summary>
+    public virtual GH_Document OnPingDocument() => m_document ?? ((this as IGH_Param)?.OwnerComponent() as GH_DocumentObject)?.OnPingDocument();
 
     internal void SetDocument(GH_Document document) => m_document = document;
 

@@ -39,10 +39,14 @@ namespace Grasshopper.Kernel
 
     public GH_ParamData DataType => SourceCount > 0 ? GH_ParamData.remote : PersistentData.DataCount > 0 ? GH_ParamData.local : GH_ParamData.@void;
 
+    /// <summary>Data put in from outside (a whole tree) is the parameter's data until it is expired: solutions keep it.</summary>
+    bool m_dataFromOutside;
+
     public bool AddVolatileDataTree(IGH_Structure tree)
     {
       if (tree is null)
         return false;
+      m_dataFromOutside = true;
       foreach (var path in tree.Paths)
       {
         var offset = VolatileData.EnsurePath(path).Count;
@@ -99,7 +103,14 @@ namespace Grasshopper.Kernel
     public override void ClearData()
     {
       base.ClearData();
-      VolatileData.Clear();
+      if (!m_dataFromOutside)
+        VolatileData.Clear();
+    }
+
+    public override void ExpireSolution(bool recompute)
+    {
+      m_dataFromOutside = false;
+      base.ExpireSolution(recompute);
     }
 
     /// <summary>Turns a value into this parameter's goo; null when it does not convert.</summary>
@@ -127,6 +138,8 @@ namespace Grasshopper.Kernel
     /// <summary>The data of the sources (or, with none, the data set on the parameter) becomes the data of this solution; then it is post-processed.</summary>
     public virtual void CollectData()
     {
+      if (m_dataFromOutside)
+        return;
       VolatileData.Clear();
       if (SourceCount > 0)
       {

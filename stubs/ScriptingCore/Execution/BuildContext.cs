@@ -231,7 +231,8 @@ namespace Rhino.Runtime.Code.Execution
 
     public object Get(string name) => m_values.TryGetValue(name, out var value) ? value : null;
 
-    public T Get<T>(string name) => (T)Get(name);
+    /// <summary>The value of the name; the default of T when none is set.</summary>
+    public T Get<T>(string name) => Get(name) is { } value ? (T)value : default;
 
     public bool TryGet(string name, out object value) => m_values.TryGetValue(name, out value);
 

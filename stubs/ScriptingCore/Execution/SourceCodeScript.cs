@@ -27,7 +27,16 @@ namespace Rhino.Runtime.Code
 
     public Template(string text) { Text = text; }
 
-    public Template(Uri uri) { Uri = uri; }
+    /// <summary>A source at a uri holds the text stored there, when a storage site reaches it.</summary>
+    public Template(Uri uri)
+    {
+      Uri = uri;
+      if (uri is not null && uri.IsAbsoluteUri && RhinoCode.StorageSites.Exists(uri) && uri.TryGetStorage(out var storage))
+      {
+        m_storage = storage;
+        Text = StorageCharData.GetCharacters(storage.Load().Data, null);
+      }
+    }
 
     public Template(IStorage storage)
     {

@@ -15,7 +15,8 @@ namespace Rhino.Runtime.Code.Languages
     public Uri Uri { get; }
     public string Title => System.IO.Path.GetFileName(Uri.LocalPath);
     public TextContainer Text { get; }
-    public LanguageSpec LanguageSpec => LanguageSpec.Any;
+    /// <summary>The language registered for the file's extension; Any when none is.</summary>
+    public LanguageSpec LanguageSpec => RhinoCode.Languages.SpecOfExtension(Storage.UriExtensions.GetEndpointExt(Uri)) ?? LanguageSpec.Any;
     public Guid EnvironId => Guid.Empty;
     public IEnumerable<Param> Inputs => Enumerable.Empty<Param>();
     public IEnumerable<Param> Outputs => Enumerable.Empty<Param>();

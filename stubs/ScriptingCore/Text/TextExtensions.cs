@@ -79,9 +79,10 @@ namespace Rhino.Runtime.Code.Text
       return true;
     }
 
+    /// <summary>The path as a uri; null for an empty path, which names nothing.</summary>
     public static Uri ToUri(this string path)
     {
-      return Uri.TryCreate(path, UriKind.RelativeOrAbsolute, out var uri) ? uri : null;
+      return !string.IsNullOrWhiteSpace(path) && Uri.TryCreate(path, UriKind.RelativeOrAbsolute, out var uri) ? uri : null;
     }
 
     public static Uri ToUri(this string path, UriKind kind) => Uri.TryCreate(path, kind, out var uri) ? uri : null;

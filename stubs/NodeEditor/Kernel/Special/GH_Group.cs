@@ -28,7 +28,7 @@ namespace Grasshopper.Kernel.Special
       return ObjectIDs.Select(id => doc.Objects.FirstOrDefault(o => o.InstanceGuid == id)).Where(o => o is not null).ToList();
     }
 
-    public override void CreateAttributes() { }
+    public override void CreateAttributes() => m_attributes = new GH_Attributes<GH_Group>(this);
 
     public override bool Write(GH_IO.Serialization.GH_IWriter writer)
     {

@@ -22,22 +22,34 @@ public abstract class ParamConstraint : IParamConstraint, ISerializable
   public bool Satisfies(object goo) => TryCreateGoo(goo, out _);
 
   /// <summary>
-  /// A single value or a list of values becomes one branch; false as soon as one value is rejected.
+  /// A tree keeps its paths; a single value or a list of values becomes one branch; false as soon
+  /// as one value is rejected.
   /// </summary>
   public bool TryCreateData(object data, out IGH_Structure tree)
   {
     tree = null;
     var structure = new GH_Structure<IGH_Goo>();
-    var branch = structure.EnsurePath(new GH_Path(0));
-    var values = data is IEnumerable items && data is not string ? items : new[] { data };
+    if (data is IGH_Structure incoming)
+    {
+      foreach (var path in incoming.Paths)
+        if (!TryAddGoos(structure.EnsurePath(path), incoming.get_Branch(path)))
+          return false;
+    }
+    else if (!TryAddGoos(structure.EnsurePath(new GH_Path(0)), data is IEnumerable items && data is not string ? items : new[] { data }))
+      return false;
+
+    tree = structure;
+    return true;
+  }
+
+  bool TryAddGoos(System.Collections.Generic.List<IGH_Goo> branch, IEnumerable values)
+  {
     foreach (var value in values)
     {
       if (!TryCreateGoo(value, out IGH_Goo goo))
         return false;
       branch.Add(goo);
     }
-
-    tree = structure;
     return true;
   }
 
