@@ -24,6 +24,9 @@ namespace Host
     /// <summary>The document components are put on.</summary>
     public static GH_Document Document { get; private set; }
 
+    /// <summary>The component placed last on the document; null before any.</summary>
+    public static GH_Component LastPlaced => Document?.Objects.OfType<GH_Component>().LastOrDefault();
+
     /// <summary>Runs the library's priority hooks, makes its assembly-info objects and registers its components (by name) and upgraders (by the object they replace).</summary>
     public static void Load(Assembly assembly)
     {
@@ -172,7 +175,7 @@ namespace Host
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var component = NodeEditor.Document?.Objects.OfType<GH_Component>().LastOrDefault();
+      var component = NodeEditor.LastPlaced;
       var path = NodeEditor.ReadLine("Archive file");
       if (component == null || string.IsNullOrEmpty(path))
         return Result.Cancel;
@@ -204,7 +207,7 @@ namespace Host
 
     protected override Result RunCommand(RhinoDoc doc, RunMode mode)
     {
-      var component = NodeEditor.Document?.Objects.OfType<GH_Component>().LastOrDefault();
+      var component = NodeEditor.LastPlaced;
       if (component == null)
         return Result.Nothing;
       var menu = new System.Windows.Forms.ContextMenuStrip();

@@ -68,7 +68,6 @@ namespace Grasshopper.Kernel
     PointF Pivot { get; set; }
     IGH_Attributes GetTopLevel { get; }
     void ExpireLayout();
-    void PerformLayout();
   }
 
   /// <summary>A component whose inputs and outputs the user adds and removes.</summary>

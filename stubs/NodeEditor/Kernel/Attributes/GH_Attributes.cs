@@ -28,12 +28,7 @@ namespace Grasshopper.Kernel
     public PointF OutputGrip => new PointF(Bounds.Right, (Bounds.Top + Bounds.Bottom) / 2);
 
     /// <summary>The attributes of the object this one belongs to (a component's, for its parameters); null for a top-level object.</summary>
-    public IGH_Attributes Parent
-    {
-      get => m_parent ?? (Owner as IGH_Param)?.OwnerComponent()?.Attributes;
-      set => m_parent = value;
-    }
-    IGH_Attributes m_parent;
+    public IGH_Attributes Parent => (Owner as IGH_Param)?.OwnerComponent()?.Attributes;
 
     public IGH_Attributes GetTopLevel => Parent?.GetTopLevel ?? this;
 
