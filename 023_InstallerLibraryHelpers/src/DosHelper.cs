@@ -47,8 +47,9 @@ public class DosHelper
         p.Start();
 
         // Output is drained fully before error, so error text always follows all output text in
-        // the result rather than being interleaved.
-        while (!p.HasExited)
+        // the result rather than being interleaved. The streams are read at least once, so the
+        // output of a process that has already exited is not lost.
+        do
         {
             while (!p.StandardOutput.EndOfStream)
             {
@@ -61,7 +62,7 @@ public class DosHelper
             }
 
             p.WaitForExit();
-        }
+        } while (!p.HasExited);
 
         // Drops only the trailing "\n" added after the last line; the length check keeps an empty
         // result from being sliced.

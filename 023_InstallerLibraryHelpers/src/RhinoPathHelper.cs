@@ -70,9 +70,8 @@ namespace InstallerLibrary.Helpers
         /// <returns>if the path is empty, returns ProgramFiles\Norviren.net</returns>
         public static string GetRhiExecPath()
         {
-            // Path.Combine with a single argument returns it unchanged; an empty or null install
-            // path falls back to ProgramFiles\Norviren.net.
-            string rhino_path = Path.Combine(InstHelper.GetCurrentInstallPath());
+            // An empty or null install path falls back to ProgramFiles\Norviren.net.
+            string rhino_path = InstHelper.GetCurrentInstallPath();
 
             if (string.IsNullOrEmpty(rhino_path))
                 rhino_path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Norviren.net");

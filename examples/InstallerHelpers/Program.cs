@@ -40,6 +40,9 @@ namespace InstallerHelpers
             InstHelper.SetLocalFeatureRelease("F285", "1.0.2.0");
             Console.WriteLine("CurrentLocalVersion(F285)          = {0}", S3DInstallHelper.CurrentLocalVersion(new S3DExtFeature { Id = 285 }));
             Console.WriteLine("IsFirstIntall                      = {0}", InstHelper.IsFirstIntall);
+            using (var key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"Software\Norviren.net\Installer"))
+                key.DeleteValue("Path", false);
+            Console.WriteLine("GetRhiExecPath() with no path      = {0}", RhinoPathHelper.GetRhiExecPath());
             InstHelper.SetCurrentInstallPath("/opt/norviren");
             Console.WriteLine("GetRhiExecPath()                   = {0}", RhinoPathHelper.GetRhiExecPath());
             InstHelper.ResetUpdates();

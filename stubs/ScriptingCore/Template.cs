@@ -7,6 +7,13 @@ namespace Rhino.Runtime.Code
 {
   public partial class Template
   {
+    /// <summary>Gives the created code the id given (as ProjectCode does for its codes).</summary>
+    protected static Code ResetCodeId(Code code, Guid id)
+    {
+      code.Id = id;
+      return code;
+    }
+
     public class Storage : global::Rhino.Runtime.Code.Storage.Storage
     {
       readonly SourceCode m_source;

@@ -21,6 +21,14 @@ namespace InstallerLibrary.Tests
         }
 
         [Fact]
+        public void ExecuteProcessWithOutput_ReadsAProcessThatEndsAtOnce()
+        {
+            // A process may end before the output is first looked at: its output is still read.
+            for (int i = 0; i < 20; i++)
+                Assert.Equal("hello", DosHelper.ExecuteProcessWithOutput("/bin/echo", "hello"));
+        }
+
+        [Fact]
         public void VersionIsGreater_WithoutDot_ThrowsMethodException()
         {
             var ex = Assert.Throws<MethodException>(() => MiscHelper.VersionIsGreater("12", "1.2"));

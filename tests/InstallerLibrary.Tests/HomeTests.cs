@@ -29,6 +29,9 @@ namespace InstallerLibrary.Tests
             InstHelper.SetInstallationDone();
             Assert.False(InstHelper.InstallationOnGoing());
 
+            using (var key = Registry.CurrentUser.CreateSubKey(@"Software\Norviren.net\Installer"))
+                key.DeleteValue("Path", false);
+            Assert.Equal(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Norviren.net"), RhinoPathHelper.GetRhiExecPath());
             InstHelper.SetCurrentInstallPath("/opt/setup");
             Assert.Equal("/opt/setup", RhinoPathHelper.GetRhiExecPath());
 

@@ -8,6 +8,9 @@ namespace Rhino.Runtime
   {
     public static bool RunningOnWindows { get { return Environment.OSVersion.Platform == PlatformID.Win32NT; } }
 
+    /// <summary>Whether the running host is a pre-release build; this one is a release.</summary>
+    public static bool IsPreRelease => false;
+
     public static bool RunningOnOSX { get { return Environment.OSVersion.Platform == PlatformID.MacOSX; } }
 
     public delegate void ExceptionReportDelegate(string source, Exception ex);

@@ -23,4 +23,13 @@ namespace Rhino.Runtime.Code.Platform
 
     public abstract void Send<TValue>(string action, string source, TValue payload);
   }
+
+  /// <summary>A server projects are published to, named for the user.</summary>
+  public class ProjectPublishTargetUri
+  {
+    public string Title { get; }
+    public System.Uri Uri { get; }
+
+    public ProjectPublishTargetUri(string title, System.Uri uri) { Title = title; Uri = uri; }
+  }
 }

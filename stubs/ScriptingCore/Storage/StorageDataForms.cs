@@ -15,7 +15,7 @@ namespace Rhino.Runtime.Code.Storage
     public static string ToBase64(byte[] bytes) => Convert.ToBase64String(bytes ?? Array.Empty<byte>());
   }
 
-  public sealed partial class StorageCharData
+  public partial class StorageCharData
   {
     public StorageCharData(StorageData data) : this(data, null) { }
 

@@ -29,7 +29,7 @@ namespace Rhino.Runtime.Code.Storage
   }
 
   /// <summary>Storage bytes read as text (UTF-8 unless told otherwise).</summary>
-  public sealed partial class StorageCharData : StorageData
+  public partial class StorageCharData : StorageData
   {
     public StorageCharData(string text, Encoding encoding) : base((encoding ?? new UTF8Encoding(false)).GetBytes(text ?? string.Empty)) { }
 

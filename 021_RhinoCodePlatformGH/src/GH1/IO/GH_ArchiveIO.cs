@@ -42,7 +42,7 @@ public static class GH_ArchiveIO
     GH1GetParamPoint, GH1GetParamLine, GH1GetParamPlane, GH1GetParamModelObject, GH1GetParamGenericObject,
   };
 
-  // Type hints of the older script components (the ones a Rhino 7 plug-in can still make), and
+  // Type hints of the older script components (the ones a plug-in for the host's version 7 can still make), and
   // among them the hints of untyped values, which a built component takes as generic objects.
   static readonly Guid s_hintObject = new Guid("35915213-5534-4277-81B8-1BDC9E7383D2");
   static readonly Guid s_hintGoo = new Guid("87F87F55-5B71-41F4-8AEA-21D494016F81");
@@ -63,7 +63,7 @@ public static class GH_ArchiveIO
     new Guid("E3C35D8C-AB8F-4D1F-8F69-9C4F7D3C0E1B"), // GeometryBase
   };
 
-  /// <summary> True for a converter id that a Rhino 7 script component also knows. </summary>
+  /// <summary> True for a converter id that a script component of the host's version 7 also knows. </summary>
   public static bool IsRhino7Hint(Guid converterId) => s_rhino7Hints.Contains(converterId);
 
   /// <summary> True for the converters of untyped values (object, goo). </summary>
