@@ -57,13 +57,46 @@ namespace Host
       }
     }
 
-    public static string ReadLine(string prompt)
+    public static string ReadLine(string prompt, bool trim = true)
     {
       Console.Write(prompt + ": ");
       var line = Console.ReadLine();
       if (Console.IsInputRedirected)
         Console.WriteLine(line);
-      return line?.Trim();
+      return trim ? line?.Trim() : line;
+    }
+
+    /// <summary>
+    /// Plays the user at a script editor window: prints its title and code (editable lines marked "> "), replaces each
+    /// editable block by the lines typed up to a "." line (Enter first keeps the block), then presses the button named on
+    /// the next line (such as OK); Enter presses none and closes the window.
+    /// </summary>
+    public static void Answer(Grasshopper.GUI.Script.IGH_ScriptEditor editor)
+    {
+      var window = (Eto.Forms.Window)editor;
+      RhinoApp.WriteLine(window.Title);
+      var blocks = editor.GetSourceCodeAsync().Result;
+      foreach (var block in blocks)
+        foreach (var line in block.Lines)
+          RhinoApp.WriteLine((block.ReadOnly ? "  " : "> ") + line);
+      int count = blocks.Count(b => !b.ReadOnly);
+      for (int i = 0; i < count; i++)
+      {
+        var line = ReadLine($"Editable block {i + 1} of {count} (lines up to a \".\" line, Enter keeps it)", false);
+        if (string.IsNullOrEmpty(line))
+          continue;
+        var lines = blocks.GetMutableCodeBlock(i).Lines;
+        lines.Clear();
+        for (; line != null && line.Trim() != "."; line = ReadLine("...", false))
+          lines.Add(line);
+      }
+      editor.SetSourceCode(blocks);
+      var name = ReadLine("Button (Enter closes the window)");
+      var button = window.Children.OfType<Eto.Forms.Button>().FirstOrDefault(b => b.Text == name);
+      if (button != null)
+        button.PerformClick();
+      else
+        window.Close();
     }
 
     /// <summary>A new component of the name on the document, its state read from an archive file when one is named; null when there is no such component.</summary>
@@ -219,7 +252,11 @@ namespace Host
       var chosen = items.FirstOrDefault(i => i.Text.Replace("&", "") == text);
       if (chosen == null)
         return Result.Cancel;
+      var shown = Eto.Forms.Application.Instance.Windows.ToList();
       chosen.PerformClick();
+      // A script editor window the item opened is answered on the next lines.
+      foreach (var editor in Eto.Forms.Application.Instance.Windows.Except(shown).OfType<Grasshopper.GUI.Script.IGH_ScriptEditor>().ToList())
+        NodeEditor.Answer(editor);
       NodeEditor.SolveAndPrint(component);
       return Result.Success;
     }

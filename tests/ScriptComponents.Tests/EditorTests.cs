@@ -32,5 +32,22 @@ namespace ScriptComponents.Tests
       Assert.Equal(script, component.ScriptSource.ScriptCode);
       Assert.Equal(new[] { "42" }, Nodes.Output(component, 1));
     }
+
+    [Fact]
+    public async Task TheLegacyEditorOpensWithTheCodeAndItsOkGivesTheEditedCodeBack()
+    {
+      var document = new GH_Document();
+      var component = Nodes.Place<Component_VBNET_Script_OBSOLETE>(document, "    A = 1");
+
+      component.DisplaySourceEditor();
+      var window = Eto.Forms.Application.Instance.Windows.OfType<GH_EdScriptEditor>().Last();
+      var blocks = await window.GetSourceCodeAsync();
+      Assert.Equal(new[] { "    A = 1" }, blocks.GetMutableCodeBlock(0).Lines);
+      blocks.GetMutableCodeBlock(0).Lines[0] = "    A = 42";
+      window.SetSourceCode(blocks);
+      window.OKButton.PerformClick();
+
+      Assert.Equal(new[] { "42" }, Nodes.Output(component, 1));
+    }
   }
 }

@@ -23,6 +23,25 @@ namespace ScriptComponents.Tests
     }
 
     [Fact]
+    public void RemovingAndReinstatingOutKeepsTheOutputsComputed()
+    {
+      var document = new GH_Document();
+      var component = Nodes.Place<Component_VBNET_Script>(document, "A = CDbl(x) + CDbl(y)");
+      Nodes.Set(component, 0, 1);
+      Nodes.Set(component, 1, 2);
+      document.NewSolution(false);
+
+      foreach (var toggle in new[] { "Remove out", "Reinstate out" })
+      {
+        var menu = new System.Windows.Forms.ContextMenuStrip();
+        component.AppendMenuItems(menu);
+        menu.Items.OfType<System.Windows.Forms.ToolStripMenuItem>().Single(i => i.Text == toggle).PerformClick();
+
+        Assert.Equal(new[] { "3" }, Nodes.Output(component, component.Params.Output.Count - 1));
+      }
+    }
+
+    [Fact]
     public void CSharpScriptRunsItsScriptOnTheInputs()
     {
       var document = new GH_Document();

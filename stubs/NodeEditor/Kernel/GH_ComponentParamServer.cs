@@ -36,9 +36,11 @@ namespace Grasshopper.Kernel
       GH_ParamKinds.Set(param, list == Input ? GH_ParamKind.input : GH_ParamKind.output, m_owner);
       param.ObjectChanged -= OnParamChanged;
       param.ObjectChanged += OnParamChanged;
+      OnParamChanged(param, new GH_ObjectChangedEventArgs(GH_ObjectEventType.Custom, "Registered"));
       return true;
     }
 
+    /// <summary>Raised for a change of one of the parameters and for a parameter registered or unregistered.</summary>
     void OnParamChanged(IGH_DocumentObject sender, GH_ObjectChangedEventArgs e) => ParameterChanged?.Invoke(this, new GH_ParamServerEventArgs(e));
 
     public bool UnregisterInputParameter(IGH_Param param) => UnregisterInputParameter(param, true);
@@ -62,6 +64,7 @@ namespace Grasshopper.Kernel
         param.ClearData();
         param.Sources.Clear();
       }
+      OnParamChanged(param, new GH_ObjectChangedEventArgs(GH_ObjectEventType.Custom, "Unregistered"));
       return true;
     }
 

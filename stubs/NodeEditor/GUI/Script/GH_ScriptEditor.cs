@@ -15,10 +15,12 @@ namespace Grasshopper.GUI.Script
 
     public GH_ScriptEditor(GH_ScriptLanguage language) : this(language, null) { }
 
-    /// <summary>Makes the first editor window (an IGH_ScriptEditor) found in the loaded assemblies.</summary>
+    /// <summary>Makes the first editor window (an IGH_ScriptEditor) found in the loaded libraries that build on this one.</summary>
     public GH_ScriptEditor(GH_ScriptLanguage language, IGH_DocumentObject owner)
     {
+      var self = typeof(IGH_ScriptEditor).Assembly.GetName().Name;
       var type = AppDomain.CurrentDomain.GetAssemblies()
+        .Where(a => a.GetReferencedAssemblies().Any(r => r.Name == self))
         .SelectMany(a => { try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); } })
         .FirstOrDefault(t => typeof(IGH_ScriptEditor).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && t.GetConstructor(Type.EmptyTypes) != null);
       if (type == null)
