@@ -1,4 +1,4 @@
-// Stands in for the node editor's document archive: a document writes its objects (each by its type name and its own chunk) and reads them back; archives read from and write to files.
+// Stands in for the node editor's document archive: a document writes its objects (each by its type name and its own chunk) and reads them back.
 using System;
 using System.IO;
 using System.Linq;
@@ -73,40 +73,5 @@ namespace Grasshopper.Kernel
 
     /// <summary>Asks the user for a file to save to; no one is asked here, so nothing is saved.</summary>
     public bool SaveAs() => false;
-  }
-}
-
-namespace GH_IO.Serialization
-{
-  public partial class GH_Archive
-  {
-    public bool ReadFromFile(string path)
-    {
-      if (!File.Exists(path) || !Deserialize_Xml(File.ReadAllText(path)))
-        return false;
-      Path = path;
-      return true;
-    }
-
-    public bool WriteToFile(string path, bool overwrite, bool createBackup)
-    {
-      if (File.Exists(path) && !overwrite)
-        return false;
-      File.WriteAllText(path, Serialize_Xml());
-      Path = path;
-      return true;
-    }
-
-    /// <summary>Writes the object into a new top-level chunk of the given name.</summary>
-    public bool AppendObject(GH_ISerializable obj, string name) => obj.Write(CreateTopLevelNode(name));
-
-    /// <summary>Reads the object from the top-level chunk of the given name.</summary>
-    public bool ExtractObject(GH_ISerializable obj, string name)
-    {
-      var root = GetRootNode;
-      if (root is null || ((GH_Chunk)root).Name != name)
-        return false;
-      return obj.Read(root);
-    }
   }
 }
