@@ -1,4 +1,5 @@
-// Stands in for the CAD host's plug-in loading: loads a plug-in file (.rhp) by its path, as the host's plug-in manager does.
+// Stands in for the CAD host's plug-in loading: loads a plug-in file (.rhp) by its path, as the host's plug-in manager does; a node-editor library (.gha) loads into the node editor.
+using System.IO;
 using System.Reflection;
 using Rhino;
 using Rhino.Commands;
@@ -14,7 +15,11 @@ namespace Host
       var read = Program.ReadFileName("Plug-in file to load", out var path);
       if (read != Result.Success)
         return read;
-      Program.Load(Assembly.LoadFrom(path));
+      var assembly = Assembly.LoadFrom(path);
+      if (string.Equals(Path.GetExtension(path), ".gha", System.StringComparison.OrdinalIgnoreCase))
+        NodeEditor.Load(assembly);
+      else
+        Program.Load(assembly);
       return Result.Success;
     }
   }

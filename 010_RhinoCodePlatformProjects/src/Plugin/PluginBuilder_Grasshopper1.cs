@@ -270,7 +270,7 @@ namespace RhinoCodePlatform.Projects.Plugin
             if (!isLegacyTemplates)
             {
                 contextual = script.IsContextual ? "ProjectComponentCTX.cs" : "ProjectComponent.cs";
-                id = Rhino3DProject.EncryptProject(script);
+                id = Rhino3DProject.EncryptProject(new ComponentData(script));
 
                 if (script.IsContextual)
                 {
@@ -371,6 +371,21 @@ namespace RhinoCodePlatform.Projects.Plugin
             var name = AssemblyName + ".csproj";
             RhinoCode.Logger.Trace("Grashopper plugin project source name: " + name);
             return new CompileSource(template, name);
+        }
+
+        /// <summary>
+        /// The script data of a component: the script under the tag of its kind, as the project
+        /// server reads a node-editor script back.
+        /// </summary>
+        private sealed class ComponentData : ScriptArchiveSerializer, Rhino.Runtime.Code.Serialization.ISerializable
+        {
+            private readonly IScriptArchive _script;
+
+            public ComponentData(IScriptArchive script) => _script = script;
+
+            public void Write(Rhino.Runtime.Code.Serialization.IWriter writer) => TryWrite(writer, _script);
+
+            public void Read(Rhino.Runtime.Code.Serialization.IReader reader) => throw new NotSupportedException();
         }
 
         /// <summary>

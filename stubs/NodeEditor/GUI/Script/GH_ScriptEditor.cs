@@ -89,7 +89,7 @@ namespace Grasshopper.GUI.Script
       {
         typeof(object), typeof(Uri), typeof(Enumerable), typeof(System.Drawing.Color), typeof(System.Xml.XmlDocument),
         typeof(System.Xml.Linq.XDocument), typeof(System.Data.DataTable), typeof(System.Windows.Forms.Form), typeof(System.Numerics.Complex),
-        typeof(Rhino.RhinoApp), typeof(GH_ScriptEditor),
+        typeof(Rhino.RhinoApp), typeof(GH_ScriptEditor), typeof(GH_IO.GH_ISerializable),
       };
       return types.Select(t => t.Assembly.Location);
     }

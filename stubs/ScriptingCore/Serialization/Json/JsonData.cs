@@ -27,6 +27,22 @@ namespace Rhino.Runtime.Code.Serialization.Json
       return null;
     }
 
+    /// <summary>The serializer of an interface (an IDataSerializer of it in the interface's assembly), which writes and reads its values; null when it has none.</summary>
+    static object GetDataSerializer(Type type, out Type dataSerializer)
+    {
+      var contract = type.IsInterface ? typeof(IDataSerializer<>).MakeGenericType(type) : null;
+      dataSerializer = contract;
+      if (contract is null)
+        return null;
+      Type serializerType;
+      lock (s_dataSerializers)
+        if (!s_dataSerializers.TryGetValue(type, out serializerType))
+          s_dataSerializers[type] = serializerType = type.Assembly.GetTypes().FirstOrDefault(t => !t.IsAbstract && contract.IsAssignableFrom(t));
+      return serializerType is null ? null : Activator.CreateInstance(serializerType, nonPublic: true);
+    }
+
+    static readonly Dictionary<Type, Type> s_dataSerializers = new Dictionary<Type, Type>();
+
     internal static JsonNode ToNode(object value, Type declaredType)
     {
       if (value is null)
@@ -34,6 +50,9 @@ namespace Rhino.Runtime.Code.Serialization.Json
       if (value is ISerializable serializable)
       {
         var writer = new JsonDataWriter();
+        if (GetDataSerializer(declaredType, out var dataSerializer) is { } serializer
+            && (bool)dataSerializer.GetMethod("TryWrite").Invoke(serializer, new[] { writer, value }))
+          return writer.Root;
         var type = value.GetType();
         if (GetTypeSerializer(declaredType) is { } typeSerializer)
           typeSerializer.TryWriteType(writer, type);
@@ -53,6 +72,11 @@ namespace Rhino.Runtime.Code.Serialization.Json
         return null;
       if (typeof(ISerializable).IsAssignableFrom(type) && node is JsonObject obj)
       {
+        if (GetDataSerializer(type, out var dataSerializer) is { } serializer)
+        {
+          var args = new object[] { new JsonDataReader(obj), null };
+          return (bool)dataSerializer.GetMethod("TryRead").Invoke(serializer, args) ? args[1] : null;
+        }
         if (GetTypeSerializer(type) is { } typeSerializer && typeSerializer.TryReadType(new JsonDataReader(obj), out var dataType))
           type = dataType;
         else if (obj.TryGetPropertyValue(TypeKey, out var typeName))
