@@ -69,6 +69,12 @@ namespace Host
     public static void Start()
     {
       EtoHeadless.HeadlessPlatform.Initialize();
+      // A language's start question, when a caller waits on that language, is a Yes/No message box: the next command-line line answers it.
+      Rhino.Runtime.Code.Languages.LanguageStatus.QueryUser = (language, query) =>
+      {
+        var answer = Rhino.UI.Dialogs.ShowMessage(query.Message, language?.Id.Name, Rhino.UI.ShowMessageButton.YesNo, Rhino.UI.ShowMessageIcon.Information);
+        return answer == Rhino.UI.ShowMessageResult.Cancel ? (bool?)null : answer == Rhino.UI.ShowMessageResult.Yes;
+      };
       var folder = Path.GetDirectoryName(typeof(Program).Assembly.Location);
       foreach (var name in PlugInAssemblies)
         Load(Assembly.LoadFrom(Path.Combine(folder, name)));

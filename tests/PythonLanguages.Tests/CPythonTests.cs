@@ -14,13 +14,10 @@ using Xunit;
 
 namespace PythonLanguages.Tests
 {
+  [Collection("start program")]
   public class CPythonTests
   {
-    static CPythonTests()
-    {
-      RhinoCode.Directory = Path.Combine(Path.GetTempPath(), "rhinocode-" + Guid.NewGuid().ToString("N"));
-      Host.Program.Start();
-    }
+    static CPythonTests() => StartProgram.Start();
 
     static ILanguage Python3 => RhinoCode.Languages.QueryLatest(new LanguageSpec("teltera.pythonnet.python"));
 

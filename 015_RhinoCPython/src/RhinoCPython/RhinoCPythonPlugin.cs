@@ -152,15 +152,16 @@ namespace RhinoCPython
 
     protected override void InsertScriptBefore( System.Text.StringBuilder builder, bool debug )
     {
-      // Runs before every script. When a ghenv is present, it is exposed through builtins and the
-      // document is switched to its legacy document.
+      // Runs before every script. When a ghenv is present and set, it is exposed through builtins
+      // and the document is switched to its legacy document.
       builder.Append( @"
 import Rhino
 import scriptcontext
 scriptcontext.doc = Rhino.RhinoDoc.ActiveDoc;
 if 'ghenv' in globals():
-  __builtins__['ghenv'] = ghenv
-  scriptcontext.doc = ghenv.LegacyDocument
+  if ghenv:
+    __builtins__['ghenv'] = ghenv
+    scriptcontext.doc = ghenv.LegacyDocument
 " );
     }
 

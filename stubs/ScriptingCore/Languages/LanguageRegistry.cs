@@ -119,6 +119,7 @@ namespace Rhino.Runtime.Code.Languages
       var waits = new List<System.Threading.Tasks.Task>();
       foreach (var language in WherePasses(spec))
       {
+        language.Status.AskQuery();
         var done = new System.Threading.Tasks.TaskCompletionSource<bool>();
         System.Action<ILanguage, ProgressChangedEventArgs> changed = null;
         changed = (l, args) =>

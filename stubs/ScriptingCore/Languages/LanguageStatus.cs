@@ -1,4 +1,4 @@
-// Stands in for the scripting runtime's language init status: the steps of its start, a pending yes/no query and the end result.
+// Stands in for the scripting runtime's language init status: the steps of its start, a pending yes/no query (put to the user through the host's UI when a caller waits on the language) and the end result.
 using System;
 using Rhino.Runtime.Code.Diagnostics;
 
@@ -8,6 +8,7 @@ namespace Rhino.Runtime.Code.Languages
   {
     readonly ILanguage m_language;
     float m_progress;
+    readonly object m_asking = new object();
 
     public LanguageStatus() { }
 
@@ -38,6 +39,19 @@ namespace Rhino.Runtime.Code.Languages
     public void BeginQuery(QueryYesNo query)
     {
       Query = query;
+    }
+
+    /// <summary>How the host's UI puts a language's start question to its user: true for Yes, false for No, null when it got no answer. Unset, a question waits for an answer given another way.</summary>
+    public static Func<ILanguage, QueryYesNo, bool?> QueryUser { get; set; }
+
+    /// <summary>For a caller waiting on the language's start: puts its pending question to the user and gives the language the answer (Yes starts its runtime, No ends its start); unanswered, the question stays pending.</summary>
+    public void AskQuery()
+    {
+      lock (m_asking)
+      {
+        if (Query is { } query && QueryUser?.Invoke(m_language, query) is bool yes)
+          query.Answer(yes);
+      }
     }
 
     public void EndInit()

@@ -53,6 +53,21 @@ namespace Rhino.DocObjects.Tables
       return Add(cloud, null);
     }
 
+    public Guid AddLine(Point3d from, Point3d to)
+    {
+      return Add(new LineCurve(new Line(from, to)), null);
+    }
+
+    public Guid AddCircle(Circle circle)
+    {
+      return Add(new ArcCurve(circle), null);
+    }
+
+    public Guid AddCurve(Curve curve)
+    {
+      return curve == null ? Guid.Empty : Add(curve, null);
+    }
+
     public RhinoObject FindId(Guid id)
     {
       return m_objects.FirstOrDefault(o => o.Id == id);
