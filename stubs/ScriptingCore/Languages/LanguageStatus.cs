@@ -45,7 +45,7 @@ namespace Rhino.Runtime.Code.Languages
     public static Func<ILanguage, QueryYesNo, bool?> QueryUser { get; set; }
 
     /// <summary>For a caller waiting on the language's start: puts its pending question to the user and gives the language the answer (Yes starts its runtime, No ends its start); unanswered, the question stays pending.</summary>
-    public void AskQuery()
+    internal void AskQuery()
     {
       lock (m_asking)
       {
