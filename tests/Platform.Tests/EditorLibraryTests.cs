@@ -41,12 +41,5 @@ namespace Platform.Tests
 
       Assert.EndsWith("/T_Grasshopper_Kernel_GH_Component.htm", type.Card.Reference);
     }
-
-    // The libraries the editor's help tray lists: the host SDK, the node editor and its archive assembly.
-    [Fact]
-    public void ThePlatformListsTheHostAndNodeEditorAssemblies()
-    {
-      Assert.Equal(new[] { "RhinoCommon", "Grasshopper", "GH_IO" }, Rhino3DPlatform.Instance.EditorLibraries.Take(3).Select(l => l.Name));
-    }
   }
 }

@@ -37,6 +37,13 @@ namespace Platform.Tests
       Assert.True(Registrar.IsScriptingStarted());
     }
 
+    // The libraries the editor's help tray lists: the host SDK, the node editor and its archive assembly.
+    [Fact]
+    public void ThePlatformListsTheHostAndNodeEditorAssemblies()
+    {
+      Assert.Equal(new[] { "RhinoCommon", "Grasshopper", "GH_IO" }, Rhino3DPlatform.Instance.EditorLibraries.Take(3).Select(l => l.Name));
+    }
+
     [Fact]
     public void APipeClientsScriptRequestRunsAndAnswersItsOutput()
     {
