@@ -146,8 +146,8 @@ namespace Rhino.Runtime.Code.Languages
   {
     public static IEnumerable<StorageExtensionLanguageSpecifier> CSharpSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".cs"), new StorageExtensionLanguageSpecifier(".csx") };
     public static IEnumerable<StorageExtensionLanguageSpecifier> VisualBasicSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".vb") };
-    public static IEnumerable<StorageExtensionLanguageSpecifier> Python2Specifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".py") };
-    public static IEnumerable<StorageExtensionLanguageSpecifier> Python3Specifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".py") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> Python2Specifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".py"), new StorageExtensionLanguageSpecifier(".py2") };
+    public static IEnumerable<StorageExtensionLanguageSpecifier> Python3Specifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".py"), new StorageExtensionLanguageSpecifier(".py3") };
     public static IEnumerable<StorageExtensionLanguageSpecifier> PlainTextSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".txt") };
     public static IEnumerable<StorageExtensionLanguageSpecifier> JSONSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".json") };
     public static IEnumerable<StorageExtensionLanguageSpecifier> YamlSpecifiers { get; } = new[] { new StorageExtensionLanguageSpecifier(".yaml"), new StorageExtensionLanguageSpecifier(".yml") };
