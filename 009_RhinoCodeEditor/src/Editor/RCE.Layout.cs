@@ -339,6 +339,7 @@ namespace RhinoCodeEditor.Editor
 
     /// <summary>
     /// Commands stay attached only while the prompt is open and are detached once it completes.
+    /// A command made for the prompt without an id of its own is attached under a new one.
     /// </summary>
     public async Task PromptPickDynamicCommandAsync<TCommand>(IEnumerable<TCommand> commands)
       where TCommand : BaseCommand
@@ -346,6 +347,7 @@ namespace RhinoCodeEditor.Editor
       var cmds = commands.ToArray();
       foreach (var command in cmds)
       {
+        command.ID ??= Guid.NewGuid().ToString();
         ActiveCommands.Attach(command);
       }
 
