@@ -65,6 +65,9 @@ namespace EtoHeadless
 				var screen = (Eto.Forms.Screen)(m_values.TryGetValue("Screen", out var made) ? made : m_values["Screen"] = NewScreen());
 				return name == "get_Screens" ? new[] { screen } : (object)screen;
 			}
+			// a file or folder dialog is answered by the next line of standard input: the path picked; an empty line (or none) cancels
+			if (name == "ShowDialog" && (this is Eto.Forms.FileDialog.IHandler || this is Eto.Forms.SelectFolderDialog.IHandler))
+				return AnswerPathDialog();
 			if (this is ILockableImage)
 			{
 				var ints = args.OfType<int>().ToArray();
@@ -98,6 +101,20 @@ namespace EtoHeadless
 				return value;
 			}
 			return DefaultOf(method.ReturnType);
+		}
+
+		Eto.Forms.DialogResult AnswerPathDialog()
+		{
+			Console.Write((m_values.TryGetValue("Title", out var title) && !string.IsNullOrEmpty((string)title) ? title : "File name") + ": ");
+			var line = Console.ReadLine()?.Trim();
+			if (Console.IsInputRedirected)
+				Console.WriteLine(line);
+			if (string.IsNullOrEmpty(line))
+				return Eto.Forms.DialogResult.Cancel;
+			var path = System.IO.Path.GetFullPath(line);
+			m_values[this is Eto.Forms.SelectFolderDialog.IHandler ? "Directory" : "FileName"] = path;
+			m_values["Filenames"] = new[] { path };
+			return Eto.Forms.DialogResult.Ok;
 		}
 
 		static Eto.Forms.Screen NewScreen()

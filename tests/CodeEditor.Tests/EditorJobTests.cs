@@ -4,6 +4,7 @@ using System.Linq;
 using Rhino.Runtime.Code;
 using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Storage;
+using RhinoCodeEditor;
 using RhinoCodeEditor.Editor;
 using RhinoCodeEditor.Editor.Commands;
 using Xunit;
@@ -61,6 +62,30 @@ namespace CodeEditor.Tests
 
       Assert.Equal("int a = 2;\n", File.ReadAllText(uri.LocalPath));
       Assert.Equal(StorageStatus.Stored, code.StoredStatus);
+    }
+
+    // The open command asks the editor's file site (over the editor window) for a file; headless, the file
+    // dialog reads the file's name from the command line.
+    [Fact]
+    public void OpenCommandOpensTheFileTypedThroughTheFileSite()
+    {
+      RhinoCodeEto.Activate();
+      using var editor = EditorTests.Open();
+      editor.Show();
+      var uri = WriteFile("Script.cs", "int a = 1;\n");
+      var stdin = Console.In;
+      Console.SetIn(new StringReader(uri.LocalPath + "\n"));
+      try
+      {
+        EditorTests.Window(editor).ActiveCommands.Execute<CodeOpenCommand>().Wait(TimeSpan.FromSeconds(30));
+      }
+      finally
+      {
+        Console.SetIn(stdin);
+      }
+
+      Assert.Equal(uri, editor.ActiveCode.Uri);
+      Assert.Equal("int a = 1;\n", (string)editor.ActiveCode.Text);
     }
 
     // The browser tray toggles on and off through its command.

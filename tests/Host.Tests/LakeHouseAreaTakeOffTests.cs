@@ -10,7 +10,7 @@ namespace Host.Tests
   {
     static LakeHouseAreaTakeOffTests()
     {
-      Program.Start();
+      StartProgram.Once();
     }
 
     // Points the application-data folder at a temp folder whose host scripts folder holds

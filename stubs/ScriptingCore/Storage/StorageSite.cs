@@ -40,9 +40,16 @@ namespace Rhino.Runtime.Code.Storage
     IStorage IStorageSite.CreateStorage(Uri uri) => Load(uri);
 
     /// <summary>The site's dialogs over the parent (the theme is left to the dialogs).</summary>
-    public virtual IStorageSiteContext Open<TControl>(TControl parent, StorageSiteTheme theme = StorageSiteTheme.Automatic) => CreateContext(parent, StorageSiteContextTheme.Empty);
+    public virtual IStorageSiteContext Open<TControl>(TControl parent, StorageSiteTheme theme = StorageSiteTheme.Automatic) =>
+      CreateContext(parent, StorageSiteContextTheme.Empty) ?? OpenOver(parent);
 
-    IStorageSiteContext<TControl> IStorageSite.Open<TControl>(TControl parent, StorageSiteTheme theme) => Open(parent, theme) as IStorageSiteContext<TControl>;
+    /// <summary>The dialogs over the first control type the site opens over that the parent is (a parent of a subclass of it).</summary>
+    IStorageSiteContext OpenOver(object parent) =>
+      GetContextTypes().Where(t => t.IsInstanceOfType(parent))
+        .Select(t => (IStorageSiteContext)GetType().GetMethod(nameof(CreateContext)).MakeGenericMethod(t).Invoke(this, new[] { parent, StorageSiteContextTheme.Empty }))
+        .FirstOrDefault(c => c is not null);
+
+    IStorageSiteContext<TControl> IStorageSite.Open<TControl>(TControl parent, StorageSiteTheme theme) => StorageSiteContextOver<TControl>.Of(parent, Open(parent, theme));
 
     IStorageSiteLibrary IStorageSite.Query(Uri uri, LanguageSpec languageSpec) => Query(uri, languageSpec);
 
@@ -56,10 +63,38 @@ namespace Rhino.Runtime.Code.Storage
     public static StorageSiteContextTheme Empty { get; } = new StorageSiteContextTheme();
   }
 
-  /// <summary>The dialogs of a site, shown over a parent control.</summary>
-  public interface IStorageSiteContext<TControl> : IStorageSiteContext
+  /// <summary>The dialogs of a site, shown over a parent control (a context over a control is one over any type the control is).</summary>
+  public interface IStorageSiteContext<out TControl> : IStorageSiteContext
   {
     TControl Parent { get; }
+  }
+
+  /// <summary>A site's dialogs, made over a wider control type than the parent they were opened over, handed back over that parent.</summary>
+  sealed class StorageSiteContextOver<TControl> : IStorageSiteContext<TControl>
+  {
+    readonly IStorageSiteContext m_context;
+
+    StorageSiteContextOver(TControl parent, IStorageSiteContext context)
+    {
+      Parent = parent;
+      m_context = context;
+    }
+
+    public static IStorageSiteContext<TControl> Of(TControl parent, IStorageSiteContext context) =>
+      context is null ? null : context as IStorageSiteContext<TControl> ?? new StorageSiteContextOver<TControl>(parent, context);
+
+    public TControl Parent { get; }
+    public IStorage Load(string prompt) => m_context.Load(prompt);
+    public IStorage Load(IStorageFilter filter, string prompt) => m_context.Load(filter, prompt);
+    public IStorage Load(IEnumerable<IStorageFilter> filters, string prompt) => m_context.Load(filters, prompt);
+    public IEnumerable<IStorage> LoadMany(string prompt) => m_context.LoadMany(prompt);
+    public IEnumerable<IStorage> LoadMany(IStorageFilter filter, string prompt) => m_context.LoadMany(filter, prompt);
+    public IEnumerable<IStorage> LoadMany(IEnumerable<IStorageFilter> filters, string prompt) => m_context.LoadMany(filters, prompt);
+    public IStorage Store(string prompt, string title) => m_context.Store(prompt, title);
+    public IStorage Store(IStorageFilter filter, string prompt, string title) => m_context.Store(filter, prompt, title);
+    public IStorage Store(IEnumerable<IStorageFilter> filters, string prompt, string title) => m_context.Store(filters, prompt, title);
+    public Uri GetPath(string prompt) => m_context.GetPath(prompt);
+    public void Dispose() => m_context.Dispose();
   }
 
   public abstract class StorageSiteContext<TControl> : IStorageSiteContext<TControl>

@@ -60,7 +60,7 @@ namespace Rhino.Runtime.Code.Storage.FileSites
     /// <summary>The site answers CanOpen&lt;TParent&gt; itself (the registry asks it).</summary>
     Type[] IStorageSite.GetContextTypes() => Type.EmptyTypes;
 
-    IStorageSiteContext<TControl> IStorageSite.Open<TControl>(TControl parent, StorageSiteTheme theme) => Open(parent, theme) as IStorageSiteContext<TControl>;
+    IStorageSiteContext<TControl> IStorageSite.Open<TControl>(TControl parent, StorageSiteTheme theme) => StorageSiteContextOver<TControl>.Of(parent, Open(parent, theme));
 
     public override string ToString() => Id.ToString();
 

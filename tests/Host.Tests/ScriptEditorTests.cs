@@ -1,0 +1,199 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Eto.Forms;
+using Rhino.Runtime.Code;
+using Rhino.Runtime.Code.Languages;
+using RhinoCodeEditor;
+using RhinoCodeEditor.Dialogs;
+using RhinoCodeEditor.Editor;
+using RhinoCodeEditor.Editor.Panels.Browsers;
+using Xunit;
+
+namespace Host.Tests
+{
+  // The start program, started once for all the tests (it loads its plug-ins once).
+  static class StartProgram
+  {
+    static StartProgram() => Program.Start();
+
+    public static void Once() { }
+  }
+
+  // The script editors of the start program (TestCustomScriptEditor's, a component's, one a host opens with its file
+  // site), their commands run as the menus run them; a file dialog reads its answer from the command line.
+  public class ScriptEditorTests : IDisposable
+  {
+    static ScriptEditorTests()
+    {
+      StartProgram.Once();
+    }
+
+    readonly string m_folder = Path.Combine(Path.GetTempPath(), "editor-" + Guid.NewGuid().ToString("N"));
+
+    public ScriptEditorTests() => Directory.CreateDirectory(m_folder);
+
+    public void Dispose() => Directory.Delete(m_folder, true);
+
+    // Runs the action with the lines typed on the command line.
+    static void Typing(string lines, Action action)
+    {
+      var stdin = Console.In;
+      Console.SetIn(new StringReader(lines));
+      try
+      {
+        action();
+      }
+      finally
+      {
+        Console.SetIn(stdin);
+      }
+    }
+
+    static void Execute(RCE rce, string id, string lines) =>
+      Typing(lines, () => Assert.True(rce.ActiveCommands.Execute(id).Wait(TimeSpan.FromSeconds(60))));
+
+    // Open Recent is enabled by the editor's state refresh once a code is opened (issue 22, item 6); Save of a new code
+    // also needs the code to have a storage (WithCodeWriteCommand), which a new code of the runtime stand-in has not.
+    const string StateRefresh = "needs the editor's state refresh in the start program";
+    const string NewCodeStorage = "needs the editor's state refresh and a storage for a new code in the runtime stand-in";
+
+    static RCE OpenTestEditor()
+    {
+      Typing(string.Empty, () => Program.RunCommand("TestCustomScriptEditor"));
+      return Application.Instance.Windows.OfType<RCE>().Last();
+    }
+
+    [Fact]
+    public void OpenOpensTheFileTyped()
+    {
+      var rce = OpenTestEditor();
+      var path = Path.Combine(m_folder, "notes.txt");
+      File.WriteAllText(path, "some notes\n");
+
+      Execute(rce, "editor.openCode", path + "\n");
+
+      Assert.Equal(new Uri(path), rce.ActiveState.ActiveCode.Code.Uri);
+      Assert.Equal("some notes\n", (string)rce.ActiveState.ActiveCode.Code.Text);
+    }
+
+    [Fact(Skip = NewCodeStorage)]
+    public void SaveStoresANewCodeInTheFileTypedThroughTheEditorsSite()
+    {
+      var editor = new CodeEditor(new CodeEditorOptions { StorageSite = RhinoCode.StorageSites.LocalSite<Form>() });
+      var code = RhinoCode.Languages.QueryLatest(LanguageSpec.CSharp).CreateCode();
+      code.Text.Set("// a new script\n");
+      editor.AddCode(code, true, false);
+      editor.Show();
+      var path = Path.Combine(m_folder, "New.cs");
+
+      Execute((RCE)typeof(CodeEditor).GetField("m_rce", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor), "editor.saveCode", path + "\n");
+
+      Assert.Equal("// a new script\n", File.ReadAllText(path));
+      Assert.Equal(new Uri(path), code.Uri);
+    }
+
+    [Fact]
+    public void ChangeExplorerDirectoryExploresTheFolderTyped()
+    {
+      var rce = OpenTestEditor();
+
+      Execute(rce, "editor.explorerChangeDir", m_folder + "\n");
+
+      Assert.Equal(new Uri(m_folder).LocalPath.TrimEnd('/'), rce.ActiveState.ExplorerDirectory.LocalPath.TrimEnd('/'));
+    }
+
+    [Fact]
+    public void ExportScriptWritesTheComponentsScriptToTheFileTyped()
+    {
+      var path = Path.Combine(m_folder, "Exported.cs");
+      Typing("C# Script\n\n\n", () => Program.RunCommand("NodeSolve"));
+
+      Typing("Export Script\n" + path + "\n", () => Program.RunCommand("NodeMenu"));
+
+      Assert.Contains("RunScript", File.ReadAllText(path));
+    }
+
+    // The picker lists the languages and templates; the one picked (clicked) makes a new code. (Headless, the picker
+    // does not close, so the command's task is not awaited.)
+    [Fact]
+    public void NewMakesACodeOfTheLanguagePicked()
+    {
+      var rce = OpenTestEditor();
+
+      rce.ActiveCommands.Execute("editor.newCode");
+      Pick("New C#");
+
+      Until(() => rce.ActiveState.ActiveCode is not null);
+      Assert.True(LanguageSpec.CSharp.Matches(rce.ActiveState.ActiveCode.Code.Language.Id));
+    }
+
+    [Fact(Skip = StateRefresh)]
+    public void OpenRecentReopensTheFilePicked()
+    {
+      var rce = OpenTestEditor();
+      var a = Path.Combine(m_folder, "a.txt");
+      var b = Path.Combine(m_folder, "b.txt");
+      File.WriteAllText(a, "a\n");
+      File.WriteAllText(b, "b\n");
+      Execute(rce, "editor.openCode", a + "\n");
+      Execute(rce, "editor.openCode", b + "\n");
+
+      rce.ActiveCommands.Execute("editor.openRecentCode");
+      Pick("a.txt @ " + new Uri(a));
+
+      Until(() => rce.ActiveState.ActiveCode.Code.Uri == new Uri(a));
+      Assert.Equal(new Uri(a), rce.ActiveState.ActiveCode.Code.Uri);
+    }
+
+    // Waits (up to 30 s) for what the editor does in the background: a picked command waiting for its language, a tray
+    // listing its library.
+    static void Until(Func<bool> done)
+    {
+      var until = DateTime.Now.AddSeconds(30);
+      while (!done() && DateTime.Now < until)
+        Thread.Sleep(20);
+    }
+
+    // Clicks the item of the open picker that has the title.
+    static void Pick(string title)
+    {
+      var item = Application.Instance.Windows.OfType<RhinoCodeEditor.Editor.Dialogs.Prompt>().Last()
+        .Children.OfType<CommandPromptItem>().First(i => i.Title == title);
+      ((Control.ICallback)((Eto.ICallbackSource)item).Callback).OnMouseUp(item, new MouseEventArgs(MouseButtons.Primary, Keys.None, default));
+    }
+
+    // The items given their own .py3 and .py2 addresses show with the rest.
+    [Fact]
+    public void TemplatesAndExamplesShowTheItemsOfTheirOwnAddresses()
+    {
+      var rce = OpenTestEditor();
+
+      Assert.Equal(new[] { "EMPTY.py", "README", "Template A", "Template B", "Template B" }, Titles(rce.Browser.Templates));
+      Assert.Equal(new[] { "Example A", "Example B", "Example C", "README" }, Titles(rce.Browser.Examples));
+    }
+
+    [Fact]
+    public void OpenProjectOpensTheProjectFileTyped()
+    {
+      var rce = OpenTestEditor();
+      File.WriteAllText(Path.Combine(m_folder, "hello.py"), "print('hi')");
+      var rhc = Path.Combine(m_folder, "Old.rhc");
+      File.WriteAllText(rhc, "<RhinoScriptCompilerProject><Plugin><PluginName>Old Tools</PluginName><SemanticVersion>1.2.3</SemanticVersion></Plugin>" +
+        "<Commands><Command><Path>hello.py</Path><Name>Say Hello</Name></Command></Commands></RhinoScriptCompilerProject>");
+
+      Execute(rce, "editor.projectOpen", rhc + "\n");
+
+      Assert.Equal("Old Tools", rce.ActiveState.ActiveProject.Project.Identity.Name);
+    }
+
+    static string[] Titles(BaseBrowserTreeTray tray)
+    {
+      var tree = (TreeGridView)typeof(BaseBrowserTreeTray).GetField("m_treeControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tray);
+      Until(() => tree.DataStore is not null);
+      return ((TreeGridItem)tree.DataStore).Children.Select(c => (c.GetType().GetProperty("Code")?.GetValue(c) as ICode)?.Title).OrderBy(t => t, StringComparer.Ordinal).ToArray();
+    }
+  }
+}
