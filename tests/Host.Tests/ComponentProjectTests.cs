@@ -18,7 +18,7 @@ namespace Host.Tests
   {
     static ComponentProjectTests()
     {
-      Program.Start();
+      StartProgram.Once();
     }
 
     // A definition of one C# Script component (inputs x and y, output a), as the node editor saves it.

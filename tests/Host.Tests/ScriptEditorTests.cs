@@ -17,7 +17,15 @@ namespace Host.Tests
   // The start program, started once for all the tests (it loads its plug-ins once).
   static class StartProgram
   {
-    static StartProgram() => Program.Start();
+    // The languages' start questions (IronPython's on a fresh home) are answered Yes, as a user answers them on the command line.
+    static StartProgram()
+    {
+      Program.Start();
+      var stdin = Console.In;
+      Console.SetIn(new StringReader("Yes\nYes\n"));
+      RhinoCode.Languages.WaitStatusComplete(LanguageSpec.Any, null);
+      Console.SetIn(stdin);
+    }
 
     public static void Once() { }
   }
