@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using Rhino;
 using Rhino.Commands;
 using Rhino.PlugIns;
@@ -45,7 +47,10 @@ namespace Host
       {
         RaiseApp("OnIdle");
         Console.Write("Command: ");
-        var line = Console.ReadLine();
+        // The host's UI loop runs while the command line waits for a line.
+        var read = Task.Run(() => Console.ReadLine());
+        RunUntil(read);
+        var line = read.Result;
         if (line == null)
         {
           Console.WriteLine();
@@ -63,6 +68,17 @@ namespace Host
         else if (line.Trim().Length > 0)
           RunCommand(line);
       }
+    }
+
+    /// <summary>
+    /// The host's UI loop until the task ends: what windows and the script editor posted to the UI thread (such as
+    /// the continuations of the editor's awaits) runs.
+    /// </summary>
+    public static void RunUntil(Task task)
+    {
+      while (!task.Wait(10))
+        if (SynchronizationContext.Current is System.Windows.Forms.WindowsFormsSynchronizationContext)
+          System.Windows.Forms.Application.DoEvents();
     }
 
     /// <summary>Sets up the headless Eto platform and loads every plug-in part.</summary>

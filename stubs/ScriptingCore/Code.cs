@@ -97,8 +97,19 @@ namespace Rhino.Runtime.Code
       foreach (var guard in RhinoCode.Platforms.GetCompileGuards(context.BuildKind))
         if (!context.CompileGuards.Any(g => g.Identifier == guard.Identifier))
           context.CompileGuards.Add(guard);
-      if (!IsCached(context))
+      if (IsCached(context))
+        return;
+      // the build's diagnostics are recorded on the code, the errors of a failed one too
+      try
+      {
         Compile(context);
+        DiagnosticsOfCode.Clear();
+      }
+      catch (CompileException ex)
+      {
+        DiagnosticsOfCode.Set(ex.Diagnosis);
+        throw;
+      }
     }
 
     public void Run(RunContext context) => RunWith(context, null);

@@ -64,13 +64,11 @@ namespace Rhino.Runtime.Code
       {
         Build(context);
         diagnosis = Diagnosis.Empty;
-        DiagnosticsOfCode.Clear();
         return true;
       }
       catch (CompileException ex)
       {
         diagnosis = ex.Diagnosis;
-        DiagnosticsOfCode.Set(diagnosis);
         return false;
       }
     }

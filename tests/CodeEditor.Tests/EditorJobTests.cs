@@ -63,6 +63,36 @@ namespace CodeEditor.Tests
       Assert.Equal(StorageStatus.Stored, code.StoredStatus);
     }
 
+    // Opening a code refreshes the editor's state by itself: the commands that need a code or a recent code turn on.
+    [Fact]
+    public void OpeningACodeEnablesTheCommandsItsStateAllows()
+    {
+      using var editor = EditorTests.Open();
+      editor.Show();
+      var rce = EditorTests.Window(editor);
+
+      CodeOpenTargetCodeCommand.Open(rce, new CodeOpenArgs(new StorageEntry(WriteFile("Script.cs", "int a = 1;\n")))).Wait(TimeSpan.FromSeconds(30));
+
+      Assert.True(rce.ActiveCommands.Find("editor.runCode").Enabled);
+      Assert.True(rce.ActiveCommands.Find("editor.openRecentCode").Enabled);
+    }
+
+    // A run whose build fails records the build's errors on the code; the diagnostics tray lists each with its line.
+    [Fact]
+    public void FailedBuildListsItsErrorsInTheDiagnosticsTray()
+    {
+      using var editor = EditorTests.Open();
+      editor.Show();
+      var rce = EditorTests.Window(editor);
+      CodeOpenTargetCodeCommand.Open(rce, new CodeOpenArgs(new StorageEntry(WriteFile("Broken.cs", "using System;\nint a = 1\nConsole.WriteLine(b);\n")))).Wait(TimeSpan.FromSeconds(30));
+
+      Assert.True(rce.ActiveCommands.Execute("editor.runCode").Wait(TimeSpan.FromSeconds(120)));
+
+      var errors = editor.ActiveCode.Diagnostics.Where(d => d.Severity == Rhino.Runtime.Code.Diagnostics.DiagnosticSeverity.Error).ToArray();
+      Assert.Equal(new[] { ("CS1002", 2), ("CS0103", 3) }, errors.Select(d => (d.Id, d.Reference.Position.LineNumber)).OrderBy(e => e.Item2));
+      Assert.Equal("Diagnostics (" + editor.ActiveCode.Diagnostics.Count() + ")", rce.Console.Diagnostics.Title);
+    }
+
     // The browser tray toggles on and off through its command.
     [Fact]
     public void ToggleBrowserTray()

@@ -159,7 +159,7 @@ namespace ScriptModel.Tests
     }
 
     [Fact]
-    public void EditorOpensForTheScriptAndItsRunCommandWritesIntoTheTerminal()
+    public void EditorOpensForTheScriptItsRunCommandWritesIntoTheTerminalAndItsCloseCommandHidesIt()
     {
       HeadlessPlatform.Initialize();
       ThemeRegistry.ActiveTheme ??= new Rhino3DTheme();
@@ -178,9 +178,7 @@ namespace ScriptModel.Tests
         var rce = (RCE)typeof(RhinoCodeEditor.CodeEditor).GetField("m_rce", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor);
         Assert.Same(obj.Context.Script.GetCode(), editor.ActiveCode);
 
-        // The editor refreshes its commands' states from its UI loop, which no headless test runs.
         var run = rce.ActiveCommands.Find("editor.runCode");
-        run.UpdateState(rce);
         Assert.True(run.HasBoundCommand);
         rce.ActiveCommands.Execute(run).Wait(TimeSpan.FromSeconds(60));
 
@@ -191,6 +189,12 @@ namespace ScriptModel.Tests
         Assert.Contains("y=43", terminal());
         // What went to the editor's terminal is not also kept as the object's output.
         Assert.DoesNotContain("y=43", obj.Output);
+
+        // The bound close command closes the editor (hidden, to be shown again); an edited script closes without the
+        // save prompt.
+        editor.ActiveCode.Text.Set((string)editor.ActiveCode.Text + "\n");
+        rce.ActiveCommands.Execute("editor.closeEditor").Wait(TimeSpan.FromSeconds(60));
+        Assert.False(obj.Context.HasVisibleEditor);
       }
       finally
       {

@@ -57,7 +57,10 @@ namespace RhinoCodeEditor.Editor
         {
           // does it require to be pressed again (push pin was clicked)
           if (!command.HandlesBoundCommand && command.HasBoundCommand)
+          {
             command.BoundCommand.UpdateOptions(rce);
+            command.Enabled = command.BoundCommand.Enabled;
+          }
           else
             command.UpdateOptions(rce);
         }
@@ -96,8 +99,12 @@ namespace RhinoCodeEditor.Editor
       foreach (var command in updatingCommands)
       {
         // does it require to be pressed again (push pin was clicked)
+        // the editor's command runs its bound one, so it takes the bound one's enabled state
         if (!command.HandlesBoundCommand && command.HasBoundCommand)
+        {
           command.BoundCommand.UpdateState(rce);
+          command.Enabled = command.BoundCommand.Enabled;
+        }
         else
           command.UpdateState(rce);
       }

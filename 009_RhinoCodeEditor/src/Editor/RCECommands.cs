@@ -94,6 +94,12 @@ namespace RhinoCodeEditor.Editor
       {
         boundCommand.Editor = _rce;
         command.BoundCommand = boundCommand;
+        // as on each state change, the command takes its bound command's state (see RCE.UpdateState)
+        if (!command.IsLocked && !command.HandlesBoundCommand)
+        {
+          boundCommand.UpdateState(_rce);
+          command.Enabled = boundCommand.Enabled;
+        }
         _change.CommandsChanged = true;
         Trigger();
       }

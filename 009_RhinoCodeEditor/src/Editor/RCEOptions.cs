@@ -70,7 +70,6 @@ namespace RhinoCodeEditor.Editor
     {
       set();
       _change.LayoutOptionsChanged = true;
-      Trigger();
       TriggerWorkspace();
     }
 
@@ -78,7 +77,6 @@ namespace RhinoCodeEditor.Editor
     {
       set();
       _change.EditorOptionsChanged = true;
-      Trigger();
       TriggerWorkspace();
     }
 

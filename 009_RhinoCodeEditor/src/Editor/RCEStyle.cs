@@ -37,7 +37,6 @@ namespace RhinoCodeEditor.Editor
       {
         m_workspace.Style.Window = value;
         _change.SetScope(StyleScope.Window);
-        Trigger();
         TriggerWorkspace();
       }
     }

@@ -21,7 +21,11 @@ abstract class WorkspaceProperty<TScope, TChange> : BaseProperty<TScope, TChange
   }
 
   /// <summary>
-  /// Stores the workspace when this editor holds it open.
+  /// Raises the change, then stores the workspace when this editor holds it open.
   /// </summary>
-  protected void TriggerWorkspace() => RCE.RefreshWorkspace(m_workspace.Id);
+  protected void TriggerWorkspace()
+  {
+    Trigger();
+    RCE.RefreshWorkspace(m_workspace.Id);
+  }
 }
