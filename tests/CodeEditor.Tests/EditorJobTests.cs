@@ -93,6 +93,25 @@ namespace CodeEditor.Tests
       Assert.Equal("Diagnostics (" + editor.ActiveCode.Diagnostics.Count() + ")", rce.Console.Diagnostics.Title);
     }
 
+    // The help tray's match-case toggle makes its search match the term's case; toggled again, case is ignored.
+    [Fact]
+    public void HelpMatchCaseToggleSetsTheHelpSearchFilter()
+    {
+      using var editor = EditorTests.Open();
+      editor.Show();
+      var rce = EditorTests.Window(editor);
+      bool passes(string name) =>
+        rce.ActiveState.ActiveHelpSearchCriteria.TryWithSearch("Point", out var criteria) && criteria.ToEditorLibraryFilter().Criteria.Passes(name);
+
+      rce.ActiveCommands.Execute("editor.toggleHelpMatchCase").Wait(TimeSpan.FromSeconds(30));
+      Assert.True(rce.ActiveCommands.Find("editor.toggleHelpMatchCase").Highlighted);
+      Assert.True(passes("Point3d"));
+      Assert.False(passes("point3d"));
+
+      rce.ActiveCommands.Execute("editor.toggleHelpMatchCase").Wait(TimeSpan.FromSeconds(30));
+      Assert.True(passes("point3d"));
+    }
+
     // The browser tray toggles on and off through its command.
     [Fact]
     public void ToggleBrowserTray()

@@ -44,7 +44,8 @@ sealed class ExplorerTrayCriteria : IEquatable<ExplorerTrayCriteria>
 }
 
 /// <summary>
-/// The search term of the help tray; it filters the help library's names.
+/// The search term of the help tray with its options (the help tray's match toggles); it filters
+/// the help library's names.
 /// </summary>
 sealed class HelpTrayCriteria : IEquatable<HelpTrayCriteria>
 {
@@ -52,27 +53,38 @@ sealed class HelpTrayCriteria : IEquatable<HelpTrayCriteria>
 
   public string SearchTerm { get; }
 
+  /// <summary>
+  /// Names match the term's case.
+  /// </summary>
+  public bool MatchCase { get; init; }
+
+  /// <summary>
+  /// The search lists a type's methods and properties (the library's entries, one kind in the
+  /// runtime's library): while either is on, entries are listed.
+  /// </summary>
+  public bool MatchMethod { get; init; } = true;
+
+  public bool MatchProperty { get; init; } = true;
+
   public HelpTrayCriteria(string searchTerm) => SearchTerm = searchTerm?.Trim() ?? string.Empty;
 
   public bool TryWithSearch(string searchTerm, out HelpTrayCriteria criteria)
   {
-    criteria = new(searchTerm);
+    criteria = new(searchTerm) { MatchCase = MatchCase, MatchMethod = MatchMethod, MatchProperty = MatchProperty };
     return true;
   }
 
-  public bool TryWithNoSearch(out HelpTrayCriteria criteria)
-  {
-    criteria = None;
-    return true;
-  }
+  public bool TryWithNoSearch(out HelpTrayCriteria criteria) => TryWithSearch(string.Empty, out criteria);
 
   public EditorLibraryFilter ToEditorLibraryFilter() =>
     SearchTerm.Length == 0 ?
       EditorLibraryFilter.Any :
-      new EditorLibraryFilter(new EditorLibraryCriteria(SearchTerm), EditorLibraryKind.Any);
+      new EditorLibraryFilter(new EditorLibraryCriteria(SearchTerm, MatchCase),
+        MatchMethod || MatchProperty ? EditorLibraryKind.Any : EditorLibraryKind.Root | EditorLibraryKind.Type);
 
   public bool Equals(HelpTrayCriteria? other) =>
-    other is not null && string.Equals(SearchTerm, other.SearchTerm, StringComparison.OrdinalIgnoreCase);
+    other is not null && MatchCase == other.MatchCase && MatchMethod == other.MatchMethod && MatchProperty == other.MatchProperty
+    && string.Equals(SearchTerm, other.SearchTerm, MatchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
 
   public override bool Equals(object? obj) => Equals(obj as HelpTrayCriteria);
 

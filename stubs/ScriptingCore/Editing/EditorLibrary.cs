@@ -22,18 +22,21 @@ namespace Rhino.Runtime.Code.Editing
     Static = 1,
   }
 
-  /// <summary>The text an entry's name must contain (ignoring case); empty passes every name.</summary>
+  /// <summary>The text an entry's name must contain (ignoring case unless matching it); empty passes every name.</summary>
   public sealed class EditorLibraryCriteria : IEquatable<EditorLibraryCriteria>
   {
     public static EditorLibraryCriteria Any { get; } = new EditorLibraryCriteria(string.Empty);
 
     public string Text { get; }
+    public bool MatchCase { get; }
 
-    public EditorLibraryCriteria(string text) { Text = text ?? string.Empty; }
+    public EditorLibraryCriteria(string text, bool matchCase = false) { Text = text ?? string.Empty; MatchCase = matchCase; }
 
-    public bool Passes(string name) => Text.Length == 0 || (name ?? string.Empty).IndexOf(Text, StringComparison.OrdinalIgnoreCase) >= 0;
+    StringComparison Comparison => MatchCase ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
 
-    public bool Equals(EditorLibraryCriteria other) => other is not null && string.Equals(Text, other.Text, StringComparison.OrdinalIgnoreCase);
+    public bool Passes(string name) => Text.Length == 0 || (name ?? string.Empty).IndexOf(Text, Comparison) >= 0;
+
+    public bool Equals(EditorLibraryCriteria other) => other is not null && MatchCase == other.MatchCase && string.Equals(Text, other.Text, Comparison);
 
     public override bool Equals(object obj) => Equals(obj as EditorLibraryCriteria);
 

@@ -1,7 +1,6 @@
 using Rhino.Runtime.Code.Languages;
 using RhinoCodeEditor.Attributes;
-using RhinoCodeEditor.Editor.Browser;
-using RhinoCodeEditor.Editor.Languages;
+using RhinoCodeEditor.Editor.Panels.Browsers;
 
 namespace RhinoCodeEditor.Editor.Commands
 {

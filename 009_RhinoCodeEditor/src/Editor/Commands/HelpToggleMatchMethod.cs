@@ -1,5 +1,5 @@
 using RhinoCodeEditor.Attributes;
-using RhinoCodeEditor.Editor.Browser;
+using RhinoCodeEditor.Editor.Panels.Browsers;
 
 namespace RhinoCodeEditor.Editor.Commands
 {

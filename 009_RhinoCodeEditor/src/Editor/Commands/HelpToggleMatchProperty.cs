@@ -1,6 +1,6 @@
 using Eto.Forms;
 using RhinoCodeEditor.Attributes;
-using RhinoCodeEditor.Editor.Browser;
+using RhinoCodeEditor.Editor.Panels.Browsers;
 
 namespace RhinoCodeEditor.Editor.Commands
 {

@@ -32,7 +32,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
 
     private readonly static string s_openInBrowserMenuText = Localization.LocalizeString("Open Help In Browser", 620);
 
-    private HelpTrayCriteria _criteriaOptions;
+    private HelpTrayCriteria _criteriaOptions = HelpTrayCriteria.None;
 
     private bool _refreshing;
     private bool _hasLegacyLibs;
@@ -42,6 +42,34 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
     public void ShowError() => _searchBox.ShowError(true);
 
     public bool HasLegacyLibraries => _hasLegacyLibs;
+
+    /// <summary>
+    /// The search options the match toggles set: each change is published as the help search
+    /// criteria, as a change of the search term is, and the search runs again.
+    /// </summary>
+    public bool MatchCase
+    {
+      get => _criteriaOptions.MatchCase;
+      set => PublishCriteriaOptions(new HelpTrayCriteria(string.Empty) { MatchCase = value, MatchMethod = MatchMethod, MatchProperty = MatchProperty });
+    }
+
+    public bool MatchMethod
+    {
+      get => _criteriaOptions.MatchMethod;
+      set => PublishCriteriaOptions(new HelpTrayCriteria(string.Empty) { MatchCase = MatchCase, MatchMethod = value, MatchProperty = MatchProperty });
+    }
+
+    public bool MatchProperty
+    {
+      get => _criteriaOptions.MatchProperty;
+      set => PublishCriteriaOptions(new HelpTrayCriteria(string.Empty) { MatchCase = MatchCase, MatchMethod = MatchMethod, MatchProperty = value });
+    }
+
+    private void PublishCriteriaOptions(HelpTrayCriteria options)
+    {
+      _criteriaOptions = options;
+      OnSearchTermChanged(this, EventArgs.Empty);
+    }
 
     public Task ToggleLegacyLibraries()
     {
