@@ -57,10 +57,7 @@ namespace RhinoCodeEditor.Editor
         {
           // does it require to be pressed again (push pin was clicked)
           if (!command.HandlesBoundCommand && command.HasBoundCommand)
-          {
             command.BoundCommand.UpdateOptions(rce);
-            command.Enabled = command.BoundCommand.Enabled;
-          }
           else
             command.UpdateOptions(rce);
         }
