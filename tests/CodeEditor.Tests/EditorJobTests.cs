@@ -118,6 +118,27 @@ namespace CodeEditor.Tests
       Assert.Equal("Diagnostics (" + editor.ActiveCode.Diagnostics.Count() + ")", rce.Console.Diagnostics.Title);
     }
 
+    // A replace in a code is recorded in that code's history: the code's undo turns on and puts the text back.
+    [Fact]
+    public void ReplaceAllIsUndoneThroughTheCodesUndo()
+    {
+      using var editor = EditorTests.Open();
+      editor.Show();
+      var rce = EditorTests.Window(editor);
+      CodeOpenTargetCodeCommand.Open(rce, new CodeOpenArgs(new StorageEntry(WriteFile("Script.cs", "int a = 1;\n")))).Wait(TimeSpan.FromSeconds(30));
+      // The terms as the search tray hands them on when they are typed into its boxes.
+      Assert.True(rce.ActiveState.ActiveSearchCriteria.TryWithSearch("1", "2", out var criteria));
+      rce.ActiveState.SetSearchCriteria(criteria);
+
+      Assert.True(rce.ActiveCommands.Execute("editor.replaceAll").Wait(TimeSpan.FromSeconds(30)));
+      Assert.Equal("int a = 2;\n", (string)editor.ActiveCode.Text);
+      Assert.True(rce.ActiveCommands.Find("editor.undoLastCodeAction").Enabled);
+
+      Assert.True(rce.ActiveCommands.Execute("editor.undoLastCodeAction").Wait(TimeSpan.FromSeconds(30)));
+      Assert.Equal("int a = 1;\n", (string)editor.ActiveCode.Text);
+      Assert.False(rce.ActiveCommands.Find("editor.undoLastCodeAction").Enabled);
+    }
+
     // The help tray's match-case toggle makes its search match the term's case; toggled again, case is ignored.
     [Fact]
     public void HelpMatchCaseToggleSetsTheHelpSearchFilter()

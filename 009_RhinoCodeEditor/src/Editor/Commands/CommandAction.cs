@@ -43,7 +43,7 @@ abstract class CommandAction : ICommandAction
 /// <summary>
 /// An undoable action on one open code, found again by the code's id.
 /// </summary>
-abstract class CodeCommandAction : CommandAction
+abstract class CodeCommandAction : CommandAction, ICodeCommandAction
 {
   public Guid CodeId { get; }
 
