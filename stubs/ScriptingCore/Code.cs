@@ -146,6 +146,8 @@ namespace Rhino.Runtime.Code
     void BeginRun(RunContext context, IExecTracer tracer)
     {
       m_lastExitCode = null;
+      if (context.AutoApplyParams)
+        ApplyParams(context);
       try
       {
         Build(context);
@@ -164,6 +166,20 @@ namespace Rhino.Runtime.Code
           if (platform.ActiveDocument is { } document && document.TryBeginContext(context.Identity ?? new ContextIdentity(context.Name), out var state))
             m_documentStates.Add(state);
       OnRunBegin(context);
+    }
+
+    /// <summary>Declares each named value of the context the code has no param for as a param typed by its value, so the run sets the inputs and reads the outputs back.</summary>
+    void ApplyParams(RunContext context)
+    {
+      var added = false;
+      foreach (var (set, values) in new[] { (Inputs, context.Inputs), (Outputs, context.Outputs) })
+        foreach (var name in values.Names.Where(n => !set.Any(p => p.Name == n)).ToArray())
+        {
+          set.Add(new Param(name, values.Get(name)?.GetType() ?? typeof(object)));
+          added = true;
+        }
+      if (added)
+        ExpireCache();
     }
 
     readonly List<Platform.PlatformDocumentState> m_documentStates = new List<Platform.PlatformDocumentState>();

@@ -78,6 +78,52 @@ namespace Platform.Tests
       Assert.Equal(Rhino.Commands.Result.Success, run.Outputs["commandResult"]);
     }
 
+    // A command of a built plug-in sees the variables the project server gives it and answers its result through them.
+    [Theory]
+    [InlineData("Doc.cs", "__rhino_command_result__ = __rhino_doc__ == Rhino.RhinoDoc.ActiveDoc && __is_interactive__ ? Rhino.Commands.Result.Cancel : Rhino.Commands.Result.Failure;\n")]
+    [InlineData("Doc.py", "import Rhino\n__rhino_command_result__ = Rhino.Commands.Result.Cancel if __rhino_doc__ == Rhino.RhinoDoc.ActiveDoc and __is_interactive__ else Rhino.Commands.Result.Failure\n")]
+    public void AProjectCommandReadsTheDocumentAndSetsItsResult(string name, string text)
+    {
+      var folder = Path.Combine(Path.GetTempPath(), "plat-" + Guid.NewGuid());
+      Directory.CreateDirectory(folder);
+      File.WriteAllText(Path.Combine(folder, name), text);
+      var project = new Rhino3DProject(Guid.NewGuid(), new Rhino3DProjectSettings(Rhino3DProject.CreateBuildTarget(8), null));
+      var command = project.Add(new Rhino3DCommand(Rhino3DCommandKind.Normal, new Uri(Path.Combine(folder, name))));
+
+      var load = new InvokeContext();
+      load.Inputs["projectAssembly"] = GetType().Assembly;
+      load.Inputs["projectId"] = project.Id;
+      load.Inputs["projectData"] = Rhino3DProject.EncryptProject(project.CreateRhinoProject());
+      Assert.True(Rhino3DProjectServer.Instance.TryInvoke("plugins/v1/deserialize", load));
+      var run = new InvokeContext();
+      run.Inputs["command"] = Rhino3DProjectServer.MockCommand;
+      run.Inputs["project"] = load.Outputs["project"];
+      run.Inputs["projectId"] = command.Id;
+      run.Inputs["doc"] = RhinoDoc.ActiveDoc;
+      run.Inputs["runMode"] = RunMode.Interactive;
+      Assert.True(Rhino3DProjectServer.Instance.TryInvoke("plugins/v1/run", run));
+
+      Assert.Equal(Rhino.Commands.Result.Cancel, run.Outputs["commandResult"]);
+    }
+
+    // The text of a "command" job is the host's command-line input: its line answers the prompt that reads next.
+    [Fact]
+    public void APipeCommandJobAnswersTheCommandLine()
+    {
+      using (var client = new NamedPipeClientStream(".", $"rhinocode_remotepipe_{Process.GetCurrentProcess().Id}", PipeDirection.InOut))
+      {
+        client.Connect(10000);
+        var writer = new StreamWriter(client) { AutoFlush = true };
+        writer.WriteLine("{\"job\":{\"endpoint\":\"command\",\"payload\":\"Proceed\"}}");
+        Assert.Equal("{\"ok\":true,\"output\":\"\"}", new StreamReader(client).ReadLine());
+      }
+      var prompt = new Rhino.Input.Custom.GetOption();
+      prompt.AddOption("Proceed");
+
+      Assert.Equal(Rhino.Input.GetResult.Option, prompt.Get());
+      Assert.Equal("Proceed", prompt.Option().EnglishName);
+    }
+
     // The platform's guards start at major version 8 and name the running version.
     [Fact]
     public void ACSharpScriptSeesTheHostVersionGuard()

@@ -229,6 +229,9 @@ namespace Rhino.Runtime.Code.Execution
 
     public bool Contains(string name) => m_values.ContainsKey(name);
 
+    /// <summary>The names of the values set.</summary>
+    public IEnumerable<string> Names => m_values.Keys;
+
     public object Get(string name) => m_values.TryGetValue(name, out var value) ? value : null;
 
     /// <summary>The value of the name; the default of T when none is set.</summary>
