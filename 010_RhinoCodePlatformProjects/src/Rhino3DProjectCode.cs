@@ -172,6 +172,9 @@ public class Rhino3DProjectCode : ProjectCode
     // exists, so the file's actual format wins.
     ReadText(reader);
 
+    // As InitCode does; a code whose language is not registered is read as not executable.
+    CanExecute = RhinoCode.Languages.QueryLatest(LanguageSpec) is { } language && language.Capabilities.CanExecute;
+
     if (reader.TryReadBoolean("binary", out bool binary))
       IsBinarySource = binary;
 

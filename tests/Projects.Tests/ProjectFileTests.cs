@@ -65,6 +65,23 @@ namespace Projects.Tests
       Assert.Single(loaded.GetVisibleCommands());
     }
 
+    // The languages registered with no capabilities of their own run their codes, so the commands read from the file go into the plug-in's project.
+    [Fact]
+    public void TheCommandsOfAProjectFileAreBuiltIntoThePluginProject()
+    {
+      var folder = Languages.Folder();
+      var project = new Rhino3DProject(Guid.NewGuid(), new Rhino3DProjectSettings(Rhino3DProject.CreateBuildTarget(8), null));
+      project.Add(new Rhino3DCommand(Rhino3DCommandKind.Normal, Languages.Script(folder, "MakeBox.cs", "// box")));
+      project.Add(new Rhino3DCommand(Rhino3DCommandKind.Normal, Languages.Script(folder, "count.py", "print(1)")));
+      var file = Path.Combine(folder, "Tools.rhproj");
+      project.Store(new FileStorage(file));
+
+      var loaded = new Rhino3DProject();
+      loaded.Load(new FileStorage(file));
+
+      Assert.Equal(new[] { "MakeBox", "count" }, loaded.CreateRhinoProject().GetCodes().Select(c => c.Title).OrderBy(t => t, StringComparer.Ordinal));
+    }
+
     [Fact]
     public void ALegacyProjectIsImportedAndCanNotBeWrittenBack()
     {

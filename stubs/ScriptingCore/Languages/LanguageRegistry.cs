@@ -14,8 +14,11 @@ namespace Rhino.Runtime.Code.Languages
     /// <summary>Raised when a language awaited while loading is loaded; languages here load as they register.</summary>
     public event System.Action<ILanguage> AwaitingLoaded;
 
+    /// <summary>Registers the language; one registered without capabilities (none of its own, none given) can run its code.</summary>
     public void Register(ILanguage language)
     {
+      if (language is Language { RegisteredCapabilities: null } bare)
+        bare.RegisteredCapabilities = LanguageCapabilities.ExecutableText;
       lock (m_languages)
         m_languages.Add(language);
       Registered?.Invoke(language);
