@@ -54,6 +54,22 @@ namespace Projects.Tests
       Assert.NotEmpty(Directory.GetFiles(Path.Combine(output, "src"), "*.sln", SearchOption.AllDirectories));
     }
 
+    // A project made in the editor has no url: it builds, and its package names none.
+    [Fact]
+    public void AProjectWithoutAUrlIsBuiltAndPackaged()
+    {
+      var folder = Languages.Folder();
+      var project = Project(folder);
+      project.Identity.Url = null;
+
+      project.Build(project.Host, project.Settings.BuildTarget, new Progress());
+
+      var yak = Assert.Single(Directory.GetFiles(Path.Combine(folder, "build", "rh8"), "*.yak"));
+      using (var package = ZipFile.OpenRead(yak))
+      using (var manifest = new StreamReader(package.GetEntry("manifest.yml").Open()))
+        Assert.DoesNotContain("url:", manifest.ReadToEnd());
+    }
+
     [Fact]
     public void AProjectSavedWithoutAHostIsNotBuilt()
     {

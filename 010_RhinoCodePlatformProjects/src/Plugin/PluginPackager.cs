@@ -108,7 +108,7 @@ namespace RhinoCodePlatform.Projects.Plugin
                 },
                 Description = buildInfo.Project.Identity.Description,
                 License = buildInfo.Project.Identity.License,
-                Url = buildInfo.Project.Identity.Url.ToString(),
+                Url = buildInfo.Project.Identity.Url?.ToString(),
                 Keywords = new List<string>
                 {
                     $"guid:{buildInfo.Project.Id}"
