@@ -39,8 +39,9 @@ namespace RhinoCodeEditor
         {
             Id = options.Id;
             Title = options.Title ?? string.Empty;
+            // Unset, the editor's host is the running host, known by the name projects give it.
             EditorHost = options.EditorHost ?? new CodeEditorOptions.Host(
-                System.Diagnostics.Process.GetCurrentProcess().ProcessName, string.Empty, new Version());
+                "Rhino3D", "Rhino3D", Rhino.RhinoApp.Version);
             LanguageSpec = options.LanguageSpec ?? LanguageSpec.Any;
             StorageSite = options.StorageSite;
             DebugControlsPlatform = options.DebugControlsPlatform;
