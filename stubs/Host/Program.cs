@@ -45,7 +45,8 @@ namespace Host
       {
         RaiseApp("OnIdle");
         Console.Write("Command: ");
-        var line = Console.ReadLine();
+        // The command line reads a script's lines (RhinoApp.RunScript) before standard input.
+        var line = NextLine(out var scripted);
         if (line == null)
         {
           Console.WriteLine();
@@ -55,7 +56,7 @@ namespace Host
             RhinoSplash.SplashController.WaitForClose(30000);
           return;
         }
-        if (Console.IsInputRedirected)
+        if (scripted || Console.IsInputRedirected)
           Console.WriteLine(line);
         // An ESC character for a line is the escape key, pressed with no command running.
         if (line == "\u001b")
@@ -103,10 +104,7 @@ namespace Host
     /// <summary>Prompts for a file name on the next line: Cancel when none is typed, Failure when the file is not there.</summary>
     internal static Result ReadFileName(string prompt, out string path)
     {
-      Console.Write(prompt + ": ");
-      path = Console.ReadLine()?.Trim();
-      if (Console.IsInputRedirected)
-        Console.WriteLine(path);
+      path = (string)s_readLine.Invoke(null, new object[] { prompt });
       if (string.IsNullOrEmpty(path))
         return Result.Cancel;
       if (!File.Exists(path))
@@ -147,6 +145,18 @@ namespace Host
       {
         RaiseApp("OnCommandEnd");
       }
+    }
+
+    static readonly Type s_commandLine = typeof(RhinoApp).Assembly.GetType("Rhino.Input.CommandLineInput");
+    static readonly MethodInfo s_readLine = s_commandLine.GetMethod("ReadLine", BindingFlags.Static | BindingFlags.NonPublic);
+
+    /// <summary>The next line of the host SDK's command line (scripted when RunScript gave it).</summary>
+    static string NextLine(out bool scripted)
+    {
+      var args = new object[] { false };
+      var line = (string)s_commandLine.GetMethod("NextLine", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args);
+      scripted = (bool)args[0];
+      return line;
     }
 
     /// <summary>Tells the host SDK of an application event (the escape key, start, idle, closing, a command's begin and end).</summary>

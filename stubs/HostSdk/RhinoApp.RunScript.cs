@@ -3,7 +3,7 @@ namespace Rhino
 {
   public static partial class RhinoApp
   {
-    /// <summary>Queues the script for the command line; its lines answer the next prompts.</summary>
+    /// <summary>Queues the script as command-line input: its lines answer the prompts waiting, else run as commands on the host's command line.</summary>
     public static bool RunScript(string script, bool echo)
     {
       Input.CommandLineInput.Queue(script ?? string.Empty);
