@@ -106,22 +106,47 @@ namespace Platform.Tests
       Assert.Equal(Rhino.Commands.Result.Cancel, run.Outputs["commandResult"]);
     }
 
-    // The text of a "command" job is the host's command-line input: its line answers the prompt that reads next.
-    [Fact]
-    public void APipeCommandJobAnswersTheCommandLine()
+    /// <summary> Standard input as a keyboard: a read waits for a typed line. </summary>
+    sealed class Keyboard : TextReader
     {
-      using (var client = new NamedPipeClientStream(".", $"rhinocode_remotepipe_{Process.GetCurrentProcess().Id}", PipeDirection.InOut))
-      {
-        client.Connect(10000);
-        var writer = new StreamWriter(client) { AutoFlush = true };
-        writer.WriteLine("{\"job\":{\"endpoint\":\"command\",\"payload\":\"Proceed\"}}");
-        Assert.Equal("{\"ok\":true,\"output\":\"\"}", new StreamReader(client).ReadLine());
-      }
-      var prompt = new Rhino.Input.Custom.GetOption();
-      prompt.AddOption("Proceed");
+      readonly System.Collections.Concurrent.BlockingCollection<string> m_lines = new System.Collections.Concurrent.BlockingCollection<string>();
 
-      Assert.Equal(Rhino.Input.GetResult.Option, prompt.Get());
-      Assert.Equal("Proceed", prompt.Option().EnglishName);
+      public void Type(string line) => m_lines.Add(line);
+
+      public override string ReadLine() => m_lines.Take();
+    }
+
+    // The text of a "command" job is the host's command-line input: its line answers the prompt waiting for standard input, as the debugger's Proceed does.
+    [Fact]
+    public void APipeCommandJobAnswersTheWaitingPrompt()
+    {
+      var stdin = Console.In;
+      var keyboard = new Keyboard();
+      Console.SetIn(keyboard);
+      try
+      {
+        var prompt = new Rhino.Input.Custom.GetOption();
+        prompt.AddOption("Proceed");
+        var answer = System.Threading.Tasks.Task.Run(() => prompt.Get());
+        using (var client = new NamedPipeClientStream(".", $"rhinocode_remotepipe_{Process.GetCurrentProcess().Id}", PipeDirection.InOut))
+        {
+          client.Connect(10000);
+          new StreamWriter(client) { AutoFlush = true }.WriteLine("{\"job\":{\"endpoint\":\"command\",\"payload\":\"Proceed\"}}");
+          Assert.Equal("{\"ok\":true,\"output\":\"\"}", new StreamReader(client).ReadLine());
+        }
+
+        Assert.True(answer.Wait(30000));
+        Assert.Equal((Rhino.Input.GetResult.Option, "Proceed"), (answer.Result, prompt.Option().EnglishName));
+      }
+      finally
+      {
+        // the read of standard input still waiting takes a typed line: an Enter, which the next prompt reads
+        keyboard.Type("");
+        var enter = new Rhino.Input.Custom.GetOption();
+        enter.AcceptNothing(true);
+        enter.Get();
+        Console.SetIn(stdin);
+      }
     }
 
     // The platform's guards start at major version 8 and name the running version.
