@@ -47,8 +47,10 @@ namespace Host
       {
         RaiseApp("OnIdle");
         Console.Write("Command: ");
-        // The host's UI loop runs while the command line waits for a line.
-        var read = Task.Run(() => Console.ReadLine());
+        // The host's UI loop runs while the command line waits for a line; the command line reads a script's lines
+        // (RhinoApp.RunScript) before standard input.
+        bool scripted = false;
+        var read = Task.Run(() => NextLine(out scripted));
         RunUntil(read);
         var line = read.Result;
         if (line == null)
@@ -60,7 +62,7 @@ namespace Host
             RhinoSplash.SplashController.WaitForClose(30000);
           return;
         }
-        if (Console.IsInputRedirected)
+        if (scripted || Console.IsInputRedirected)
           Console.WriteLine(line);
         // An ESC character for a line is the escape key, pressed with no command running.
         if (line == "\u001b")
@@ -125,10 +127,7 @@ namespace Host
     /// <summary>Prompts for a file name on the next line: Cancel when none is typed, Failure when the file is not there.</summary>
     internal static Result ReadFileName(string prompt, out string path)
     {
-      Console.Write(prompt + ": ");
-      path = Console.ReadLine()?.Trim();
-      if (Console.IsInputRedirected)
-        Console.WriteLine(path);
+      path = (string)s_readLine.Invoke(null, new object[] { prompt });
       if (string.IsNullOrEmpty(path))
         return Result.Cancel;
       if (!File.Exists(path))
@@ -169,6 +168,18 @@ namespace Host
       {
         RaiseApp("OnCommandEnd");
       }
+    }
+
+    static readonly Type s_commandLine = typeof(RhinoApp).Assembly.GetType("Rhino.Input.CommandLineInput");
+    static readonly MethodInfo s_readLine = s_commandLine.GetMethod("ReadLine", BindingFlags.Static | BindingFlags.NonPublic);
+
+    /// <summary>The next line of the host SDK's command line (scripted when RunScript gave it).</summary>
+    static string NextLine(out bool scripted)
+    {
+      var args = new object[] { false };
+      var line = (string)s_commandLine.GetMethod("NextLine", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args);
+      scripted = (bool)args[0];
+      return line;
     }
 
     /// <summary>Tells the host SDK of an application event (the escape key, start, idle, closing, a command's begin and end).</summary>

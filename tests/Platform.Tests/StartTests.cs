@@ -85,6 +85,77 @@ namespace Platform.Tests
       Assert.Equal(Rhino.Commands.Result.Success, run.Outputs["commandResult"]);
     }
 
+    // A command of a built plug-in sees the variables the project server gives it and answers its result through them.
+    [Theory]
+    [InlineData("Doc.cs", "__rhino_command_result__ = __rhino_doc__ == Rhino.RhinoDoc.ActiveDoc && __is_interactive__ ? Rhino.Commands.Result.Cancel : Rhino.Commands.Result.Failure;\n")]
+    [InlineData("Doc.py", "import Rhino\n__rhino_command_result__ = Rhino.Commands.Result.Cancel if __rhino_doc__ == Rhino.RhinoDoc.ActiveDoc and __is_interactive__ else Rhino.Commands.Result.Failure\n")]
+    public void AProjectCommandReadsTheDocumentAndSetsItsResult(string name, string text)
+    {
+      var folder = Path.Combine(Path.GetTempPath(), "plat-" + Guid.NewGuid());
+      Directory.CreateDirectory(folder);
+      File.WriteAllText(Path.Combine(folder, name), text);
+      var project = new Rhino3DProject(Guid.NewGuid(), new Rhino3DProjectSettings(Rhino3DProject.CreateBuildTarget(8), null));
+      var command = project.Add(new Rhino3DCommand(Rhino3DCommandKind.Normal, new Uri(Path.Combine(folder, name))));
+
+      var load = new InvokeContext();
+      load.Inputs["projectAssembly"] = GetType().Assembly;
+      load.Inputs["projectId"] = project.Id;
+      load.Inputs["projectData"] = Rhino3DProject.EncryptProject(project.CreateRhinoProject());
+      Assert.True(Rhino3DProjectServer.Instance.TryInvoke("plugins/v1/deserialize", load));
+      var run = new InvokeContext();
+      run.Inputs["command"] = Rhino3DProjectServer.MockCommand;
+      run.Inputs["project"] = load.Outputs["project"];
+      run.Inputs["projectId"] = command.Id;
+      run.Inputs["doc"] = RhinoDoc.ActiveDoc;
+      run.Inputs["runMode"] = RunMode.Interactive;
+      Assert.True(Rhino3DProjectServer.Instance.TryInvoke("plugins/v1/run", run));
+
+      Assert.Equal(Rhino.Commands.Result.Cancel, run.Outputs["commandResult"]);
+    }
+
+    /// <summary> Standard input as a keyboard: a read waits for a typed line. </summary>
+    sealed class Keyboard : TextReader
+    {
+      readonly System.Collections.Concurrent.BlockingCollection<string> m_lines = new System.Collections.Concurrent.BlockingCollection<string>();
+
+      public void Type(string line) => m_lines.Add(line);
+
+      public override string ReadLine() => m_lines.Take();
+    }
+
+    // The text of a "command" job is the host's command-line input: its line answers the prompt waiting for standard input, as the debugger's Proceed does.
+    [Fact]
+    public void APipeCommandJobAnswersTheWaitingPrompt()
+    {
+      var stdin = Console.In;
+      var keyboard = new Keyboard();
+      Console.SetIn(keyboard);
+      try
+      {
+        var prompt = new Rhino.Input.Custom.GetOption();
+        prompt.AddOption("Proceed");
+        var answer = System.Threading.Tasks.Task.Run(() => prompt.Get());
+        using (var client = new NamedPipeClientStream(".", $"rhinocode_remotepipe_{Process.GetCurrentProcess().Id}", PipeDirection.InOut))
+        {
+          client.Connect(10000);
+          new StreamWriter(client) { AutoFlush = true }.WriteLine("{\"job\":{\"endpoint\":\"command\",\"payload\":\"Proceed\"}}");
+          Assert.Equal("{\"ok\":true,\"output\":\"\"}", new StreamReader(client).ReadLine());
+        }
+
+        Assert.True(answer.Wait(30000));
+        Assert.Equal((Rhino.Input.GetResult.Option, "Proceed"), (answer.Result, prompt.Option().EnglishName));
+      }
+      finally
+      {
+        // the read of standard input still waiting takes a typed line: an Enter, which the next prompt reads
+        keyboard.Type("");
+        var enter = new Rhino.Input.Custom.GetOption();
+        enter.AcceptNothing(true);
+        enter.Get();
+        Console.SetIn(stdin);
+      }
+    }
+
     // The platform's guards start at major version 8 and name the running version.
     [Fact]
     public void ACSharpScriptSeesTheHostVersionGuard()
