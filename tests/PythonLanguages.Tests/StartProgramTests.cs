@@ -100,22 +100,26 @@ namespace PythonLanguages.Tests
     }
 
     [Fact]
-    public void APython3CodeOfTheDefaultTextAndExample1RunOnTheHostsScriptLibrary()
+    public void APython3CodeOfTheDefaultTextAndTheExamplesRunOnTheHostsScriptLibrary()
     {
       var language = RhinoCode.Languages.QueryLatest(new LanguageSpec("teltera.pythonnet.python"));
       int objects = RhinoDoc.ActiveDoc.Objects.Count;
       string printed = null;
 
-      var written = StartProgram.Typed("", () =>
+      // Example 2 runs as the main script: its prompts read the command line, then its curve is added.
+      var written = StartProgram.Typed("0\n1\n10\n", () =>
       {
         StartProgram.Run(language.CreateCode());
         var example = language.CreateCode();
         example.Text.Set(language.Templates["Example 1.py"] + "print('%.1f,%.1f,%.1f' % (llinter[0].X, llinter[0].Y, llinter[0].Z))\n");
         printed = StartProgram.Run(example);
+        example = language.CreateCode();
+        example.Text.Set(language.Templates["Example 2.py"]);
+        StartProgram.Run(example);
       });
 
       Assert.Contains("Hello World", written);
-      Assert.Equal(objects + 3, RhinoDoc.ActiveDoc.Objects.Count);
+      Assert.Equal(objects + 4, RhinoDoc.ActiveDoc.Objects.Count);
       Assert.EndsWith("\n2.2,3.2,0.0\n", printed);
     }
 

@@ -171,11 +171,11 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
         ((PyModule)scope).Exec(script);
     }
 
-    /// <summary>The runs of a group share one scope, made when the group begins.</summary>
+    /// <summary>The runs of a group share one scope (a module named __main__, as a script runs), made when the group begins.</summary>
     protected override void BeginRunGroup(RunGroup runGroup)
     {
       using (Py.GIL())
-        m_scope = Py.CreateScope();
+        m_scope = Py.CreateScope("__main__");
     }
 
     protected override void EndRunGroup(RunGroup runGroup)
@@ -230,7 +230,7 @@ namespace Rhino.Runtime.Code.Languages.PythonNet
         if (!m_inRunGroup)
         {
           m_scope?.Dispose();
-          m_scope = Py.CreateScope();
+          m_scope = Py.CreateScope("__main__");
         }
         var scope = m_scope;
         var sys = Py.Import("sys");

@@ -157,7 +157,14 @@ abstract partial class BaseBrowserLibraryTray
 
         protected override LibraryItemTheme GetItemTheme() => _theme;
 
-        protected override void SetItemTheme(LibraryItemTheme theme) => ItemTheme = (TTheme)theme;
+        /// <summary>
+        /// A theme of another kind (the base tray's, set before a derived tray sets its own) leaves the cell's theme as it is.
+        /// </summary>
+        protected override void SetItemTheme(LibraryItemTheme theme)
+        {
+            if (theme is TTheme itemTheme)
+                ItemTheme = itemTheme;
+        }
 
         protected override Control OnCreateCell(CellEventArgs args)
         {
