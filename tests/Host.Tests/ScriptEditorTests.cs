@@ -63,11 +63,6 @@ namespace Host.Tests
     static void Execute(RCE rce, string id, string lines) =>
       Typing(lines, () => Assert.True(rce.ActiveCommands.Execute(id).Wait(TimeSpan.FromSeconds(60))));
 
-    // Open Recent is enabled by the editor's state refresh once a code is opened (issue 22, item 6); Save of a new code
-    // also needs the code to have a storage (WithCodeWriteCommand), which a new code of the runtime stand-in has not.
-    const string StateRefresh = "needs the editor's state refresh in the start program";
-    const string NewCodeStorage = "needs the editor's state refresh and a storage for a new code in the runtime stand-in";
-
     static RCE OpenTestEditor()
     {
       Typing(string.Empty, () => Program.RunCommand("TestCustomScriptEditor"));
@@ -87,20 +82,24 @@ namespace Host.Tests
       Assert.Equal("some notes\n", (string)rce.ActiveState.ActiveCode.Code.Text);
     }
 
-    [Fact(Skip = NewCodeStorage)]
-    public void SaveStoresANewCodeInTheFileTypedThroughTheEditorsSite()
+    // Save As asks the editor's file site (as a host gives it) where: the code is written to the file typed and kept there.
+    [Fact]
+    public void SaveAsStoresTheCodeInTheFileTypedThroughTheEditorsSite()
     {
       var editor = new CodeEditor(new CodeEditorOptions { StorageSite = RhinoCode.StorageSites.LocalSite<Form>() });
-      var code = RhinoCode.Languages.QueryLatest(LanguageSpec.CSharp).CreateCode();
-      code.Text.Set("// a new script\n");
-      editor.AddCode(code, true, false);
       editor.Show();
-      var path = Path.Combine(m_folder, "New.cs");
+      var rce = (RCE)typeof(CodeEditor).GetField("m_rce", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor);
+      var path = Path.Combine(m_folder, "Old.cs");
+      File.WriteAllText(path, "// a script\n");
+      Execute(rce, "editor.openCode", path + "\n");
+      var code = rce.ActiveState.ActiveCode.Code;
+      code.Text.Set("// an edited script\n");
+      var copy = Path.Combine(m_folder, "New.cs");
 
-      Execute((RCE)typeof(CodeEditor).GetField("m_rce", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor), "editor.saveCode", path + "\n");
+      Execute(rce, "editor.saveCodeAs", copy + "\n");
 
-      Assert.Equal("// a new script\n", File.ReadAllText(path));
-      Assert.Equal(new Uri(path), code.Uri);
+      Assert.Equal("// an edited script\n", File.ReadAllText(copy));
+      Assert.Equal(new Uri(copy), code.Uri);
     }
 
     [Fact]
@@ -138,7 +137,7 @@ namespace Host.Tests
       Assert.True(LanguageSpec.CSharp.Matches(rce.ActiveState.ActiveCode.Code.Language.Id));
     }
 
-    [Fact(Skip = StateRefresh)]
+    [Fact]
     public void OpenRecentReopensTheFilePicked()
     {
       var rce = OpenTestEditor();
