@@ -45,6 +45,8 @@ namespace EtoHeadless
 	// The handler behind every Eto handler interface: keeps set values, returns defaults.
 	public class HeadlessHandler : DispatchProxy
 	{
+		// the control that has the keyboard focus (the one focused last); its window has the focus too
+		static HeadlessHandler s_focused;
 		readonly Dictionary<string, object> m_values = new Dictionary<string, object> { ["Visible"] = true, ["Enabled"] = true };
 		IntPtr m_pixels;
 
@@ -68,6 +70,27 @@ namespace EtoHeadless
 			// a file or folder dialog is answered by the next line of standard input: the path picked; an empty line (or none) cancels
 			if (name == "ShowDialog" && (this is Eto.Forms.FileDialog.IHandler || this is Eto.Forms.SelectFolderDialog.IHandler))
 				return AnswerPathDialog();
+			if (name == "Focus" && args.Length == 0)
+			{
+				s_focused = this;
+				return null;
+			}
+			if (name == "get_HasFocus")
+				return s_focused != null && (s_focused == this || this is Eto.Forms.Window.IHandler
+					&& s_focused.m_values.TryGetValue("Widget", out var focused) && ((Eto.Forms.Window)m_values["Widget"]).Children.Contains(focused));
+			// a text area selects all its text, and tells its text changed when it is set to another
+			if (this is Eto.Forms.TextArea.IHandler && name == "SelectAll")
+			{
+				m_values["Selection"] = new Eto.Forms.Range<int>(0, ((m_values.TryGetValue("Text", out var all) ? all as string : null) ?? string.Empty).Length - 1);
+				return null;
+			}
+			if (this is Eto.Forms.TextArea.IHandler && name == "set_Text" && !Equals(m_values.TryGetValue("Text", out var text) ? text : string.Empty, args[0] ?? string.Empty))
+			{
+				m_values["Text"] = args[0];
+				var area = (Eto.Forms.TextArea)m_values["Widget"];
+				((Eto.Forms.TextControl.ICallback)((Eto.ICallbackSource)area).Callback).OnTextChanged(area, EventArgs.Empty);
+				return null;
+			}
 			if (this is ILockableImage)
 			{
 				var ints = args.OfType<int>().ToArray();

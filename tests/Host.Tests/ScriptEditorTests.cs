@@ -112,6 +112,21 @@ namespace Host.Tests
       Assert.Equal(new Uri(m_folder).LocalPath.TrimEnd('/'), rce.ActiveState.ExplorerDirectory.LocalPath.TrimEnd('/'));
     }
 
+    // The change of folder is an editor action: Undo goes back to the folder explored before, Redo to the one typed.
+    [Fact]
+    public void UndoAndRedoTheExplorersChangeOfFolder()
+    {
+      var rce = OpenTestEditor();
+      var before = rce.ActiveState.ExplorerDirectory;
+      Execute(rce, "editor.explorerChangeDir", m_folder + "\n");
+
+      Execute(rce, "editor.undoLastAction", string.Empty);
+      Assert.Equal(before, rce.ActiveState.ExplorerDirectory);
+
+      Execute(rce, "editor.redoLastAction", string.Empty);
+      Assert.Equal(new Uri(m_folder).LocalPath.TrimEnd('/'), rce.ActiveState.ExplorerDirectory.LocalPath.TrimEnd('/'));
+    }
+
     [Fact]
     public void ExportScriptWritesTheComponentsScriptToTheFileTyped()
     {
@@ -194,6 +209,24 @@ namespace Host.Tests
       Execute(rce, "editor.projectOpen", rhc + "\n");
 
       Assert.Equal("Old Tools", rce.ActiveState.ActiveProject.Project.Identity.Name);
+    }
+
+    // Select All (on the text clicked into) then a case transform change the text of a Markdown code being edited.
+    [Fact]
+    public void SelectAllThenUpperCaseTransformsTheCodesText()
+    {
+      var rce = OpenTestEditor();
+      var path = Path.Combine(m_folder, "notes.md");
+      File.WriteAllText(path, "# Some notes\n");
+      Execute(rce, "editor.openCode", path + "\n");
+      Execute(rce, "editor.showMarkdownEditor", string.Empty);
+      var area = rce.Children.OfType<TextArea>().First(a => a.Text == "# Some notes\n");
+      area.Focus();
+
+      Execute(rce, "editor.selectAll", string.Empty);
+      Execute(rce, "editor.transformSelectedToUpper", string.Empty);
+
+      Assert.Equal("# SOME NOTES\n", (string)rce.ActiveState.ActiveCode.Code.Text);
     }
 
     static string[] Titles(BaseBrowserTreeTray tray)
