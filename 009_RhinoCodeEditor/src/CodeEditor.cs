@@ -226,8 +226,9 @@ namespace RhinoCodeEditor
         public void Dispose()
         {
             IsActive = false;
+            // Closing (not hidden) shuts the editor window down.
+            m_rce.HideOnClose = false;
             m_rce.Close();
-            m_rce.Dispose();
         }
 
         /// <summary>

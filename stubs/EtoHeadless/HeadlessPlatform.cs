@@ -70,6 +70,20 @@ namespace EtoHeadless
 			// a file or folder dialog is answered by the next line of standard input: the path picked; an empty line (or none) cancels
 			if (name == "ShowDialog" && (this is Eto.Forms.FileDialog.IHandler || this is Eto.Forms.SelectFolderDialog.IHandler))
 				return AnswerPathDialog();
+			// a window closes as a shown one does: it is asked (Closing, which may cancel), then closed and hidden
+			if (this is Eto.Forms.Window.IHandler && name == "Close" && args.Length == 0)
+			{
+				var window = (Eto.Forms.Window)m_values["Widget"];
+				var callback = (Eto.Forms.Window.ICallback)((Eto.ICallbackSource)window).Callback;
+				var closing = new System.ComponentModel.CancelEventArgs();
+				callback.OnClosing(window, closing);
+				if (!closing.Cancel)
+				{
+					m_values["Visible"] = false;
+					callback.OnClosed(window, EventArgs.Empty);
+				}
+				return null;
+			}
 			if (name == "Focus" && args.Length == 0)
 			{
 				s_focused = this;

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Eto.Forms;
 using Rhino.Runtime.Code;
 using Rhino.Runtime.Code.Languages;
@@ -138,15 +139,13 @@ namespace Host.Tests
       Assert.Contains("RunScript", File.ReadAllText(path));
     }
 
-    // The picker lists the languages and templates; the one picked (clicked) makes a new code. (Headless, the picker
-    // does not close, so the command's task is not awaited.)
+    // The picker lists the languages and templates; the one picked (clicked) closes it and makes a new code.
     [Fact]
     public void NewMakesACodeOfTheLanguagePicked()
     {
       var rce = OpenTestEditor();
 
-      rce.ActiveCommands.Execute("editor.newCode");
-      Pick("New C#");
+      PickFrom(rce, "editor.newCode", "New C#");
 
       Until(() => rce.ActiveState.ActiveCode is not null);
       Assert.True(LanguageSpec.CSharp.Matches(rce.ActiveState.ActiveCode.Code.Language.Id));
@@ -163,8 +162,7 @@ namespace Host.Tests
       Execute(rce, "editor.openCode", a + "\n");
       Execute(rce, "editor.openCode", b + "\n");
 
-      rce.ActiveCommands.Execute("editor.openRecentCode");
-      Pick("a.txt @ " + new Uri(a));
+      PickFrom(rce, "editor.openRecentCode", "a.txt @ " + new Uri(a));
 
       Until(() => rce.ActiveState.ActiveCode.Code.Uri == new Uri(a));
       Assert.Equal(new Uri(a), rce.ActiveState.ActiveCode.Code.Uri);
@@ -179,12 +177,17 @@ namespace Host.Tests
         Thread.Sleep(20);
     }
 
-    // Clicks the item of the open picker that has the title.
-    static void Pick(string title)
+    // Runs the command on the UI loop, as a menu does, and clicks the item of the picker it opens that has the title: the
+    // picker closes and the command ends once the item's own command has run.
+    static void PickFrom(RCE rce, string id, string title)
     {
+      SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+      var command = rce.ActiveCommands.Execute(id);
       var item = Application.Instance.Windows.OfType<RhinoCodeEditor.Editor.Dialogs.Prompt>().Last()
         .Children.OfType<CommandPromptItem>().First(i => i.Title == title);
       ((Control.ICallback)((Eto.ICallbackSource)item).Callback).OnMouseUp(item, new MouseEventArgs(MouseButtons.Primary, Keys.None, default));
+      Program.RunUntil(Task.WhenAny(command, Task.Delay(TimeSpan.FromSeconds(30))));
+      Assert.True(command.IsCompleted);
     }
 
     // The items given their own .py3 and .py2 addresses show with the rest.
