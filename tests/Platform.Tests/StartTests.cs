@@ -68,6 +68,15 @@ namespace Platform.Tests
       var project = new Rhino3DProject(Guid.NewGuid(), new Rhino3DProjectSettings(Rhino3DProject.CreateBuildTarget(8), null));
       var command = project.Add(new Rhino3DCommand(Rhino3DCommandKind.Normal, new Uri(script)));
 
+      var run = DeserializeAndRun(project, command);
+
+      Assert.Equal(42, AppDomain.CurrentDomain.GetData("Mark"));
+      Assert.Equal(Rhino.Commands.Result.Success, run.Outputs["commandResult"]);
+    }
+
+    // Deserializes the project as a built plug-in sends it on load, then runs the command interactively on the active document.
+    InvokeContext DeserializeAndRun(Rhino3DProject project, Rhino3DProjectCode command)
+    {
       var load = new InvokeContext();
       load.Inputs["projectAssembly"] = GetType().Assembly;
       load.Inputs["projectId"] = project.Id;
@@ -80,9 +89,7 @@ namespace Platform.Tests
       run.Inputs["doc"] = RhinoDoc.ActiveDoc;
       run.Inputs["runMode"] = RunMode.Interactive;
       Assert.True(Rhino3DProjectServer.Instance.TryInvoke("plugins/v1/run", run));
-
-      Assert.Equal(42, AppDomain.CurrentDomain.GetData("Mark"));
-      Assert.Equal(Rhino.Commands.Result.Success, run.Outputs["commandResult"]);
+      return run;
     }
 
     // A command of a built plug-in sees the variables the project server gives it and answers its result through them.
@@ -97,18 +104,7 @@ namespace Platform.Tests
       var project = new Rhino3DProject(Guid.NewGuid(), new Rhino3DProjectSettings(Rhino3DProject.CreateBuildTarget(8), null));
       var command = project.Add(new Rhino3DCommand(Rhino3DCommandKind.Normal, new Uri(Path.Combine(folder, name))));
 
-      var load = new InvokeContext();
-      load.Inputs["projectAssembly"] = GetType().Assembly;
-      load.Inputs["projectId"] = project.Id;
-      load.Inputs["projectData"] = Rhino3DProject.EncryptProject(project.CreateRhinoProject());
-      Assert.True(Rhino3DProjectServer.Instance.TryInvoke("plugins/v1/deserialize", load));
-      var run = new InvokeContext();
-      run.Inputs["command"] = Rhino3DProjectServer.MockCommand;
-      run.Inputs["project"] = load.Outputs["project"];
-      run.Inputs["projectId"] = command.Id;
-      run.Inputs["doc"] = RhinoDoc.ActiveDoc;
-      run.Inputs["runMode"] = RunMode.Interactive;
-      Assert.True(Rhino3DProjectServer.Instance.TryInvoke("plugins/v1/run", run));
+      var run = DeserializeAndRun(project, command);
 
       Assert.Equal(Rhino.Commands.Result.Cancel, run.Outputs["commandResult"]);
     }
