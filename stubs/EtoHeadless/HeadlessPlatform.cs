@@ -95,10 +95,10 @@ namespace EtoHeadless
 			// a text area selects all its text, and tells its text changed when it is set to another
 			if (this is Eto.Forms.TextArea.IHandler && name == "SelectAll")
 			{
-				m_values["Selection"] = new Eto.Forms.Range<int>(0, ((m_values.TryGetValue("Text", out var all) ? all as string : null) ?? string.Empty).Length - 1);
+				m_values["Selection"] = new Eto.Forms.Range<int>(0, Text.Length - 1);
 				return null;
 			}
-			if (this is Eto.Forms.TextArea.IHandler && name == "set_Text" && !Equals(m_values.TryGetValue("Text", out var text) ? text : string.Empty, args[0] ?? string.Empty))
+			if (this is Eto.Forms.TextArea.IHandler && name == "set_Text" && Text != ((string)args[0] ?? string.Empty))
 			{
 				m_values["Text"] = args[0];
 				var area = (Eto.Forms.TextArea)m_values["Widget"];
@@ -139,6 +139,8 @@ namespace EtoHeadless
 			}
 			return DefaultOf(method.ReturnType);
 		}
+
+		string Text => m_values.TryGetValue("Text", out var text) ? text as string ?? string.Empty : string.Empty;
 
 		Eto.Forms.DialogResult AnswerPathDialog()
 		{
