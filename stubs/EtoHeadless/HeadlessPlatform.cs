@@ -38,6 +38,16 @@ namespace EtoHeadless
 			}
 		}
 
+		/// <summary>Reads the answer to a dialog from the command line, trimmed (null once input has ended); the start program points it at the host's one reader.</summary>
+		public static Func<string, string> ReadLine { get; set; } = prompt =>
+		{
+			Console.Write(prompt + ": ");
+			var line = Console.ReadLine()?.Trim();
+			if (Console.IsInputRedirected)
+				Console.WriteLine(line);
+			return line;
+		};
+
 		public override string ID => "Headless";
 		public override bool IsDesktop => true;
 	}
@@ -70,6 +80,9 @@ namespace EtoHeadless
 			// a file or folder dialog is answered by the next line of standard input: the path picked; an empty line (or none) cancels
 			if (name == "ShowDialog" && (this is Eto.Forms.FileDialog.IHandler || this is Eto.Forms.SelectFolderDialog.IHandler))
 				return AnswerPathDialog();
+			// a message box is answered by the next line: a button shown (Yes, No, Cancel or OK); an empty line (or none) presses the default one
+			if (name == "ShowDialog" && this is Eto.Forms.MessageBox.IHandler)
+				return AnswerMessageBox();
 			// a window closes as a shown one does: it is asked (Closing, which may cancel), then closed and hidden
 			if (this is Eto.Forms.Window.IHandler && name == "Close" && args.Length == 0)
 			{
@@ -144,16 +157,39 @@ namespace EtoHeadless
 
 		Eto.Forms.DialogResult AnswerPathDialog()
 		{
-			Console.Write((m_values.TryGetValue("Title", out var title) && !string.IsNullOrEmpty((string)title) ? title : "File name") + ": ");
-			var line = Console.ReadLine()?.Trim();
-			if (Console.IsInputRedirected)
-				Console.WriteLine(line);
+			var line = HeadlessPlatform.ReadLine(m_values.TryGetValue("Title", out var title) && !string.IsNullOrEmpty((string)title) ? (string)title : "File name");
 			if (string.IsNullOrEmpty(line))
 				return Eto.Forms.DialogResult.Cancel;
 			var path = System.IO.Path.GetFullPath(line);
 			m_values[this is Eto.Forms.SelectFolderDialog.IHandler ? "Directory" : "FileName"] = path;
 			m_values["Filenames"] = new[] { path };
 			return Eto.Forms.DialogResult.Ok;
+		}
+
+		Eto.Forms.DialogResult AnswerMessageBox()
+		{
+			var buttons = m_values.TryGetValue("Buttons", out var shown) ? (Eto.Forms.MessageBoxButtons)shown : Eto.Forms.MessageBoxButtons.OK;
+			var ok = Eto.Forms.DialogResult.Ok;
+			var yes = Eto.Forms.DialogResult.Yes;
+			var no = Eto.Forms.DialogResult.No;
+			var cancel = Eto.Forms.DialogResult.Cancel;
+			var results = buttons == Eto.Forms.MessageBoxButtons.OK ? new[] { ok } : buttons == Eto.Forms.MessageBoxButtons.OKCancel ? new[] { ok, cancel }
+				: buttons == Eto.Forms.MessageBoxButtons.YesNo ? new[] { yes, no } : new[] { yes, no, cancel };
+			// the default button is the one asked for, else the negative one: Cancel, then No
+			var asked = m_values.TryGetValue("DefaultButton", out var button) ? (Eto.Forms.MessageBoxDefaultButton)button : Eto.Forms.MessageBoxDefaultButton.Default;
+			var byDefault = asked != Eto.Forms.MessageBoxDefaultButton.Default ? (Eto.Forms.DialogResult)Enum.Parse(typeof(Eto.Forms.DialogResult), asked.ToString(), true)
+				: results.Contains(cancel) ? cancel : results.Contains(no) ? no : ok;
+			var caption = m_values.TryGetValue("Caption", out var title) && !string.IsNullOrEmpty((string)title) ? title + ": " : string.Empty;
+			var prompt = $"{caption}{Text} ({string.Join(" ", results.Select(r => r == ok ? "OK" : r.ToString()))})";
+			while (true)
+			{
+				var line = HeadlessPlatform.ReadLine(prompt);
+				if (string.IsNullOrEmpty(line))
+					return byDefault;
+				foreach (var result in results)
+					if (string.Equals(result.ToString(), line, StringComparison.OrdinalIgnoreCase))
+						return result;
+			}
 		}
 
 		static Eto.Forms.Screen NewScreen()

@@ -60,8 +60,8 @@ namespace Host
     public static string ReadLine(string prompt, bool trim = true)
     {
       Console.Write(prompt + ": ");
-      var line = Console.ReadLine();
-      if (Console.IsInputRedirected)
+      var line = Program.NextLine(out bool scripted);
+      if (scripted || Console.IsInputRedirected)
         Console.WriteLine(line);
       return trim ? line?.Trim() : line;
     }

@@ -87,6 +87,8 @@ namespace Host
     public static void Start()
     {
       EtoHeadless.HeadlessPlatform.Initialize();
+      // Dialogs (file dialogs, message boxes) read their answers through the command line's one reader.
+      EtoHeadless.HeadlessPlatform.ReadLine = prompt => (string)s_readLine.Invoke(null, new object[] { prompt });
       // A language's start question, when a caller waits on that language, is a Yes/No message box: the next command-line line answers it.
       Rhino.Runtime.Code.Languages.LanguageStatus.QueryUser = (language, query) =>
       {
@@ -174,7 +176,7 @@ namespace Host
     static readonly MethodInfo s_readLine = s_commandLine.GetMethod("ReadLine", BindingFlags.Static | BindingFlags.NonPublic);
 
     /// <summary>The next line of the host SDK's command line (scripted when RunScript gave it).</summary>
-    static string NextLine(out bool scripted)
+    internal static string NextLine(out bool scripted)
     {
       var args = new object[] { false };
       var line = (string)s_commandLine.GetMethod("NextLine", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, args);

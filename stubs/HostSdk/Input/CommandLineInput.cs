@@ -22,10 +22,15 @@ namespace Rhino.Input
         else if (line.Trim().Length > 0)
           s_script.Enqueue(line.Trim());
       }
-      s_queued.Set();
+      lock (s_lock)
+        System.Threading.Monitor.PulseAll(s_lock);
     }
 
-    static readonly System.Threading.AutoResetEvent s_queued = new System.Threading.AutoResetEvent(false);
+    static readonly object s_lock = new object();
+
+    // The readers waiting for a line, the one that asked last at the end: it takes the next line, and the others wait on
+    // (a question asked while the command line waits is answered first).
+    static readonly System.Collections.Generic.List<object> s_readers = new System.Collections.Generic.List<object>();
 
     // A read of standard input that a queued line came before; its line is the next one read.
     static System.Threading.Tasks.Task<string> s_pending;
@@ -33,19 +38,38 @@ namespace Rhino.Input
     /// <summary>The next line of the command line, untrimmed: a queued script line (scripted), else the next line of standard input (null once input has ended).</summary>
     internal static string NextLine(out bool scripted)
     {
-      while (true)
+      var reader = new object();
+      lock (s_lock)
       {
-        scripted = s_script.TryDequeue(out string queued);
-        if (scripted)
-          return queued;
-        if (s_pending is null)
-          s_pending = System.Threading.Tasks.Task.Run(() => Console.In.ReadLine());
-        System.Threading.WaitHandle.WaitAny(new[] { ((IAsyncResult)s_pending).AsyncWaitHandle, s_queued });
-        if (s_pending.IsCompleted && s_script.IsEmpty)
+        s_readers.Add(reader);
+        try
         {
-          string line = s_pending.Result;
-          s_pending = null;
-          return line;
+          while (true)
+          {
+            if (s_readers[s_readers.Count - 1] == reader)
+            {
+              scripted = s_script.TryDequeue(out string queued);
+              if (scripted)
+                return queued;
+              if (s_pending is null)
+              {
+                s_pending = System.Threading.Tasks.Task.Run(() => Console.In.ReadLine());
+                s_pending.ContinueWith(_ => Queue(string.Empty));
+              }
+              if (s_pending.IsCompleted)
+              {
+                string line = s_pending.Result;
+                s_pending = null;
+                return line;
+              }
+            }
+            System.Threading.Monitor.Wait(s_lock);
+          }
+        }
+        finally
+        {
+          s_readers.Remove(reader);
+          System.Threading.Monitor.PulseAll(s_lock);
         }
       }
     }
