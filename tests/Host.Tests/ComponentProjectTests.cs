@@ -1,13 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
-using GH_IO.Serialization;
+using Grasshopper.Kernel;
 using Rhino.Runtime.Code;
-using Rhino.Runtime.Code.Execution;
-using Rhino.Runtime.Code.Languages;
-using RhinoCodePlatform.GH;
-using RhinoCodePlatform.GH1;
-using RhinoCodePlatform.GH1.IO;
 using RhinoCodePlatform.Projects;
 using RhinoCodePlatform.Rhino3D.Projects;
 using Xunit;
@@ -21,22 +16,19 @@ namespace Host.Tests
       StartProgram.Once();
     }
 
-    // A definition of one C# Script component (inputs x and y, output a), as the node editor saves it.
+    // A definition of one C# Script component as the node editor saves it: the component's state is the one NodeSave
+    // wrote into sum.ghx (inputs x and y, outputs out and a), its body and its script's title edited.
     static string Definition(string folder)
     {
-      var script = new ScriptTemplate(new Template(LanguageSpec.CSharp, "a = (int)x * (int)y;")
-      {
-        Title = "Times",
-        Inputs = new Param[] { new ScriptParam("x", typeof(object), "x", "", ScriptParamAccess.Item), new ScriptParam("y", typeof(object), "y", "", ScriptParamAccess.Item) },
-        Outputs = new Param[] { new ScriptParam("a", typeof(object), "a", "", ScriptParamAccess.Item) },
-      }) { Id = Guid.NewGuid(), NickName = "Tim" };
-      var archive = new GH_Archive();
-      var obj = archive.CreateTopLevelNode("Definition").CreateChunk("DefinitionObjects").CreateChunk("Object", 0);
-      obj.SetString("GUID", GH_ArchiveIO.GH1ScriptComponentCSharp.ToString());
-      obj.CreateChunk("Container").SetScript("Script", script);
-      var path = Path.Combine(folder, "Times.ghx");
-      File.WriteAllText(path, archive.Serialize_Xml());
-      return path;
+      var state = Path.Combine(folder, "state.ghx");
+      var sum = File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(ComponentProjectTests).Assembly.Location), "sum.ghx"));
+      File.WriteAllText(state, sum.Replace("a = (int)x + (int)y;\\n        Print($\\\"sum is {a}\\\");", "a = (int)x * (int)y + 1000;").Replace("\"title\": \"C#\"", "\"title\": \"Mul\""));
+      var component = NodeEditor.Place("C# Script", state);
+      NodeEditor.Document.RemoveObject(component, false);
+      var document = new GH_Document { FilePath = Path.Combine(folder, "Mul.ghx") };
+      document.AddObject(component, false);
+      new GH_DocumentIO(document).Save();
+      return document.FilePath;
     }
 
     // The project is made as the editor makes one: the definition added under its Components path, built for version 8.
@@ -56,7 +48,7 @@ namespace Host.Tests
 
       var commandLine = new StringWriter();
       var (stdin, stdout) = (Console.In, Console.Out);
-      Console.SetIn(new StringReader($"{gha}\nTimes\n\nx=6\ny=7\n\n"));
+      Console.SetIn(new StringReader($"{gha}\nMul\n\nx=6\ny=7\n\n"));
       Console.SetOut(commandLine);
       try
       {
@@ -69,7 +61,7 @@ namespace Host.Tests
         Console.SetOut(stdout);
       }
 
-      Assert.Contains("a {0}: 42", commandLine.ToString());
+      Assert.Contains("a {0}: 1042", commandLine.ToString());
     }
   }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using GH_IO.Serialization;
 using Rhino.Runtime.Code.Execution;
 
@@ -11,5 +12,16 @@ public static class ScriptParamTemplate
   {
     writer.SetString("TypeHintName", converter.Id.Name);
     writer.SetString("TypeHintCategory", converter.Id.Category);
+  }
+
+  /// <summary> The script variables among a component's indexed parameter chunks: the ones that keep a script access. </summary>
+  public static ScriptParam[] GetParams(GH_IReader component, string chunkName)
+  {
+    var parameters = new List<ScriptParam>();
+    int access = 0;
+    for (int i = 0; component.FindChunk(chunkName, i) is { } chunk; i++)
+      if (chunk.TryGetInt32("ScriptParamAccess", ref access))
+        parameters.Add(new ScriptParam(chunk.GetString("NickName"), typeof(object), chunk.GetString("Name"), chunk.GetString("ToolTip"), ScriptParamAccess.Item + access));
+    return parameters.ToArray();
   }
 }

@@ -109,6 +109,14 @@ public class ScriptTemplate : Script, IScriptArchive
     return true;
   }
 
+  /// <summary> Takes the inputs and outputs from the script parameters of the component chunk holding the script. </summary>
+  public bool ReadParams(GH_IReader component)
+  {
+    SetInputsArray(ScriptParamTemplate.GetParams(component, "param_input"));
+    SetOutputsArray(ScriptParamTemplate.GetParams(component, "param_output"));
+    return true;
+  }
+
   /// <summary> A script parameter seen as a component parameter. </summary>
   sealed class ParamView : IScriptParameter
   {

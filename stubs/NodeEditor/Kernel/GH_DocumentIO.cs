@@ -1,4 +1,4 @@
-// Stands in for the node editor's document archive: a document writes its objects (each by its type name and its own chunk) and reads them back.
+// Stands in for the node editor's document archive: a document writes its objects (each by its component id, its type name and its own chunk) and reads them back.
 using System;
 using System.IO;
 using System.Linq;
@@ -16,6 +16,7 @@ namespace Grasshopper.Kernel
       for (var i = 0; i < m_objects.Count; i++)
       {
         var chunk = objects.CreateChunk("Object", i);
+        chunk.SetString("GUID", m_objects[i].ComponentGuid.ToString());
         chunk.SetString("TypeName", m_objects[i].GetType().AssemblyQualifiedName);
         m_objects[i].Write(chunk.CreateChunk("Container"));
       }

@@ -10,7 +10,7 @@ namespace RhinoCodePlatform.GH1.IO;
 /// Reads node-editor document archives as script sources. A document archive holds a
 /// "Definition" chunk with "DefinitionObjects", whose indexed "Object" chunks name their
 /// component by "GUID" and keep the object's own data in a "Container" chunk (a script
-/// component keeps its script there under "Script").
+/// component keeps its script there under "Script", its inputs and outputs as "param_input" and "param_output").
 /// </summary>
 public static class GH_ArchiveIO
 {
@@ -139,7 +139,7 @@ public static class GH_ArchiveIO
     foreach (var (_, container) in GetObjects(archive))
     {
       var script = new ScriptTemplate();
-      if (container?.FindChunk("Script") is { } chunk && script.ReadCode(chunk))
+      if (container?.FindChunk("Script") is { } chunk && script.ReadCode(chunk) && script.ReadParams(container))
         yield return script;
     }
   }
