@@ -74,6 +74,7 @@ namespace Rhino.Runtime.Code
     {
       Language = language;
       Uri = new Uri("memory:///" + Id);
+      Storage = new Rhino.Runtime.Code.Storage.UnsavedStorage(Uri);
       Text = new TextContainer(string.Empty, () => GetReferencedSources()) { Owner = this };
       Text.Changed += (_, _) => OnTextChanged(new TextChange(true));
       Inputs.Owner = this;

@@ -49,9 +49,9 @@ namespace Rhino.Runtime.Code
 
     internal CodeDiagnostics DiagnosticsOfCode => m_diagnostics ??= new CodeDiagnostics(this);
 
-    /// <summary>None without a storage; Stored while the text is the one loaded, Modified once it differs.</summary>
+    /// <summary>None without a storage or before the code is first loaded or stored; Stored while the text is the one loaded, Modified once it differs.</summary>
     public StorageStatus StoredStatus =>
-      !HasStorage ? StorageStatus.None : string.Equals(m_storedText, (string)Text, StringComparison.Ordinal) ? StorageStatus.Stored : StorageStatus.Modified;
+      !HasStorage || m_storedText is null ? StorageStatus.None : string.Equals(m_storedText, (string)Text, StringComparison.Ordinal) ? StorageStatus.Stored : StorageStatus.Modified;
 
     /// <summary>Reloads the text from the storage; false without one or when it cannot be read.</summary>
     public bool TryLoad()

@@ -10,7 +10,8 @@ namespace Rhino.Runtime.Code
   {
     public const string DefaultTitle = "Untitled";
 
-    public IStorage Storage { get; private set; }
+    /// <summary>A new code has an unsaved storage (StoredStatus None) until it is loaded from or stored to another.</summary>
+    public IStorage Storage { get; internal set; }
     public bool HasStorage => Storage is not null;
     public Guid EnvironId { get; set; }
 
@@ -39,14 +40,11 @@ namespace Rhino.Runtime.Code
         OnStorageSet(new CodeStorageSetEventArgs(previous));
     }
 
-    /// <summary>Detaches the code from its storage: it keeps its text and is stored nowhere.</summary>
+    /// <summary>Detaches the code from its storage: it keeps its text and is stored nowhere yet (an unsaved storage).</summary>
     public void Unstore()
     {
       var previous = Storage;
-      if (previous is null)
-        return;
-
-      Storage = null;
+      Storage = new UnsavedStorage(new Uri("memory:///" + Id));
       m_storedText = null;
       OnStorageSet(new CodeStorageSetEventArgs(previous));
     }

@@ -28,5 +28,14 @@ namespace Rhino.Runtime.Code.Execution
     public SourceCode(LanguageSpec languageSpec, string text, Uri uri) : base(languageSpec, text, uri) { }
 
     public SourceCode(LanguageSpec languageSpec, string title, string text) : base(languageSpec, title, text) { }
+
+    /// <summary>The code has the source's storage, and none when the source has none (a node-editor script then gives it its own).</summary>
+    public override Code CreateCode()
+    {
+      var code = base.CreateCode();
+      if (code.Storage is UnsavedStorage)
+        code.Storage = null;
+      return code;
+    }
   }
 }

@@ -28,7 +28,7 @@ namespace CodeEditor.Tests
       return new Uri(path);
     }
 
-    // A template makes a new code of its language with the template's text, stored nowhere yet.
+    // A template makes a new code of its language with the template's text, with a storage that is not stored yet: it can be edited and saved.
     [Fact]
     public void NewCodeFromTemplate()
     {
@@ -40,7 +40,9 @@ namespace CodeEditor.Tests
 
       Assert.Equal("// template\n", (string)editor.ActiveCode.Text);
       Assert.True(LanguageSpec.CSharp.Matches(editor.ActiveCode.Language.Id));
-      Assert.False(editor.ActiveCode.HasStorage);
+      Assert.True(editor.ActiveCode.HasStorage);
+      Assert.Equal(StorageStatus.None, editor.ActiveCode.StoredStatus);
+      Assert.True(EditorTests.Window(editor).ActiveCommands.Find("editor.saveCodeAs").Enabled);
     }
 
     // A file from a folder opens, is edited, and the save command writes the edit to the file.

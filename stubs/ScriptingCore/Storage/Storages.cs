@@ -1,4 +1,4 @@
-// Stands in for the scripting runtime's storages: a place a code's bytes are loaded from and stored to (a file here).
+// Stands in for the scripting runtime's storages: a place a code's bytes are loaded from and stored to (a file here, or memory until a new code is saved).
 using System;
 using System.IO;
 using System.Text;
@@ -121,6 +121,20 @@ namespace Rhino.Runtime.Code.Storage
     protected override StorageData LoadData() => new StorageData(File.ReadAllBytes(Uri.LocalPath));
 
     protected override void StoreData(StorageData data) => File.WriteAllBytes(Uri.LocalPath, data.Bytes);
+  }
+
+  /// <summary>The storage a new code has until it is saved somewhere: writable, its data kept in memory under a memory uri.</summary>
+  public sealed class UnsavedStorage : Storage
+  {
+    StorageData m_data = StorageData.Empty;
+
+    public override Uri Uri { get; protected set; }
+
+    public UnsavedStorage(Uri uri) { Uri = uri; }
+
+    protected override StorageData LoadData() => m_data;
+
+    protected override void StoreData(StorageData data) => m_data = data;
   }
 
   public sealed class ReadOnlyStorageException : Exception

@@ -18,7 +18,7 @@ internal sealed class CodeRevertCommand : WithCodeWriteCommand
 		if (rce.ActiveState.ActiveCode?.Code is { } code)
 		{
 			// Reloads from storage; codes never saved have nothing to revert to and get a warning.
-			if (code.HasStorage)
+			if (code.StoredStatus != Rhino.Runtime.Code.Storage.StorageStatus.None)
 				code.Load();
 			else
 				rce.NotifyWarning(Localization.LocalizeString("Script is not stored yet", 287));
