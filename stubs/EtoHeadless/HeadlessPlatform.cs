@@ -49,8 +49,75 @@ namespace EtoHeadless
 		static HeadlessHandler s_focused;
 		readonly Dictionary<string, object> m_values = new Dictionary<string, object> { ["Visible"] = true, ["Enabled"] = true };
 		IntPtr m_pixels;
+		// a window shown; a control put into one while it is visible is shown too
+		bool m_shown;
+		// while Shown is raised on this thread: the controls waiting for it (a Shown handler that shows more adds to it, it does not re-enter)
+		[ThreadStatic]
+		static Queue<Eto.Forms.Control> s_showing;
 
+		// Shown is raised as Eto raises it when a control becomes visible in a shown window: on a window and its visible
+		// controls once it is shown (before a modal one waits), and on a control and its visible controls put into a shown window
 		protected override object Invoke(MethodInfo method, object[] args)
+		{
+			var name = method.Name;
+			if (this is Eto.Forms.Window.IHandler && (name == "Show" || name == "ShowModal" || name == "ShowModalAsync") && !m_shown)
+			{
+				m_shown = true;
+				m_values["Visible"] = true;
+				RaiseShown((Eto.Forms.Control)m_values["Widget"]);
+			}
+			var result = Handle(method, args);
+			if (this is Eto.Forms.Container.IHandler && (name == "set_Content" || name.StartsWith("Add", StringComparison.Ordinal)
+				|| name.StartsWith("Insert", StringComparison.Ordinal) || name.StartsWith("set_Panel", StringComparison.Ordinal))
+				&& m_values.TryGetValue("Widget", out var widget) && WindowOf((Eto.Forms.Control)widget) is { } window && window.Visible
+				&& ((HeadlessHandler)window.Handler).m_shown)
+				foreach (var control in args.OfType<Eto.Forms.Control>())
+					RaiseShown(control);
+			return result;
+		}
+
+		// the window a control sits in, through its logical parents (headless, a table lays out no controls: they have no visual parent)
+		static Eto.Forms.Window WindowOf(Eto.Forms.Control control)
+		{
+			while (control != null && !(control is Eto.Forms.Window))
+				control = control.Parent;
+			return (Eto.Forms.Window)control;
+		}
+
+		static void RaiseShown(Eto.Forms.Control control)
+		{
+			if (s_showing != null)
+			{
+				Enqueue(s_showing, control);
+				return;
+			}
+			s_showing = new Queue<Eto.Forms.Control>();
+			try
+			{
+				Enqueue(s_showing, control);
+				while (s_showing.Count > 0)
+				{
+					var shown = s_showing.Dequeue();
+					((Eto.Forms.Control.ICallback)((Eto.ICallbackSource)shown).Callback).OnShown(shown, EventArgs.Empty);
+				}
+			}
+			finally
+			{
+				s_showing = null;
+			}
+		}
+
+		static void Enqueue(Queue<Eto.Forms.Control> queue, Eto.Forms.Control control)
+		{
+			if (!control.Visible)
+				return;
+			queue.Enqueue(control);
+			if (control is Eto.Forms.Container container)
+				foreach (var child in container.Controls)
+					Enqueue(queue, child);
+		}
+
+		object Handle(MethodInfo method, object[] args)
 		{
 			var name = method.Name;
 			if ((name == "Invoke" || name == "AsyncInvoke") && args.Length == 1 && args[0] is Action action)

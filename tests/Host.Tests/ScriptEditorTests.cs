@@ -83,13 +83,19 @@ namespace Host.Tests
       Assert.Equal("some notes\n", (string)rce.ActiveState.ActiveCode.Code.Text);
     }
 
+    // An editor opened with its file site, as a host opens it.
+    static RCE OpenEditorWithFileSite()
+    {
+      var editor = new CodeEditor(new CodeEditorOptions { StorageSite = RhinoCode.StorageSites.LocalSite<Form>() });
+      editor.Show();
+      return (RCE)typeof(CodeEditor).GetField("m_rce", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor);
+    }
+
     // Save As asks the editor's file site (as a host gives it) where: the code is written to the file typed and kept there.
     [Fact]
     public void SaveAsStoresTheCodeInTheFileTypedThroughTheEditorsSite()
     {
-      var editor = new CodeEditor(new CodeEditorOptions { StorageSite = RhinoCode.StorageSites.LocalSite<Form>() });
-      editor.Show();
-      var rce = (RCE)typeof(CodeEditor).GetField("m_rce", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(editor);
+      var rce = OpenEditorWithFileSite();
       var path = Path.Combine(m_folder, "Old.cs");
       File.WriteAllText(path, "// a script\n");
       Execute(rce, "editor.openCode", path + "\n");
@@ -151,6 +157,56 @@ namespace Host.Tests
       Assert.True(LanguageSpec.CSharp.Matches(rce.ActiveState.ActiveCode.Code.Language.Id));
     }
 
+    // A new code is not stored yet, so it can be edited and saved: Save As writes it, as edited, to the file typed.
+    [Fact]
+    public void SaveAsWritesANewCodeToTheFileTyped()
+    {
+      var rce = OpenEditorWithFileSite();
+      PickFrom(rce, "editor.newCode", "New C#");
+      Until(() => rce.ActiveState.ActiveCode is not null);
+      var code = rce.ActiveState.ActiveCode.Code;
+      Assert.False(rce.ActiveState.ActiveCode.ReadOnly);
+      code.Text.Set("// a new script\n");
+      var path = Path.Combine(m_folder, "New.cs");
+
+      Execute(rce, "editor.saveCodeAs", path + "\n");
+
+      Assert.Equal("// a new script\n", File.ReadAllText(path));
+      Assert.Equal(new Uri(path), code.Uri);
+    }
+
+    // Shown, the help tray lists the help libraries; a library opened lists what the term typed matches, and the match-case
+    // toggle keeps only what matches the term's case.
+    [Fact]
+    public void HelpTrayListsTheHelpLibrariesAndTheMatchCaseToggleFiltersThem()
+    {
+      SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+      var rce = OpenTestEditor();
+      var path = Path.Combine(m_folder, "Script.cs");
+      File.WriteAllText(path, "// a script\n");
+      Execute(rce, "editor.openCode", path + "\n");
+
+      Execute(rce, "rhinocode.editor.showHelpTray", string.Empty);
+      var tree = TreeOf(rce.Browser.Help);
+      Until(() => tree.Enabled && tree.DataStore is TreeGridItem { Children.Count: > 0 });
+      var library = ((TreeGridItem)tree.DataStore).Children.Cast<TreeGridItem>().First(i => (string)i.Values[1] == "RhinoCommon");
+
+      var box = rce.Browser.Help.SearchBox;
+      box.Text = "geometry";
+      ((TextControl.ICallback)((Eto.ICallbackSource)box).Callback).OnTextChanged(box, EventArgs.Empty);
+      Until(() => rce.ActiveState.ActiveHelpSearchCriteria.SearchTerm == "geometry");
+      library.Expanded = true;
+      ((TreeGridView.ICallback)((Eto.ICallbackSource)tree).Callback).OnExpanded(tree, new TreeGridViewItemEventArgs(library));
+      Until(() => Titles(library).Contains("Rhino.Geometry"));
+      Assert.Contains("Rhino.Geometry", Titles(library));
+
+      Execute(rce, "editor.toggleHelpMatchCase", string.Empty);
+      Until(() => !Titles(library).Contains("Rhino.Geometry"));
+      Assert.DoesNotContain("Rhino.Geometry", Titles(library));
+    }
+
+    static string[] Titles(TreeGridItem item) => item.Children.Cast<TreeGridItem>().Select(c => c.Values[1] as string).ToArray();
+
     [Fact]
     public void OpenRecentReopensTheFilePicked()
     {
@@ -168,13 +224,16 @@ namespace Host.Tests
       Assert.Equal(new Uri(a), rce.ActiveState.ActiveCode.Code.Uri);
     }
 
-    // Waits (up to 30 s) for what the editor does in the background: a picked command waiting for its language, a tray
-    // listing its library.
+    // Waits (up to 30 s) for what the editor does in the background, running the host's UI loop meanwhile as the start
+    // program does: a picked command waiting for its language, a tray listing its library.
     static void Until(Func<bool> done)
     {
       var until = DateTime.Now.AddSeconds(30);
-      while (!done() && DateTime.Now < until)
-        Thread.Sleep(20);
+      Program.RunUntil(Task.Run(() =>
+      {
+        while (!done() && DateTime.Now < until)
+          Thread.Sleep(20);
+      }));
     }
 
     // Runs the command on the UI loop, as a menu does, and clicks the item of the picker it opens that has the title: the
@@ -232,9 +291,12 @@ namespace Host.Tests
       Assert.Equal("# SOME NOTES\n", (string)rce.ActiveState.ActiveCode.Code.Text);
     }
 
+    static TreeGridView TreeOf(BaseBrowserTreeTray tray) =>
+      (TreeGridView)typeof(BaseBrowserTreeTray).GetField("m_treeControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tray);
+
     static string[] Titles(BaseBrowserTreeTray tray)
     {
-      var tree = (TreeGridView)typeof(BaseBrowserTreeTray).GetField("m_treeControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tray);
+      var tree = TreeOf(tray);
       Until(() => tree.DataStore is not null);
       return ((TreeGridItem)tree.DataStore).Children.Select(c => (c.GetType().GetProperty("Code")?.GetValue(c) as ICode)?.Title).OrderBy(t => t, StringComparer.Ordinal).ToArray();
     }
