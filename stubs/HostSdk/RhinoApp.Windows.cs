@@ -28,10 +28,12 @@ namespace Rhino
         method.DynamicInvoke(args);
     }
 
-    /// <summary>Lets the calling thread's window messages run.</summary>
+    /// <summary>Lets the calling thread's window messages run. A thread inside Application.Run (the splash's) leaves them to
+    /// that loop: Mono's DoEvents takes the quit message a closing main form posts, and Application.Run would never return.</summary>
     public static void Wait()
     {
-      System.Windows.Forms.Application.DoEvents();
+      if (!System.Windows.Forms.Application.MessageLoop)
+        System.Windows.Forms.Application.DoEvents();
     }
 
     // The licence state: no licence client is here, so nothing is licensed.
