@@ -232,6 +232,69 @@ namespace Host.Tests
       Assert.Equal("# SOME NOTES\n", (string)rce.ActiveState.ActiveCode.Code.Text);
     }
 
+    // The code editor control the editing area shows for the active code.
+    static Ed.Eto.Ed CodeEditor(RCE rce) => (Ed.Eto.Ed)rce.Codes.Editors.ActiveEditContext.Control;
+
+    // Opens a C# file with the text in the editor.
+    RCE OpenCSharp(string text)
+    {
+      var rce = OpenTestEditor();
+      var path = Path.Combine(m_folder, "Sums.cs");
+      File.WriteAllText(path, text);
+      Execute(rce, "editor.openCode", path + "\n");
+      return rce;
+    }
+
+    // The C# code shows in the code editor control; what is typed there goes into the code, which Save writes to its file.
+    [Fact]
+    public void AnEditInTheCodeEditorIsSavedToTheCSharpFile()
+    {
+      var rce = OpenCSharp("// sums\n");
+      var editor = CodeEditor(rce);
+      Assert.Equal("// sums\n", editor.Text);
+
+      editor.Text = "// sums of two\n";
+      Execute(rce, "editor.saveCode", string.Empty);
+
+      Assert.Equal("// sums of two\n", File.ReadAllText(rce.ActiveState.ActiveCode.Code.Uri.LocalPath));
+    }
+
+    // Select All (the code editor has the focus once it is ready) then a case transform change the C# code's text.
+    [Fact]
+    public void SelectAllThenUpperCaseTransformsTheCSharpCodesText()
+    {
+      var rce = OpenCSharp("// sums\n");
+
+      Execute(rce, "editor.selectAll", string.Empty);
+      Execute(rce, "editor.transformSelectedToUpper", string.Empty);
+
+      Assert.Equal("// SUMS\n", (string)rce.ActiveState.ActiveCode.Code.Text);
+    }
+
+    // The line and column go into the command's prompt, and Enter takes them.
+    [Fact]
+    public void GoToLineMovesTheCodeEditorsCursor()
+    {
+      var rce = OpenCSharp("// sums\nvar a = 1;\nvar b = 2;\n");
+
+      EnterInto(rce, "editor.gotoCodeLine", "3:5");
+
+      Assert.Equal("// sums\nvar a = 1;\n".Length + 4, CodeEditor(rce).CaretIndex);
+    }
+
+    // Runs the command on the UI loop, as a menu does, types the value into the prompt it opens and presses Enter: the prompt
+    // closes and the command ends.
+    static void EnterInto(RCE rce, string id, string value)
+    {
+      SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+      var command = rce.ActiveCommands.Execute(id);
+      var input = Application.Instance.Windows.OfType<RhinoCodeEditor.Editor.Dialogs.Prompt>().Last().Children.OfType<TextBox>().First();
+      input.Text = value;
+      ((Control.ICallback)((Eto.ICallbackSource)input).Callback).OnKeyDown(input, new KeyEventArgs(Keys.Enter, KeyEventType.KeyDown));
+      Program.RunUntil(Task.WhenAny(command, Task.Delay(TimeSpan.FromSeconds(30))));
+      Assert.True(command.IsCompleted);
+    }
+
     static string[] Titles(BaseBrowserTreeTray tray)
     {
       var tree = (TreeGridView)typeof(BaseBrowserTreeTray).GetField("m_treeControl", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(tray);

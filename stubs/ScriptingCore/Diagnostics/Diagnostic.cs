@@ -36,6 +36,9 @@ namespace Rhino.Runtime.Code.Diagnostics
     /// <summary>True when the reference points into the code at the uri.</summary>
     public bool References(Uri uri) => Uri is not null && Uri == uri;
 
+    /// <summary>True when the reference is on the position's line.</summary>
+    public bool References(TextPosition position) => Position.LineNumber == position.LineNumber;
+
     /// <summary>Opens the code at the reference's uri.</summary>
     public bool TryCreateCode(out Code code) => CodeExtensions.TryCreateCode(Uri, out code);
 
@@ -63,6 +66,9 @@ namespace Rhino.Runtime.Code.Diagnostics
     public Diagnostic(string id, DiagnosticSeverity severity, string message) : this(id, severity, message, null, null) { }
 
     public Diagnostic(DiagnosticSeverity severity, string message) : this(string.Empty, severity, message, null, null) { }
+
+    /// <summary>Errors pass when the options ask for errors, the others when they ask for warnings.</summary>
+    public bool Matches(DiagnoseOptions options) => Severity == DiagnosticSeverity.Error ? options.Errors : options.Warnings;
 
     /// <summary>The same diagnostic at another place.</summary>
     public Diagnostic WithReference(CodeReference reference) => new Diagnostic(Id, Severity, Message, reference, Details);

@@ -11,6 +11,8 @@ namespace Rhino.Runtime.Code.Display
   {
     public string Family { get; }
     public float Size { get; }
+    public string Style { get; }
+    public bool IsStyled => !string.IsNullOrEmpty(Style);
 
     public Font(string family, float size)
     {

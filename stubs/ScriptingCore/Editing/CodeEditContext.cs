@@ -1,5 +1,8 @@
 // Stands in for the scripting runtime's code edit context: a language's own editor of one code in a control, with its search, breakpoint, folding and display members.
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Rhino.Runtime.Code.Text;
 using Rhino.Runtime.Code.Languages;
@@ -73,5 +76,51 @@ namespace Rhino.Runtime.Code.Editing
       Dispose(true);
       GC.SuppressFinalize(this);
     }
+  }
+}
+
+namespace Rhino.Runtime.Code.Editing
+{
+  /// <summary>
+  /// The edit context of a code in a code editor control: the operations of its two-argument form, with completion, hover
+  /// and diagnosis asked of the code's language support.
+  /// </summary>
+  public abstract class CodeEditContext<TControl> : CodeEditContext<TControl, Code>
+  {
+    protected readonly EditorOptions m_options;
+    protected readonly EditorTheme m_theme;
+    protected readonly ISupport m_support;
+    protected readonly bool m_hasSupport;
+
+    public event EventHandler<EditorContextErrorExpandedArgs> ErrorExpanded;
+
+    protected CodeEditContext(EditorIdentity id, Code code, EditorOptions options, EditorTheme theme) : base(id, code, options, theme)
+    {
+      m_options = options;
+      m_theme = theme;
+      m_support = code.Language.Support;
+      m_hasSupport = m_support is not null;
+    }
+
+    protected abstract Task SetCompletion(bool completion);
+    protected abstract Task CompleteOptionsChanged();
+
+    /// <summary>The stand-in has no formatter of its own: the text stays as it is.</summary>
+    protected virtual Task FormatAsync(Text.FormatOptions options, CancellationToken token) => Task.CompletedTask;
+
+    /// <summary>Builds the code and sets what the build reports on its diagnostics.</summary>
+    protected virtual Task DiagnoseAsync(DiagnoseOptions options, CancellationToken token) =>
+      Task.Run(() => Code.Diagnostics.Set(Code.Diagnose(options)), token);
+
+    protected Task<IEnumerable<CompletionInfo>> CompleteAsync(int position) =>
+      Task.Run(() => m_support.Complete(CreateSupportRequest(), Code, position, m_options.CompleteOptions));
+
+    /// <summary>The support offers no signatures here.</summary>
+    protected Task<IEnumerable<SignatureInfo>> CompleteSignatureAsync(int position) => Task.FromResult(Enumerable.Empty<SignatureInfo>());
+
+    protected Task<IEnumerable<HoverInfo>> HoverAsync(int position) =>
+      Task.Run(() => m_support.Hover(CreateSupportRequest(), Code, position, new HoverOptions()));
+
+    protected void OnErrorExpanded(EditorContextErrorExpandedArgs args) => ErrorExpanded?.Invoke(this, args);
   }
 }

@@ -45,7 +45,8 @@ namespace Rhino.Runtime.Code.Editing
   {
     public static EditorTheme Default { get; } = new EditorTheme();
 
-    public Display.Font? Font { get; set; }
+    /// <summary>The code font; a monospaced one unless a theme sets another.</summary>
+    public Display.Font? Font { get; set; } = new Display.Font("monospace", 12);
     public Display.Appearance? Appearance { get; set; }
   }
 

@@ -16,5 +16,7 @@ namespace Rhino.Runtime.Code.Editing
     public bool? IndentationGuides { get; init; }
     public bool? WhiteSpaceIndent { get; init; }
     public CompleteOptions CompleteOptions { get; init; } = new CompleteOptions();
+    /// <summary>Which diagnostics the editor shows in the code: errors and warnings.</summary>
+    public DiagnoseOptions DiagnoseOptions { get; init; } = new DiagnoseOptions { Errors = true, Warnings = true };
   }
 }

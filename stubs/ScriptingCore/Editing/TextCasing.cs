@@ -8,5 +8,6 @@ namespace Rhino.Runtime.Code.Editing
     Title,
     Camel,
     Snake,
+    Kebab,
   }
 }

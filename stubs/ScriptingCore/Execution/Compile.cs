@@ -1,5 +1,6 @@
 // Stands in for the scripting runtime's compile inputs and outputs: references, sources and the cache of a built code.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 
@@ -44,6 +45,12 @@ namespace Rhino.Runtime.Code.Execution
     public override int GetHashCode() => StringComparer.OrdinalIgnoreCase.GetHashCode(Path ?? string.Empty);
 
     public override string ToString() => Path;
+  }
+
+  public static class CompileReferenceExtensions
+  {
+    /// <summary>The references that are assemblies: every reference here is an assembly's path.</summary>
+    public static IEnumerable<CompileReference> GetAssemblies(this IEnumerable<CompileReference> references) => references;
   }
 
   /// <summary>A text handed to a compiler, with the path its diagnostics name.</summary>

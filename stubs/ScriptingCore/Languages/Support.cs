@@ -83,6 +83,9 @@ namespace Rhino.Runtime.Code.Languages
   public sealed class SignatureInfo
   {
     public string Text { get; }
+    public string Description { get; }
+    public int ParameterIndex { get; }
+    public IList<(string Name, string Type)> Parameters { get; } = new List<(string Name, string Type)>();
 
     public SignatureInfo(string text) { Text = text; }
   }

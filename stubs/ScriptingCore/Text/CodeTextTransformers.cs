@@ -13,6 +13,14 @@ namespace Rhino.Runtime.Code.Text
     public override bool Equals(object obj) => obj is FormatOptions other && other.IndentWithSpaces == IndentWithSpaces;
 
     public override int GetHashCode() => IndentWithSpaces.GetHashCode();
+
+    /// <summary>The choices both make alike.</summary>
+    public static FormatOptions operator &(FormatOptions a, FormatOptions b) =>
+      new FormatOptions { IndentWithSpaces = a.IndentWithSpaces == b.IndentWithSpaces ? a.IndentWithSpaces : null };
+
+    public static bool operator ==(FormatOptions a, FormatOptions b) => a is null ? b is null : a.Equals(b);
+
+    public static bool operator !=(FormatOptions a, FormatOptions b) => !(a == b);
   }
 
   public interface ICodeTextTransformer

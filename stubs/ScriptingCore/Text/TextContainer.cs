@@ -50,7 +50,31 @@ namespace Rhino.Runtime.Code.Text
     public event Action<Code, Code.TextChangedArgs> Changed;
     public event Action<Code, Code.TextReadOnlySetEventArgs> ReadOnlySet;
 
-    public void Set(string text) => Set(text, true);
+    /// <summary>Sets the text; no transform rewrites it here.</summary>
+    public SetResult Set(string text)
+    {
+      Set(text, true);
+      return new SetResult(false);
+    }
+
+    public readonly struct SetResult
+    {
+      /// <summary>Whether the text was rewritten as it was set.</summary>
+      public bool Transformed { get; }
+
+      public SetResult(bool transformed) { Transformed = transformed; }
+    }
+
+    /// <summary>The text and caret a completion is asked on, as the support transformer on top makes them; false without one.</summary>
+    public bool TryGetTransformed(int position, Languages.CompleteOptions options, out string text, out int offset)
+    {
+      text = m_text;
+      offset = position;
+      return Transformers.Support.Count > 0 && Transformers.Support.Peek().Transform(Owner, m_text, position, options, out text, out offset);
+    }
+
+    /// <summary>The packages the text names (package lines are not read here, so none).</summary>
+    public Environments.PackageSpecs GetPackageSpecs() => new Environments.PackageSpecs();
 
     /// <summary>Replaces the text by what the transformer makes of it; false (text kept) when it does not transform.</summary>
     public bool Transform(ICodeTextTransformer transformer, CodeTransformOptions options)

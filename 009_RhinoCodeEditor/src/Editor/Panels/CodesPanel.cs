@@ -2,6 +2,7 @@ using System.Text.RegularExpressions;
 using RhinoCodeEditor.Controls;
 using RhinoCodeEditor.Editor.Controls;
 using RhinoCodeEditor.Editor.Panels.Codes;
+using RhinoCodeEditor.Editor.Panels.Codes.Editors;
 
 namespace RhinoCodeEditor.Editor.Panels;
 
@@ -11,8 +12,7 @@ namespace RhinoCodeEditor.Editor.Panels;
 internal sealed class CodesPanel : EditorPanel, IStatedControl
 {
     /// <summary>
-    /// Keeps one edit context per open code that has an editor; codes closed in the state lose
-    /// theirs.
+    /// Keeps one edit context per open code; codes closed in the state lose theirs.
     /// </summary>
     public sealed class EditorsHost
     {
@@ -29,6 +29,9 @@ internal sealed class CodesPanel : EditorPanel, IStatedControl
         {
             if (!_contexts.TryGetValue(code.Id, out var context))
                 throw new CodeNotOpen(code.Id.ToString());
+
+            if (context is MonacoEditContext monaco)
+                return monaco.Goto(position);
 
             (context as EditContext<Control>)?.Goto(position);
             return Task.CompletedTask;
@@ -73,7 +76,10 @@ internal sealed class CodesPanel : EditorPanel, IStatedControl
         /// </summary>
         public Task TransformSelectedToCase(Code code, TextCasing casing)
         {
-            if (_contexts.TryGetValue(code.Id, out var context) && TextOf(context) is { } area && SelectedText(area) is { Length: > 0 } text)
+            if (_contexts.TryGetValue(code.Id, out var context) && context is MonacoEditContext monaco)
+                return monaco.TransformSelectedToCase(casing);
+
+            if (TextOf(context) is { } area && SelectedText(area) is { Length: > 0 } text)
                 ReplaceSelected(area, ToCase(text, casing), true);
 
             return Task.CompletedTask;
@@ -171,7 +177,7 @@ internal sealed class CodesPanel : EditorPanel, IStatedControl
         }
 
         /// <summary>
-        /// Codes of languages without an editor of their own get no context.
+        /// Codes of languages without an editor of their own are edited in the code editor control.
         /// </summary>
         private static IEditContext<Control> TryEdit(RCE rce, Code code)
         {
@@ -181,9 +187,11 @@ internal sealed class CodesPanel : EditorPanel, IStatedControl
             }
             catch (NotSupportedException)
             {
-                return null;
+                return new MonacoEditContext(s_codeEditorId, code, rce.ActiveOptions.GetEditorOptions(code.Language.Id), rce.ActiveOptions.GetEditorTheme());
             }
         }
+
+        private static readonly EditorIdentity s_codeEditorId = new EditorIdentity("Monaco", "teltera.monaco.eto");
 
         private void OnOpenCode(object sender, EditorContextOpenCodeArgs e) => OpenedCode?.Invoke(this, e);
 

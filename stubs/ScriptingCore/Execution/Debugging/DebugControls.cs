@@ -93,9 +93,17 @@ namespace Rhino.Runtime.Code.Execution.Debugging
   }
 
   /// <summary>Breakpoints of the codes a debugger controls.</summary>
-  public abstract class DebugBreakpointCollection
+  public abstract class DebugBreakpointCollection : IEnumerable<DebugBreakpoint>
   {
     protected readonly List<DebugBreakpoint> m_breakpoints = new List<DebugBreakpoint>();
+
+    public IEnumerator<DebugBreakpoint> GetEnumerator()
+    {
+      lock (m_breakpoints)
+        return m_breakpoints.ToList().GetEnumerator();
+    }
+
+    System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
 
     /// <summary>The breakpoints placed in the code.</summary>
     public IEnumerable<DebugBreakpoint> WhereBreaks(Code code)
@@ -155,6 +163,13 @@ namespace Rhino.Runtime.Code.Execution.Debugging
     }
 
     protected abstract void OnChanged();
+  }
+
+  public static class DebugBreakpointExtensions
+  {
+    /// <summary>The breakpoints placed in the code.</summary>
+    public static IEnumerable<CodeReferenceBreakpoint> WhereReferences(this IEnumerable<DebugBreakpoint> breakpoints, Code code) =>
+      breakpoints.OfType<CodeReferenceBreakpoint>().Where(b => b.Reference.References(code.Uri));
   }
 
   public sealed class DebugBreakpointSet : DebugBreakpointCollection

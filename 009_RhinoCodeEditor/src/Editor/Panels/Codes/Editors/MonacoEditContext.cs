@@ -14,6 +14,7 @@ using Rhino.Runtime.Code.Languages;
 using Rhino.Runtime.Code.Text;
 using Rhino.Runtime.Code.Values;
 using Rhino.UI;
+using Font = Rhino.Runtime.Code.Display.Font;
 
 namespace RhinoCodeEditor.Editor.Panels.Codes.Editors;
 
