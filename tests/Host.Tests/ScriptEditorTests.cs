@@ -282,6 +282,31 @@ namespace Host.Tests
       Assert.Equal("// sums\nvar a = 1;\n".Length + 4, CodeEditor(rce).CaretIndex);
     }
 
+    // Running a code that does not compile marks the error in the code editor.
+    [Fact]
+    public void ACompileErrorIsMarkedOnItsLineInTheCodeEditor()
+    {
+      var rce = OpenCSharp("// sums\nint a = 1\n");
+
+      SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
+      Program.RunUntil(Task.WhenAny(rce.ActiveCommands.Execute("editor.runCode"), Task.Delay(TimeSpan.FromSeconds(30))));
+
+      Assert.Contains(CodeEditor(rce).Diagnostics, d => d.StartLine == 2 && d.Severity == "Error");
+    }
+
+    // Typing "Math." in the code editor lists Math's members.
+    [Fact]
+    public void TypingMathDotListsSqrt()
+    {
+      var rce = OpenCSharp("using System;\nclass Sums\n{\n  double Root(double x) => \n}\n");
+      var editor = CodeEditor(rce);
+
+      editor.Text = "using System;\nclass Sums\n{\n  double Root(double x) => Math.\n}\n";
+
+      Program.RunUntil(Task.WhenAny(editor.CompletionList, Task.Delay(TimeSpan.FromSeconds(30))));
+      Assert.Contains("Sqrt", editor.CompletionList.Result);
+    }
+
     // Runs the command on the UI loop, as a menu does, types the value into the prompt it opens and presses Enter: the prompt
     // closes and the command ends.
     static void EnterInto(RCE rce, string id, string value)

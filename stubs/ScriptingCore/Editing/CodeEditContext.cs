@@ -1,4 +1,4 @@
-// Stands in for the scripting runtime's code edit context: a language's own editor of one code in a control, with its search, breakpoint, folding and display members.
+// Stands in for the scripting runtime's code edit contexts: a language's own editor of one code in a control, with its search, breakpoint, folding and display members, and the form over a code editor control, which asks the language's support to complete, hover and diagnose.
 using System;
 using System.Collections.Generic;
 using System.Linq;

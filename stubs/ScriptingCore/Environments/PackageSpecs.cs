@@ -1,4 +1,4 @@
-// Stands in for the scripting runtime's package specs of a code (package lines are not read here, so a code asks for none).
+// Stands in for the scripting runtime's package specs of a code and their package entries (package lines are not read here, so a code asks for none).
 using System;
 using System.Collections.Generic;
 using System.Linq;

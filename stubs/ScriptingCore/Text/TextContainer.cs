@@ -1,4 +1,4 @@
-// Stands in for the scripting runtime's code text: the text, its transformer stack, its run specifiers and the sources it references.
+// Stands in for the scripting runtime's code text: the text, its transformer stack, its run specifiers and package specs, the text a completion is asked on, and the sources it references.
 using System;
 using System.Collections.Generic;
 using System.Linq;
