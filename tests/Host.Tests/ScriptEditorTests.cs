@@ -294,16 +294,18 @@ namespace Host.Tests
       Assert.Contains(CodeEditor(rce).Diagnostics, d => d.StartLine == 2 && d.Severity == "Error");
     }
 
-    // Typing "Math." in the code editor lists Math's members.
+    // Typing "Math." in the code editor (on the UI loop) lists Math's members.
     [Fact]
     public void TypingMathDotListsSqrt()
     {
       var rce = OpenCSharp("using System;\nclass Sums\n{\n  double Root(double x) => \n}\n");
       var editor = CodeEditor(rce);
+      SynchronizationContext.SetSynchronizationContext(new System.Windows.Forms.WindowsFormsSynchronizationContext());
 
       editor.Text = "using System;\nclass Sums\n{\n  double Root(double x) => Math.\n}\n";
 
       Program.RunUntil(Task.WhenAny(editor.CompletionList, Task.Delay(TimeSpan.FromSeconds(30))));
+      Assert.True(editor.CompletionList.IsCompleted);
       Assert.Contains("Sqrt", editor.CompletionList.Result);
     }
 
