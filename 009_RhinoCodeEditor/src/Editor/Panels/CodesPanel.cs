@@ -37,7 +37,13 @@ internal sealed class CodesPanel : EditorPanel, IStatedControl
             return Task.CompletedTask;
         }
 
-        public void GotoFind(Code code, TextPosition position) => Goto(code, position);
+        public void GotoFind(Code code, TextPosition position)
+        {
+            if (_contexts.TryGetValue(code.Id, out var context) && context is MonacoEditContext monaco)
+                monaco.GotoFind(position);
+            else
+                Goto(code, position);
+        }
 
         /// <summary>
         /// Whether the code's context shows its editor rather than its preview; a context without
@@ -86,11 +92,13 @@ internal sealed class CodesPanel : EditorPanel, IStatedControl
         }
 
         /// <summary>
-        /// The editors shown keep no folds: every line is already open.
+        /// A code editor unfolds; the other editors shown keep no folds: every line is already open.
         /// </summary>
-        public Task UnfoldAll(Code code) => Task.CompletedTask;
+        public Task UnfoldAll(Code code) =>
+            _contexts.TryGetValue(code.Id, out var context) && context is MonacoEditContext monaco ? monaco.UnfoldAll() : Task.CompletedTask;
 
-        public Task UnfoldRegions(Code code) => Task.CompletedTask;
+        public Task UnfoldRegions(Code code) =>
+            _contexts.TryGetValue(code.Id, out var context) && context is MonacoEditContext monaco ? monaco.UnfoldRegions() : Task.CompletedTask;
 
         /// <summary>
         /// The text area a context edits in; none while it shows a preview.
