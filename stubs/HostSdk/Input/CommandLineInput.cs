@@ -22,11 +22,17 @@ namespace Rhino.Input
         else if (line.Trim().Length > 0)
           s_script.Enqueue(line.Trim());
       }
-      lock (s_lock)
-        System.Threading.Monitor.PulseAll(s_lock);
+      Wake();
     }
 
     static readonly object s_lock = new object();
+
+    // Wakes the readers waiting for a line: one was queued or read from standard input.
+    static void Wake()
+    {
+      lock (s_lock)
+        System.Threading.Monitor.PulseAll(s_lock);
+    }
 
     // The readers waiting for a line, the one that asked last at the end: it takes the next line, and the others wait on
     // (a question asked while the command line waits is answered first).
@@ -54,7 +60,7 @@ namespace Rhino.Input
               if (s_pending is null)
               {
                 s_pending = System.Threading.Tasks.Task.Run(() => Console.In.ReadLine());
-                s_pending.ContinueWith(_ => Queue(string.Empty));
+                s_pending.ContinueWith(_ => Wake());
               }
               if (s_pending.IsCompleted)
               {
