@@ -39,7 +39,7 @@ internal sealed class CodesPanel : EditorPanel, IStatedControl
 
         public void GotoFind(Code code, TextPosition position)
         {
-            if (_contexts.TryGetValue(code.Id, out var context) && context is MonacoEditContext monaco)
+            if (MonacoOf(code) is { } monaco)
                 monaco.GotoFind(position);
             else
                 Goto(code, position);
@@ -82,10 +82,10 @@ internal sealed class CodesPanel : EditorPanel, IStatedControl
         /// </summary>
         public Task TransformSelectedToCase(Code code, TextCasing casing)
         {
-            if (_contexts.TryGetValue(code.Id, out var context) && context is MonacoEditContext monaco)
+            if (MonacoOf(code) is { } monaco)
                 return monaco.TransformSelectedToCase(casing);
 
-            if (TextOf(context) is { } area && SelectedText(area) is { Length: > 0 } text)
+            if (_contexts.TryGetValue(code.Id, out var context) && TextOf(context) is { } area && SelectedText(area) is { Length: > 0 } text)
                 ReplaceSelected(area, ToCase(text, casing), true);
 
             return Task.CompletedTask;
@@ -94,11 +94,15 @@ internal sealed class CodesPanel : EditorPanel, IStatedControl
         /// <summary>
         /// A code editor unfolds; the other editors shown keep no folds: every line is already open.
         /// </summary>
-        public Task UnfoldAll(Code code) =>
-            _contexts.TryGetValue(code.Id, out var context) && context is MonacoEditContext monaco ? monaco.UnfoldAll() : Task.CompletedTask;
+        public Task UnfoldAll(Code code) => MonacoOf(code)?.UnfoldAll() ?? Task.CompletedTask;
 
-        public Task UnfoldRegions(Code code) =>
-            _contexts.TryGetValue(code.Id, out var context) && context is MonacoEditContext monaco ? monaco.UnfoldRegions() : Task.CompletedTask;
+        public Task UnfoldRegions(Code code) => MonacoOf(code)?.UnfoldRegions() ?? Task.CompletedTask;
+
+        /// <summary>
+        /// The code editor a code is edited in; none when it is not open or its language has an editor of its own.
+        /// </summary>
+        private MonacoEditContext MonacoOf(Code code) =>
+            _contexts.TryGetValue(code.Id, out var context) ? context as MonacoEditContext : null;
 
         /// <summary>
         /// The text area a context edits in; none while it shows a preview.
