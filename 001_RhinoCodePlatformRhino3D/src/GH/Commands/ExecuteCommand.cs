@@ -26,9 +26,9 @@ internal abstract class ExecuteCommand : BaseCommand
 
     if (code is not null)
     {
-      // Only writable stored code is saved before running; unsaved or read-only code runs as it
+      // Only writable modified code is saved before running; unmodified or read-only code runs as it
       // is.
-      if ((StorageStatus.Stored == code.StoredStatus) && !code.Storage.IsReadOnly)
+      if ((StorageStatus.Modified == code.StoredStatus) && !code.Storage.IsReadOnly)
       {
         // Script state recording has to happen before altering preview capability
         m_scriptObj.RecordScriptState("Save && Run Script");
