@@ -96,6 +96,8 @@ public sealed class GuidMarsh : ParamValueConverter
 		output = null;
 
 		var proxy      = _proxy.Objects.Find(id);
+		if (proxy == null)
+			return false;
 		output         = proxy.GhGeometry;
 
 		// A successful converter result replaces the raw geometry; if conversion fails, the
