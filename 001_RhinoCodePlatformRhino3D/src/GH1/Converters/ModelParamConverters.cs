@@ -55,11 +55,11 @@ public sealed class ModelInstanceDefinitionConverter : BaseModelConverter<Param_
       target = data;
       return true;
     }
-    // A value that ModelLayer.Cast accepts is returned as that layer, before the goo cast to an
+    // A value that is already an instance definition is returned as it is, before the goo cast to an
     // instance definition is tried.
-    if (ModelLayer.Cast(data) is { } layer)
+    if (data is ModelInstanceDefinition definition)
     {
-      target = layer;
+      target = definition;
       return true;
     }
     if (data is IGH_Goo goo && goo.CastTo<ModelInstanceDefinition>(out var instanceDef))
