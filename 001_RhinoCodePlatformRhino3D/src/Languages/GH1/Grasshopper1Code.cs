@@ -139,7 +139,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
       else
       {
         rsi.ShowEditor();
-        rsi.OpenDocument(Uri.AbsolutePath);
+        rsi.OpenDocument(Uri.LocalPath);
       }
       
       // The editor may be absent, so Focus is only called when it exists.
@@ -345,7 +345,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
 
       var warnAsError = context.Options.Get("grasshopper.runner.warningsAreErrors", false);
       var messageLevel = GH_RuntimeMessageLevel.Error;
-      // With warningsAreErrors set, messages are queried at Warning level instead of Error level.
+      // With warningsAreErrors set, messages are queried at Warning level as well as Error level.
       if (warnAsError)
         messageLevel = GH_RuntimeMessageLevel.Warning;
 
@@ -353,7 +353,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
       var errorSb = new StringBuilder();
       foreach (var obj in ghDoc.Objects.OfType<IGH_ActiveObject>())
       {
-        foreach (var msg in obj.RuntimeMessages(messageLevel))
+        foreach (var msg in warnAsError ? obj.RuntimeMessages(GH_RuntimeMessageLevel.Error).Concat(obj.RuntimeMessages(messageLevel)) : obj.RuntimeMessages(messageLevel))
         {
           errorSb.Append(msg);
           errorSb.Append(" on component ");
