@@ -1492,8 +1492,9 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
             converter.Move(offset, 3);
 
             // Generated helpers publish ghenv and ghdoc as globals and builtins before RunScript
-            // runs, and deinit clears them afterwards, so helper modules imported by the script
-            // can see the current component only while it is running.
+            // runs, and deinit clears them afterwards and gives scriptcontext back the id and
+            // document it had before, so helper modules imported by the script can see the current
+            // component only while it is running.
             xformedBuilder.Append(
               $"\n" +
               $"{indent}def __initContext(self, _context):\n" +
@@ -1504,15 +1505,15 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
               $"{indent}{indent}__builtins__['ghenv'] = ghenv\n" +
               $"{indent}{indent}__builtins__['ghdoc'] = ghdoc\n" +
               $"{indent}{indent}import scriptcontext\n" +
-              $"{indent}{indent}scriptcontext.id = 2\n"
+              $"{indent}{indent}scriptcontext._ghprev = (scriptcontext.id, scriptcontext.doc); scriptcontext.id = 2\n"
               );
             xformedBuilder.Append(
               $"{indent}{indent}scriptcontext.doc = ghenv.LegacyDocument\n" +
               $"{indent}def __deinitContext(self):\n" +
               $"{indent}{indent}__builtins__['ghenv'] = None\n" +
               $"{indent}{indent}import scriptcontext\n" +
-              $"{indent}{indent}scriptcontext.id = 0\n" +
-              $"{indent}{indent}scriptcontext.doc = None\n"
+              $"{indent}{indent}scriptcontext.id = scriptcontext._ghprev[0]\n" +
+              $"{indent}{indent}scriptcontext.doc = scriptcontext._ghprev[1]\n"
               );
 
             // InvokeRunScript builds positional arguments from the visible inputs in declaration
@@ -2801,12 +2802,15 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
         if (output == null)
           return;
 
-        // The Goo branch and the Complex branch still fall through to the switch below, so the
-        // value may be set a second time at the same index.
+        // The Goo branch still falls through to the switch below, so the value may be set a
+        // second time at the same index.
         if (output is IGH_Goo goo)
           dataAccess.SetData(index, (object)goo);
         else if (output is System.Numerics.Complex cplx)
+        {
           dataAccess.SetData(index, (object)new global::Grasshopper.Kernel.Types.Complex(cplx.Real, cplx.Imaginary));
+          return;
+        }
 
         switch (ConverterUtils.GetExpandKind(output))
         {
