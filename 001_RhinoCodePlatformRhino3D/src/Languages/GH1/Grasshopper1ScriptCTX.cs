@@ -118,7 +118,8 @@ public sealed class Grasshopper1ScriptCTX : ScriptTemplateCTX, IGrasshopper1Scri
       if (value)
       {
         // Remember the current mode so that un-hiding can put it back.
-        _docPreviewMode = _doc.PreviewMode;
+        if (_doc.PreviewMode is not GH_PreviewMode.Disabled)
+          _docPreviewMode = _doc.PreviewMode;
         _doc.PreviewMode = GH_PreviewMode.Disabled;
       }
       else
