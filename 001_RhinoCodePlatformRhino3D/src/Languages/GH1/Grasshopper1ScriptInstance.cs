@@ -84,8 +84,11 @@ public class Grasshopper1ScriptInstance : GH_ScriptInstance
     int p1 = 0;
     foreach (ScriptParam p in code.Outputs.OfType<ScriptParam>())
     {
-      // This reads back values RunScript wrote into the output arguments. The loop includes hidden
-      // outputs while args does not.
+      // This reads back values RunScript wrote into the output arguments. Hidden outputs are skipped
+      // since args does not include them.
+      if (p.IsHidden)
+        continue;
+
       context.Outputs.Set(p, args[itemOffset + p1], shared: true, outputToScope: true);
       p1++;
     }
