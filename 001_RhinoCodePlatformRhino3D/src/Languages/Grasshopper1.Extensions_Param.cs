@@ -235,7 +235,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages
         param = new Param_Box();
         return true;
       }
-      if (type.IsAssignableFrom(typeof(Brep)))
+      if (type.IsAssignableFrom(typeof(Brep)) && !type.IsAssignableFrom(typeof(GeometryBase)))
       {
         param = new Param_Brep();
         return true;
@@ -264,8 +264,9 @@ namespace RhinoCodePlatform.Rhino3D.Languages
       // Order matters: declared base types match the first entry whose concrete type derives from
       // them. For example, GeometryBase accepts Arc-free reference types like Brep, so Brep, Curve
       // and Mesh must come before the Geometry catch-all.
-      if (type.IsAssignableFrom(typeof(Curve)) ||
-          type.IsAssignableFrom(typeof(Polyline)))
+      if ((type.IsAssignableFrom(typeof(Curve)) ||
+           type.IsAssignableFrom(typeof(Polyline))) &&
+          !type.IsAssignableFrom(typeof(GeometryBase)))
       {
         param = new Param_Curve();
         return true;
