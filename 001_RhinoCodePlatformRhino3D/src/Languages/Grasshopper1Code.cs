@@ -44,7 +44,7 @@ sealed class Grasshopper1Code : Code
     }
 
     GH_RhinoScriptInterface runner = new GH_RhinoScriptInterface();
-    runner.OpenDocument(path: Uri.AbsolutePath);
+    runner.OpenDocument(path: Uri.LocalPath);
     runner.ShowEditor();
     Instances.DocumentEditor?.Focus();
 
@@ -173,7 +173,13 @@ sealed class Grasshopper1Code : Code
     var runtimeMessages = new StringBuilder();
     foreach (var comp in ghDoc.Objects.OfType<IGH_ActiveObject>())
     {
-      foreach (var message in comp.RuntimeMessages(warningLevel))
+      var messages = comp.RuntimeMessages(GH_RuntimeMessageLevel.Error).AsEnumerable();
+      if (warningLevel == GH_RuntimeMessageLevel.Warning)
+      {
+        messages = messages.Concat(comp.RuntimeMessages(GH_RuntimeMessageLevel.Warning));
+      }
+
+      foreach (var message in messages)
       {
         runtimeMessages.Append(message);
         runtimeMessages.Append(" on component ");
