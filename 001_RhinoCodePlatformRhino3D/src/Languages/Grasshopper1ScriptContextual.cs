@@ -411,9 +411,9 @@ namespace RhinoCodePlatform.Rhino3D.Languages
 
       if (Inputs.Any())
       {
-        // Hidden inputs are not written, while outputs are written in full, so a read back may
-        // hold fewer inputs than were saved.
-        writer.WriteArray("inputs", Inputs.OfType<ScriptParam>().Where(static sp => !sp.IsHidden));
+        // Inputs, hidden ones included, are written in full like outputs, so a read back holds
+        // the same inputs that were saved.
+        writer.WriteArray("inputs", Inputs);
       }
       
       if (Outputs.Any())
