@@ -95,10 +95,12 @@ namespace RhinoCodePlatform.Rhino3D.Languages
       methodInfo.Invoke(this, args);
 
       int acc2 = 0;
-      // This loop does not skip hidden outputs, so it assumes none are hidden; otherwise indices
-      // shift or run past args.
+      // This loop skips hidden outputs, matching the order in which output arguments were added.
       foreach (var item in code.Outputs.OfType<ScriptParam>())
       {
+        if (item.IsHidden)
+          continue;
+
         context.Outputs.Set(item, args[acc + acc2]);
         acc2++;
       }
