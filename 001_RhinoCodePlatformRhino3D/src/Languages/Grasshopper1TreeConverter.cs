@@ -52,13 +52,14 @@ namespace RhinoCodePlatform.Rhino3D.Languages
           var items = (IList)Activator.CreateInstance(_itemsType);
           foreach (var d in tree.Branches[i])
           {
-            var var = d.ScriptVariable();
+            var var = d?.ScriptVariable();
 
             // try convert script variable through item converter first
             // if failed then just add data as they are to our items
-            if (ValueConverter.Cast(var, out var cast)) 
+            if (d != null && ValueConverter.Cast(var, out var cast)) 
               items.Add(cast);
-            else items.Add(d);
+            else items.Add(TargetType.IsInstanceOfType(d) ? d
+              : (TargetType.IsValueType ? Activator.CreateInstance(TargetType) : null));
           }
           _treeAddRange.Invoke(targetTree, new object[] { items, branchPath });
         }
