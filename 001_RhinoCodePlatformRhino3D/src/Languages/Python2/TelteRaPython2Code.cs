@@ -23,12 +23,12 @@ namespace RhinoCodePlatform.Rhino3D.Languages.Python2
         {
             try
             {
-                string beginGHContext = "\nimport scriptcontext\nscriptcontext.id = 2\n" +
+                string beginGHContext = "\nimport scriptcontext\nscriptcontext._ghprev = (scriptcontext.id, scriptcontext.doc)\nscriptcontext.id = 2\n" +
                     "scriptcontext.doc = ghdoc\n";
                 ScriptSource source = Runtime.ScriptEngine.CreateScriptSourceFromString(beginGHContext, SourceCodeKind.Statements);
                 _beginGHContext = source.Compile();
 
-                var endGHContext = "\nscriptcontext.id = 0\nscriptcontext.doc = None\n";
+                var endGHContext = "\nimport scriptcontext\nscriptcontext.id, scriptcontext.doc = scriptcontext._ghprev\n";
                 source = Runtime.ScriptEngine.CreateScriptSourceFromString(endGHContext, SourceCodeKind.Statements);
                 _endGHContext = source.Compile();
             }
