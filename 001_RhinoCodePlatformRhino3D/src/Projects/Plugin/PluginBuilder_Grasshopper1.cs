@@ -241,11 +241,11 @@ namespace RhinoCodePlatform.Rhino3D.Projects.Plugin
         r.Append("\t\t\tpm.AddParameter(new ");
         r.Append(paramType);
         r.Append("(), \"");
-        r.Append(p.Name);
+        r.Append(EscapeLiteral(p.Name));
         r.Append("\", \"");
-        r.Append(p.PrettyName);
+        r.Append(EscapeLiteral(p.PrettyName));
         r.Append("\", \"");
-        r.Append(p.Description);
+        r.Append(EscapeLiteral(p.Description));
         r.Append("\", (GH_ParamAccess)");
         // Access is written as a cast integer, so the enum values of ScriptParam.Access must match
         // GH_ParamAccess.
@@ -297,15 +297,27 @@ namespace RhinoCodePlatform.Rhino3D.Projects.Plugin
       sourceTemplate = sourceTemplate.Replace("/*[[COMPONENT-EXPOSURE]]*/", exposure.ToString());
       // Lowercased so the bool is emitted as a valid C# literal ("true", not "True").
       sourceTemplate = sourceTemplate.Replace("/*[[COMPONENT-OBSOLETE]]*/", obsolete.ToString().ToLower());
-      sourceTemplate = sourceTemplate.Replace("[[COMPONENT-NAME]]", component.Title);
-      sourceTemplate = sourceTemplate.Replace("[[COMPONENT-NICKNAME]]", component.Nickname);
-      sourceTemplate = sourceTemplate.Replace("[[COMPONENT-DESCRIPTION]]", component.Description);
+      sourceTemplate = sourceTemplate.Replace("[[COMPONENT-NAME]]", EscapeLiteral(component.Title));
+      sourceTemplate = sourceTemplate.Replace("[[COMPONENT-NICKNAME]]", EscapeLiteral(component.Nickname));
+      sourceTemplate = sourceTemplate.Replace("[[COMPONENT-DESCRIPTION]]", EscapeLiteral(component.Description));
       // All components go under a category named after the plug-in, and the script's group becomes
       // the subcategory.
-      sourceTemplate = sourceTemplate.Replace("[[COMPONENT-CATEGORY]]", m_bi.Identity.Name);
-      sourceTemplate = sourceTemplate.Replace("[[COMPONENT-SUBCATEGORY]]", component.Group);
+      sourceTemplate = sourceTemplate.Replace("[[COMPONENT-CATEGORY]]", EscapeLiteral(m_bi.Identity.Name));
+      sourceTemplate = sourceTemplate.Replace("[[COMPONENT-SUBCATEGORY]]", EscapeLiteral(component.Group));
 
       return new CompileSource(sourceTemplate, filename);
+    }
+
+    private static string EscapeLiteral(string? text)
+    {
+      if (string.IsNullOrEmpty(text))
+        return string.Empty;
+      return text.
+        Replace("\\", "\\\\").
+        Replace("\"", "\\\"").
+        Replace("\r", "\\r").
+        Replace("\n", "\\n").
+        Replace("\t", "\\t");
     }
 
     private CompileSource GenerateCSProjSource()
