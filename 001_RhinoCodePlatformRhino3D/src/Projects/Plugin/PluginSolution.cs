@@ -37,8 +37,8 @@ namespace RhinoCodePlatform.Rhino3D.Projects.Plugin
         string baseName = Path.GetFileNameWithoutExtension(projectPath);
 
         projectsSb.Append("Project(\"{");
-        // The build id is written where the solution expects a project type GUID.
-        projectsSb.Append(m_bi.Id.ToString());
+        // The C# project type GUID is written where the solution expects a project type GUID.
+        projectsSb.Append("FAE04EC0-301F-11D3-BF4B-00C04F79EFBC");
         projectsSb.Append("}\") = \"");
         projectsSb.Append(baseName);
         projectsSb.Append("\", \"");
