@@ -202,7 +202,7 @@ internal sealed class Rhino3DProject : Project<Rhino3DCode, ProjectSettings>, IF
 
     protected override IEnumerable<Rhino3DCode> TraverseCodes(ProjectPath path)
     {
-        if (path.Equals(CommandsPath))
+        if (path.Equals(CommandsPath) || path.Equals(CommandsPathR7))
             return GetCodes().OfType<Rhino3DCommand>();
         if (IsGroupPath(path))
             return GetComponentsAt(path);
@@ -492,18 +492,16 @@ internal sealed class Rhino3DProject : Project<Rhino3DCode, ProjectSettings>, IF
                 {
                     var major = Convert.ToUInt32(version.Major);
                     var minor = Convert.ToUInt32(version.Minor);
-                    var patch = Convert.ToUInt32(version.Patch);
+                    var patch = version.Patch;
                     var prerelease = version.Prerelease;
-                    var build = Convert.ToUInt32(version.Build);
+                    var build = version.Build;
 
-                    // Convert.ToUInt32 throws OverflowException on a negative part, so a missing
-                    // build or patch that the parser reports as -1 fails here instead of reaching
-                    // the shorter constructors. The unsigned build and patch are always >= 0, so
-                    // the five-part form is the one that runs.
+                    // A missing build or patch is reported by the parser as -1, so the shorter
+                    // constructors are used when those parts are absent.
                     var identityVersion = build >= 0
-                        ? new ProjectVersion(major, minor, patch, prerelease, build)
+                        ? new ProjectVersion(major, minor, Convert.ToUInt32(patch), prerelease, Convert.ToUInt32(build))
                         : patch >= 0
-                            ? new ProjectVersion(major, minor, patch, prerelease)
+                            ? new ProjectVersion(major, minor, Convert.ToUInt32(patch), prerelease)
                             : new ProjectVersion(major, minor);
 
                     Identity.Version = identityVersion;
@@ -594,7 +592,7 @@ internal sealed class Rhino3DProject : Project<Rhino3DCode, ProjectSettings>, IF
             // list, so the target list never throws.
             try
             {
-                return GetBuildTargets();
+                return GetBuildTargets().ToList();
             }
             catch (Exception e)
             {
