@@ -373,8 +373,9 @@ public sealed partial class Rhino3DProjectEditable : Rhino3DProject
                     Rhino3DProjectServer.TryRenderSvg(dSvg, GH1AssemblyCategoryIconSize, out darkc);
                 }
             }
-            // The ICO is built from the light bitmap only, even when just a dark SVG rendered.
-            lg = new RenderedSet(light, dark, CreateICOStream(light));
+            // The ICO is built from the light bitmap, or from the dark one when only it rendered.
+            var icoSource = light.Bytes is { Length: > 0 } ? light : dark;
+            lg = icoSource.Bytes is { Length: > 0 } ? new RenderedSet(light, dark, CreateICOStream(icoSource)) : new RenderedSet(light, dark);
             dk = new RenderedSet(lightc, darkc);
         }
 
