@@ -141,13 +141,13 @@ public static class Registrar
 
     StartScriptEditing(startServer);
 
-    // This returns null when there is no Eto application instance, so callers awaiting the result
-    // must allow for that.
+    // This returns a completed task when there is no Eto application instance, so nothing is
+    // awaited in that case.
     return Application.Instance?.InvokeAsync(async () =>
     {
       await RhinoCode.Languages.WaitStatusCompleteAsync(spec, new RhinoProgressBarLanguageStatusResponder());
       StatusBar.HideProgressMeter();
-    });
+    }) ?? Task.CompletedTask;
   }
   public static Task StartScriptingLanguagesAsync(ILanguageQueryResponderAsync responder, LanguageSpec spec, bool startServer = true)
   {
