@@ -79,11 +79,12 @@ namespace RhinoCodePlatform.Rhino3D.Storage
           $"Error fetching {Uri}");
       }
 
-      // Any failure, including an HTTP response whose body is an error page, is only caught if
-      // reading throws; all exceptions are wrapped as StorageException for the caller.
+      // Any failure, including an HTTP response with an unsuccessful status code, raises an
+      // exception; all exceptions are wrapped as StorageException for the caller.
       try
       {
         var response = SendRequest(HttpMethod.Get, Uri);
+        response.EnsureSuccessStatusCode();
         var content = response.Content.ReadAsByteArrayAsync().Result;
         return new StorageData(content);
       }
