@@ -61,8 +61,9 @@ namespace RhinoCodePluginGH
         string file = $"{assemblyName}.Icons.{name}.png";
 
         using (var stream = assembly.GetManifestResourceStream(file))
+        using (var source = Image.FromStream(stream))
         {
-          var image = Image.FromStream(stream);
+          Image image = new Bitmap(source);
           s_imageCache[info] = image;
           return image;
         }
