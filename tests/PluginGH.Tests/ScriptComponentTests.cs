@@ -1,5 +1,7 @@
 using Grasshopper.Kernel;
 using RhinoCodePluginGH.Components;
+using RhinoCodePluginGH.Parameters;
+using RhinoCodePluginGH.Types;
 using Xunit;
 
 namespace PluginGH.Tests
@@ -25,6 +27,19 @@ namespace PluginGH.Tests
       Assert.Equal(new[] { "42" }, Nodes.Items(component.Params.Output[1], 0));
       Assert.Equal(new[] { "product is 42" }, Nodes.Items(component.Params.Output[0], 0));
       Assert.Empty(Nodes.Errors(component));
+    }
+
+    [Fact]
+    public void AScriptInputHoldingNoCodeRunsNothing()
+    {
+      var component = (CSharpComponent)Nodes.Place(CSharpComponent.Create("C#", Nodes.CSharp("a = x;")));
+      component.UsingScriptInputParam = true;
+      ((ScriptParam)component.Params.Input[0]).SetPersistentData(new ScriptType());
+      Nodes.Set(component.Params.Input[1], 6);
+
+      Nodes.Solve(component);
+
+      Assert.All(Nodes.Items(component.Params.Output[1], 0), Assert.Null);
     }
 
     [Fact]

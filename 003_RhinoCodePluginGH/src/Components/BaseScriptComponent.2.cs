@@ -324,6 +324,8 @@ namespace RhinoCodePluginGH.Components
           ExecCode( da, code, Context.PrepareContext( code, new RunContext( false, false ) ) );
           return;
         }
+
+        return;
       }
 
       // Using self container
