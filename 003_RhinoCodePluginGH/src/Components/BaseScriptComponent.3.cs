@@ -651,8 +651,9 @@ public abstract partial class BaseScriptComponent<TScriptParam, TLibraryParam> :
 				return index > escapeIndex;
 			case GH_ParameterSide.Output:
 			default:
-				// Only the standard-output slot is counted here, not the script output slot.
-				escapeIndex = UsingStandardOutputParam ? 0 : -1;
+				// Both the script output and standard-output slots are counted here.
+				escapeIndex = UsingScriptOutputParam ? 0 : -1;
+				escapeIndex = UsingStandardOutputParam ? escapeIndex + 1 : escapeIndex;
 				return index > escapeIndex;
 		}
 	}
