@@ -542,8 +542,8 @@ namespace RhinoCodePluginGH.Components
         {
             base.AddedToDocument(document);
             Context.InitLanguages(document);
-            // The document-removed handler is removed in DocumentServer_DocumentRemoved.
-            // RemovedFromDocument removes only the solution handlers.
+            // The document-removed handler is removed in DocumentServer_DocumentRemoved or in
+            // RemovedFromDocument, together with the solution handlers.
             Instances.DocumentServer.DocumentRemoved += DocumentServer_DocumentRemoved;
             document.SolutionStart += Document_SolutionStart;
             document.SolutionEnd += Document_SolutionEnd;
@@ -551,6 +551,7 @@ namespace RhinoCodePluginGH.Components
         public override void RemovedFromDocument(GH_Document document)
         {
             base.RemovedFromDocument(document);
+            Instances.DocumentServer.DocumentRemoved -= DocumentServer_DocumentRemoved;
             document.SolutionStart -= Document_SolutionStart;
             document.SolutionEnd -= Document_SolutionEnd;
             Context.EndEdit();
