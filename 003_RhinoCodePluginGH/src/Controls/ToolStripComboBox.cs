@@ -69,6 +69,7 @@ internal sealed class ConverterSelectorMenuItem : ToolStripMenuItem
     textBox.TextChanged += OnSearchTermChanged;
     textBox.MouseEnter += OnSearchBoxMouseEnter;
     textBox.MouseLeave += OnSearchBoxMouseLeave;
+    DropDown.Items.Add(textBox);
 
     // Converters in these categories go straight under this menu. Any other category gets its own
     // submenu, created the first time it appears.
