@@ -150,6 +150,20 @@ namespace PythonLanguages.Tests
       Assert.Equal(new[] { "7" }, Items(component, "a"));
     }
 
+    [Fact]
+    public void TheLibraryInputsMenuOffersToSetALibrary()
+    {
+      var component = (CSharpComponent)CSharpComponent.Create("C#");
+      component.UsingLibraryInputParam = true;
+      new GH_Document().AddObject(component, false);
+      var library = component.Params.Input.OfType<RhinoCodePluginGH.Parameters.ScriptLibraryParam>().Single();
+      var menu = new ContextMenuStrip();
+
+      library.AppendMenuItems((ToolStripDropDown)menu);
+
+      Assert.Contains(menu.Items.Cast<ToolStripItem>(), i => i.Available && i.Text == "Set one " + library.Name);
+    }
+
     static string[] Items(GH_Component component, string output) =>
       component.Params.Output.Single(p => p.NickName == output).VolatileData.get_Branch(new Grasshopper.Kernel.Data.GH_Path(0)).Cast<object>().Select(o => o.ToString()).ToArray();
   }

@@ -98,7 +98,7 @@ public abstract class BaseScriptLibraryParam : BaseParam<ScriptLibraryType, Gras
             }
         }
 
-        menu.Items.Insert(startIndex, sourceSetMenu);
+        menu.Items.Insert(startIndex < 0 ? menu.Items.Count : startIndex, sourceSetMenu);
     }
 
     private void OnSetLibraryClicked(object? sender, EventArgs e)
