@@ -137,9 +137,9 @@ namespace RhinoCodePluginGH.Types
     /// </summary>
     public override bool CastTo<Q>(ref Q target)
     {
-      if (typeof(Q).IsAssignableFrom(typeof(ScriptLibraryType)))
+      if (IsValid && typeof(Q).IsAssignableFrom(typeof(ScriptLibraryType)))
       {
-        // Value is used with no validity check here.
+        // Value is known to be valid here.
         var lib = new Grasshopper1ScriptLibrary(Value.LanguageSpec);
         lib.Add(Value);
 
