@@ -161,11 +161,11 @@ namespace PythonLanguages.Tests
       Assert.Throws<EnvironException>(() => environ.RemovePackage(new PackageSpec("notinstalled")));
     }
 
-    // The folder of an environment is "id-uniqueid"; read back, the id is the text before the first '-'.
+    // The folder of an environment is "id-uniqueid"; read back, the id is the text before the last '-'.
     [Theory]
     [InlineData("project", "project")]
-    [InlineData("my-env", "my")]
-    public void AnEnvironmentReadBackFromItsFolderHasTheIdBeforeTheFirstDash(string created, string readBack)
+    [InlineData("my-env", "my-env")]
+    public void AnEnvironmentReadBackFromItsFolderHasTheIdBeforeTheLastDash(string created, string readBack)
     {
       var environ = s_runtime.Environs.CreateEnviron(created);
 

@@ -35,7 +35,7 @@ namespace Rhino.Runtime.Code.Languages.IronPython2
 
       string tmpLoc = Path.Combine(environs.Location, Guid.NewGuid().ToString());
       // The folder is named "id-uniqueid", and the constructor that takes only a location reads
-      // the id back as the text before the first '-'.
+      // the id back as the text before the last '-'.
       InitFromLocation(Path.Combine(environs.Location, id + "-" + RhinoCode.Stage.CreateUniqueId(tmpLoc)));
     }
 
@@ -47,10 +47,10 @@ namespace Rhino.Runtime.Code.Languages.IronPython2
 
     public IronPythonEnviron(string location)
     {
-      // An id that itself contains '-' comes back truncated here. For "my-env-ab12", Id becomes
-      // "my".
+      // The id is the text before the last '-'. For "my-env-ab12", Id becomes
+      // "my-env".
       string[] parts = Path.GetFileName(location).Split('-');
-      Id = parts[0];
+      Id = string.Join("-", parts.Take(Math.Max(1, parts.Length - 1)));
 
       InitFromLocation(location);
     }
