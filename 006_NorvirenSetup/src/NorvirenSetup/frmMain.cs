@@ -62,9 +62,9 @@ public partial class frmMain : Form
             {
                 await LogMessage("Setup not found");
             }
-            // UseShellExecute is left at its default of false here, so the runas verb has no
-            // effect for this process.
+            // The runas verb requests elevation and works only with shell execution.
             ProcessStartInfo pssetup = new ProcessStartInfo(p);
+            pssetup.UseShellExecute = true;
             pssetup.Verb = "runas";
             pssetup.LoadUserProfile = true;
             pssetup.WorkingDirectory = temp;
