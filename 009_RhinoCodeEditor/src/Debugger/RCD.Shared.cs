@@ -217,8 +217,8 @@ namespace RhinoCodeEditor.Debugger
     /// </summary>
     public void OnDebugRequested()
     {
-      // Subscribers receive this instance as the sender. The arguments object carries no payload.
-      DebugRequested?.Invoke(this, new RCDDebugRequestedArgs());
+      // Subscribers receive the code of the active state, or null when there is none.
+      DebugRequested?.Invoke(ActiveCode?.Code);
     }
 
     /// <summary>
