@@ -96,6 +96,23 @@ namespace CodeEditor.Tests
       RCD.Detach(code);
     }
 
+    // Detaching a code whose debug run is connected but running (not paused) stops its controls,
+    // so the window goes back to Stopped.
+    [Fact]
+    public void DetachingARunningCodeStopsTheDebugger()
+    {
+      var code = CreateCode();
+      code.Text.Set("using System;\nSystem.Threading.Thread.Sleep(2000);\n" + Script);
+      RCD.Attach(code);
+      var run = Task.Run(() => code.Debug(new DebugContext { OutputStream = new MemoryStream() }));
+
+      WaitFor(() => RCD.State == RCDState.Started);
+      RCD.Detach(code);
+
+      Assert.Equal(RCDState.Stopped, RCD.State);
+      try { run.Wait(TimeSpan.FromSeconds(60)); } catch (AggregateException) { }
+    }
+
     // Profiling a run: the profiler window's tray lists a view for each query, and the queries'
     // results hold the run's time-stamped entries, the loop line reached three times.
     [Fact]

@@ -539,7 +539,7 @@ internal sealed class RCD : BaseForm
             _codes.Remove(sc);
 
             // When mathing, stop control.
-            if(_pausedControls == sc.Controls)
+            if(sc.IsConnected || _pausedControls == sc.Controls)
                 sc.Stop();
 
             // When matching, dispose all populated elements.
