@@ -119,8 +119,8 @@ sealed class ExplorerOpenItemCommand : WithExplorerCommand, ICommandWithArgs<Cod
             // A drop only affects tab placement; the item still comes from the selection.
             opts.AddAfterActive = args.AddAfterActive;
         }
-        // Only template selections are opened; other selections do nothing.
-        if (rce.Browser.Explorer.TryGetSelectedCode<Template>(out var item))
+        // Any selected code item is opened.
+        if (rce.Browser.Explorer.TryGetSelectedCode<ICode>(out var item))
         {
             await rce.WaitLanguageReadyAsync(item, out IProject? proj);
             try
