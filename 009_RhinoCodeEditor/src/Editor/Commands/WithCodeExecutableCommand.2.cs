@@ -36,14 +36,18 @@ namespace RhinoCodeEditor.Editor.Commands
         {
           // A non-empty selection is debugged by itself; an empty selection runs the whole text.
           // Example: selection at 10 with length 0 gives the full text.
-          lastText =
-             RCE.CurrentContext.EditorTextBox.Text.Substring(
-               RCE.CurrentContext.EditorTextBox.SelectionStart,
-               RCE.CurrentContext.EditorTextBox.SelectionLength) is string subString &&
-            subString.Length > 0 ? subString :
-              RCE.CurrentContext.EditorTextBox.Text;
-          // The translation state is raised before compiling so the UI updates first.
-          sender.OnPropertyChanged(new StateChangedEventArgs(State.Translation));
+          SendOrPostCallback readEditor = delegate
+          {
+            lastText =
+               RCE.CurrentContext.EditorTextBox.Text.Substring(
+                 RCE.CurrentContext.EditorTextBox.SelectionStart,
+                 RCE.CurrentContext.EditorTextBox.SelectionLength) is string subString &&
+              subString.Length > 0 ? subString :
+                RCE.CurrentContext.EditorTextBox.Text;
+            // The translation state is raised before compiling so the UI updates first.
+            sender.OnPropertyChanged(new StateChangedEventArgs(State.Translation));
+          };
+          if(uiSyncContext != null) uiSyncContext.Send(readEditor, null); else readEditor(null);
 
           compiler.Debug(lastText, compiler.Compiler.FileName, emitFile: true, out _);
         }
@@ -51,7 +55,12 @@ namespace RhinoCodeEditor.Editor.Commands
       /// <summary>
       /// Runs on a long-running task so a lengthy debug run does not hold up the pool or UI thread.
       /// </summary>
-      public Task DebugCodeAsync() => Task.Factory.StartNew(delegate { DebugCode(); }, TaskCreationOptions.LongRunning);
+      public Task DebugCodeAsync()
+      {
+        uiSyncContext = SynchronizationContext.Current;
+        return Task.Factory.StartNew(delegate { DebugCode(); }, TaskCreationOptions.LongRunning);
+      }
+      private SynchronizationContext uiSyncContext;
     }
     protected partial class ProfileCodeContext : ExecuteCodeContext
     {
@@ -80,13 +89,17 @@ namespace RhinoCodeEditor.Editor.Commands
         {
           // Same rule as debugging: the selection if it is non-empty, otherwise the whole editor
           // text.
-          lastText = 
-             RCE.CurrentContext.EditorTextBox.Text.Substring(
-                RCE.CurrentContext.EditorTextBox.SelectionStart,
-                RCE.CurrentContext.EditorTextBox.SelectionLength) is string subString &&
-             subString.Length > 0 ? subString :
-               RCE.CurrentContext.EditorTextBox.Text;
-          sender.OnPropertyChanged(new StateChangedEventArgs(State.Translation));
+          SendOrPostCallback readEditor = delegate
+          {
+            lastText = 
+               RCE.CurrentContext.EditorTextBox.Text.Substring(
+                  RCE.CurrentContext.EditorTextBox.SelectionStart,
+                  RCE.CurrentContext.EditorTextBox.SelectionLength) is string subString &&
+               subString.Length > 0 ? subString :
+                 RCE.CurrentContext.EditorTextBox.Text;
+            sender.OnPropertyChanged(new StateChangedEventArgs(State.Translation));
+          };
+          if(uiSyncContext != null) uiSyncContext.Send(readEditor, null); else readEditor(null);
 
           compiler.Profile(lastText, compiler.Compiler.FileName, emitFile: true, out _);
         }
@@ -94,7 +107,12 @@ namespace RhinoCodeEditor.Editor.Commands
       /// <summary>
       /// Profiling runs on a dedicated long-running task.
       /// </summary>
-      public Task ProfileCodeAsync() => Task.Factory.StartNew(delegate { ProfileCode(); }, TaskCreationOptions.LongRunning);
+      public Task ProfileCodeAsync()
+      {
+        uiSyncContext = SynchronizationContext.Current;
+        return Task.Factory.StartNew(delegate { ProfileCode(); }, TaskCreationOptions.LongRunning);
+      }
+      private SynchronizationContext uiSyncContext;
     }
   }
 }
