@@ -65,10 +65,15 @@ namespace RhinoCodeEditor.Editor.Commands
         RCD.DebugRequested += OnDebugRunning;
 
         // Execution is synchronous here. Attach and Detach enclose the whole run.
-        Code.Execute(Configure, Extend);
-
-        RCD.DebugRequested -= OnDebugRunning;
-        RCD.Detach(Code);
+        try
+        {
+          Code.Execute(Configure, Extend);
+        }
+        finally
+        {
+          RCD.DebugRequested -= OnDebugRunning;
+          RCD.Detach(Code);
+        }
       }
 
       public async Task DebugCodeAsync()
@@ -80,10 +85,15 @@ namespace RhinoCodeEditor.Editor.Commands
         RCD.DebugRequested += OnDebugRunning;
 
         // The handler stays subscribed across the await, until execution finishes.
-        await Code.ExecuteAsync(Configure, Extend);
-
-        RCD.DebugRequested -= OnDebugRunning;
-        RCD.Detach(Code);
+        try
+        {
+          await Code.ExecuteAsync(Configure, Extend);
+        }
+        finally
+        {
+          RCD.DebugRequested -= OnDebugRunning;
+          RCD.Detach(Code);
+        }
       }
 
       #endregion
@@ -119,10 +129,15 @@ namespace RhinoCodeEditor.Editor.Commands
         RCP.ProfileRequested += OnProfileRunning;
 
         // Execution is synchronous. The handler and the attachment are removed once it returns.
-        Code.Execute(Configure, Extend);
-
-        RCP.ProfileRequested -= OnProfileRunning;
-        RCP.Detach(Code);
+        try
+        {
+          Code.Execute(Configure, Extend);
+        }
+        finally
+        {
+          RCP.ProfileRequested -= OnProfileRunning;
+          RCP.Detach(Code);
+        }
       }
 
       public async Task ProfileCodeAsync()
@@ -134,10 +149,15 @@ namespace RhinoCodeEditor.Editor.Commands
         RCP.ProfileRequested += OnProfileRunning;
 
         // The profiler stays attached across the await, until execution completes.
-        await Code.ExecuteAsync(Configure, Extend);
-
-        RCP.ProfileRequested -= OnProfileRunning;
-        RCP.Detach(Code);
+        try
+        {
+          await Code.ExecuteAsync(Configure, Extend);
+        }
+        finally
+        {
+          RCP.ProfileRequested -= OnProfileRunning;
+          RCP.Detach(Code);
+        }
       }
 
       #endregion
