@@ -147,8 +147,12 @@ internal abstract class WithExecutableCodeCommand : WithEditorReadyCommand
           };
           tm.Start();
           // Package restore runs off the UI thread. Failures are logged and reported, not thrown.
-          await Task.Run(() => _stateCode.Code.RestorePackages());
-          tm.Stop();
+          try {
+            await Task.Run(() => _stateCode.Code.RestorePackages());
+          }
+          finally {
+            tm.Stop();
+          }
         }
         catch (Exception e) {
           RhinoCode.Logger.Error($"Error restoring packages | {e}");
