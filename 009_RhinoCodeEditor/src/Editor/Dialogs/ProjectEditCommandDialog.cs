@@ -60,6 +60,7 @@ internal class ProjectEditCommandDialog : BaseRCEDialog
 
   protected override void Submit()
   {
+    _command.Title = _commandNameBox.Text;
     base.Submit();
   }
 
