@@ -13,7 +13,7 @@ namespace RhinoCodeEditor.Editor.Dialogs
   /// <summary>
   /// Defines a form design for editing project details.
   /// </summary>
-  sealed class ProjectEditDialog : BaseRCEDialog, IStyledControl
+  sealed partial class ProjectEditDialog : BaseRCEDialog, IStyledControl
   {
     #region Methods
 
