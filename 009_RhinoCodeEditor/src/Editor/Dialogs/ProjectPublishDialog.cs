@@ -16,7 +16,7 @@ namespace RhinoCodeEditor.Editor.Dialogs;
 /// <summary>
 /// Also serves as the progress sink for build and publish, so reports arrive from a worker thread.
 /// </summary>
-internal sealed class ProjectPublishDialog : BaseRCEDialog, IProgress<ProgressReport>
+internal sealed partial class ProjectPublishDialog : BaseRCEDialog, IProgress<ProgressReport>
 {
   private readonly IProject _project;
   private readonly ProjectIdentityBox _pident;
