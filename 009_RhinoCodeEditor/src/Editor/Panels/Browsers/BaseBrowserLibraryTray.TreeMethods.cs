@@ -178,9 +178,18 @@ abstract partial class BaseBrowserLibraryTray<TTargetLibrary, TPath, TCode>
                 await Task.Run(() =>
                 {
                     OnEndListenForChanges(m_library);
-                    // Unloads the folder from the fast library; an exception here is not caught
-                    // inside this method.
-                    fastLib.Reduce(item.Path);
+                    // Unloads the folder from the fast library; an exception here is logged and
+                    // returned as a failed result.
+                    try
+                    {
+                        fastLib.Reduce(item.Path);
+                    }
+                    catch(Exception ex)
+                    {
+                        RhinoCode.Logger.Error($"Error reducing path {item.Path} of library {fastLib} | {ex}");
+                        res = Result.Fail(ex.Message, ex);
+                    }
+
                     OnBeginListenForChanges(m_library);
                 });
 
