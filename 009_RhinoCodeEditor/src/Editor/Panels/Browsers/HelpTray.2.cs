@@ -31,7 +31,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
       /// </summary>
       public Task ExpandAsync(EditorLibraryFilter filter)
       {
-        if(lastFilter == filter) return expandTask;
+        if(lastFilter == filter && !expandTask.IsCompleted) return expandTask;
         lastFilter = filter;
 
         Reduce();
