@@ -14,14 +14,14 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
   /// Defines a tray designed to organize help pages for 
   /// the code editor.
   /// </summary>
-  sealed class HelpTray : BaseBrowserLibraryTray<EditorLibrary, EditorLibraryPath, ICode>
+  sealed partial class HelpTray : BaseBrowserLibraryTray<EditorLibrary, EditorLibraryPath, ICode>
   {
     #region Nested Types
 
     /// <summary>
     /// A tree item for a help page. It narrows the base Library to EditorLibrary.
     /// </summary>
-    class HelpTreePathItem : LibraryPathItem
+    partial class HelpTreePathItem : LibraryPathItem
     {
       #region Properties
 
