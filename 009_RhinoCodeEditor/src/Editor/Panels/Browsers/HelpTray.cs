@@ -303,19 +303,20 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
         LastFilter = filter;
         // Expansion runs on a worker thread, and the lock keeps two overlapping expansions of the
         // same path from running Expand at the same time.
-        await Task.Run(() =>
+        var (paths, entries) = await Task.Run(() =>
         {
           lock (_expandLock)
           {
             lib.Expand(path, filter);
+            return (path.Paths.ToArray(), path.Entries.ToArray());
           }
         });
 
         var items = new List<BrowserTreeItem>();
 
-        foreach (var item in path.Paths)
+        foreach (var item in paths)
           items.Add(new HelpTreePathItem(lib, item));
-        foreach (var item in path.Entries)
+        foreach (var item in entries)
           items.Add(new HelpTreeEntryItem(lib, item));
 
         // When the expansion gives no items, the existing children are kept for an unfiltered
@@ -661,7 +662,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
       {
         // A branch that currently has a filter is toggled back to Any; a branch with no filter
         // takes the active search filter, or Any if none can be resolved.
-        if (pitem.LastFilter == EditorLibraryFilter.Any || !TryGetFilter(pitem, false, out var filter))
+        if (pitem.LastFilter != EditorLibraryFilter.Any || !TryGetFilter(pitem, false, out var filter))
         {
           filter = EditorLibraryFilter.Any;
         }
