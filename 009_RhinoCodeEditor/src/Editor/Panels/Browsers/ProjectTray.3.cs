@@ -24,7 +24,7 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
   /// <summary>
   /// Defines a navigation tree of a library project for browsing.
   /// </summary>
-  sealed class ProjectTray :
+  sealed partial class ProjectTray :
     BaseBrowserLibraryTray<IProject, IProjectPath, ProjectCode>,
     IStatedControl
   {
