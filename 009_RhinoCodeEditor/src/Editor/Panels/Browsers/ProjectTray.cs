@@ -376,8 +376,14 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
                 if (lib is IFastLibrary fastLib && !fastLib.IsExpanded(item.Path))
                 {
                     Enabled = false;
-                    await Task.Run(() => fastLib.Expand(item.Path));
-                    Enabled = true;
+                    try
+                    {
+                        await Task.Run(() => fastLib.Expand(item.Path));
+                    }
+                    finally
+                    {
+                        Enabled = true;
+                    }
                 }
 
                 var shelf = lib.Traverse(item.Path);
@@ -909,8 +915,9 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
             {
                 base.OnPaint(e);
 
-                // The fixed 6x6 dot is centered in the clip rectangle.
-                var start = e.ClipRectangle.AtCenter(_size);
+                // The fixed 6x6 dot is centered in the whole control, so a partial repaint draws it
+                // in the same place.
+                var start = new RectangleF(0, 0, Width, Height).AtCenter(_size);
                 e.Graphics.FillEllipse(_color, new(start, _size));
             }
         }
