@@ -56,6 +56,7 @@ internal class LanguageOptionsDialog : BaseRCEDialog
 
     _languageSpec = language.Id.LanguageFamilySpec;
     var dialect = rce.ActiveOptions.GetEditorOptions(language.Id); 
+    EditorOptions = dialect;
     // An option the dialect leaves unset is disabled instead of shown unchecked.
     if (dialect.WhiteSpaces.HasValue)
       _whitespaces.Checked = dialect.WhiteSpaces.Value;
@@ -125,12 +126,13 @@ internal class LanguageOptionsDialog : BaseRCEDialog
 
   void UpdateOptions(object sender, EventArgs e)
   {
-    // A null check state falls back to the current EditorOptions value.
+    // A null check state falls back to the current EditorOptions value; a disabled checkbox
+    // leaves its option unset.
     EditContextOptions opts = new() {
-      WhiteSpaces = _whitespaces.Checked ?? EditorOptions.WhiteSpaces,
-      MiniMap = _minimap.Checked ?? EditorOptions.MiniMap,
-      Diagnostics = _diags.Checked ?? EditorOptions.Diagnostics,
-      Completion = _completion.Checked ?? EditorOptions.Completion
+      WhiteSpaces = _whitespaces.Enabled ? (_whitespaces.Checked ?? EditorOptions.WhiteSpaces) : null,
+      MiniMap = _minimap.Enabled ? (_minimap.Checked ?? EditorOptions.MiniMap) : null,
+      Diagnostics = _diags.Enabled ? (_diags.Checked ?? EditorOptions.Diagnostics) : null,
+      Completion = _completion.Enabled ? (_completion.Checked ?? EditorOptions.Completion) : null
     };
 
     // Only differences from the default options are stored; with none, the language entry is
