@@ -352,7 +352,7 @@ sealed class MonacoEditContext : CodeEditContext<Ed.Eto.Ed>, IWebViewEditor
   {
     if (await Yield())
     {
-      _monaco.WordBasedAutoCompleteIsEnabled = m_options.CompleteOptions.WordBased ?? false;
+      _monaco.WordBasedAutoCompleteIsEnabled = m_options.CompleteOptions.WordBased ?? true;
       _monaco.AutoCompleteIsEnabledWhenSignatureHelpWindowIsOpen = m_options.CompleteOptions.Nested ?? true;
 
       var provider = _csCompletionProvider;
