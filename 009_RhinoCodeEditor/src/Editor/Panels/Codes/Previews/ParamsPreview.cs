@@ -42,9 +42,9 @@ sealed class ParamsPreview : Drawable
     {
         base.OnPaint(e);
 
-        // Positions come from the clip rectangle, so a partial repaint lays out against the dirty
-        // region rather than the whole control.
-        Rectangle rect = (Rectangle)e.ClipRectangle;
+        // Positions come from the whole control, so a partial repaint lays out the same as a full
+        // one.
+        Rectangle rect = new(0, 0, Width, Height);
         Graphics g = e.Graphics;
 
         {
