@@ -211,11 +211,11 @@ namespace RhinoCodeEditor.Editor.Panels
           Padding border)
         {
             int openSpace = this.GetOpenSpace(padding);
-            int num1 = Convert.ToInt16((float)this._statIconSize.Width / 2f);
+            int num1 = this._statIconSize.Width;
             Size size1 = (Size)graphics.MeasureString(this._font, this._hostInfo);
             int num2 = Math.Max(this._specs.Values.Count, RhinoCode.Languages.Count);
             int num3 = Math.Max(1, RhinoCode.Platforms.Count);
-            // Width of the language strip: one status-icon half-width per slot plus 2-pixel gaps
+            // Width of the language strip: one status-icon width per slot plus 2-pixel gaps
             // on both sides. For 10 slots of 8 pixels that is 80 + 22 = 102.
             int num4 = num2 * num1 + (num2 + 1) * 2;
             int num5 = num3 * num1 + (num3 + 1) * 2 + size1.Width;
