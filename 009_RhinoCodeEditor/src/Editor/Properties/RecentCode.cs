@@ -71,7 +71,7 @@ internal class RecentCodesRegistry : IEnumerable<RecentCode>, ISerializable
     if (uri != null)
     {
       var fsd = _recentCodes.FirstOrDefault(
-        rc => rc.Equals(code));
+        rc => uri.Equals(rc.Uri));
       if (fsd != null)
       {
         // An existing entry is removed and replaced so its timestamp is refreshed to now.
