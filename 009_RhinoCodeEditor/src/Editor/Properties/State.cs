@@ -155,8 +155,8 @@ class State : IEquatable<State>, ISerializable
             return false;
         }
 
-        // This is a one-way subset test: extra codes in the other state still compare equal.
-        if (Codes.Except(other.Codes).Any())
+        // The code sets must match exactly, in both directions.
+        if (!_codes.SetEquals(other._codes))
         {
             return false;
         }
@@ -431,8 +431,8 @@ class EditorWindow : ISerializable
             return false;
         }
 
-        // Equality rests on the hash, so different windows whose hashes collide compare equal.
-        return GetHashCode() == other.GetHashCode();
+        // Equality compares the location and size values directly.
+        return Location == other.Location && Size == other.Size;
     }
 
     public override bool Equals(object? obj)
@@ -535,8 +535,8 @@ class Style : IEquatable<Style>, ISerializable
             return false;
         }
 
-        // Equality by hash, the same rule EditorWindow uses.
-        return GetHashCode() == other.GetHashCode();
+        // Equality compares the windows by value.
+        return Window == other.Window;
     }
 
     public override bool Equals(object? obj)
