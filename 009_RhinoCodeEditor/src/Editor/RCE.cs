@@ -580,7 +580,7 @@ namespace RhinoCodeEditor.Editor
       Enabled = false;
 
       var pauseMessage = Localization.LocalizeString("Restoring Packages", 582);
-      var progressTitle = code.Title;
+      var progressTitle = code?.Title;
 
       if (string.IsNullOrWhiteSpace(progressTitle))
       {
@@ -921,10 +921,13 @@ namespace RhinoCodeEditor.Editor
 
     private void BeginLanguageStatusChanged(ILanguage[] waitings)
     {
-      foreach (var waiting in waitings)
+      lock (_waitingLock)
       {
-        _waitings.Add(waiting.Id);
-        waiting.Status.StatusChanged += OnLanguageStatusChanged;
+        foreach (var waiting in waitings)
+        {
+          _waitings.Add(waiting.Id);
+          waiting.Status.StatusChanged += OnLanguageStatusChanged;
+        }
       }
     }
 
