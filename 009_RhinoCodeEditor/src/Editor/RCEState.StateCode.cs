@@ -274,6 +274,8 @@ namespace RhinoCodeEditor.Editor
 				Code.ProfilerSet -= OnCodeProfilerSet;
 				if (Code.HasProfiler)
 					UnsubscribeCodeProfiler(Code.Profiler);
+
+				Code.EnvironSet -= OnCodeEnvironSet;
 			}
 			
 			private void UnsubscribeCodeStorage(IStorage storage)
