@@ -1343,7 +1343,7 @@ namespace RhinoCodeEditor.Editor
 			if (CurrentState == EditorState.ProfilingCode)
 			{
 				_change.CodeChange.Set(stateCode.Code);
-				_change.CodeChange.ProfilerChange = ProfilerStateChange.Started;
+				_change.CodeChange.ProfilerChange = ProfilerStateChange.Stopped;
 				TriggerEndExecute(stateCode);
 			}
 		}
