@@ -65,9 +65,9 @@ namespace RhinoCodeEditor.Profiler
         private void OnGraphPaint(object sender, PaintEventArgs e)
         {
             CanvasColor = Theme.CanvasColor.HasValue ? Theme.CanvasColor.Value.ToEtoColor() : SystemColors.ControlBackground;
-            // Resets Bounds to the clip rectangle on every paint, because DrawAxes shrinks it
+            // Resets Bounds to the whole control on every paint, because DrawAxes shrinks it
             // while drawing.
-            Bounds = e.ClipRectangle;
+            Bounds = new RectangleF(0, 0, Control.Width, Control.Height);
 
             // A null query, a null result or an empty result all show the placeholder instead of
             // the graph.
