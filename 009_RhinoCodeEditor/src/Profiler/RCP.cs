@@ -156,14 +156,16 @@ namespace RhinoCodeEditor.Profiler
                     Profiler.Queries.Add(new CodeDurationQuery());
                 }
 
-                // We need to know when profiles start and stop
-                Profiler.Connected += OnProfilerStarted;
-                // Profiler is set only inside the HasProfiler branch. A code without a profiler
-                // therefore fails here when its events are subscribed.
-                Profiler.Updated += OnProfilerUpdated;
-                Profiler.Resetted += OnProfilerReset;
-                Profiler.Disconnected += OnProfilerStopped;
-                Profiler.Queries.CollectionChanged += OnProfilerQueriesChanged;
+                if (Profiler != null) {
+                    // We need to know when profiles start and stop
+                    Profiler.Connected += OnProfilerStarted;
+                    // Profiler is set only inside the HasProfiler branch. A code without a profiler
+                    // therefore skips these subscriptions.
+                    Profiler.Updated += OnProfilerUpdated;
+                    Profiler.Resetted += OnProfilerReset;
+                    Profiler.Disconnected += OnProfilerStopped;
+                    Profiler.Queries.CollectionChanged += OnProfilerQueriesChanged;
+                }
 
                 Tray = new QueryTray(code);
                 Tray.RunFiltersChanged += OnTrayRunFiltersChanged;
@@ -284,11 +286,13 @@ namespace RhinoCodeEditor.Profiler
                 Code.ContextBegin -= OnCodeContextChanged;
                 Code.ContextEnd -= OnCodeContextChanged;
 
-                Profiler.Connected -= OnProfilerStarted;
-                Profiler.Updated -= OnProfilerUpdated;
-                Profiler.Resetted -= OnProfilerReset;
-                Profiler.Disconnected -= OnProfilerStopped;
-                Profiler.Queries.CollectionChanged -= OnProfilerQueriesChanged;
+                if (Profiler != null) {
+                    Profiler.Connected -= OnProfilerStarted;
+                    Profiler.Updated -= OnProfilerUpdated;
+                    Profiler.Resetted -= OnProfilerReset;
+                    Profiler.Disconnected -= OnProfilerStopped;
+                    Profiler.Queries.CollectionChanged -= OnProfilerQueriesChanged;
+                }
 
                 Tray.RunFiltersChanged -= OnTrayRunFiltersChanged;
 
@@ -379,10 +383,11 @@ namespace RhinoCodeEditor.Profiler
 
         public void ClearProfilers()
         {
-            // Entries are disposed here but stay in _codes, so the later theme updates in
-            // UpdateTheme still touch their disposed trays.
+            // Entries are disposed here and then removed from _codes, so no disposed tray is
+            // themed or found again.
             foreach (var code in _codes)
                 code.Dispose();
+            _codes.Clear();
 
             ActiveCode = null;
             _trayContainer.Content = _emptyQueryTray;
