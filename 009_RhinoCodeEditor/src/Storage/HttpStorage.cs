@@ -51,7 +51,8 @@ sealed class HttpStorage: Rhino.Runtime.Code.Storage.Storage
   {
     var response = SendRequest(HttpMethod.Get, Uri);
 
-    // The body is read whatever the status code, so an error page loads as content.
+    // Only a successful status is accepted; otherwise the request is treated as failed.
+    response.EnsureSuccessStatusCode();
     return new StorageData(response.Content.ReadAsByteArrayAsync().GetAwaiter().GetResult());
   }
   
