@@ -36,7 +36,18 @@ sealed class HttpStorageSite: StorageSite<HttpStorage>
   public override bool Exists(Uri uri)
   {
     // Exists makes a network round trip and returns false for any status that is not a success.
-    return Handles(uri) && HttpStorage.Fetch(uri);
+    try
+    {
+      return Handles(uri) && HttpStorage.Fetch(uri);
+    }
+    catch (HttpRequestException)
+    {
+      return false;
+    }
+    catch (OperationCanceledException)
+    {
+      return false;
+    }
   }
   
   public override HttpStorage Load(Uri uri)
