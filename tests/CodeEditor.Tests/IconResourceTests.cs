@@ -27,10 +27,10 @@ namespace CodeEditor.Tests
     }
 
     [Fact]
-    public void ACloneUnderAnotherIdKeepsTheClonedId()
+    public void ACloneUnderAnotherIdTakesTheNewId()
     {
       var icon = new Resource("run", "t", IconStyle.Default, IconSize.Compact, Appearance.Light, -1);
-      Assert.Equal("t.run.compact.svg", new Resource("stop", icon).Id);
+      Assert.Equal("t.stop.compact.svg", new Resource("stop", icon).Id);
     }
   }
 }

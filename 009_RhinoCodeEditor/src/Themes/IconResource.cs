@@ -101,9 +101,9 @@ public abstract class IconResource
   public IconResource(string id, IconResource icon)
     : this(icon)
   {
-    // The base id is replaced only after the cloned Id has been computed from the old base id, so
-    // Id still reflects the cloned icon's id.
+    // The base id is replaced after cloning, so Id is computed again from the new base id.
     m_baseId = id;
+    Id = CreateId();
   }
 
   #endregion
