@@ -252,11 +252,11 @@ namespace RhinoCodePlatform.Projects.Plugin
                 {
                     sb.Append("new Param_GenericObject(), \"");
                 }
-                sb.Append(prm.VariableName);
+                sb.Append(EscapeLiteral(prm.VariableName));
                 sb.Append("\", \"");
-                sb.Append(prm.PrettyName);
+                sb.Append(EscapeLiteral(prm.PrettyName));
                 sb.Append("\", \"");
-                sb.Append(prm.Description);
+                sb.Append(EscapeLiteral(prm.Description));
                 // Access is written as its integer value and cast back to GH_ParamAccess, so both
                 // enums must keep matching numbers.
                 sb.Append("\", (GH_ParamAccess)");
@@ -346,11 +346,11 @@ namespace RhinoCodePlatform.Projects.Plugin
             content = content.Replace("/*[[COMPONENT-EXPOSURE]]*/", exposure);
             // Written as lowercase "true"/"false" so it reads as a C# bool literal.
             content = content.Replace("/*[[COMPONENT-OBSOLETE]]*/", isObsolete.ToString().ToLower());
-            content = content.Replace("[[COMPONENT-NAME]]", script.Name);
-            content = content.Replace("[[COMPONENT-NICKNAME]]", script.NickName);
-            content = content.Replace("[[COMPONENT-DESCRIPTION]]", script.Description);
-            content = content.Replace("[[COMPONENT-CATEGORY]]", i.Name);
-            content = content.Replace("[[COMPONENT-SUBCATEGORY]]", script.SubCategory);
+            content = content.Replace("[[COMPONENT-NAME]]", EscapeLiteral(script.Name));
+            content = content.Replace("[[COMPONENT-NICKNAME]]", EscapeLiteral(script.NickName));
+            content = content.Replace("[[COMPONENT-DESCRIPTION]]", EscapeLiteral(script.Description));
+            content = content.Replace("[[COMPONENT-CATEGORY]]", EscapeLiteral(i.Name));
+            content = content.Replace("[[COMPONENT-SUBCATEGORY]]", EscapeLiteral(script.SubCategory));
 
             // Turns the template name into a file name unique to this component.
             contextual = contextual.Replace(".cs", "_" + scriptId + ".cs");
@@ -402,6 +402,18 @@ namespace RhinoCodePlatform.Projects.Plugin
                 ScriptExposure.quarternary => "quarternary",
                 _ => "primary"
             };
+        }
+
+        private static string EscapeLiteral(string text)
+        {
+            return (text ?? string.Empty)
+                .Replace("\\", "\\\\")
+                .Replace("\"", "\\\"")
+                .Replace("\r", "\\r")
+                .Replace("\n", "\\n")
+                .Replace("\u0085", "\\u0085")
+                .Replace("\u2028", "\\u2028")
+                .Replace("\u2029", "\\u2029");
         }
     }
 }
