@@ -38,8 +38,8 @@ namespace RhinoCodePlatform.Projects.Plugin
                 var projTitle = Path.GetFileNameWithoutExtension(project);
 
                 projects.Append("Project(\"{");
-                // The project Id is written into the project type GUID slot of each entry.
-                projects.Append(m_buildInfo.Project.Id.ToString());
+                // The C# project type GUID is written into the project type GUID slot of each entry.
+                projects.Append("FAE04EC0-301F-11D3-BF4B-00C04F79EFBC");
                 projects.Append("}\") = \"");
                 projects.Append(projTitle);
                 projects.Append("\", \"");
