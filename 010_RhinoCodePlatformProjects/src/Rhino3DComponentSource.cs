@@ -38,7 +38,7 @@ namespace RhinoCodePlatform.Projects
         {
             LanguageSpec = ScriptSpecs.Grasshopper1;
             Uri = source.Uri;
-            m_metadata = source.m_metadata ?? new HashSet<ScriptMetadata>();
+            m_metadata = source.m_metadata != null ? new HashSet<ScriptMetadata>(source.m_metadata) : new HashSet<ScriptMetadata>();
         }
 
         public virtual Rhino3DComponentSource CreateBuildComponentSource() => this;
