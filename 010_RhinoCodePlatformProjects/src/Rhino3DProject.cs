@@ -78,12 +78,13 @@ public class Rhino3DProject : Project<Rhino3DProjectCode, Rhino3DProjectPath, Rh
   public static bool TryParseTargetSpec(string targetSpec, out ProjectBuildTarget buildTarget)
   {
     // check for Windows and macOS targets
-    if (targetSpec.EndsWith(TARGET_OS_MACOS) || targetSpec.EndsWith(TARGET_OS_SLUG_MACOS))
+    var osPart = targetSpec.TrimEnd().TrimEnd(')').TrimEnd();
+    if (osPart.EndsWith(TARGET_OS_MACOS) || osPart.EndsWith(TARGET_OS_SLUG_MACOS))
       return TryCreateBuildTarget(new HostVersionSpec(targetSpec), TargetOS.Mac, out buildTarget);
-    // The macOS check runs first and matches on the end of the string only, so a spec ending in
-    // both suffixes is taken as macOS. Note that "win" also ends specs such as "...Darwin", which
-    // would count as Windows.
-    if (targetSpec.EndsWith(TARGET_OS_WINDOWS)  || targetSpec.EndsWith(TARGET_OS_SLUG_WINDOWS))
+    // The macOS check runs first and matches on the end of the string only (a closing parenthesis
+    // around the OS set aside), so a spec ending in both suffixes is taken as macOS. Note that
+    // "win" also ends specs such as "...Darwin", which would count as Windows.
+    if (osPart.EndsWith(TARGET_OS_WINDOWS)  || osPart.EndsWith(TARGET_OS_SLUG_WINDOWS))
       return TryCreateBuildTarget(new HostVersionSpec(targetSpec), TargetOS.Windows, out buildTarget);
 
     // With no OS suffix the target covers any OS, for example "Rhino3D (8.*)" gives slug "rh8".
@@ -1051,21 +1052,18 @@ public class Rhino3DProject : Project<Rhino3DProjectCode, Rhino3DProjectPath, Rh
       {
         if (Yak.Helpers.VersionNumber.TryParse(version.InnerText, out var ver))
         {
-          // Convert.ToUInt32 throws OverflowException on a negative component, so a parsed version
-          // with any negative part stops the legacy load here.
           var major = Convert.ToUInt32(ver.Major);
           var minor = Convert.ToUInt32(ver.Minor);
-          var patch = Convert.ToUInt32(ver.Patch);
+          var patch = ver.Patch;
           var patchstring = ver.Prerelease;
-          var build = Convert.ToUInt32(ver.Build);
+          var build = ver.Build;
 
-          // Convert.ToUInt32 gives unsigned values, so build >= 0 and patch >= 0 are always true
-          // and the five-part constructor is always used. For "1.2.3", build is whatever ver.Build
-          // holds after conversion.
+          // A part the parser reports as missing (negative) is left out: the shorter constructors
+          // are used then, and only non-negative parts are converted to unsigned.
           var v = build >= 0
-            ? new ProjectVersion(major, minor, patch, patchstring, build)
+            ? new ProjectVersion(major, minor, Convert.ToUInt32(patch), patchstring, Convert.ToUInt32(build))
             : patch >= 0
-              ? new ProjectVersion(major, minor, patch, patchstring)
+              ? new ProjectVersion(major, minor, Convert.ToUInt32(patch), patchstring)
               : new ProjectVersion(major, minor);
 
           Identity.Version = v;

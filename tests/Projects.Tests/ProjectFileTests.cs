@@ -137,6 +137,8 @@ namespace Projects.Tests
     [InlineData("Rhino3D (8.*) macOS", "rh8-mac", TargetOS.Mac)]
     [InlineData("Rhino3D (8.11) Windows", "rh8_11-win", TargetOS.Windows)]
     [InlineData("Rhino3D (7.*) win", "rh7-win", TargetOS.Windows)]
+    [InlineData("Rhino3D (8.* - macOS)", "rh8-mac", TargetOS.Mac)]
+    [InlineData("Rhino3D (8.11) (Windows)", "rh8_11-win", TargetOS.Windows)]
     public void TargetSpecsGiveTheirBuildTargets(string spec, string slug, TargetOS os)
     {
       Assert.True(Rhino3DProject.TryParseTargetSpec(spec, out var target));
