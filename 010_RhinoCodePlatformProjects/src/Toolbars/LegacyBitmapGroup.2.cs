@@ -149,9 +149,11 @@ public abstract class LegacyBitmapGroup<TBitmapSection> : Image, ILegacyBitmapGr
 
   public override void Read(IReader reader)
   {
-    // Reading replaces the map but leaves _index untouched, so it is not restored from the stored
-    // entries.
+    // Reading replaces the map and restores _index to the highest slot among the stored entries.
     _indices = new HashSet<GuidIndex>(reader.ReadArray<GuidIndex>("guidMap")!);
+    _index = -1;
+    foreach (var i in _indices)
+      if (i.Index > _index) _index = i.Index;
     S = reader.Read<TBitmapSection>("small");
     N = reader.Read<TBitmapSection>("normal");
     L = reader.Read<TBitmapSection>("large");
