@@ -304,7 +304,7 @@ public sealed class Rhino3DTheme : RhinoCodeEditor.Themes.Theme
     }
 
     /// <inheritdoc/>
-    public override Color TerminalErrorColor => TerminalBackgroundColor;
+    public override Color TerminalErrorColor => MessageErrorColor;
 
     /// <inheritdoc/>
     public override Color EditorErrorMessage => Colors.White;
@@ -687,7 +687,7 @@ public sealed class Rhino3DTheme : RhinoCodeEditor.Themes.Theme
         Id,
         iconStyle,
         iconSize,
-        IsDark);
+        IsDark) + $"@{size.Width}x{size.Height}";
 
       // We've previously cached this icon.
       if (TryGetCachedIcon(key, out var cachedIcon))
