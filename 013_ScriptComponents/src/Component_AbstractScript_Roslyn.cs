@@ -116,8 +116,8 @@ namespace ScriptComponents {
             try {
                 instance.InvokeRunScript(this, Instances.ActiveRhinoDoc, DA.Iteration, variables, DA);
             } catch (Exception ex) {
-                // Runtime exceptions from the script are reported only when the out parameter
-                // exists; without it the exception is swallowed and no message is added.
+                // Runtime exceptions from the script are written to the out parameter when it
+                // exists; without it only a runtime message is added.
                 if (HasOutParameter) {
                     // Retrieve line number of current error
                     StackTrace trace = new StackTrace(ex, true);
@@ -132,6 +132,8 @@ namespace ScriptComponents {
                         DA.SetData(0, $"error: {ex.Message} (line: {tmp.GetFileLineNumber()})");
                         AddRuntimeMessage(GH_RuntimeMessageLevel.Error, $"{ex.Message} (line: {tmp.GetFileLineNumber()})");
                     }
+                } else {
+                    AddRuntimeMessage(GH_RuntimeMessageLevel.Error, ex.Message);
                 }
             }
         }
@@ -298,9 +300,9 @@ namespace ScriptComponents {
                     // Write input hash data
                     foreach (IGH_Param param in Params.Input)
                         GH_ComponentParamServer.WriteParamHashData(writer, param, (GH_ParamHashFields)504);
-                    // Starts at 1 to skip output 0. The loop skips index 0 whether or not it is
-                    // the out parameter.
-                    for (int i = 1; i <= Params.Output.Count - 1; i++)
+                    // Every output is hashed, the out parameter included, so removing or
+                    // reinstating it also changes the hash.
+                    for (int i = 0; i <= Params.Output.Count - 1; i++)
                         GH_ComponentParamServer.WriteParamHashData(writer, Params.Output[i], (GH_ParamHashFields)8);
 
                     // Compute Unique ID

@@ -42,6 +42,20 @@ namespace ScriptComponents.Tests
     }
 
     [Fact]
+    public void AScriptErrorWithOutRemovedIsStillAnErrorMessage()
+    {
+      var document = new GH_Document();
+      var component = Nodes.Place<Component_CSNET_Script>(document, "throw new InvalidOperationException(\"no value\");");
+      var menu = new System.Windows.Forms.ContextMenuStrip();
+      component.AppendMenuItems(menu);
+      menu.Items.OfType<System.Windows.Forms.ToolStripMenuItem>().Single(i => i.Text == "Remove out").PerformClick();
+
+      document.NewSolution(false);
+
+      Assert.Contains(component.RuntimeMessages(GH_RuntimeMessageLevel.Error), m => m.Contains("no value"));
+    }
+
+    [Fact]
     public void CSharpScriptRunsItsScriptOnTheInputs()
     {
       var document = new GH_Document();
