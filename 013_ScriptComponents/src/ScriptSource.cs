@@ -149,25 +149,25 @@ namespace ScriptComponents
                 if (rc != 0) return rc;
             }
             // This is reached when the two script codes are equal or at least one is empty. When
-            // both are non-empty and equal, it returns -1 instead of going on to the next field.
-            if (HasScriptCode) return -1;
-            if (other.HasScriptCode) return 1;
+            // both are non-empty and equal, it goes on to the next field.
+            else if (HasScriptCode) return -1;
+            else if (other.HasScriptCode) return 1;
 
             if (HasAdditionalCode && other.HasAdditionalCode)
             {
                 var rc = string.Compare(AdditionalCode, other.AdditionalCode, StringComparison.Ordinal);
                 if (rc != 0) return rc;
             }
-            if (HasAdditionalCode) return -1;
-            if (other.HasAdditionalCode) return 1;
+            else if (HasAdditionalCode) return -1;
+            else if (other.HasAdditionalCode) return 1;
 
             if (HasUsingCode && other.HasUsingCode)
             {
                 var rc = string.Compare(UsingCode, other.UsingCode, StringComparison.Ordinal);
                 if (rc != 0) return rc;
             }
-            if (HasUsingCode) return -1;
-            if (other.HasUsingCode) return 1;
+            else if (HasUsingCode) return -1;
+            else if (other.HasUsingCode) return 1;
 
             if (References.Count > other.References.Count) return 1;
             if (References.Count < other.References.Count) return -1;
@@ -240,7 +240,7 @@ namespace ScriptComponents
             if (CustomUsing)
             {
                 writer.Write("Using");
-                writer.Write(UsingCode);
+                writer.Write(UsingCode ?? string.Empty);
             }
 
             writer.Write("References");
