@@ -268,7 +268,7 @@ def DrawParametricCurve(parametric_equation):
         return
 
     count = rs.GetInteger(""Number of points"", 50, 2)
-    if count < 1:
+    if count is None or count < 1:
         return
 
     arrPoints = list()
