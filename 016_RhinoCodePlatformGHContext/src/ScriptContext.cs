@@ -910,10 +910,11 @@ namespace RhinoCodePlatform.GH.Context
       }
 
       // Initialization counts as done only if the requested language is registered afterwards;
-      // otherwise the next call tries again.
+      // otherwise the next call tries again. Success also completes LanguagesReady.
       if (RhinoCode.Languages.QueryLatest(languageSpec) != null)
       {
         IsInitialized = true;
+        m_initLock.TrySetResult(true);
       }
       else
       {
@@ -934,6 +935,7 @@ namespace RhinoCodePlatform.GH.Context
     {
       if (IsInitialized)
       {
+        m_initLock.TrySetResult(true);
         return;
       }
 
@@ -956,8 +958,8 @@ namespace RhinoCodePlatform.GH.Context
       }
 
       // Awaiters of LanguagesReady receive the outcome; TrySetResult keeps the first result and
-      // ignores later calls. The synchronous InitLanguages never completes this task, and an early
-      // return when already initialized does not complete it either.
+      // ignores later calls. The synchronous InitLanguages completes it only on success, and an
+      // early return when already initialized completes it with true.
       m_initLock.TrySetResult(IsInitialized);
     }
 
