@@ -656,14 +656,14 @@ namespace Import_SVG
       // colour.
       if (updateTo.StrokeColorIsSet)
         StrokeColor = updateTo.StrokeColor;
-      // The colour is copied only when the child stored an instance. The next line still replaces
-      // the fill state with the child's.
+      // The colour is copied only when the child stored an instance. The next lines may also
+      // replace the fill state with the child's.
       if (updateTo.FillColorIsSet == 2)
         FillColor = updateTo.FillColor;
-      // Assigned unconditionally, so the child's state (0, 1 or 2) replaces this one's. A child
-      // left at the default 1 turns an inherited state 2 back into 1, and FillColor then reads as
-      // black.
-      FillColorIsSet = updateTo.FillColorIsSet;
+      // A child left at the default 1 keeps the inherited state, so an inherited colour survives.
+      // Any other child state replaces this one's.
+      if (updateTo.FillColorIsSet != 1)
+        FillColorIsSet = updateTo.FillColorIsSet;
       if (!updateTo.m_opacity.Equals(double.NaN))
         m_opacity = updateTo.m_opacity;
       if (!updateTo.m_stroke_width.Equals(double.NaN))

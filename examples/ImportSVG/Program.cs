@@ -41,8 +41,8 @@ namespace ImportSVG
         " width=" + stacked.Width + " height=" + stacked.Height);
       Console.WriteLine("stacked: stroke=" + Hex(stacked.StrokeColor) + " (set: " + stacked.StrokeColorIsSet + ")" +
         " stroke-width=" + stacked.StrokeWidth);
-      // The rect gives no fill, yet its default fill state (1) replaces the group's state 2, so the
-      // group's red does not reach it: StackSvgAttributes copies the fill state unconditionally.
+      // The rect gives no fill: its default fill state (1) keeps the group's state 2, so the group's
+      // red reaches it.
       Console.WriteLine("stacked: fill-state=" + stacked.FillColorIsSet + " fill=" + Hex(stacked.FillColor));
       Console.WriteLine("stacked transform (parent translate * child scale):");
       Print(stacked.Xform);

@@ -41,6 +41,16 @@ namespace Importers.Tests
     }
 
     [Fact]
+    public void AChildWithNoFillKeepsTheGroupsFillColour()
+    {
+      var stacked = new SvgAttributes();
+      stacked.StackSvgAttributes(new SvgAttributes { FillColor = Color.Red });
+      stacked.StackSvgAttributes(new SvgAttributes());
+
+      Assert.Equal(Color.Red.ToArgb(), stacked.FillColor.ToArgb());
+    }
+
+    [Fact]
     public void TransformsStackByMultiplyingTheChildOnTheRight()
     {
       var stacked = new SvgAttributes();
