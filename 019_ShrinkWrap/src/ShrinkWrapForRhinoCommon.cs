@@ -19,8 +19,7 @@ namespace ShrinkWrap
   {
     /// <summary>
     /// Translation that moves an input's bounding-box center to the world origin. The mesh and
-    /// point cloud helpers set it only while it is Unset, so later calls on the same instance reuse
-    /// the first value.
+    /// point cloud helpers set it only while it is Unset; each ShrinkWrap call clears it first.
     /// </summary>
     private Vector3d m_wrap_transform = Vector3d.Unset;
     private Point3d m_selected_objects_center = Point3d.Unset;
@@ -33,8 +32,9 @@ namespace ShrinkWrap
     /// <returns>Shrink-wrapped mesh on success, null on failure.</returns>
     public Mesh ShrinkWrap(Mesh mesh, ShrinkWrapParameters parameters)
     {
-      // The input is not recentered here. The reset in DoShrinkWrap moves the result only if an
-      // earlier call on this instance stored a translation.
+      // The input is not recentered here. The stored translation is cleared first, so the reset in
+      // DoShrinkWrap leaves the result in place.
+      m_wrap_transform = Vector3d.Unset;
       return DoShrinkWrap(mesh, parameters, CancellationToken.None);
     }
 
@@ -54,6 +54,7 @@ namespace ShrinkWrap
 
       // The stored translation is undone on the result inside DoShrinkWrap. For example, a center
       // of (100,50,0) stores (-100,-50,0), and the result is then moved by (100,50,0).
+      m_wrap_transform = Vector3d.Unset;
       TransformMeshOrigin(ref mesh_to_wrap, false);
       return DoShrinkWrap(mesh_to_wrap, parameters, CancellationToken.None);
     }
@@ -66,6 +67,9 @@ namespace ShrinkWrap
     /// <returns>Shrink-wrapped mesh on success, null on failure.</returns>
     public Mesh ShrinkWrap(PointCloud pointCloud, ShrinkWrapParameters parameters)
     {
+      if (pointCloud == null)
+        return null;
+      m_wrap_transform = Vector3d.Unset;
       TransformMeshOrigin(ref pointCloud, false);
       // Sphere radius is 1.6 times the edge length, rounded to 5 decimals; 0.5 gives 0.8.
       var radius = Math.Round(parameters.TargetEdgeLength * 1.6, 5);
@@ -181,8 +185,7 @@ namespace ShrinkWrap
         return;
       }
 
-      // Once a translation is stored, later inputs are not recentered, yet their results are still
-      // shifted back by it.
+      // Once a translation is stored, the input is not recentered again.
       if (m_wrap_transform != Vector3d.Unset) return;
 
       BoundingBox bbox = inputMesh.GetBoundingBox(true);

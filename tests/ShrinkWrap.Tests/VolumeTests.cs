@@ -79,6 +79,17 @@ namespace ShrinkWrap.Tests
       Assert.InRange(mesh.GetBoundingBox(true).Center.X, 19.8, 20.2);
     }
 
+    [Fact]
+    public void ASecondWrapOnTheSameServiceLandsWhereItsInputLies()
+    {
+      var service = Service();
+      service.ShrinkWrap(new[] { Box(100, 10) }, Parameters());
+
+      var mesh = service.ShrinkWrap(Box(0, 10), Parameters());
+
+      Assert.InRange(mesh.GetBoundingBox(true).Center.X, 4.8, 5.2);
+    }
+
     // adaptivity = polygon optimization x 0.002: 100 % merges the flat sides' polygons.
     [Fact]
     public void PolygonOptimizationMergesPolygons()
