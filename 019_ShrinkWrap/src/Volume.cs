@@ -90,8 +90,9 @@ namespace ShrinkWrap
 
       IntPtr ptr_this = NonConstPointer();
       IntPtr const_ptr_volume = volume.ConstPointer();
+      bool rc = UnsafeNativeMethods.VDB_FloatGrid_BooleanUnion(ptr_this, const_ptr_volume);
       GC.KeepAlive(volume);
-      return UnsafeNativeMethods.VDB_FloatGrid_BooleanUnion(ptr_this, const_ptr_volume);
+      return rc;
     }
 
     /// <summary>
@@ -109,8 +110,9 @@ namespace ShrinkWrap
 
       IntPtr ptr_this = NonConstPointer();
       IntPtr const_ptr_volume = volume.ConstPointer();
+      bool rc = UnsafeNativeMethods.VDB_FloatGrid_BooleanDifference(ptr_this, const_ptr_volume);
       GC.KeepAlive(volume);
-      return UnsafeNativeMethods.VDB_FloatGrid_BooleanDifference(ptr_this, const_ptr_volume);
+      return rc;
     }
 
     /// <summary>
@@ -127,8 +129,9 @@ namespace ShrinkWrap
 
       IntPtr ptr_this = NonConstPointer();
       IntPtr const_ptr_volume = volume.ConstPointer();
+      bool rc = UnsafeNativeMethods.VDB_FloatGrid_BooleanIntersection(ptr_this, const_ptr_volume);
       GC.KeepAlive(volume);
-      return UnsafeNativeMethods.VDB_FloatGrid_BooleanIntersection(ptr_this, const_ptr_volume);
+      return rc;
     }
 
     /// <summary>
