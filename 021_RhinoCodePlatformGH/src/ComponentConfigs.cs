@@ -46,9 +46,10 @@ namespace RhinoCodePlatform.GH
                     return;
 
                 _defaultTaxonomy = value;
-                // Every accepted change is written straight to disk. The whole of Current is
+                // Every accepted change to Current is written straight to disk. The whole of Current is
                 // serialized, not only this field.
-                StoreComponent();
+                if (ReferenceEquals(this, Current))
+                    StoreComponent();
             }
         }
 
