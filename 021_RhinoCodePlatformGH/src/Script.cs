@@ -72,6 +72,7 @@ public abstract class Script<TScriptInstance> : Script where TScriptInstance : c
         if (assembly != null)
         {
             var fullName = typeof(TScriptInstance).FullName;
+            m_cachedCompile = new CompileCache(m_cachedCode.Signature, build);
             foreach (var type in assembly.DefinedTypes)
             {
                 // Takes the first defined type that either is TScriptInstance or derives directly
