@@ -36,16 +36,18 @@ namespace Rhino.PrivateMeshCommands.Operations.Tasks
 
                 float n = vertex.FacePoints.Count;
 
-                faceSum = calc.Mul(faceSum, n == 3 ? 0.5f : 1f / n - 3);
+                // The midpoint sum holds the new edge points (endpoints and face points averaged),
+                // so the rule is (-F + 4E + (n - 3)P) / n and the face average weighs -1/n.
+                faceSum = calc.Mul(faceSum, n == 3 ? 0.5f : -1f / n);
                 edgeSum = calc.Mul(edgeSum, 4f / n);
 
                 edgeSum = calc.Add(edgeSum, calc.Mul(vertex.ControlPoint, n == 3 ? 4.5f : (n - 3) / n));
+
+                edgeSum = calc.Add(edgeSum, faceSum);
             }
 
             // Both branches end with the result in edgeSum, which is written as the new vertex
             // position.
-            edgeSum = calc.Add(edgeSum, faceSum);
-
             Storage.SetAtOffset(startIndex, edgeSum);
         }
 
