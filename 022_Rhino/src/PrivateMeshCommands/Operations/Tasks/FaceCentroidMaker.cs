@@ -16,8 +16,10 @@ namespace Rhino.PrivateMeshCommands.Operations.Tasks
             // Mesh-edge-only edges use the same midpoint shortcut as the edge maker.
             if (Forest.AccessEdge(startingIterator.TopologyEdge.Value).IsMeshEdgeOnly)
             {
+                var faceVertices = startingIterator.ListFaceVertices(Forest);
                 Storage.SetAtOffset(index, calc.Mul(calc.Add(
-                    (Tp)Storage[index], (Tp)Storage[index + 1]), 0.5f));
+                    (Tp)Storage[faceVertices.ElementAt(0).VertexStart.Value],
+                    (Tp)Storage[faceVertices.ElementAt(1).VertexStart.Value]), 0.5f));
                 return;
             }
 
