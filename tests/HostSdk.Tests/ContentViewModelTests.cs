@@ -146,6 +146,11 @@ namespace HostSdk.Tests
       vm.DisplayDropDownContents();
       Assert.Equal(new[] { "Wood", "Steel" }, vm.DropDownCollection.Select(t => t.Name));
 
+      // a rebuild keeps one entry per child and leaves the selected list as it was
+      vm.DisplayDropDownContents();
+      Assert.Equal("Grain", vm.DropDownCollection[0].Children.Single().Name);
+      Assert.Equal(new[] { "Wood", "Grain" }, vm.Collection.Select(t => t.Name));
+
       // picking a content in the drop-down assigns it by object and selects it
       vm.DropDownCollection[1].Selected = true;
       Assert.Equal(new[] { m_steel }, m_selection);

@@ -358,7 +358,7 @@ namespace Rhino.UI.Controls.NewContentControlUI
                     GetDropDownPreviewSettings();
                     CreateDropDownPreviewImagesAll(true);
                 }
-                if (PropertyChanged != null)
+                if (PropertyChanged != null && m_collection.Count > 0)
                 { 
                     CreatePreviewImagesAll(true);
                 }
@@ -870,12 +870,13 @@ namespace Rhino.UI.Controls.NewContentControlUI
                 RenderContent rc = thumb_data.Content;
                 uint rHash = rc.RenderHash;
 
-                // Later calls re-render only when forced or when the content's render hash has
-                // changed. For example, a stored hash equal to rc.RenderHash with force false does
-                // nothing.
-                if (force || m_content_hash.Hash != rHash)
+                // Later calls re-render only when forced, when the first item has changed, or when
+                // the content's render hash has changed. For example, a stored hash and Id matching
+                // the first item with force false does nothing.
+                if (force || m_content_hash.Hash != rHash || m_content_hash.Id != thumb_data.Id)
                 {
                     m_content_hash.Hash = rHash;
+                    m_content_hash.Id = thumb_data.Id;
                     PreviewJobSignature pjs = new PreviewJobSignature();
                     Rhino.Render.DataSources.MetaData mdc = PreviewSettingsReader.MetaDataForContent(rc);
 
@@ -910,9 +911,23 @@ namespace Rhino.UI.Controls.NewContentControlUI
             InternalThumbData thumb_data = AddDropdDownContentData(content);
 
 
-            for (RenderContent rc = content.FirstChild; rc != null; rc = content.NextSibling)
+            AddDropDownChild(thumb_data, content.FirstChild);
+        }
+
+        private void AddDropDownChild(InternalThumbData parent, RenderContent child)
+        {
+            for ( ; child != null; child = child.NextSibling)
             {
-                AddChild(thumb_data, rc);
+                bool exists = true;
+                InternalThumbData thumb_data = GetDropDownContentData(child, ref exists);
+                if (!exists)
+                {
+                    if (parent.Children == null)
+                        parent.Children = new List<InternalThumbData>();
+                    parent.Children.Add(thumb_data);
+                    thumb_data.Parent = parent;
+                }
+                AddDropDownChild(thumb_data, child.FirstChild);
             }
         }
 
@@ -1333,10 +1348,7 @@ namespace Rhino.UI.Controls.NewContentControlUI
         {
             InternalThumbData thumb_data = AddContentData(content);
 
-            for (RenderContent rc = content.FirstChild; rc != null; rc = content.NextSibling)
-            {
-                AddChild(thumb_data, rc);
-            }
+            AddChild(thumb_data, content.FirstChild);
         }
 
         /// <summary>
