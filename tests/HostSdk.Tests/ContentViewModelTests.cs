@@ -59,6 +59,13 @@ namespace HostSdk.Tests
       m_all.Append(m_grain);
       vm.DisplayData();
       Assert.Equal(new[] { "Wood" }, vm.Collection.Select(t => t.Name));
+
+      // Grain is taken out of Wood's slot and deleted
+      m_wood.SetChild(null, "bitmap");
+      m_all.Clear();
+      m_all.Append(m_wood);
+      vm.DisplayData();
+      Assert.Empty(vm.Collection[0].Children);
     }
 
     [Fact]

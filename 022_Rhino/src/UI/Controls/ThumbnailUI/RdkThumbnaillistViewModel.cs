@@ -1408,6 +1408,7 @@ namespace Rhino.UI.Controls.ThumbnailUI
 			foreach (InternalThumbData thumb_data in m_collection)
 			{
 				if (GetRenderContentCollection(thumb_data.Id) == null) { deleted_thumb_data.Add(thumb_data); }
+				else { RemoveDeletedChildren(thumb_data); }
 			}
 
 			foreach (InternalThumbData thumb_data in deleted_thumb_data)
@@ -1419,6 +1420,24 @@ namespace Rhino.UI.Controls.ThumbnailUI
 						break;
 					}
 				}
+			}
+		}
+
+		/// <summary>
+		/// Removes the descendants of node whose Id is no longer in m_render_content_collection.
+		/// </summary>
+		private void RemoveDeletedChildren(InternalThumbData node)
+		{
+			if (node.Children == null)
+			{
+				return;
+			}
+
+			node.Children.RemoveAll(child => GetRenderContentCollection(child.Id) == null);
+
+			foreach (InternalThumbData child in node.Children)
+			{
+				RemoveDeletedChildren(child);
 			}
 		}
 
