@@ -14,10 +14,11 @@ namespace InstallerLibrary.Helpers
     {
         /// <summary>
         /// Runs "yak.exe spec" from the Rhino folder, then reads manifest.yml. The tool is started
-        /// in the process's current directory, not in filePath.
+        /// in filePath, which becomes the process's current directory.
         /// </summary>
         public static ManifestContent CreateManifest(string filePath, int rhinoVersion)
         {
+            System.Environment.CurrentDirectory = filePath;
             DosHelper.ExecuteProcess(RhinoPathHelper.GetRhino6x64Path(rhinoVersion) + "\\yak.exe", "spec");
             return OpenManifest(filePath);
         }
