@@ -12,9 +12,9 @@ public class InstHelper
         string rhinoPath = RhinoPathHelper.GetRhino6x64Path(rhinoVersion);
         // RhinoScript.rhp is expected in a "Plug-ins" folder two levels above the Rhino path.
         string scriptPath = Path.Combine(Path.Combine(Path.GetDirectoryName(Path.GetDirectoryName(rhinoPath)), "Plug-ins"), "RhinoScript.rhp");
-        // Only the Rhino path is checked for existence; the script plug-in file itself is not
+        // Only the script plug-in file is checked for existence; the Rhino path itself is not
         // checked.
-        return File.Exists(rhinoPath)
+        return File.Exists(scriptPath)
             ? string.Format("-_options _p _l _f \"{0}\" _enter _enter", scriptPath)
             : throw new Exception("Missing RhinoScript.rhp");
     }
