@@ -11,6 +11,10 @@ namespace InstallerLibrary.Helpers
         {
             try
             {
+                var directory = Path.GetDirectoryName(LogPath);
+                if (!string.IsNullOrEmpty(directory))
+                    Directory.CreateDirectory(directory);
+
                 using var writer = new StreamWriter(LogPath, true);
 
                 // A null or whitespace message writes an empty line with no timestamp; the file is
