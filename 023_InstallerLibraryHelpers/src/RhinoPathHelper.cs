@@ -158,9 +158,9 @@ namespace InstallerLibrary.Helpers
         /// <param name="plugin"></param>
         static void SetPluginOptions(RegistryKey key, RhinoPluginInfo plugin, int rhinoVersion)
         {
-            // The options are read from "{version}\Global Options\Plug-Ins" relative to the given
-            // root key, keyed by the plug-in GUID.
-            RegistryKey pluginOptions = key.OpenSubKey(string.Format(@"{0}\Global Options\Plug-Ins", rhinoVersion));
+            // The options are read from "{Rhinoceros version key}\Global Options\Plug-Ins" under
+            // the given root key, keyed by the plug-in GUID.
+            RegistryKey pluginOptions = key.OpenSubKey(string.Format(@"{0}\Global Options\Plug-Ins", RhinoRegistryRoot(rhinoVersion)));
             if (pluginOptions != null)
             {
                 RegistryKey setting = pluginOptions.OpenSubKey(plugin.PlugInId.ToString());
@@ -248,7 +248,7 @@ namespace InstallerLibrary.Helpers
                                 // FolderPath is narrowed to the folder named after the plug-in,
                                 // e.g. "...\Plug-ins\Foo (guid)\x\Foo.rhp" with Name "Foo" gives
                                 // "...\Plug-ins\Foo (guid)" if that folder exists.
-                                if (filename.Contains(@"Plug-ins"))
+                                if (filename.Contains(@"Plug-ins") && !string.IsNullOrEmpty(info.Name))
                                 {
                                     int index = filename.IndexOf(info.Name);
                                     if (index != -1)
@@ -508,8 +508,8 @@ namespace InstallerLibrary.Helpers
                         // Rebuilds the path up to and including the Plug-Ins segment, then appends
                         // the next segment, e.g. "C:\U\Plug-Ins\Foo (id)\sub" gives
                         // "C:\U\Plug-Ins\Foo (id)". The drive gets a trailing backslash so
-                        // Path.Combine keeps it rooted. If no segment matches, index equals the
-                        // length and the lookup throws.
+                        // Path.Combine keeps it rooted. If no segment matches, no parent folder
+                        // is removed.
                         foreach (var dir in directories)
                         {
                             upperFolder = Path.Combine(upperFolder, dir);
@@ -519,21 +519,24 @@ namespace InstallerLibrary.Helpers
                             if (dir.Equals("Plug-Ins", StringComparison.OrdinalIgnoreCase))
                                 break;
                         }
-                        upperFolder = Path.Combine(upperFolder, directories[index]);
-                        DeleteFolder(upperFolder);
-
-                        // The same plug-in folder can exist with braces or parentheses around the
-                        // id, so the other spelling is deleted too.
-                        if (upperFolder.Contains("{"))
+                        if (index < directories.Length)
                         {
-                            upperFolder = upperFolder.Replace("{", "(").Replace("}", ")");
-                        }
-                        else
-                        {
-                            upperFolder = upperFolder.Replace("(", "{").Replace(")", "}");
-                        }
+                            upperFolder = Path.Combine(upperFolder, directories[index]);
+                            DeleteFolder(upperFolder);
 
-                        DeleteFolder(upperFolder);
+                            // The same plug-in folder can exist with braces or parentheses around
+                            // the id, so the other spelling is deleted too.
+                            if (upperFolder.Contains("{"))
+                            {
+                                upperFolder = upperFolder.Replace("{", "(").Replace("}", ")");
+                            }
+                            else
+                            {
+                                upperFolder = upperFolder.Replace("(", "{").Replace(")", "}");
+                            }
+
+                            DeleteFolder(upperFolder);
+                        }
 
                         // Removes .RUI files associated to this plugin
                         RemoveRuiFiles(plugin, ruiFiles);
