@@ -250,11 +250,11 @@ namespace Rhino.Runtime.Code.Languages.Roslyn
   internal sealed class CSharpCodeLoadSpecifier : CodeSpecifierByText<LoadSpecResult>
   {
     /// <summary>
-    /// Matches a whole line of the form // load "path" or # load "path"; one or more whitespace
-    /// characters must follow the marker, and the path is everything inside the quotes.
+    /// Matches a whole line of the form // load "path" or #load "path"; whitespace may follow the
+    /// marker, and the path is everything inside the quotes.
     /// </summary>
     readonly Regex _pathFinder = new Regex(
-        @"^(\/\/|#)\s+load \s*""(?<path>.+)""$", RegexOptions.IgnoreCase);
+        @"^(\/\/|#)\s*load \s*""(?<path>.+)""$", RegexOptions.IgnoreCase);
 
     /// <summary>
     /// Creates a new instance.
