@@ -42,10 +42,10 @@ namespace Rhino.Runtime.Code.Languages.Roslyn
 			foreach (LibrarySourceEntry entry in GetCodes())
 			{
 				var text = CSharpCodeScriptTransformer.TransformCompilerDirectives(entry.Text);
-				// The traced text is built from the raw entry text, so the directive-transformed
-				// text is replaced whenever a build kind above None is set.
+				// The traced text is built from the directive-transformed text whenever a build
+				// kind above None is set.
 				if (options.BuildKind > BuildKind.None)
-					text = CSharpCodeTracerTransformer.Transform(options, entry, LanguageVersion, entry.Text).ToString();
+					text = CSharpCodeTracerTransformer.Transform(options, entry, LanguageVersion, text).ToString();
 
 				yield return new CompileSource(text, entry.Uri);
 			}
