@@ -150,9 +150,9 @@ namespace Rhino.Runtime.Code.Languages.Roslyn
 							break;
 					}
 				}
-				// Matching member accesses that are not rewritten are returned as-is without
-				// visiting their children.
-				return node;
+				// Matching member accesses that are not rewritten are visited normally,
+				// including their children.
+				return base.VisitMemberAccessExpression(node);
 
 			}
 			return base.VisitMemberAccessExpression(node);
