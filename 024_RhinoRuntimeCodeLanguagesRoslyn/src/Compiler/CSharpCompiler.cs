@@ -48,12 +48,11 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Compiler {
                   .WithPreprocessorSymbols(cr.Defines);
 
       var syntaxTrees = new List<SyntaxTree>();
+      if (cr.Debug) {
+        // The DEBUG symbol is added to the parse options, leaving the caller's source untouched.
+        parseOpts = parseOpts.WithPreprocessorSymbols(new List<string>(parseOpts.PreprocessorSymbolNames) { "DEBUG" });
+      }
       foreach (var source in cr.Sources) {
-        if (cr.Debug) {
-          // Prepending mutates the caller's source, so compiling the same request twice in debug
-          // adds the define twice.
-          source.Text = "#define DEBUG" + "\n" + source.Text;
-        }
         var syntaxTree = CSharpSyntaxTree.ParseText(source.Text, parseOpts, path: source.Path, encoding: Encoding.UTF8);
         syntaxTrees.Add(syntaxTree);
       }
