@@ -58,17 +58,18 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Compiler {
       foreach (var param in code.Inputs) {
         // Only the short type name is emitted, so the type's namespace must be imported by the
         // script's usings.
-        var paramType = param.ValueType.Name;
+        var paramType = GetTypeName(param.ValueType);
         sb.AppendLine(paramType + " " + param.Name + " = default;");
         // A missing input leaves the default value instead of throwing.
         sb.AppendLine("__context__.Inputs.TryGet<" + paramType + ">(\"" + param.Name + "\", out " + param.Name + ");");
       }
       foreach (var param in code.Outputs) {
-        var paramType = param.ValueType.Name;
+        var paramType = GetTypeName(param.ValueType);
         sb.AppendLine(paramType + " " + param.Name + " = default;");
       }
 
       // statements go within script class.
+      sb.AppendLine("try {");
       foreach (var globalStatement in globalStatements) {
         // Full strings keep trivia, so comments and directives between statements survive
         // wrapping.
@@ -76,11 +77,14 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Compiler {
         sb.Append(str);
       }
 
-      // Outputs are written only when execution reaches the end; an early return inside the
-      // statements skips them.
+      // Outputs are written in a finally block, so an early return inside the statements still
+      // writes them.
+      sb.AppendLine();
+      sb.AppendLine("} finally {");
       foreach (var param in code.Outputs) {
         sb.AppendLine("__context__.Outputs[\"" + param.Name + "\"] = " + param.Name + ";");
       }
+      sb.AppendLine("}");
 
       sb.Append("}");
 
@@ -95,6 +99,33 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Compiler {
       // The result has no path or parse options, so the language version and defines must be
       // applied again if needed.
       return SyntaxFactory.ParseSyntaxTree(sb.ToString());
+    }
+
+    static string GetTypeName(System.Type type) {
+      if (type.IsArray)
+        return GetTypeName(type.GetElementType()) + "[" + new string(',', type.GetArrayRank() - 1) + "]";
+      var args = type.GetGenericArguments();
+      return GetTypeName(type, args, args.Length);
+    }
+
+    static string GetTypeName(System.Type type, System.Type[] args, int count) {
+      var name = type.Name;
+      var tick = name.IndexOf('`');
+      if (tick >= 0)
+        name = name.Substring(0, tick);
+      var start = 0;
+      var prefix = string.Empty;
+      if (type.IsNested && !type.IsGenericParameter) {
+        start = type.DeclaringType.GetGenericArguments().Length;
+        prefix = GetTypeName(type.DeclaringType, args, start) + ".";
+      }
+      if (count > start) {
+        var parts = new List<string>();
+        for (int i = start; i < count; i++)
+          parts.Add(GetTypeName(args[i]));
+        name += "<" + string.Join(", ", parts) + ">";
+      }
+      return prefix + name;
     }
   }
 } 
