@@ -322,8 +322,6 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Compiler
         {
             _locals.Push(new HashSet<string>());
 
-            CollectVariables(node.Condition);
-
             // The trace is added as the last statement of a do body because the condition is
             // checked after the body. The annotator gives this node the line of its 'while'
             // keyword.
@@ -332,6 +330,10 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Compiler
             var statements = new List<StatementSyntax>();
             statements.AddRange(block.Statements);
             statements.Add(start);
+
+            // Names declared in the condition are not in scope inside the body, so they are
+            // collected only after the body traces are composed.
+            CollectVariables(node.Condition);
 
             _locals.Pop();
 
@@ -681,7 +683,7 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Compiler
             if (node == null) return;
 
             foreach (var param in node.Parameters)
-                if (!param.Modifiers.Any(m => m.IsKind(SyntaxKind.RefKeyword)))
+                if (!param.Modifiers.Any(m => m.IsKind(SyntaxKind.OutKeyword)))
                     CollectVariables(param.Identifier);
         }
 
