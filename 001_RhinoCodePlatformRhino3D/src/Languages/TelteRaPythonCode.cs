@@ -14,7 +14,7 @@ sealed class TelteRaPythonCode : CPythonCode
 
   /// <summary>
   /// ghenv is published through builtins so imported modules can reach it. It is cleared again
-  /// after the run.
+  /// after the run, and scriptcontext gets back the id and document it had before.
   /// </summary>
   protected override void InsertScriptBefore(BuildContext context, StringBuilder builder)
   {
@@ -24,7 +24,7 @@ import scriptcontext
 if 'ghenv' in globals():
   if ghenv:
     __builtins__['ghenv'] = ghenv
-    scriptcontext.id = 2
+    scriptcontext._ghprev = (scriptcontext.id, scriptcontext.doc); scriptcontext.id = 2
     scriptcontext.doc = ghenv.LegacyDocument
 ");
   }
@@ -37,8 +37,9 @@ import scriptcontext
 if 'ghenv' in globals():
   __builtins__['ghenv'] = None
 
-scriptcontext.id = 0
-scriptcontext.doc = None
+if hasattr(scriptcontext, '_ghprev'):
+  scriptcontext.id, scriptcontext.doc = scriptcontext._ghprev
+  del scriptcontext._ghprev
 ");
   }
 }
