@@ -75,7 +75,7 @@ sealed class Rhino3DTheme : RhinoCodeEditor.Themes.Theme
 
   public override Eto.Drawing.Color TerminalBackgroundColor => IsDark ? Colors.Black : Colors.White;
 
-  public override Eto.Drawing.Color TerminalErrorColor => TerminalBackgroundColor;
+  public override Eto.Drawing.Color TerminalErrorColor => MessageErrorColor;
 
   public override Eto.Drawing.Color EditorErrorMessage => Colors.White;
 
