@@ -225,6 +225,8 @@ internal abstract partial class BaseBrowserLibraryTray : BaseBrowserTreeTray, IC
     /// </summary>
     protected virtual async Task<Result> ReduceItemAsync(ITreeGridItem treeitem)
     {
+        var res = Result.Ok;
+
         switch (treeitem)
         {
         case LibraryPathItem item:
@@ -236,7 +238,15 @@ internal abstract partial class BaseBrowserLibraryTray : BaseBrowserTreeTray, IC
                 await Task.Run(() =>
                 {
                     OnEndListenForChanges(library);
-                    fastLib.Reduce(item.Path);
+                    try
+                    {
+                        fastLib.Reduce(item.Path);
+                    }
+                    catch (Exception ex)
+                    {
+                        RhinoCode.Logger.Error($"Error reducing path {item.Path} of library {fastLib} | {ex}");
+                        res = Result.Fail(ex.Message, ex);
+                    }
                     OnBeginListenForChanges(library);
                 });
             }
@@ -250,7 +260,7 @@ internal abstract partial class BaseBrowserLibraryTray : BaseBrowserTreeTray, IC
             break;
         }
 
-        return Result.Ok;
+        return res;
     }
 
     private bool IsShown(ITreeGridItem item)
