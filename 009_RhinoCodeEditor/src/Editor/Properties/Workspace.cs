@@ -364,8 +364,8 @@ internal class WorkspaceEditorWindow : ISerializable
       return false;
     }
 
-    // Equality compares combined hashes, so two different windows can collide and compare equal.
-    return GetHashCode() == other.GetHashCode();
+    // Equality compares the location and size values directly.
+    return Location == other.Location && Size == other.Size;
   }
 
   public override bool Equals(object? obj) => Equals(obj as WorkspaceEditorWindow);
