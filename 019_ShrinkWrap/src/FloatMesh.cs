@@ -48,10 +48,10 @@ namespace ShrinkWrap {
             {
                 throw new ArgumentNullException("mesh");
             }
-            // Keeps the source alive until its native pointer has been copied.
-            GC.KeepAlive(mesh);
             IntPtr const_ptr = mesh.ConstPointer();
             m_ptr = UnsafeNativeMethods.VDB_FloatMesh_New(const_ptr);
+            // Keeps the source alive until the native copy has read it.
+            GC.KeepAlive(mesh);
         }
 
         public FloatMesh(Mesh mesh, double voxelSize)
@@ -89,8 +89,8 @@ namespace ShrinkWrap {
             }
 
             IntPtr const_ptr = volume.ConstPointer();
-            GC.KeepAlive(volume);
             m_ptr = UnsafeNativeMethods.VDB_FloatGrid_GetUniformFloatMesh(const_ptr, isovalue);
+            GC.KeepAlive(volume);
         }
 
         public FloatMesh(Volume volume, double isovalue, double adaptivity, bool relaxDisorientedTriangles)
@@ -102,8 +102,8 @@ namespace ShrinkWrap {
             }
 
             IntPtr const_ptr = volume.ConstPointer();
-            GC.KeepAlive(volume);
             m_ptr = UnsafeNativeMethods.VDB_FloatGrid_GetAdaptiveFloatMesh(const_ptr, isovalue, adaptivity, relaxDisorientedTriangles);
+            GC.KeepAlive(volume);
         }
 
         #endregion
