@@ -73,7 +73,7 @@ public abstract class BaseParam<TGoo , TGooValue> : GH_PersistentParam<TGoo>
     public override void AddedToDocument(GH_Document document)
     {
         // The handler detaches itself on the first document removal, so watchers stop when any
-        // document closes.
+        // document closes; RemovedFromDocument detaches it too.
         DocumentServer.DocumentRemoved += DocumentServer_DocumentRemoved;
 
         base.AddedToDocument(document);
@@ -93,6 +93,7 @@ public abstract class BaseParam<TGoo , TGooValue> : GH_PersistentParam<TGoo>
 
     public override void RemovedFromDocument(GH_Document document)
     {
+        DocumentServer.DocumentRemoved -= DocumentServer_DocumentRemoved;
         EndWatch();
 
         base.RemovedFromDocument(document);
