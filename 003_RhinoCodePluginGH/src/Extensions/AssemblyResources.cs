@@ -30,7 +30,8 @@ namespace RhinoCodePluginGH.Extensions
       try
       {
         using var stream = assembly.GetManifestResourceStream($"{assemblyName}.Icons.{name}.png");
-        return SDImage.FromStream(stream);
+        using var image = SDImage.FromStream(stream);
+        return new Bitmap(image);
       }
       catch (Exception err)
       {
