@@ -74,6 +74,16 @@ namespace Roslyn.Tests
       Assert.Contains(frames, f => f.LineNumber == 5 && f.Variables.Contains(("total", (object)6)));
     }
 
+    [Fact]
+    public void DebugBuildRunsADoLoopWhoseConditionDeclaresAPatternVariable()
+    {
+      var code = CreateCode("using System;\nobject limit = 3;\nvar total = 0;\ndo\n  total++;\nwhile (limit is int l && total < l);\nConsole.WriteLine(total);\n");
+
+      var output = Run(code, new DebugContext());
+
+      Assert.Equal("3", output.Trim());
+    }
+
     [Theory]
     [InlineData("Environment.Exit(3);", 3)]
     [InlineData("if (x > 1)\n  Environment.Exit(x);\nConsole.WriteLine(\"not reached\");", 7)]

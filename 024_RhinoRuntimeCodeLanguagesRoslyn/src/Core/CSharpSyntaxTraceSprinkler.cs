@@ -469,8 +469,8 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Core
         public override SyntaxNode VisitDoStatement(DoStatementSyntax node)
         {
             _locals.Push(new HashSet<Variable>());
-            // Walk this node, as it may declare a local variable
-            CollectVariables(node.Condition, PeekVars());
+            // Names the condition declares are not in scope in the body, where the trace goes, so
+            // the condition is not walked.
 
             var statement = ComposeTraceStatement(node);
             var nodeBlock = ConvertStatementToBlock(node.Statement);
