@@ -190,7 +190,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages
         "\n        return" +
         "\n" +
         "\n    count = rs.GetInteger(\"Number of points\", 50, 2)" +
-        "\n    if count < 1:" +
+        "\n    if count is None or count < 1:" +
         "\n        return" +
         "\n" +
         "\n    arrPoints = list()" +
