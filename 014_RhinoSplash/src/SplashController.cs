@@ -47,7 +47,8 @@ namespace RhinoSplash
       {
         using (var response = Request(LOGO_URL).GetResponse())
         using (var stream = response.GetResponseStream())
-          return System.Drawing.Image.FromStream(stream);
+        using (var image = System.Drawing.Image.FromStream(stream))
+          return new System.Drawing.Bitmap(image);
       }
       catch (Exception)
       {
