@@ -28,7 +28,7 @@ namespace Rhino.Runtime.Code.Servers { }
 namespace Rhino.Runtime.Code.Threading { }
 // Imported by Debugger/Views/CallStackView.cs and IExpressionsViewItem.cs and declared nowhere; they use none of its members.
 namespace RhinoCodeEditor.Debugger.Debugging { }
-// Imported by Debugger/RCD.2.cs and Profiler/RCP.2.cs and declared nowhere; they use none of its members.
+// Imported by Debugger/RCD.Delegates.cs and Profiler/RCP.Delegates.cs and declared nowhere; they use none of its members.
 namespace RhinoCodeEditor.Utilities { }
 // Imported by Profiler/RCP.cs and declared nowhere; it uses none of its members.
 namespace RhinoCodeEditor.Themes.Menus { }
