@@ -681,13 +681,13 @@ public class Rhino3DProject : Project<Rhino3DProjectCode, Rhino3DProjectPath, Rh
 
     // A failure to create the cache folder only logs a warning, and the build then uses the
     // default BuildPath of these options.
-    var golds = new LibraryBuildOptions(BuildKind.Debug);
+    var buildOptions = new LibraryBuildOptions(BuildKind.Debug);
     var libs = Path.GetDirectoryName(pluginType.Assembly.Location);
     var cachePath = PluginPackager.GetSitePath(libs, PackageSite.libs);
     try
     {
       cachePath.EnsureDirectory();
-      golds.BuildPath = cachePath;
+      buildOptions.BuildPath = cachePath;
     }
     catch (Exception ex)
     {
@@ -700,7 +700,7 @@ public class Rhino3DProject : Project<Rhino3DProjectCode, Rhino3DProjectPath, Rh
     {
       // A library that fails to build is logged and left out of the results, so the returned list
       // can be shorter than Libraries.
-      if (l.TryBuild(golds, out name, out var diagnosis))
+      if (l.TryBuild(buildOptions, out name, out var diagnosis))
       {
         results.Add(new Tuple<ILanguageLibrary, CompileReference>(l, name));
         continue;
