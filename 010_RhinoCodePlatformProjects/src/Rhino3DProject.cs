@@ -802,9 +802,9 @@ public class Rhino3DProject : Project<Rhino3DProjectCode, Rhino3DProjectPath, Rh
     RhinoCode.Logger.Debug($"Creating build commands");
     // Commands and component sources are swapped for their build forms, and every other code is
     // copied as it is.
-    foreach (var codex in GetCodes())
+    foreach (var code in GetCodes())
     {
-      if (codex is Rhino3DCommand r3dp)
+      if (code is Rhino3DCommand r3dp)
       {
         var name = r3dp.Uri?.ToString() ?? string.Empty;
         RhinoCode.Logger.Trace($"Packing command \"{name}\"");
@@ -814,7 +814,7 @@ public class Rhino3DProject : Project<Rhino3DProjectCode, Rhino3DProjectPath, Rh
         continue;
       }
 
-      if (codex is Rhino3DComponentSource res_dto)
+      if (code is Rhino3DComponentSource res_dto)
       {
         var name = res_dto.Uri?.ToString() ?? string.Empty;
         RhinoCode.Logger.Trace($"Packing components \"{name}\"");
@@ -825,7 +825,7 @@ public class Rhino3DProject : Project<Rhino3DProjectCode, Rhino3DProjectPath, Rh
       }
 
       // fallback for any other project codes
-      buildProject.m_codes.Add(codex);
+      buildProject.m_codes.Add(code);
     }
 
     return buildProject;
