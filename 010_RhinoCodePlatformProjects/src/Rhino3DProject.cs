@@ -810,7 +810,7 @@ public class Rhino3DProject : Project<Rhino3DProjectCode, Rhino3DProjectPath, Rh
         RhinoCode.Logger.Trace($"Packing command \"{name}\"");
 
         // Added as DTO command!
-        buildProject.m_codes.Add((Rhino3DProjectCode) r3dp.CreateBuildCommand());
+        buildProject.m_codes.Add(r3dp.CreateBuildCommand());
         continue;
       }
 
@@ -820,7 +820,7 @@ public class Rhino3DProject : Project<Rhino3DProjectCode, Rhino3DProjectPath, Rh
         RhinoCode.Logger.Trace($"Packing components \"{name}\"");
 
         // Added as DTO component source with DTO commands!
-        buildProject.m_codes.Add((Rhino3DProjectCode) res_dto.CreateBuildComponentSource());
+        buildProject.m_codes.Add(res_dto.CreateBuildComponentSource());
         continue;
       }
 
