@@ -976,8 +976,7 @@ public class Rhino3DProject : Project<Rhino3DProjectCode, Rhino3DProjectPath, Rh
   /// </summary>
   protected virtual Rhino3DProject DeserializeProject(StorageCharData charData)
   {
-    var project = JsonStream.Read<Rhino3DProject>(charData.Characters);
-    return project;
+    return JsonStream.Read<Rhino3DProject>(charData.Characters);
   }
 
 

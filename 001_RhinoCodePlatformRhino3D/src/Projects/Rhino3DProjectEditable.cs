@@ -478,8 +478,7 @@ public sealed partial class Rhino3DProjectEditable : Rhino3DProject
 
     protected override Rhino3DProject DeserializeProject(StorageCharData charData)
     {
-        var proj = JsonStream.Read<Rhino3DProjectEditable>(charData.Characters);
-        return proj;
+        return JsonStream.Read<Rhino3DProjectEditable>(charData.Characters);
     }
 
     #region Icon Stream
