@@ -66,10 +66,10 @@ namespace RhinoCodePlatform.Rhino3D.GH
       {
         try
         {
-          var splotchInstance = GetInstance(build);
-          if (splotchInstance != null)
+          var scriptInstance = GetInstance(build);
+          if (scriptInstance != null)
           {
-            instance = splotchInstance;
+            instance = scriptInstance;
             return true;
           }
         }

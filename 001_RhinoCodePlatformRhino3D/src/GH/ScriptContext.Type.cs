@@ -191,10 +191,10 @@ namespace RhinoCodePlatform.Rhino3D.GH
         var script = (Script<TScriptInstance>)m_script;
         try
         {
-          var splotchInstance = script.GetInstance(buildKind);
-          if (splotchInstance != null)
+          var scriptInstance = script.GetInstance(buildKind);
+          if (scriptInstance != null)
           {
-            instance = splotchInstance;
+            instance = scriptInstance;
             return true;
           }
         }
