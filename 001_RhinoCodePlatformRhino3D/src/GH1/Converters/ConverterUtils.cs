@@ -61,7 +61,7 @@ internal static class ConverterUtils
   /// Gets an image from std lib assembly resx.
   /// </summary>
   /// <param name="name">The resource name.</param>
-  /// <returns>The Bitmop of the image.</returns>
+  /// <returns>The Bitmap of the image.</returns>
   public static System.Drawing.Bitmap? GetIcon(string? name)
   {
     if (string.IsNullOrEmpty(name))

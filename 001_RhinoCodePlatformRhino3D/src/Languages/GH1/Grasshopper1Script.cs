@@ -1648,7 +1648,7 @@ namespace RhinoCodePlatform.Rhino3D.Languages.GH1
           bldr.Append(input.Name);
           if (isPy3 && input.ValueType != ParamType.Any)
           {
-            // Handle special cases for Python String vs CoralString
+            // Handle special cases for Python String vs System.String
             // and Python Float vs Double
             if (input.ValueType.Type == typeof(string))
             {
