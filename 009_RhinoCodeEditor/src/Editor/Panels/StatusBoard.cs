@@ -59,8 +59,8 @@ namespace RhinoCodeEditor.Editor.Panels
           ControlBoardTray right,
           Func<Task> screenCapture)
         {
-            string str = TargetArchitecture.Arm64 == host.Architecture ? "arm64" : "x64";
-            this._hostInfo = $"{host.Version.Major}.{host.Version.Minor}.{host.Version.Patch} ({str})";
+            string arch = TargetArchitecture.Arm64 == host.Architecture ? "arm64" : "x64";
+            this._hostInfo = $"{host.Version.Major}.{host.Version.Minor}.{host.Version.Patch} ({arch})";
             this._screenCapture = screenCapture;
             this._left = left;
             this._right = right;
@@ -93,8 +93,8 @@ namespace RhinoCodeEditor.Editor.Panels
         {
             // The tween yields the current half-width of the open board, and 0 when the board is
             // closed or no tween exists.
-            float num1 = this._tween?.NextStep() ?? 0f;
-            float num2 = bounds.Width / 2f;
+            float halfWidth = this._tween?.NextStep() ?? 0f;
+            float centerX = bounds.Width / 2f;
             // Layout is measured lazily on the first draw after ResetLayout, because it needs a
             // Graphics to measure the host text.
             if (StatusBoard.L.Empty == this._boardLayout)
@@ -106,11 +106,11 @@ namespace RhinoCodeEditor.Editor.Panels
             // board nor the marker is drawn.
             if (this.GetOpenSpace(padding) > this._boardLayout.BoardBox.Width)
             {
-                if (num1 > 0f)
+                if (halfWidth > 0f)
                 {
                     // The rectangle grows outward from the centre. With a half-width of 40 on a
                     // bar 600 wide it spans x 260 to 340.
-                    Rectangle rectangle = new Rectangle(Convert.ToInt16(num2 - num1), border.Top, Convert.ToInt16(num1 * 2f), Convert.ToInt16((float)(bounds.Height - border.Vertical)));
+                    Rectangle rectangle = new Rectangle(Convert.ToInt16(centerX - halfWidth), border.Top, Convert.ToInt16(halfWidth * 2f), Convert.ToInt16((float)(bounds.Height - border.Vertical)));
                     graphics.FillRectangle(this._sbBackground, (RectangleF)rectangle);
                     // Clipping hides the parts of the contents that lie outside the rectangle
                     // while it is still growing or shrinking.
@@ -129,9 +129,9 @@ namespace RhinoCodeEditor.Editor.Panels
                     // HasFrames turns false and the next hover can start a new opening animation.
                     this._tween = (T?)null;
                     // The 3 by 3 dot is drawn with its right edge on the centre line.
-                    float x = num2 - 3f;
-                    float num3 = (this.m_size.Height - 3) / 2f;
-                    RectangleF rect = new RectangleF(x, num3, 3f, 3f);
+                    float x = centerX - 3f;
+                    float y = (this.m_size.Height - 3) / 2f;
+                    RectangleF rect = new RectangleF(x, y, 3f, 3f);
                     graphics.FillEllipse(this.m_borderColor, rect);
                 }
             }
@@ -150,8 +150,8 @@ namespace RhinoCodeEditor.Editor.Panels
             this._statIconSize = new Size(Convert.ToInt16((float)this._iconSize.Width / 2f), this._iconSize.Height);
             foreach (StatusBoard.I spec in (IEnumerable<StatusBoard.I>)this._specs.Values)
                 spec.UpdateTheme(theme, this._statIconSize);
-            if (theme.TryGetIcon("editor.stats.platform", out Icon icon1, IconStyle.Default, IconSize.Compact))
-                this._platformIcon = icon1;
+            if (theme.TryGetIcon("editor.stats.platform", out Icon icon, IconStyle.Default, IconSize.Compact))
+                this._platformIcon = icon;
             this.ResetLayout();
         }
 
@@ -199,9 +199,9 @@ namespace RhinoCodeEditor.Editor.Panels
         /// </summary>
         private int GetOpenSpace(Padding padding)
         {
-            int num1 = padding.Left + this._left.Width + this._left.Spacing;
-            int num2 = this._right.Spacing + this._right.Width + padding.Right;
-            return this.m_size.Width - Math.Max(num1, num2) * 2;
+            int leftWidth = padding.Left + this._left.Width + this._left.Spacing;
+            int rightWidth = this._right.Spacing + this._right.Width + padding.Right;
+            return this.m_size.Width - Math.Max(leftWidth, rightWidth) * 2;
         }
 
         private StatusBoard.L Layout(
@@ -211,43 +211,43 @@ namespace RhinoCodeEditor.Editor.Panels
           Padding border)
         {
             int openSpace = this.GetOpenSpace(padding);
-            int num1 = this._statIconSize.Width;
-            Size size1 = (Size)graphics.MeasureString(this._font, this._hostInfo);
-            int num2 = Math.Max(this._specs.Values.Count, RhinoCode.Languages.Count);
-            int num3 = Math.Max(1, RhinoCode.Platforms.Count);
+            int statIconWidth = this._statIconSize.Width;
+            Size hostInfoSize = (Size)graphics.MeasureString(this._font, this._hostInfo);
+            int languageSlots = Math.Max(this._specs.Values.Count, RhinoCode.Languages.Count);
+            int platformSlots = Math.Max(1, RhinoCode.Platforms.Count);
             // Width of the language strip: one status-icon width per slot plus 2-pixel gaps
             // on both sides. For 10 slots of 8 pixels that is 80 + 22 = 102.
-            int num4 = num2 * num1 + (num2 + 1) * 2;
-            int num5 = num3 * num1 + (num3 + 1) * 2 + size1.Width;
+            int languagesWidth = languageSlots * statIconWidth + (languageSlots + 1) * 2;
+            int platformsWidth = platformSlots * statIconWidth + (platformSlots + 1) * 2 + hostInfoSize.Width;
             // The board is twice the wider half, so it stays symmetric around the centre marker,
             // plus room for icons and spacing.
-            int num6 = Math.Max(num5, num4) * 2 + this._iconSize.Width + (this._iconSize.Width + 2) * 2;
+            int boardWidth = Math.Max(platformsWidth, languagesWidth) * 2 + this._iconSize.Width + (this._iconSize.Width + 2) * 2;
             // When the board does not fit, the host text is dropped. An empty HostInfoSize then
             // tells DrawL to skip drawing the text.
-            if (num6 > openSpace)
+            if (boardWidth > openSpace)
             {
-                num5 -= size1.Width - 2;
-                int num7 = num5 + this._iconSize.Width;
-                num6 = num7 + num4 + this._iconSize.Width + (this._iconSize.Width + 2) * 2;
-                size1 = Size.Empty;
+                platformsWidth -= hostInfoSize.Width - 2;
+                int platformsSideWidth = platformsWidth + this._iconSize.Width;
+                boardWidth = platformsSideWidth + languagesWidth + this._iconSize.Width + (this._iconSize.Width + 2) * 2;
+                hostInfoSize = Size.Empty;
             }
-            int x = Convert.ToInt16(((double)bounds.Width - (double)num6) / 2.0);
-            Rectangle boardBox = new Rectangle(x, border.Top, num6, Convert.ToInt16(bounds.Height - (float)border.Vertical));
+            int x = Convert.ToInt16(((double)bounds.Width - (double)boardWidth) / 2.0);
+            Rectangle boardBox = new Rectangle(x, border.Top, boardWidth, Convert.ToInt16(bounds.Height - (float)border.Vertical));
             // The same value is used for both paddings, so icons are inset horizontally by as much
             // as they are centred vertically.
-            double num8 = (double)((boardBox.Height - this._statIconSize.Height) / 2f);
-            short num9 = Convert.ToInt16(Math.Floor(num8));
-            short xpad = num9;
-            short ypad = num9;
-            return new StatusBoard.L(boardBox, size1, xpad, ypad);
+            double centeredOffset = (double)((boardBox.Height - this._statIconSize.Height) / 2f);
+            short iconInset = Convert.ToInt16(Math.Floor(centeredOffset));
+            short xpad = iconInset;
+            short ypad = iconInset;
+            return new StatusBoard.L(boardBox, hostInfoSize, xpad, ypad);
         }
 
         private bool IsMarkerHitBox(PointF point)
         {
-            float num = (float)this.m_size.Width / 2f;
+            float centerX = (float)this.m_size.Width / 2f;
             // This must match STATBOARD_TRIGGER_RANGE. The bounds are exclusive.
-            float x1 = num - 16f;
-            float x2 = num + 16f;
+            float x1 = centerX - 16f;
+            float x2 = centerX + 16f;
             float x3 = point.X;
             return (double)x3 > (double)x1 && (double)x3 < (double)x2;
         }
@@ -266,24 +266,24 @@ namespace RhinoCodeEditor.Editor.Panels
             }
             if (this._boardLayout.HostInfoSize == Size.Empty)
                 return;
-            int num = 2 + x;
-            int num1 = (int)Convert.ToInt16((float)(this._boardLayout.BoardBox.Height - this._boardLayout.HostInfoSize.Height) / 2f) + this._boardLayout.BoardBox.Top;
-            graphics.DrawText(this._font, this._textColor, (float)num, (float)num1, this._hostInfo);
+            int textX = 2 + x;
+            int textY = (int)Convert.ToInt16((float)(this._boardLayout.BoardBox.Height - this._boardLayout.HostInfoSize.Height) / 2f) + this._boardLayout.BoardBox.Top;
+            graphics.DrawText(this._font, this._textColor, (float)textX, (float)textY, this._hostInfo);
         }
 
         private void DrawR(Graphics graphics)
         {
             int x = this._boardLayout.BoardBox.Right - (int)this._boardLayout.XPadding - this._statIconSize.Width;
-            int num1 = this._boardLayout.BoardBox.Top + (int)this._boardLayout.YPadding;
+            int y = this._boardLayout.BoardBox.Top + (int)this._boardLayout.YPadding;
             foreach (LanguageSpec key in (IEnumerable<LanguageSpec>)this._specs.Keys)
             {
                 IconSet spec = this._specs[key];
                 // The highlighted icon is used when at least one registered language matches the
                 // spec, and the default icon otherwise.
                 if (RhinoCode.Languages.WherePasses(key).Any<ILanguage>() && spec.TryGetIcon(IconStyle.Highlighted, out Icon icon))
-                    graphics.DrawImage((Image)icon, (float)x, (float)num1);
+                    graphics.DrawImage((Image)icon, (float)x, (float)y);
                 else if (spec.TryGetIcon(IconStyle.Default, out icon))
-                    graphics.DrawImage((Image)icon, (float)x, (float)num1);
+                    graphics.DrawImage((Image)icon, (float)x, (float)y);
                 x -= this._statIconSize.Width + 2;
             }
         }
@@ -301,17 +301,17 @@ namespace RhinoCodeEditor.Editor.Panels
             /// </summary>
             public void UpdateTheme(Theme theme, Size statIconSize)
             {
-                if (theme.TryGetIcon(this.IconId, statIconSize, out Icon icon1, IconStyle.Default, this.Size))
-                    this.m_icon = icon1;
-                if (theme.TryGetIcon(this.IconId, statIconSize, out icon1, IconStyle.Hover, this.Size))
-                    this.m_iconHover = icon1;
-                if (theme.TryGetIcon(this.IconId, statIconSize, out icon1, IconStyle.Highlighted, this.Size))
-                    this.m_iconHigh = icon1;
-                if (theme.TryGetIcon(this.IconId, statIconSize, out icon1, IconStyle.Highlighted | IconStyle.Hover, this.Size))
-                    this.m_iconHighHover = icon1;
-                if (!theme.TryGetIcon(this.IconId, statIconSize, out icon1, IconStyle.Disabled, this.Size))
+                if (theme.TryGetIcon(this.IconId, statIconSize, out Icon icon, IconStyle.Default, this.Size))
+                    this.m_icon = icon;
+                if (theme.TryGetIcon(this.IconId, statIconSize, out icon, IconStyle.Hover, this.Size))
+                    this.m_iconHover = icon;
+                if (theme.TryGetIcon(this.IconId, statIconSize, out icon, IconStyle.Highlighted, this.Size))
+                    this.m_iconHigh = icon;
+                if (theme.TryGetIcon(this.IconId, statIconSize, out icon, IconStyle.Highlighted | IconStyle.Hover, this.Size))
+                    this.m_iconHighHover = icon;
+                if (!theme.TryGetIcon(this.IconId, statIconSize, out icon, IconStyle.Disabled, this.Size))
                     return;
-                this.m_iconDis = icon1;
+                this.m_iconDis = icon;
             }
         }
 
