@@ -62,21 +62,21 @@ namespace RhinoCodeEditor.Editor.Panels
         {
             IState state = rce.ActiveState;
             Code code = state.ActiveCode?.Code;
-            IProject project1 = state.ActiveProject?.Project;
+            IProject project = state.ActiveProject?.Project;
             IStateChange currentChange = state.CurrentChange;
             // Error notifications that carry an exception are suppressed here and never reach the
             // status bar.
             Notification notification = StatusPanel.ParseNotification(state.ActiveNotification);
-            bool flag1 = notification != Notification.Empty;
-            ushort num1 = rce.ActiveOptions.CompactBrowser || rce.ActiveOptions.CompactConsole ? (ushort)2 : (ushort)0;
-            this.UpdateProjectId(project1);
+            bool hasNotification = notification != Notification.Empty;
+            ushort leftTray = rce.ActiveOptions.CompactBrowser || rce.ActiveOptions.CompactConsole ? (ushort)2 : (ushort)0;
+            this.UpdateProjectId(project);
             switch (state.CurrentState)
             {
                 case EditorState.Initializing:
                 case EditorState.Idling:
                     this.UpdateScriptId();
-                    this.SetLeftTray(num1);
-                    if (flag1)
+                    this.SetLeftTray(leftTray);
+                    if (hasNotification)
                     {
                         this.ShowProgress((ControlBoardProgress)new StatusPanelNotification(notification, this._dismissNotifCommand));
                         break;
@@ -87,8 +87,8 @@ namespace RhinoCodeEditor.Editor.Panels
                     this.UpdateScriptId(code);
                     // Markdown code switches to tray 1, which holds the markdown buttons, in place
                     // of the compact or default tray.
-                    this.SetLeftTray(LanguageSpec.Markdown.Matches(code.Language.Id) ? (ushort)1 : num1);
-                    if (flag1)
+                    this.SetLeftTray(LanguageSpec.Markdown.Matches(code.Language.Id) ? (ushort)1 : leftTray);
+                    if (hasNotification)
                     {
                         this.ShowProgress((ControlBoardProgress)new StatusPanelNotification(notification, this._dismissNotifCommand));
                         break;
@@ -97,13 +97,13 @@ namespace RhinoCodeEditor.Editor.Panels
                     break;
                 case EditorState.PlayingCode:
                 case EditorState.PlayingForeverCode:
-                    if (flag1)
+                    if (hasNotification)
                         this.ShowProgress((ControlBoardProgress)new StatusPanelNotification(notification, this._dismissNotifCommand));
                     else
                         this.ShowProgress((ControlBoardProgress)new StatusPanelProgress(BuildKind.Play));
                     break;
                 case EditorState.DebuggingCode:
-                    if (flag1)
+                    if (hasNotification)
                     {
                         this.ShowProgress((ControlBoardProgress)new StatusPanelNotification(notification, this._dismissNotifCommand));
                     }
@@ -123,7 +123,7 @@ namespace RhinoCodeEditor.Editor.Panels
                 case EditorState.ProfilingCode:
                     // Profiling shows a notification through the plain kind-and-message overload
                     // instead of a StatusPanelNotification, so it has no dismiss command.
-                    if (flag1)
+                    if (hasNotification)
                         this.ShowProgress(state.ActiveNotification.NotificationKind, state.ActiveNotification.Message);
                     else
                         this.ShowProgress((ControlBoardProgress)new StatusPanelProgress(BuildKind.Profile));
