@@ -78,7 +78,7 @@ namespace RhinoCodeEditor.Editor.Panels
                     this.SetLeftTray(leftTray);
                     if (hasNotification)
                     {
-                        this.ShowProgress((ControlBoardProgress)new StatusPanelNotification(notification, this._dismissNotifCommand));
+                        this.ShowProgress(new StatusPanelNotification(notification, this._dismissNotifCommand));
                         break;
                     }
                     this.Clear();
@@ -90,7 +90,7 @@ namespace RhinoCodeEditor.Editor.Panels
                     this.SetLeftTray(LanguageSpec.Markdown.Matches(code.Language.Id) ? (ushort)1 : leftTray);
                     if (hasNotification)
                     {
-                        this.ShowProgress((ControlBoardProgress)new StatusPanelNotification(notification, this._dismissNotifCommand));
+                        this.ShowProgress(new StatusPanelNotification(notification, this._dismissNotifCommand));
                         break;
                     }
                     this.Clear();
@@ -98,18 +98,18 @@ namespace RhinoCodeEditor.Editor.Panels
                 case EditorState.PlayingCode:
                 case EditorState.PlayingForeverCode:
                     if (hasNotification)
-                        this.ShowProgress((ControlBoardProgress)new StatusPanelNotification(notification, this._dismissNotifCommand));
+                        this.ShowProgress(new StatusPanelNotification(notification, this._dismissNotifCommand));
                     else
-                        this.ShowProgress((ControlBoardProgress)new StatusPanelProgress(BuildKind.Play));
+                        this.ShowProgress(new StatusPanelProgress(BuildKind.Play));
                     break;
                 case EditorState.DebuggingCode:
                     if (hasNotification)
                     {
-                        this.ShowProgress((ControlBoardProgress)new StatusPanelNotification(notification, this._dismissNotifCommand));
+                        this.ShowProgress(new StatusPanelNotification(notification, this._dismissNotifCommand));
                     }
                     else
                     {
-                        this.ShowProgress((ControlBoardProgress)new StatusPanelProgress(BuildKind.Debug));
+                        this.ShowProgress(new StatusPanelProgress(BuildKind.Debug));
                     }
                     // While paused on a frame with the console hidden, the label shows the frame's
                     // context, because the console that would normally show it is not visible.
@@ -126,7 +126,7 @@ namespace RhinoCodeEditor.Editor.Panels
                     if (hasNotification)
                         this.ShowProgress(state.ActiveNotification.NotificationKind, state.ActiveNotification.Message);
                     else
-                        this.ShowProgress((ControlBoardProgress)new StatusPanelProgress(BuildKind.Profile));
+                        this.ShowProgress(new StatusPanelProgress(BuildKind.Profile));
                     break;
             }
         }
