@@ -66,7 +66,7 @@ namespace RhinoCodeEditor.Editor.Panels
             this._right = right;
             // DrawR walks these keys right to left, so the order written here is the on-screen
             // order reversed: Python 3 ends up leftmost and the git dotfile icon rightmost.
-            this._specs = (IDictionary<LanguageSpec, StatusBoard.I>)new Dictionary<LanguageSpec, StatusBoard.I>()
+            this._specs = new Dictionary<LanguageSpec, StatusBoard.I>()
             {
                 [LanguageSpec.GitDotFile] = this._gitdotfileIcons,
                 [LanguageSpec.PlainText] = this._textIcons,
@@ -111,10 +111,10 @@ namespace RhinoCodeEditor.Editor.Panels
                     // The rectangle grows outward from the centre. With a half-width of 40 on a
                     // bar 600 wide it spans x 260 to 340.
                     Rectangle rectangle = new Rectangle(Convert.ToInt16(centerX - halfWidth), border.Top, Convert.ToInt16(halfWidth * 2f), Convert.ToInt16((float)(bounds.Height - border.Vertical)));
-                    graphics.FillRectangle(this._sbBackground, (RectangleF)rectangle);
+                    graphics.FillRectangle(this._sbBackground, rectangle);
                     // Clipping hides the parts of the contents that lie outside the rectangle
                     // while it is still growing or shrinking.
-                    graphics.SetClip((RectangleF)rectangle);
+                    graphics.SetClip(rectangle);
                     this.DrawL(graphics);
                     this.DrawR(graphics);
                     graphics.ResetClip();
@@ -127,7 +127,7 @@ namespace RhinoCodeEditor.Editor.Panels
                 {
                     // Once the close animation reaches zero, the tween is dropped so that
                     // HasFrames turns false and the next hover can start a new opening animation.
-                    this._tween = (T?)null;
+                    this._tween = null;
                     // The 3 by 3 dot is drawn with its right edge on the centre line.
                     float x = centerX - 3f;
                     float y = (this.m_size.Height - 3) / 2f;
@@ -148,7 +148,7 @@ namespace RhinoCodeEditor.Editor.Panels
             this._iconSize = theme.GetIconSize(IconSize.Compact);
             // Status icons are half the width of a compact icon but keep its full height.
             this._statIconSize = new Size(Convert.ToInt16((float)this._iconSize.Width / 2f), this._iconSize.Height);
-            foreach (StatusBoard.I spec in (IEnumerable<StatusBoard.I>)this._specs.Values)
+            foreach (StatusBoard.I spec in this._specs.Values)
                 spec.UpdateTheme(theme, this._statIconSize);
             if (theme.TryGetIcon("editor.stats.platform", out Icon icon, IconStyle.Default, IconSize.Compact))
                 this._platformIcon = icon;
@@ -259,7 +259,7 @@ namespace RhinoCodeEditor.Editor.Panels
             foreach (IPlatform platform in RhinoCode.Platforms)
             {
                 if (this._platformIcon != null)
-                    graphics.DrawImage((Image)this._platformIcon, (float)x, (float)y);
+                    graphics.DrawImage(this._platformIcon, (float)x, (float)y);
                 // Advances by a full compact icon width even when no platform icon is drawn, so
                 // the text position does not depend on whether the icon exists.
                 x += this._iconSize.Width + 2;
@@ -275,15 +275,15 @@ namespace RhinoCodeEditor.Editor.Panels
         {
             int x = this._boardLayout.BoardBox.Right - (int)this._boardLayout.XPadding - this._statIconSize.Width;
             int y = this._boardLayout.BoardBox.Top + (int)this._boardLayout.YPadding;
-            foreach (LanguageSpec key in (IEnumerable<LanguageSpec>)this._specs.Keys)
+            foreach (LanguageSpec key in this._specs.Keys)
             {
                 IconSet spec = this._specs[key];
                 // The highlighted icon is used when at least one registered language matches the
                 // spec, and the default icon otherwise.
                 if (RhinoCode.Languages.WherePasses(key).Any<ILanguage>() && spec.TryGetIcon(IconStyle.Highlighted, out Icon icon))
-                    graphics.DrawImage((Image)icon, (float)x, (float)y);
+                    graphics.DrawImage(icon, (float)x, (float)y);
                 else if (spec.TryGetIcon(IconStyle.Default, out icon))
-                    graphics.DrawImage((Image)icon, (float)x, (float)y);
+                    graphics.DrawImage(icon, (float)x, (float)y);
                 x -= this._statIconSize.Width + 2;
             }
         }
