@@ -129,9 +129,9 @@ namespace RhinoCodeEditor.Editor.Panels
                     // HasFrames turns false and the next hover can start a new opening animation.
                     this._tween = null;
                     // The 3 by 3 dot is drawn with its right edge on the centre line.
-                    float x = centerX - 3f;
-                    float y = (this.m_size.Height - 3) / 2f;
-                    RectangleF rect = new RectangleF(x, y, 3f, 3f);
+                    float x = centerX - STATBOARD_WIDTH_MARKER;
+                    float y = (this.m_size.Height - STATBOARD_WIDTH_MARKER) / 2f;
+                    RectangleF rect = new RectangleF(x, y, STATBOARD_WIDTH_MARKER, STATBOARD_WIDTH_MARKER);
                     graphics.FillEllipse(this.m_borderColor, rect);
                 }
             }
@@ -217,18 +217,18 @@ namespace RhinoCodeEditor.Editor.Panels
             int platformSlots = Math.Max(1, RhinoCode.Platforms.Count);
             // Width of the language strip: one status-icon width per slot plus 2-pixel gaps
             // on both sides. For 10 slots of 8 pixels that is 80 + 22 = 102.
-            int languagesWidth = languageSlots * statIconWidth + (languageSlots + 1) * 2;
-            int platformsWidth = platformSlots * statIconWidth + (platformSlots + 1) * 2 + hostInfoSize.Width;
+            int languagesWidth = languageSlots * statIconWidth + (languageSlots + 1) * ICON_SPACING;
+            int platformsWidth = platformSlots * statIconWidth + (platformSlots + 1) * ICON_SPACING + hostInfoSize.Width;
             // The board is twice the wider half, so it stays symmetric around the centre marker,
             // plus room for icons and spacing.
-            int boardWidth = Math.Max(platformsWidth, languagesWidth) * 2 + this._iconSize.Width + (this._iconSize.Width + 2) * 2;
+            int boardWidth = Math.Max(platformsWidth, languagesWidth) * 2 + this._iconSize.Width + (this._iconSize.Width + ICON_SPACING) * 2;
             // When the board does not fit, the host text is dropped. An empty HostInfoSize then
             // tells DrawL to skip drawing the text.
             if (boardWidth > openSpace)
             {
                 platformsWidth -= hostInfoSize.Width - 2;
                 int platformsSideWidth = platformsWidth + this._iconSize.Width;
-                boardWidth = platformsSideWidth + languagesWidth + this._iconSize.Width + (this._iconSize.Width + 2) * 2;
+                boardWidth = platformsSideWidth + languagesWidth + this._iconSize.Width + (this._iconSize.Width + ICON_SPACING) * 2;
                 hostInfoSize = Size.Empty;
             }
             int x = Convert.ToInt16(((double)bounds.Width - (double)boardWidth) / 2.0);
@@ -245,9 +245,9 @@ namespace RhinoCodeEditor.Editor.Panels
         private bool IsMarkerHitBox(PointF point)
         {
             float centerX = (float)this.m_size.Width / 2f;
-            // This must match STATBOARD_TRIGGER_RANGE. The bounds are exclusive.
-            float x1 = centerX - 16f;
-            float x2 = centerX + 16f;
+            // The bounds are exclusive.
+            float x1 = centerX - STATBOARD_TRIGGER_RANGE;
+            float x2 = centerX + STATBOARD_TRIGGER_RANGE;
             float x3 = point.X;
             return (double)x3 > (double)x1 && (double)x3 < (double)x2;
         }
@@ -262,7 +262,7 @@ namespace RhinoCodeEditor.Editor.Panels
                     graphics.DrawImage(this._platformIcon, (float)x, (float)y);
                 // Advances by a full compact icon width even when no platform icon is drawn, so
                 // the text position does not depend on whether the icon exists.
-                x += this._iconSize.Width + 2;
+                x += this._iconSize.Width + ICON_SPACING;
             }
             if (this._boardLayout.HostInfoSize == Size.Empty)
                 return;
@@ -284,7 +284,7 @@ namespace RhinoCodeEditor.Editor.Panels
                     graphics.DrawImage(icon, (float)x, (float)y);
                 else if (spec.TryGetIcon(IconStyle.Default, out icon))
                     graphics.DrawImage(icon, (float)x, (float)y);
-                x -= this._statIconSize.Width + 2;
+                x -= this._statIconSize.Width + ICON_SPACING;
             }
         }
 
@@ -378,7 +378,7 @@ namespace RhinoCodeEditor.Editor.Panels
             /// Runs for ANIM_MSECS, which is 100.
             /// </summary>
             public T(float from, float to)
-              : base(new StatusBoard.TL(100UL, from, to))
+              : base(new StatusBoard.TL(ANIM_MSECS, from, to))
             {
             }
 
