@@ -235,7 +235,7 @@ namespace RhinoCodeEditor.Editor.Panels
             Rectangle boardBox = new Rectangle(x, border.Top, boardWidth, Convert.ToInt16(bounds.Height - (float)border.Vertical));
             // The same value is used for both paddings, so icons are inset horizontally by as much
             // as they are centred vertically.
-            double centeredOffset = (double)((boardBox.Height - this._statIconSize.Height) / 2f);
+            double centeredOffset = (boardBox.Height - this._statIconSize.Height) / 2f;
             short iconInset = Convert.ToInt16(Math.Floor(centeredOffset));
             short xpad = iconInset;
             short ypad = iconInset;
@@ -249,7 +249,7 @@ namespace RhinoCodeEditor.Editor.Panels
             float x1 = centerX - STATBOARD_TRIGGER_RANGE;
             float x2 = centerX + STATBOARD_TRIGGER_RANGE;
             float x3 = point.X;
-            return (double)x3 > (double)x1 && (double)x3 < (double)x2;
+            return x3 > x1 && x3 < x2;
         }
 
         private void DrawL(Graphics graphics)
@@ -362,9 +362,9 @@ namespace RhinoCodeEditor.Editor.Panels
             /// </summary>
             public void SetTarget(float value)
             {
-                if ((double)this.m_max > (double)this.m_min)
+                if (this.m_max > this.m_min)
                     this.m_max = value;
-                else if ((double)this.m_max < (double)this.m_min)
+                else if (this.m_max < this.m_min)
                     this.m_min = value;
                 this._slope = (this.m_max - this.m_min) / (float)this.m_duration;
             }
