@@ -70,12 +70,12 @@ internal class RecentCodesRegistry : IEnumerable<RecentCode>, ISerializable
     // Code without a uri cannot be reopened, so it is not recorded.
     if (uri != null)
     {
-      var fsd = _recentCodes.FirstOrDefault(
+      var existing = _recentCodes.FirstOrDefault(
         rc => uri.Equals(rc.Uri));
-      if (fsd != null)
+      if (existing != null)
       {
         // An existing entry is removed and replaced so its timestamp is refreshed to now.
-        _recentCodes.Remove(fsd);
+        _recentCodes.Remove(existing);
       }
 
       _recentCodes.Add(new RecentCode(code.Title, uri));
