@@ -520,8 +520,8 @@ namespace RhinoCodeEditor.Editor.Panels.Browsers
                     var cpath = clib.GetPaths().First();
                     if (plci.Parent is ProjectLibraryPathItem pp) cpath = pp.Path;
 
-                    if (TryGetStoredLibrary(clib, out var clib1))
-                        ExplorerTray.ShowExploreMenu(_rce.ActiveCommands, clib1, cpath, plci.Code);
+                    if (TryGetStoredLibrary(clib, out var storedLib))
+                        ExplorerTray.ShowExploreMenu(_rce.ActiveCommands, storedLib, cpath, plci.Code);
                     else
                         ExplorerTray.ShowExploreMenu(_rce.ActiveCommands, clib, cpath, plci.Code);
                     break;
