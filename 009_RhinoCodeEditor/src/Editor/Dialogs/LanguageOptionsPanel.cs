@@ -233,8 +233,7 @@ internal class LanguageOptionsPanel : EditorPanel
             }
         };
 
-        var cfg = o;
-        RCE.SharedOptions.SetLanguageOptions(cfg);
+        RCE.SharedOptions.SetLanguageOptions(o);
 
         // Search paths are saved only for Python, and only on languages whose Environs is set;
         // with no such language nothing is stored.
