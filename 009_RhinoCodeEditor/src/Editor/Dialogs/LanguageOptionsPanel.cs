@@ -240,15 +240,15 @@ internal class LanguageOptionsPanel : EditorPanel
         if (LanguageSpec.Python.Matches(LanguageSpec))
         {
             var splist = SearchPaths.GetSearchPaths();
-            var str = splist.Select(u => u.ToPath()).ToArray();
+            var paths = splist.Select(u => u.ToPath()).ToArray();
             foreach (var lang in RhinoCode.Languages.WherePasses(LanguageSpec).Where(l => l.Environs is IEnvirons))
             {
                 try
                 {
                     // The environment is updated before the config, so a throw here skips storing
                     // the paths for that language; the error is logged and the loop moves on.
-                    lang.Environs!.SetSearchPaths(str);
-                    CodeEditor.Configs.SetSearchPaths(LanguageSpec, str);
+                    lang.Environs!.SetSearchPaths(paths);
+                    CodeEditor.Configs.SetSearchPaths(LanguageSpec, paths);
                 }
                 catch (Exception ex)
                 {
