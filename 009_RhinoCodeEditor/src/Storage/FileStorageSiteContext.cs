@@ -169,9 +169,9 @@ sealed partial class FileStorageSiteContext: StorageSiteContext<Form>
 
     if (selectDialog.ShowDialog(Parent) == DialogResult.Ok)
     {
-      string str = selectDialog.Directory;
+      string directory = selectDialog.Directory;
       // A null directory gives a null uri, and the method falls through to return null.
-      Uri uri = str != null ? str.ToUri() : null;
+      Uri uri = directory != null ? directory.ToUri() : null;
 
       if (uri != null)
       {
