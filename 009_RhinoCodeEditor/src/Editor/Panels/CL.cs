@@ -22,8 +22,8 @@ namespace RhinoCodeEditor.Editor.Panels
             // Clamped so the value never passes its end point, even if the elapsed time runs past
             // the duration.
             delta = (double)delta > (double)this.m_duration ? this.m_duration : delta;
-            float num = this._slope * (float)delta;
-            return (double)this.m_min > 0.0 ? num : this.m_max - num;
+            float progress = this._slope * (float)delta;
+            return (double)this.m_min > 0.0 ? progress : this.m_max - progress;
         }
     }
 }
