@@ -26,8 +26,8 @@ namespace RhinoCodePluginGH.Tags
     private void RenderSymbol(Graphics graphics, double alpha)
     {
       // Gradient alpha runs from 20% to 80% of the fade value, e.g. alpha 255 gives 51 to 204.
-      int a1 = System.Convert.ToInt32((double)alpha * 0.2d);
-      int a2 = System.Convert.ToInt32((double)alpha * 0.8d);
+      int a1 = System.Convert.ToInt32(alpha * 0.2d);
+      int a2 = System.Convert.ToInt32(alpha * 0.8d);
       using var brush = new LinearGradientBrush(Stage, Color.FromArgb(a1, Color.Black), Color.FromArgb(a2, Color.Black), LinearGradientMode.Vertical);
       using var pen = new Pen(brush, 2f) { StartCap = LineCap.Round, EndCap = LineCap.Round, };
       // Dots
