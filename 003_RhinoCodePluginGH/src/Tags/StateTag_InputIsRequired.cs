@@ -35,7 +35,7 @@ namespace RhinoCodePluginGH.Tags
       // their alpha.
       using var outsideFillBrush = new LinearGradientBrush(Stage, Color.FromArgb(zoomFade, 0xFF, 0xC8, 0x32), Color.FromArgb(zoomFade, 0xFF, 0x73, 0x0A), LinearGradientMode.Vertical) { WrapMode = WrapMode.TileFlipXY };
       using var innerShadeBrush = new LinearGradientBrush(Stage, Color.FromArgb(0, Color.White), Color.FromArgb((int)System.Math.Round(zoomFade * 0.8), Color.White), LinearGradientMode.Vertical) { WrapMode = WrapMode.TileFlipXY };
-      using var outlinePen = new LinearGradientBrush(Stage, Color.FromArgb((int)System.Math.Round((double)zoomFade * 0.2), Color.Black), Color.FromArgb((int)System.Math.Round((double)zoomFade * 0.8), Color.Black), LinearGradientMode.Vertical) { WrapMode = WrapMode.TileFlipXY };
+      using var outlinePen = new LinearGradientBrush(Stage, Color.FromArgb((int)System.Math.Round(zoomFade * 0.2), Color.Black), Color.FromArgb((int)System.Math.Round(zoomFade * 0.8), Color.Black), LinearGradientMode.Vertical) { WrapMode = WrapMode.TileFlipXY };
       using var calcOutlinePen = new Pen(Color.FromArgb(zoomFade, 50, 50, 50));
       using var innerShadePen = new Pen(innerShadeBrush);
       graphics.FillEllipse(outsideFillBrush, circle);
