@@ -56,7 +56,7 @@ namespace ShrinkWrap {
 
         public FloatMesh(Mesh mesh, double voxelSize)
         {
-            if ((mesh as Mesh) == null)
+            if (mesh == null)
             {
                 throw new ArgumentNullException("mesh");
             }
