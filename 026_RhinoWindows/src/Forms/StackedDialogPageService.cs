@@ -479,7 +479,7 @@ namespace RhinoWindows.Forms
       if (control == null)
         return;
 
-      (control as Control).Properties.Set("OverrideDisabledTextColor", color);
+      control.Properties.Set("OverrideDisabledTextColor", color);
     }
 
     public bool SetNativeParent(IntPtr hwndParent, object host)
