@@ -40,7 +40,7 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Core
       var document = workspace.AddDocument(DocumentInfo.Create(DocumentId.CreateNewId(proj.Id),
           code.Title,
           sourceCodeKind: SourceCodeKind.Script,
-          loader: TextLoader.From(TextAndVersion.Create(SourceText.From((string)(TextContainer)code.Text), VersionStamp.Create()))));
+          loader: TextLoader.From(TextAndVersion.Create(SourceText.From((string)code.Text), VersionStamp.Create()))));
 
       var completionTask = CompletionService.GetService(document).GetCompletionsAsync(document, position);
       // Blocks the caller until the completion service finishes.
