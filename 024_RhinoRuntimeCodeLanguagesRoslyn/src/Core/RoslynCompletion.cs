@@ -33,7 +33,7 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Core
       var workspace = new AdhocWorkspace(s_host, "Custom");
 
       Project proj = workspace.AddProject(ProjectInfo.Create(ProjectId.CreateNewId(), VersionStamp.Create(), code.Title, code.Title + ".dll", "C#")
-                .WithMetadataReferences(GetReferernces())
+                .WithMetadataReferences(GetReferences())
                 .WithCompilationOptions(new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary, usings: new[] { "System" })));
 
       // Parsed as script so top-level statements are accepted.
@@ -50,7 +50,7 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Core
       return completionTask.Result?.ItemsList.Select(i => i.DisplayText).ToList() ?? new List<string>();
     }
 
-    private IEnumerable<MetadataReference> GetReferernces()
+    private IEnumerable<MetadataReference> GetReferences()
     {
       // References whose file is absent are skipped, since loading them from disk would throw.
       foreach (var asmRef in _language.Runtime.References.Where(l => l.PathExists))
