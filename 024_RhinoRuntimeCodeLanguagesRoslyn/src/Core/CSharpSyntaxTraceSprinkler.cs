@@ -1106,7 +1106,7 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Core
             if (node == null)
                 return;
 
-            CollectVariable(((SimpleNameSyntax)node).Identifier, kind, varset);
+            CollectVariable(node.Identifier, kind, varset);
         }
 
         void CollectVariable(SyntaxToken token, VariableKind kind, HashSet<Variable> varset)
