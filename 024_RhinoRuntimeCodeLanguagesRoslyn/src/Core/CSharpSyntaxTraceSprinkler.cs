@@ -738,12 +738,12 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Core
         /// </summary>
         SyntaxList<StatementSyntax> CaptureExceptions(IEnumerable<StatementSyntax> statements)
         {
-            var Trycatch = ComposeTraceCatchCall(EXCEPTION_VARNAME);
+            var traceCatchCall = ComposeTraceCatchCall(EXCEPTION_VARNAME);
 
             var tryStatements = SyntaxFactory.Block(statements);
             var tryStatement = SyntaxFactory.TryStatement(tryStatements, SyntaxFactory.List(new[] {
                                 SyntaxFactory.CatchClause(SyntaxFactory.CatchDeclaration(SyntaxFactory.ParseTypeName("Exception").WithTrailingTrivia(SyntaxFactory.Space),
-                                                                                        SyntaxFactory.Identifier(EXCEPTION_VARNAME)), null, SyntaxFactory.Block(new StatementSyntax[]{SyntaxFactory.ParseStatement(Trycatch), SyntaxFactory.ParseStatement("throw;")}))
+                                                                                        SyntaxFactory.Identifier(EXCEPTION_VARNAME)), null, SyntaxFactory.Block(new StatementSyntax[]{SyntaxFactory.ParseStatement(traceCatchCall), SyntaxFactory.ParseStatement("throw;")}))
                             }), null);
 
             return SyntaxFactory.List(new StatementSyntax[]{ tryStatement });
@@ -1084,10 +1084,10 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Core
             // before '{'.
             var v = varset.FirstOrDefault(v =>
             {
-                int subString = v.Name.IndexOf('{');
-                if (subString > -1)
+                int braceIndex = v.Name.IndexOf('{');
+                if (braceIndex > -1)
                 {
-                    return v.Name.Substring(0, subString) == name;
+                    return v.Name.Substring(0, braceIndex) == name;
                 }
                 return v.Name == name;
             });
