@@ -126,8 +126,8 @@ namespace Rhino.Runtime.Code.Languages.Roslyn
 							{
 								// Two parents up from the identifier is the invocation, whose
 								// argument list is checked.
-								var existExpress = ies.Parent!.Parent!.ChildNodes().OfType<ArgumentListSyntax>().FirstOrDefault();
-								if (existExpress is not null && existExpress.ChildNodes().Any())
+								var exitArguments = ies.Parent!.Parent!.ChildNodes().OfType<ArgumentListSyntax>().FirstOrDefault();
+								if (exitArguments is not null && exitArguments.ChildNodes().Any())
 								{
 									// Environment.Exit with an argument becomes a throw of the
 									// host's exit exception; the argument itself is dropped.
