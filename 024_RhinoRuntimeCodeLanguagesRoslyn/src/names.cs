@@ -225,7 +225,6 @@ namespace Rhino.Runtime.Code.Languages.Roslyn.Core {
             diagnostics = null;
             var src = Uri;
             var diag = new List<Diagnostic>();
-            _ = context.BuildKind;
             var refs = new List<CompileReference>() {
                     CompileReference.FromAssembly(typeof(RoslynCode<>).Assembly)
                 };
