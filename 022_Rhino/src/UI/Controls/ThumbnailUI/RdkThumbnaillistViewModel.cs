@@ -1312,13 +1312,13 @@ namespace Rhino.UI.Controls.ThumbnailUI
 		{
 			UnRegisterControlEvents();
 
-			var rcpCollWriterdrisplay = RenderContentCollectionSelectionWriter;
-			rcpCollWriterdrisplay.Clear();
+			var selectionWriter = RenderContentCollectionSelectionWriter;
+			selectionWriter.Clear();
 
 			RenderContentCollection rdk_c = new RenderContentCollection();
 
 			rdk_c.Append(content);
-			rcpCollWriterdrisplay.Add(rdk_c);
+			selectionWriter.Add(rdk_c);
 
 			Commit(ProviderIds.ContentSelection);
 
