@@ -19,7 +19,7 @@ namespace CodeEditor.Tests
   [Collection("editor windows")]
   public class EditorTests
   {
-    // The host that runs the codes (the platform issue registers the real one).
+    // The host that runs the codes (part 001 registers the real one).
     sealed class TestPlatform : Rhino.Runtime.Code.Platform.Platform
     {
       public override System.Collections.Generic.IEnumerable<Rhino.Runtime.Code.Execution.CompileReference> References => Enumerable.Empty<Rhino.Runtime.Code.Execution.CompileReference>();
