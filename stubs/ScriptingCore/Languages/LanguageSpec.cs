@@ -115,9 +115,9 @@ namespace Rhino.Runtime.Code.Languages
 
     internal int Specificity => new[] { Developer, Implementation, Family }.Count(p => p != "*");
 
-    internal bool Matches(LanguageTaxon other) => Part(Developer, other.Developer) && Part(Implementation, other.Implementation) && Part(Family, other.Family);
+    internal bool Matches(LanguageTaxon other) => PartMatches(Developer, other.Developer) && PartMatches(Implementation, other.Implementation) && PartMatches(Family, other.Family);
 
-    static bool Part(string a, string b) => a == "*" || b == "*" || string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
+    static bool PartMatches(string a, string b) => a == "*" || b == "*" || string.Equals(a, b, StringComparison.OrdinalIgnoreCase);
 
     public bool Equals(LanguageTaxon other) =>
       other is not null && string.Equals(ToString(), other.ToString(), StringComparison.OrdinalIgnoreCase);
