@@ -156,7 +156,8 @@ namespace RhinoCodeEditor.Profiler
                     Profiler.Queries.Add(new CodeDurationQuery());
                 }
 
-                if (Profiler != null) {
+                if (Profiler != null)
+                {
                     // We need to know when profiles start and stop
                     Profiler.Connected += OnProfilerStarted;
                     // Profiler is set only inside the HasProfiler branch. A code without a profiler
@@ -286,7 +287,8 @@ namespace RhinoCodeEditor.Profiler
                 Code.ContextBegin -= OnCodeContextChanged;
                 Code.ContextEnd -= OnCodeContextChanged;
 
-                if (Profiler != null) {
+                if (Profiler != null)
+                {
                     Profiler.Connected -= OnProfilerStarted;
                     Profiler.Updated -= OnProfilerUpdated;
                     Profiler.Resetted -= OnProfilerReset;
