@@ -33,6 +33,7 @@ namespace Platform.Tests
       Assert.Equal(Path.Combine(folder, "script.py"), site.Load(relative).Uri.LocalPath);
       Assert.True(site.IsBaseOf(relative, out var baseUri));
       Assert.Equal(folder, baseUri.LocalPath.TrimEnd('/', '\\'));
+      Assert.False(site.Exists(new Uri(Path.Combine(folder, "missing.py"))));
     }
 
     // Anything outside the search paths is refused, and the site opens no dialogs.

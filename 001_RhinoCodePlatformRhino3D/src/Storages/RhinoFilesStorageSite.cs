@@ -56,7 +56,7 @@ namespace RhinoCodePlatform.Rhino3D.Storages
 
     public override bool Exists(Uri uri)
     {
-      return TryFindRhinoFile(uri, out _, out _);
+      return TryFindRhinoFile(uri, out var siteFile, out _) && File.Exists(siteFile);
     }
 
     public override bool IsBaseOf(Uri uri, out Uri baseUri)
