@@ -14,7 +14,9 @@ class Program
             // Only the first argument is checked, and the match is exact and case-sensitive.
             if (args.Length > 0 && args[0] == "--silent")
             {
-                frmMain.Init(true);
+                // The message loop runs until setup has ended, so completion is shown only then.
+                frmMain.Init(true).ContinueWith(t => Application.Exit());
+                Application.Run();
             }
             else
             {

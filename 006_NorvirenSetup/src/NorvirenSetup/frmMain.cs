@@ -21,10 +21,9 @@ public partial class frmMain : Form
     }
 
     /// <summary>
-    /// The method is async void, so callers cannot await it and any exception escapes to the caller
-    /// only up to the first await.
+    /// The returned task ends once setup has ended or failed.
     /// </summary>
-    public async void Init(bool silent = false)
+    public async Task Init(bool silent = false)
     {
         try
         {
