@@ -10,6 +10,7 @@ namespace RhinoCodeEditor.Editor.Commands
     {
         public override StateScope StateScope { get; protected set; } =
             StateScope.CurrentStateChange |
+            StateScope.ActiveCodeChange |
             StateScope.CodeStorageChange;
 
         public override void UpdateState(RCE rce)
