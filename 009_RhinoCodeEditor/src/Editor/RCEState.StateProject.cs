@@ -204,6 +204,7 @@ namespace RhinoCodeEditor.Editor
 				switch (e.Kind)
 				{
 					case StorageChangeKind.Unloaded:
+					case StorageChangeKind.ReadOnlyUpdate:
 						m_state.TriggerProjectReadOnlyChange(this);
 						break;
 
@@ -231,7 +232,6 @@ namespace RhinoCodeEditor.Editor
 						break;
 
 					case StorageChangeKind.Touch:
-					case StorageChangeKind.ReadOnlyUpdate:
 					default:
 						break;
 				}
