@@ -81,9 +81,9 @@ namespace ShrinkWrap
         {
           dialog.ViewModel.RunMode = RunMode.Interactive;
           var rc = dialog.ShowSemiModal(doc, RhinoEtoApp.MainWindow);
-          // FinishCommand resets RestartDialog, so the loop ends unless something sets it again.
-          res = FinishCommand(dialog.ViewModel, objs, doc, rc);
+          // The restart request is read before FinishCommand resets RestartDialog.
           restart = dialog.ViewModel.RestartDialog;
+          res = FinishCommand(dialog.ViewModel, objs, doc, rc);
         }
       }
       while (restart);
