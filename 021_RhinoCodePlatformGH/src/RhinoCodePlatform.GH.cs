@@ -478,15 +478,13 @@ namespace RhinoCodePlatform.GH
       try
       {
         s_componentStorage = new FileStorage(s_componentFile);
-        // Load runs before Changed is subscribed and before s_hasStorage is set. LoadComponent
-        // returns at once while s_hasStorage is still false, so this first call reads nothing and
-        // Current stays at its defaults.
+        // s_hasStorage is set before the first load, so the saved choices are read at startup.
+        s_hasStorage = true;
         LoadComponent();
         s_componentStorage.Changed += OnConfigStorageChanged;
         // Change events are switched on only after the handler is attached, so any change
         // notification is routed to LoadComponent.
         s_componentStorage.Events = true;
-        s_hasStorage = true;
       }
       catch (Exception err)
       {
@@ -512,7 +510,7 @@ namespace RhinoCodePlatform.GH
     {
       // Every access point checks s_hasStorage first. The static constructor returns early, before
       // the storage is assigned, when component.json cannot be created. s_hasStorage is set to
-      // true only after the load and event wiring succeed.
+      // true once the storage is assigned.
       if (!s_hasStorage) return; // early exit if storage was not loaded
       try
       {

@@ -17,12 +17,14 @@ namespace ScriptModel.Tests
     {
       RhinoCode.Directory = Path.Combine(Path.GetTempPath(), "scriptmodel-" + Guid.NewGuid().ToString("N"));
       Directory.CreateDirectory(RhinoCode.Directory);
+      // A choice saved by an earlier session.
+      File.WriteAllText(Path.Combine(RhinoCode.Directory, "component.json"), "{ \"$schema\": \"" + ScriptConfigsTests.Schema + "\", \"configs\": { \"closeEditorOnSave\": true } }");
     }
   }
 
   public class ScriptConfigsTests
   {
-    const string Schema = "https://files.teltera.com/schemas/rhinocode/component.schema.v1.json";
+    internal const string Schema = "https://files.teltera.com/schemas/rhinocode/component.schema.v1.json";
 
     static bool WaitFor(Func<bool> condition)
     {
@@ -64,10 +66,10 @@ namespace ScriptModel.Tests
     {
       var file = Path.Combine(RhinoCode.Directory, "component.json");
 
-      // The first use creates an empty component.json in the runtime's directory; Save writes the schema and configs there.
+      // The first use reads the choices saved in component.json in the runtime's directory; Save writes the schema and configs there.
+      Assert.True(ScriptConfigs.Current.CloseEditorOnSave);
       Assert.True(ScriptConfigs.Current.OpenConsoleOnEdit);
       Assert.True(File.Exists(file));
-      ScriptConfigs.Current.CloseEditorOnSave = true;
       ScriptConfigs.Save();
       var saved = File.ReadAllText(file);
       Assert.Contains($"\"$schema\": \"{Schema}\"", saved);
