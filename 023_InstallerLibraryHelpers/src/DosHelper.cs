@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.Threading.Tasks;
 using YamlDotNet.Core;
 
 namespace InstallerLibrary.Helpers;
@@ -46,9 +47,20 @@ public class DosHelper
 
         p.Start();
 
-        // Output is drained fully before error, so error text always follows all output text in
-        // the result rather than being interleaved. The streams are read at least once, so the
-        // output of a process that has already exited is not lost.
+        // Error is read on its own task while output is drained, so a tool that fills the error
+        // pipe does not block; error text still follows all output text in the result rather
+        // than being interleaved. The streams are read at least once, so the output of a process
+        // that has already exited is not lost.
+        var error = Task.Run(() =>
+        {
+            var text = "";
+            while (!p.StandardError.EndOfStream)
+            {
+                text += p.StandardError.ReadLine() + "\n";
+            }
+            return text;
+        });
+
         do
         {
             while (!p.StandardOutput.EndOfStream)
@@ -56,13 +68,9 @@ public class DosHelper
                 output += p.StandardOutput.ReadLine() + "\n";
             }
 
-            while (!p.StandardError.EndOfStream)
-            {
-                output += p.StandardError.ReadLine() + "\n";
-            }
-
             p.WaitForExit();
         } while (!p.HasExited);
+        output += error.Result;
 
         // Drops only the trailing "\n" added after the last line; the length check keeps an empty
         // result from being sliced.

@@ -29,6 +29,15 @@ namespace InstallerLibrary.Tests
         }
 
         [Fact]
+        public void ExecuteProcessWithOutput_ReadsErrorTextThatFillsItsPipe()
+        {
+            // 200000 characters of error text: more than a pipe holds while the output is read.
+            var run = System.Threading.Tasks.Task.Run(() => DosHelper.ExecuteProcessWithOutput("/bin/sh", "-c \"echo out; head -c 200000 /dev/zero | tr -c e e >&2\""));
+            Assert.True(run.Wait(System.TimeSpan.FromSeconds(30)));
+            Assert.Equal("out\n" + new string('e', 200000), run.Result);
+        }
+
+        [Fact]
         public void VersionIsGreater_WithoutDot_ThrowsMethodException()
         {
             var ex = Assert.Throws<MethodException>(() => MiscHelper.VersionIsGreater("12", "1.2"));
